@@ -1,0 +1,120 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class DefaultPowerup : Powerup
+{
+    private bool _isShowing;
+    private bool _clicked;
+
+    protected override float RandomizeTimeout()
+    {
+        return PowerupsController.isTestingMode? PowerupsController.GetRandomTestingTimeout() : Random.Range(frequencyMin, frequencyMax);
+    }
+
+    protected override IEnumerator WaitToHide()
+    {
+        yield return new WaitForSeconds(displayDuration);
+        Hide();
+		PrepareNext();
+    }
+
+    protected  override void PrepareNext()
+    {
+        EventManager.TriggerEvent("powerupHidden", powerupName);
+    }
+
+    //here holded time before show powerup
+    protected override IEnumerator WaitToShow()
+    {
+        float time = RandomizeTimeout();
+        yield return new WaitForSeconds(time);
+        Show();
+    }
+
+    protected override void Show()
+    {
+        LoadAnimation();
+        SetRandomPosition();
+        _isShowing = true;
+        _waitToHideCoroutine = WaitToHide();
+        StartCoroutine(_waitToHideCoroutine);
+        if(this is PlanePowerup)
+            Singleton<Sounds>.Instance.PlaySound(SoundName.PlanePowerUp);
+        else if(this is GnomePowerup)
+            Singleton<Sounds>.Instance.PlaySound(SoundName.GnomePowerup);
+    }
+
+	protected override void Hide()
+    {
+        _isShowing = false;
+        StopCoroutine(_waitToHideCoroutine);
+        UnloadAnimation();
+        transform.position = PowerupsController.initialPosition;
+        gameObject.SetActive(false);
+        OnHidden();
+        _clicked = false;
+    }
+
+    protected override void LoadAnimation()
+    {
+        UnloadAnimation();
+        _instantiatedPrefab = (GameObject)Instantiate(Resources.Load("Animations/" + powerupName),transform);
+    }
+
+    protected override void UnloadAnimation()
+    {
+        Destroy(_instantiatedPrefab);
+    }
+
+    public void OnPowerupClick()
+    {
+        if (!_isShowing || _clicked)
+            return;
+        _clicked = true;
+        OnAboutToHide();
+        OnActivateBonus();
+    }
+
+    public override void Prepare()
+    {
+        _waitToShowCoroutine = WaitToShow();
+        gameObject.SetActive(true);
+        StartCoroutine(_waitToShowCoroutine);
+    }
+
+    protected override void SetRandomPosition()
+    {
+        int index = Random.Range(0, _boneTransforms.Count);
+        Transform newPosition = _boneTransforms[index];
+        if (Singleton<Tutorial>.Instance.assistantIsVisible && this is RoePowerup && index == 0)
+        {
+           SetRandomPosition();
+        }
+        else
+        {
+            transform.position = newPosition.position; 
+        }
+    }
+
+    protected override void OnAboutToHide()
+    {
+        Hide();
+    }
+
+    protected override void OnHidden()
+    {
+        return;
+    }
+
+    protected override void OnActivateBonus()
+    {
+        return;
+    }
+    
+    public bool WasActivatedByPlayer()
+    {
+        return _clicked;
+    }
+
+}

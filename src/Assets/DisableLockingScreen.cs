@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DisableLockingScreen : MonoBehaviour
+{
+    void Start()
+    {
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
+    }
+}

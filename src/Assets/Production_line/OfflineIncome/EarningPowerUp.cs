@@ -1,0 +1,17 @@
+namespace Production_line.OfflineIncome
+{
+    public class EarningPowerUp : PowerUp, IEarningPowerUp
+    {
+        private readonly decimal earningBonus;
+
+        public decimal GetEarningBonus()
+        {
+            return earningBonus;
+        }
+
+        public EarningPowerUp(decimal earnings, int secondsRemaining = 0) : base(secondsRemaining)
+        {
+            earningBonus = earnings;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace Production_line.OfflineIncome
+{
+    public class FasterCarProductionPowerUp : PowerUp, IFasterCarProductionPowerUp
+    {
+        private readonly decimal carProductionBonus;
+
+        public decimal GetCarProductionBonus()
+        {
+            return carProductionBonus;
+        }
+
+        public FasterCarProductionPowerUp(decimal level, int secondsRemaining = 0) : base(secondsRemaining)
+        {
+            carProductionBonus = level;
+        }
+    }
+}

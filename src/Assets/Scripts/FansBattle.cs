@@ -1,0 +1,79 @@
+using Newtonsoft.Json.Linq;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FansBattle : Singleton<FansBattle> {
+
+    private List<FansBattleJSON> results;
+
+    public void ShowPanel() {
+        Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(gameObject);
+        UnityEngine.Events.UnityAction action = () => {
+            Singleton<ApiManager>.Instance.GetFansBattleResults(OnResultsReceived, delegate {
+                Singleton<NoInternetConnection>.Instance.OnNoInternetConnection();
+            }, delegate {
+                Singleton<ProblemWithServer>.Instance.TryToShowPanel();
+            });
+        };
+        if (Singleton<ChoosingCountry>.Instance.AreCountryNamesAvailable()) {
+            action();
+        }
+        else {
+            Singleton<ChoosingCountry>.Instance.AddCountryNames(action);
+        }
+    }
+
+    private void OnResultsReceived(JArray array) {
+        results = Newtonsoft.Json.JsonConvert.DeserializeObject<List<FansBattleJSON>>(array.ToString());
+        Singleton<PanelManager>.Instance.ShowPanel(gameObject, "Pojedynek fanów", Background.Large, Panel.FansBattle, true, (Direction?)Direction.Right, (GameObject panel) => InformationInPanel(panel), null, null, null, null, false, false);
+        Singleton<Sounds>.Instance.PlaySound(SoundName.FansBattleResults);
+    }
+
+    private void InformationInPanel(GameObject panel) {
+        GameObject template = ((Component)panel.transform.Find("Results container/Scroll rect/Mask/Content/Result container")).gameObject;
+        int place = 0;
+        foreach (FansBattleJSON result in results) {
+            if (!Singleton<ChoosingCountry>.Instance.WasCountryNameSaved(result.country_code ?? string.Empty)) {
+                continue;
+            }
+            bool isPlayersCountry = result.country_code == Singleton<Player>.Instance.countryCode;
+            GameObject row = Object.Instantiate<GameObject>(template, template.transform.parent);
+            ((Component)row.transform.Find("Background")).gameObject.SetActive(isPlayersCountry);
+            Text placeText = ((Component)row.transform.Find("Place")).gameObject.GetComponent<Text>();
+            placeText.text = $"{++place}.";
+            Text countryText = ((Component)row.transform.Find("Country")).gameObject.GetComponent<Text>();
+            countryText.text = Singleton<ChoosingCountry>.Instance.GetCountryName(result.country_code);
+            Image flag = ((Component)row.transform.Find("Flag")).gameObject.GetComponent<Image>();
+            flag.sprite = Singleton<Flags>.Instance.GetCountryFlag(result.country_code);
+            ((Behaviour)flag).enabled = flag.sprite != null;
+            Text fansText = ((Component)row.transform.Find("Fans")).gameObject.GetComponent<Text>();
+            fansText.text = DisplayedAmount.GetDisplayedAmount(result.total_fans);
+            if (isPlayersCountry) {
+                Singleton<AppearanceOfText>.Instance.Color(new List<Text> {
+                        placeText,
+                        countryText,
+                        fansText
+                });
+            }
+        }
+
+        Object.Destroy((Object)template);
+        SetPlayersPositionInScrollRect(panel);
+    }
+
+    private static bool IsPlayersCountry(FansBattleJSON result) {
+        return result.country_code == Singleton<Player>.Instance.countryCode;
+    }
+
+    private void SetPlayersPositionInScrollRect(GameObject panel) {
+        const int offset = 10;
+        int count = results.Count;
+        int middle = count / 2;
+        int playersIndex = results.IndexOf(results.First((System.Func<FansBattleJSON, bool>) IsPlayersCountry));
+        float distanceFromMiddle = (float)System.Math.Abs(middle - playersIndex) / middle;
+        float position = 1f - (playersIndex - (playersIndex < middle ? 1 : -1) * (offset / 2 * distanceFromMiddle)) / count;
+        StartCoroutine(Singleton<PanelManager>.Instance.SetScrollRect(((Component)panel.transform.Find("Results container/Scroll rect")).GetComponent<ScrollRect>(), position));
+    }
+}

@@ -1,0 +1,53 @@
+using UnityEngine;
+using I2.Loc;
+using TMPro;
+using UnityEngine.UI;
+
+public partial class ProductionPanel : Singleton<ProductionPanel> 
+{
+  public void ShowUpgradesOfCarPanel(CarInformation ci) 
+  {
+    PanelAdjustmentsDelegate setPanelProperties = (UpgradesOfCarPanel) =>
+    { 
+      Singleton<Production>.Instance.selectedCar = ci;
+      CarInformation selectedCar = Singleton<Production>.Instance.selectedCar;
+
+      UpgradesOfCarPanel.transform.Find("Title").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Ulepszenia") + " " +
+
+      Singleton<Production>.Instance.GetHumanizedCarType(ci);
+
+      long carValueUpgradePrice = Singleton<Production>.Instance.GetPriceOfUpgrade(selectedCar, selectedCar.carValueLevel);
+
+      UpgradeOfCarValue(UpgradesOfCarPanel.transform.Find("Car value").gameObject,
+                    ci.carValueLevel,
+                    "Wartość samochodu poziom", 
+                    "+",
+                    carValueUpgradePrice,
+                    Singleton<Production>.Instance.AddCarValueLevel);
+
+      long projectDevelopmentUpgradePrice = Singleton<Production>.Instance.GetPriceOfUpgrade(selectedCar, selectedCar.projectDevelopmentLevel);
+      UpgradeOfCarValue(UpgradesOfCarPanel.transform.Find("Project development").gameObject,
+                    ci.projectDevelopmentLevel,
+                    "Dopracowanie projektu poziom", 
+                    "+",
+                    projectDevelopmentUpgradePrice,
+                    Singleton<Production>.Instance.AddProjectDevelopmentLevel);
+
+      long carConstructionTimeUpgradePrice = Singleton<Production>.Instance.GetPriceOfUpgrade(selectedCar, selectedCar.carConstructionTimeLevel);
+      UpgradeOfCarValue(UpgradesOfCarPanel.transform.Find("Car construction time").gameObject,
+                    ci.carConstructionTimeLevel,
+                    "Czas budowy samochodu poziom", 
+                    "-",
+                    carConstructionTimeUpgradePrice,
+                    Singleton<Production>.Instance.AddCarConstructionTimeLevel);
+
+      UpgradesOfCarPanel.transform.Find("Close button").GetComponent<Button>().onClick.AddListener(() => 
+      {
+          Singleton<PanelManager>.Instance.TryToClosePanel(Panel.UpgradesOfCar);
+          ShowAllCarsPanel(false);
+      });
+    };
+    
+    SpawnPanel<UpgradesOfCarPanel>(Panel.UpgradesOfCar, setPanelProperties);
+  }
+}

@@ -1,0 +1,7 @@
+using System;
+[Serializable]
+public class Upgrade
+{
+    public string name;
+    public string level;
+}

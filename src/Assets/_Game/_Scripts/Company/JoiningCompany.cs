@@ -1,0 +1,73 @@
+using System;
+using I2.Loc;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class JoiningCompany : Singleton<JoiningCompany>
+{
+    private CompanyInformation companyInformation;
+
+    private string hash;
+
+    private void InformationInPanel(GameObject panel)
+    {
+        panel.transform.Find("Question").GetComponent<Text>().text = LocalizationManager.GetTextTranslation("Czy chcesz dołączyć do /1/").Replace("/1/", this.companyInformation.details.company_name) + " ? ";
+        panel.transform.Find("Description").GetComponent<Text>().text = this.companyInformation.details.description;
+        panel.transform.Find("Members").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Członkowie") + ": " + this.companyInformation.GetMembersInformation();
+        panel.transform.Find("Fans").GetComponent<TextMeshProUGUI>().text = Sprites.fansSprite + " " + DisplayedAmount.GetDisplayedAmount(this.companyInformation.details.fans_count);
+        Button component = panel.transform.Find("Join").GetComponent<Button>();
+        component.onClick.AddListener(new UnityEngine.Events.UnityAction(this.Join));
+    }
+
+    public void ShowPanel(CompanyInformation companyInformation)
+    {
+        this.companyInformation = companyInformation;
+        if (companyInformation.details.password_protected)
+        {
+            Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(base.gameObject);
+            Singleton<ApiManager>.Instance.GetCompanyPasswordHash(companyInformation.details.company_name, delegate(global::Newtonsoft.Json.Linq.JObject g)
+            {
+                PasswordHash passwordHash = global::Newtonsoft.Json.JsonConvert.DeserializeObject<PasswordHash>(g.ToString(global::Newtonsoft.Json.Formatting.None, new global::Newtonsoft.Json.JsonConverter[0]));
+                this.hash = passwordHash.password_hash;
+                this.ShowPanel();
+            }, delegate
+            {
+                Singleton<PanelManager>.Instance.TryToClosePanel(Panel.JoiningCompany);
+                Singleton<PanelManager>.Instance.TryToClosePanel(Panel.ListOfCompanies);
+                Singleton<NoInternetConnection>.Instance.OnNoInternetConnection();
+            }, delegate
+            {
+                Singleton<PanelManager>.Instance.TryToClosePanel(Panel.JoiningCompany);
+                Singleton<ProblemWithServer>.Instance.TryToShowPanel();
+            });
+            return;
+        }
+        this.ShowPanel();
+    }
+
+    private void ShowPanel()
+    {
+        Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, "", Background.MediumOrange, Panel.JoiningCompany, false, null, delegate(GameObject panel)
+        {
+            this.InformationInPanel(panel);
+        }, null, null, null, null, false, false);
+    }
+
+    public void Join(string employeeNick)
+    {
+        Singleton<Company>.Instance.OnJoinedCompany(this.companyInformation.details.company_name, employeeNick, this.companyInformation.details.members_count == 0);
+        Singleton<PanelManager>.Instance.TryToClosePanel(Panel.JoiningCompany);
+        Singleton<PanelManager>.Instance.TryToClosePanel(Panel.ListOfCompanies);
+    }
+
+    private void Join()
+    {
+        if (this.companyInformation.details.password_protected)
+        {
+            Singleton<PasswordPanel>.Instance.ShowPanel(this.hash);
+            return;
+        }
+        this.Join("");
+    }
+}

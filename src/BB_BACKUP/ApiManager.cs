@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Networking;
+
+public partial class ApiManager : Singleton<ApiManager>
+{
+}

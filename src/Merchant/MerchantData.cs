@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class MerchantData
+{
+	public DateTime nextDateTimeOfAppearance;
+	public bool dateWasSelected;
+}

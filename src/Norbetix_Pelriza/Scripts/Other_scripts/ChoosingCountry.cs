@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class ChoosingCountry : Singleton<ChoosingCountry>
+{
+    private Dropdown countriesDropdown;
+
+    private RectTransform labelRect;
+
+    private Image turnImage;
+
+    private Image checkmarkImage;
+
+    private Button selectCountryButton;
+
+    private ScrollRect panelScrollRect;
+
+    private CountriesNamesData countriesNamesData;
+
+    private Country[] countries;
+
+    private bool indexWasntChanged;
+
+    private int currentlyChoosenCountry;
+
+    private UnityAction onCountryWasSaved;
+
+    private float verticalNormalizedPosition = 1f;
+
+    private readonly List<string> sortedCountriesNames = new List<string>
+    {
+        "United States",
+        "United Kingdom",
+        "Poland",
+        "Germany",
+        "Brazil",
+        "India",
+        "Russia",
+        "Netherlands",
+        "Turkey",
+        "Spain"
+    };
+
+    private readonly List<string> removedCountries = new List<string>
+    {
+        "CountryName",
+        "RU",
+        ""
+    };
+
+    private void Start()
+    {
+        countriesNamesData = Singleton<Player>.Instance.countriesNamesData;
+    }
+
+    public void AddCountryNames(UnityAction onCountryNamesWereAdded)
+    {
+        Singleton<ApiManager>.Instance.GetCountries(delegate (Newtonsoft.Json.Linq.JArray countriesAsJson)
+        {
+            Countries countries = JsonUtility.FromJson<Countries>("{\"arrayOfCountries\":" + countriesAsJson.ToString() + "}");
+            this.countries = countries.arrayOfCountries;
+            ReorderAndSaveCountries();
+            onCountryNamesWereAdded.Invoke();
+        }, delegate
+        {
+            Singleton<NoInternetConnection>.Instance.OnNoInternetConnection();
+        }, delegate
+        {
+            Singleton<ProblemWithServer>.Instance.TryToShowPanel();
+        });
+    }
+
+    public void ShowPanel(UnityAction onCountryWasSaved)
+    {
+        this.onCountryWasSaved = onCountryWasSaved;
+        indexWasntChanged = false;
+        Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(base.gameObject);
+        Singleton<ApiManager>.Instance.GetCountries(delegate (Newtonsoft.Json.Linq.JArray countriesAsJson)
+        {
+            Countries countries = JsonUtility.FromJson<Countries>("{\"arrayOfCountries\":" + countriesAsJson.ToString() + "}");
+            this.countries = countries.arrayOfCountries;
+            Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, "", Background.LargeRectangular, Panel.ChoosingCountry, check: true, Direction.Right, delegate (GameObject gameObject)
+            {
+                InformationInPanel(gameObject);
+            });
+        }, delegate
+        {
+            Singleton<NoInternetConnection>.Instance.OnNoInternetConnection();
+        }, delegate
+        {
+            Singleton<ProblemWithServer>.Instance.TryToShowPanel();
+        });
+    }
+
+    private void InformationInPanel(GameObject panel)
+    {
+        countriesDropdown = panel.transform.Find("Countries").GetComponent<Dropdown>();
+        labelRect = panel.transform.Find("Countries/Label").GetComponent<RectTransform>();
+        turnImage = panel.transform.Find("Countries/Image").GetComponent<Image>();
+        checkmarkImage = panel.transform.Find("Countries/Template/Viewport/Content/Item/Item Checkmark").GetComponent<Image>();
+        selectCountryButton = panel.transform.Find("Choose Country").GetComponent<Button>();
+        AddDropdownEvent();
+        ReorderAndSaveCountries();
+        countriesDropdown.onValueChanged.AddListener(delegate (int index)
+        {
+            OnCountryWasSelected(index);
+        });
+        AddCountriesToDropdown();
+        selectCountryButton.onClick.AddListener(OnSelectCountryButton);
+    }
+
+    private void ReorderAndSaveCountries()
+    {
+        List<Country> list = new List<Country>();
+        foreach (string sortedCountriesName in sortedCountriesNames)
+        {
+            list.Add(this.countries.First((Country country) => country.country_name == sortedCountriesName));
+        }
+        list = (from country in list
+                orderby country.country_name
+                select country).ToList();
+        List<Country> list2 = new List<Country>();
+        list2.AddRange(list);
+        for (int num = this.countries.Length - 1; num >= 0; num--)
+        {
+            this.countries[num].country_name = this.countries[num].country_name.Replace("Republic of ", string.Empty);
+        }
+        foreach (Country item in from country in this.countries.ToList()
+                                 orderby country.country_name
+                                 select country)
+        {
+            list2.Add(item);
+        }
+        RemoveIncorrectCountryNames(list2);
+        Country[] array = this.countries;
+        if (array.Any((Country country) => country.country_name == "Other"))
+        {
+            Country otherCountry = list2.First((Country country) => country.country_name == "Other");
+            list2.Remove(otherCountry);
+            list2.Insert(sortedCountriesNames.Count, otherCountry);
+        }
+        this.countries = list2.ToArray();
+        Country[] array2 = this.countries;
+        foreach (Country country2 in array2)
+        {
+            if (!countriesNamesData.names.ContainsKey(country2.country_code))
+            {
+                countriesNamesData.names.Add(country2.country_code, country2.country_name);
+            }
+        }
+        Singleton<Player>.Instance.SaveCountry(countriesNamesData);
+    }
+
+    public void RemoveIncorrectCountryNames(List<Country> orderedCountries)
+    {
+        foreach (string removedCountry in removedCountries)
+        {
+            if (orderedCountries.Any((Country country) => country.country_name == removedCountry))
+            {
+                orderedCountries.Remove(orderedCountries.First((Country country) => country.country_name == removedCountry));
+            }
+        }
+    }
+
+    private void AddDropdownEvent()
+    {
+        EventTrigger.Entry entry = new EventTrigger.Entry
+        {
+            eventID = EventTriggerType.PointerClick
+        };
+        entry.callback.AddListener(delegate
+        {
+            countriesDropdown.transform.Find("Dropdown List/Viewport/Content").GetChild(sortedCountriesNames.Count).Find("Line")
+                .gameObject.SetActive(value: true);
+            RememberDropdownPostion();
+        });
+        countriesDropdown.GetComponent<EventTrigger>().triggers.Add(entry);
+    }
+
+    private void RememberDropdownPostion()
+    {
+        panelScrollRect = countriesDropdown.transform.Find("Dropdown List").GetComponent<ScrollRect>();
+        panelScrollRect.verticalNormalizedPosition = verticalNormalizedPosition;
+        panelScrollRect.onValueChanged.RemoveAllListeners();
+        panelScrollRect.onValueChanged.AddListener(SaveVerticalNormalizedPosition);
+    }
+
+    private void AddCountriesToDropdown()
+    {
+        countriesDropdown.options.Clear();
+        Country[] array = countries;
+        foreach (Country country in array)
+        {
+            countriesDropdown.options.Add(new Dropdown.OptionData(country.country_name, Singleton<Flags>.Instance.GetCountryFlag(country.country_code)));
+        }
+    }
+
+    private void SaveVerticalNormalizedPosition(Vector2 position)
+    {
+        verticalNormalizedPosition = panelScrollRect.verticalNormalizedPosition;
+    }
+
+    private void OnCountryWasSelected(int index)
+    {
+        currentlyChoosenCountry = index;
+        if (!indexWasntChanged)
+        {
+            indexWasntChanged = true;
+            float x = 100f;
+            labelRect.anchoredPosition += new Vector2(x, 0f);
+            turnImage.color = new Color(1f, 1f, 1f, 1f);
+            checkmarkImage.enabled = true;
+            selectCountryButton.interactable = true;
+        }
+    }
+
+    private void OnSelectCountryButton()
+    {
+        Singleton<PanelManager>.Instance.TryToClosePanel(Panel.ChoosingCountry);
+        Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(base.gameObject);
+        string countryCode = countries[currentlyChoosenCountry].country_code;
+        Singleton<ApiManager>.Instance.SavePlayersCountryCode(countryCode, delegate
+        {
+            Singleton<Player>.Instance.countryCode = countryCode;
+            SaveGame.SaveString("countryCode", countryCode, false);
+            Singleton<Menu>.Instance.UpdateFlag();
+            if (onCountryWasSaved != null)
+            {
+                onCountryWasSaved();
+            }
+        }, delegate
+        {
+            Singleton<NoInternetConnection>.Instance.OnNoInternetConnection();
+        }, delegate
+        {
+            Singleton<ProblemWithServer>.Instance.TryToShowPanel();
+        });
+    }
+
+    public string GetCountryName(string countryCode)
+    {
+        return countriesNamesData.names[countryCode];
+    }
+
+    public bool WasCountryNameSaved(string countryCode)
+    {
+        return countriesNamesData.names.ContainsKey(countryCode);
+    }
+
+    public bool AreCountryNamesAvailable()
+    {
+        return countriesNamesData.names.Count > 0;
+    }
+
+    public bool WasCountrySelected()
+    {
+        return Singleton<Player>.Instance.countryCode != null;
+    }
+}

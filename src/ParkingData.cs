@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System;
+
+[Serializable]
+public class ParkingData
+{
+    public int level;
+    public float upgradingTimePassed;
+    public float upgradingTimeInSeconds;
+    public bool upgradingInProgress;
+    public int numberOfCreatedCars;
+    public int parkingSpotsNumber = 10;
+    public List<ParkingCarData> parkingCars = new List<ParkingCarData>();
+}

@@ -1,0 +1,111 @@
+using I2.Loc;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public class RecruitmentDepartmentPanel : Singleton<RecruitmentDepartmentPanel>
+{
+	[HideInInspector]
+	public int workers = 4;
+
+	[HideInInspector]
+	public Animator replaceWorkersAnimation;
+
+	private IEnumerator UpdateNewWorkersInformation(TextMeshProUGUI text)
+	{
+		string str = LocalizationManager.GetTextTranslation("Lista pracowników zostanie odświeżona za:");
+		StartCoroutine(Singleton<HumanResources>.Instance.ReplaceWorkers(TimeLeftToRefreshListOfWorkers()));
+		while (text != null)
+		{
+			text.text = str + " " + DisplayedLeftTime.WithoutSquareBrackets(TimeLeftToRefreshListOfWorkers());
+			yield return new WaitForSeconds(Singleton<HumanResources>.Instance.updateUIFrequency);
+		}
+	}
+
+	private float TimeLeftToRefreshListOfWorkers()
+	{
+		return (float)(HumanResources.data.timeWhenNewWorkerOffersWillAppear - DateTime.UtcNow).TotalSeconds;
+	}
+
+	public void ShowPanel(List<Worker> oldWorkers)
+	{
+		PanelManager panelManager = Singleton<PanelManager>.Instance;
+		string headerText = "Dział zatrudnienia";
+		int backgroundVarNumber = 1;
+		int footerContent = 7;
+		bool showHeaderBackground = false;
+		Direction? swapAnimationDirection = null;
+		UnityAction<GameObject> action2 = delegate(GameObject panel)
+		{
+			panel.transform.Find("Title").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation(((Singleton<HumanResources>.Instance.selectedStandName != "Konserwator") ? "Stanowisko - " : string.Empty) + Singleton<HumanResources>.Instance.selectedStandName);
+			replaceWorkersAnimation = panel.GetComponent<Animator>();
+			panel.transform.Find("Replace workers advertisement").GetComponent<Button>().onClick.AddListener(delegate
+			{
+				Singleton<Ads>.Instance.ShowAd();
+				Singleton<HumanResources>.Instance.ReplaceWorkersAdvertisement();
+			});
+			Button button2 = panel.transform.Find("Replace workers currency").GetComponent<Button>();
+			button2.onClick.AddListener(delegate
+			{
+				Singleton<HumanResources>.Instance.ReplaceWorkersCrystals();
+			});
+			PayButton payButton = button2.gameObject.AddComponent<PayButton>();
+			payButton.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.replaceWorkersPriceInCrystals + " " + Sprites.crystalsSprite;
+			payButton.SetTypeAndPrice(PayButtonType.Crystals, Singleton<HumanResources>.Instance.replaceWorkersPriceInCrystals);
+			TextMeshProUGUI timerText = panel.transform.Find("Employee list will be refreshed in").GetComponent<TextMeshProUGUI>();
+			StartCoroutine(UpdateNewWorkersInformation(timerText));
+			WorkerInformationInPanel(oldWorkers, panel);
+			Singleton<Tutorial>.Instance.TryToShow(TutorialStep.SelectingWorker, null, 0f);
+		};
+		UnityAction<GameObject> onWorkersReplaced = delegate(GameObject panel)
+		{
+			WorkerInformationInPanel(Singleton<HumanResources>.Instance.GetWorkersForStandAndShift(), panel);
+			StartCoroutine(PlayReplaceWorkersAnimation());
+		};
+		object onHideArg = null;
+		panelManager.ShowPanel(base.gameObject, headerText, (Background)backgroundVarNumber, (Panel)footerContent, showHeaderBackground, swapAnimationDirection, action2, onWorkersReplaced, null, onHideArg, delegate
+		{
+			Singleton<Tutorial>.Instance.TryToHide(TutorialStep.SelectingWorker);
+			Singleton<AllWorkersPanel>.Instance.ShowPanel(false);
+		}, false, false);
+	}
+
+	private void WorkerInformationInPanel(List<Worker> workers, GameObject panel)
+	{
+		foreach (Transform item in panel.transform.Find("Workers"))
+		{
+			int index = item.GetSiblingIndex();
+			item.transform.Find("Image/Worker image").GetComponent<Image>().sprite = Singleton<HumanResources>.Instance.GetWorkerSprite(workers[index]);
+			GameObject gameObject = item.transform.Find("Information").gameObject;
+			gameObject.transform.Find("Worker name").GetComponent<Text>().text = workers[index].name;
+			gameObject.transform.Find("Available training").GetComponent<Text>().text = Singleton<HumanResources>.Instance.GetTrainingInformation(workers[index]);
+			gameObject.transform.Find("Perk").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.GetPerkInformation(workers[index]);
+			gameObject.transform.Find("Wages").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.GetWagesInformation(workers[index], true);
+			Button button = item.transform.Find("Employ").gameObject.GetComponent<Button>();
+			button.onClick.RemoveAllListeners();
+			button.onClick.AddListener(delegate
+			{
+				Singleton<HumanResources>.Instance.EmployWorker(workers[index]);
+				Singleton<PanelManager>.Instance.TryToClosePanel(Panel.RecruitmentDepartment);
+			});
+			if (workers[index].hiredByPayingCrystals)
+			{
+				button.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Zatrudnij") + " " + Singleton<HumanResources>.Instance.hiringWorkerPriceInCrystals + " " + Sprites.crystalsSprite;
+				PayButton payButton = button.gameObject.AddComponent<PayButton>();
+				payButton.SetTypeAndPrice(PayButtonType.Crystals, Singleton<HumanResources>.Instance.hiringWorkerPriceInCrystals);
+			}
+		}
+	}
+
+	public IEnumerator PlayReplaceWorkersAnimation()
+	{
+		string animationTag = "Replace workers";
+		replaceWorkersAnimation.SetBool(animationTag, true);
+		yield return new WaitForSeconds(0.5f);
+		replaceWorkersAnimation.SetBool(animationTag, false);
+	}
+}

@@ -1,0 +1,49 @@
+using I2.Loc;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PowerupInfoPanel : MonoBehaviour
+{
+
+    public Image currentIcon;
+    public TMPro.TextMeshProUGUI bonus;
+    private bool closing;
+
+    public void Close()
+    {
+        closing = false;
+    }
+
+    public void Show(RoePowerup powerup)
+    {
+        if (this.closing)
+        {
+            return;
+        }
+
+        this.closing = true;
+
+        this.currentIcon.sprite = powerup.icon;
+        this.bonus.text = LocalizationManager.GetTextTranslation(powerup.bonusDescription);
+        gameObject.SetActive(true);
+    }
+
+    public void Show(KitePowerup powerup)
+    {
+        if (this.closing)
+        {
+            return;
+        }
+
+        this.closing = true;
+
+        this.currentIcon.sprite = powerup.icon;
+        this.bonus.text = LocalizationManager.GetTextTranslation(powerup.bonusDescription);
+        gameObject.SetActive(true);
+    }
+
+    private void OnDisable()
+    {
+        Destroy(base.gameObject);
+    }
+}

@@ -1,0 +1,55 @@
+using UnityEngine;
+using System.Collections;
+using System;
+using UnityEngine.UI;
+
+public class PayButton : MonoBehaviour
+{
+
+    [HideInInspector]
+    public ulong price;
+
+    //Define the type of this button
+    PayButtonType m_type;
+
+    Button button;
+
+    //init
+    public void SetTypeAndPrice(PayButtonType type, long price)
+    {
+        this.m_type = type;
+        this.price = Convert.ToUInt64(price);
+
+        button = GetComponent<Button>();
+
+        //init once
+        SetInteractable();
+        EventManager.AddListener(m_type == PayButtonType.InGame ? "moneyAmountChanged" : "crystalsAmountChanged", SetInteractable);
+    }
+
+    public void SetInteractable()
+    {
+        button.interactable = m_type == PayButtonType.InGame ? Player.HasEnoughMoney(this.price) : Player.HasEnoughCrystals(Convert.ToInt64(this.price));
+        QuickButtons parent = transform.parent.GetComponent<QuickButtons>();
+        if (parent != null)
+        {
+            parent.UpdateButtons(false);
+        }
+    }
+
+    public IEnumerator UpdateSetInteractable(PayButtonType type, float time)
+    {
+        this.m_type = type;
+        this.button = GetComponent<Button>();
+
+        while (this != null)
+        {
+            SetInteractable();
+            yield return new WaitForSeconds(time);
+        }
+
+    }
+
+
+
+}

@@ -1,0 +1,251 @@
+using I2.Loc;
+using Newtonsoft.Json;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Ranking : Singleton<Ranking>
+{
+	[HideInInspector]
+	public RankingType firstOrSelectedTab;
+
+	private float scrollRectFinalValue;
+
+	private Sprite enabledTab;
+
+	private Sprite disabledTab;
+
+	private PlayerRankingJSON playersRanking;
+
+	private CompanyRankingJSON companiesRanking;
+
+	public void ShowPanel(RankingType rankingType, bool canUseSoundButton = true)
+	{
+		firstOrSelectedTab = rankingType;
+		Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(base.gameObject);
+		Singleton<ApiManager>.Instance.GetRanking(rankingType, delegate(Newtonsoft.Json.Linq.JObject response)
+		{
+			if (rankingType != RankingType.Company)
+			{
+				playersRanking = JsonConvert.DeserializeObject<PlayerRankingJSON>(response.ToString());
+			}
+			else
+			{
+				companiesRanking = JsonConvert.DeserializeObject<CompanyRankingJSON>(response.ToString());
+			}
+			Singleton<PanelManager>.Instance.TryToClosePanel(Panel.Ranking);
+			Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, "Ranking", Background.Large, Panel.Ranking, canUseSoundButton, Direction.Right, delegate(GameObject panel)
+			{
+				InformationInPanel(panel);
+			});
+		}, delegate
+		{
+			Singleton<PanelManager>.Instance.TryToClosePanel(Panel.Ranking);
+			Singleton<NoInternetConnection>.Instance.OnNoInternetConnection();
+		}, delegate
+		{
+			Singleton<ProblemWithServer>.Instance.TryToShowPanel();
+		});
+	}
+
+	private void InformationInPanel(GameObject panel)
+	{
+		UpdateTabs(panel);
+		UpdateRankingResults(panel);
+		UpdateMyResult(panel);
+		StartCoroutine(Singleton<PanelManager>.Instance.SetScrollRect(panel.transform.Find("Results container/Scroll rect").GetComponent<ScrollRect>(), scrollRectFinalValue));
+	}
+
+	private void SetPlayersPositionInScrollRect()
+	{
+		int num = 8;
+		int num2 = ((firstOrSelectedTab == RankingType.Company) ? companiesRanking.ladder.Count : playersRanking.ladder.Count);
+		int num3 = num2 / 2;
+		int num4 = ((firstOrSelectedTab == RankingType.Company) ? companiesRanking.current_company.rank : playersRanking.current_player.rank);
+		float num5 = (float)Mathf.Abs(num3 - num4) / (float)num3;
+		if (num4 <= num2)
+		{
+			scrollRectFinalValue = 1f - ((float)num4 - (float)((num4 < num3) ? 1 : (-1)) * ((float)(num / 2) * num5)) / (float)num2;
+		}
+	}
+
+	private void UpdateRankingResults(GameObject panel)
+	{
+		UpdateColumnNames(panel);
+		InstantiateResults(panel);
+	}
+
+	private void UpdateColumnNames(GameObject panel)
+	{
+		GameObject gameObject = panel.transform.Find("Results container/Column names").gameObject;
+		gameObject.transform.Find("Nick or company name").GetComponent<TextMeshProUGUI>().text = ((firstOrSelectedTab != RankingType.Company) ? LocalizationManager.GetTextTranslation("Nick") : LocalizationManager.GetTextTranslation("Nazwa"));
+		gameObject.transform.Find("Country or members").GetComponent<TextMeshProUGUI>().text = ((firstOrSelectedTab != RankingType.Company) ? LocalizationManager.GetTextTranslation("Kraj") : LocalizationManager.GetTextTranslation("Członków"));
+		if (firstOrSelectedTab == RankingType.Money)
+		{
+			gameObject.transform.Find("Money").GetComponent<Image>().enabled = true;
+		}
+		else
+		{
+			gameObject.transform.Find("Fans").GetComponent<Image>().enabled = true;
+		}
+	}
+
+	private void InstantiateResults(GameObject panel)
+	{
+		GameObject gameObject = panel.transform.Find("Results container/Scroll rect/Mask/Content/Result container").gameObject;
+		if (firstOrSelectedTab != RankingType.Company)
+		{
+			InstantiateMoneyOrFansRanking(gameObject);
+		}
+		else
+		{
+			InstantiateCompanyRanking(gameObject);
+		}
+		Object.Destroy(gameObject);
+	}
+
+	private void InstantiateCompanyRanking(GameObject resultContainerPrefab)
+	{
+		int num = 0;
+		foreach (CompanyResultJSON item in companiesRanking.ladder)
+		{
+			bool flag = item.company_name == Singleton<Player>.Instance.company;
+			GameObject gameObject = Object.Instantiate(resultContainerPrefab, resultContainerPrefab.transform.parent);
+			gameObject.transform.Find("Background").gameObject.SetActive(flag);
+			Text text = gameObject.transform.Find("Place").gameObject.GetComponent<Text>();
+			text.text = ++num + ".";
+			Text text2 = gameObject.transform.Find("Nick or company name").gameObject.GetComponent<Text>();
+			text2.text = item.company_name;
+			gameObject.transform.Find("Country").gameObject.SetActive(value: false);
+			Text text3 = gameObject.transform.Find("Members").GetComponent<Text>();
+			text3.enabled = true;
+			text3.text = item.non_cheater_members_count.ToString();
+			Text text4 = gameObject.transform.Find("Money or fans").gameObject.GetComponent<Text>();
+			text4.text = DisplayedAmount.GetDisplayedAmount(item.fans_sum);
+			if (flag)
+			{
+				Singleton<AppearanceOfText>.Instance.Color(new System.Collections.Generic.List<Text> { text, text2, text3, text4 });
+			}
+		}
+	}
+
+	private void InstantiateMoneyOrFansRanking(GameObject resultContainerPrefab)
+	{
+		int num = 0;
+		foreach (PlayerResultJSON item in playersRanking.ladder)
+		{
+			bool flag = item.nick == Singleton<Player>.Instance.nick;
+			GameObject gameObject = Object.Instantiate(resultContainerPrefab, resultContainerPrefab.transform.parent);
+			gameObject.transform.Find("Background").gameObject.SetActive(flag);
+			Text text = gameObject.transform.Find("Place").gameObject.GetComponent<Text>();
+			text.text = ++num + ".";
+			Text text2 = gameObject.transform.Find("Nick or company name").gameObject.GetComponent<Text>();
+			text2.text = item.nick;
+			Image image = gameObject.transform.Find("Country").gameObject.GetComponent<Image>();
+			image.sprite = Singleton<Flags>.Instance.GetCountryFlag(item.country_code);
+			image.enabled = image.sprite != null;
+			Text text3 = gameObject.transform.Find("Money or fans").gameObject.GetComponent<Text>();
+			text3.text = DisplayedAmount.GetDisplayedAmount((firstOrSelectedTab != 0) ? item.fans : item.money_earned);
+			if (flag)
+			{
+				Singleton<AppearanceOfText>.Instance.Color(new System.Collections.Generic.List<Text> { text, text2, text3 });
+			}
+		}
+	}
+
+	private void UpdateMyResult(GameObject panel)
+	{
+		GameObject gameObject = panel.transform.Find("Results container/Player's result").gameObject;
+		try
+		{
+			scrollRectFinalValue = 1f;
+			bool flag = firstOrSelectedTab == RankingType.Company;
+			if (ShouldHidePlayersResultContainer())
+			{
+				HidePlayersResultContainer(panel, gameObject);
+				return;
+			}
+			SetPlayersPositionInScrollRect();
+			gameObject.transform.Find("Place").GetComponent<Text>().text = ((!flag) ? playersRanking.current_player.rank.ToString() : companiesRanking.current_company.rank.ToString()) + ".";
+			gameObject.transform.Find("Nick or company name").GetComponent<Text>().text = (flag ? companiesRanking.current_company.company_name : playersRanking.current_player.nick).ToString();
+			Image image = gameObject.transform.Find("Country").gameObject.GetComponent<Image>();
+			if (flag)
+			{
+				gameObject.transform.Find("Country").gameObject.SetActive(value: false);
+				Text text = gameObject.transform.Find("Members").GetComponent<Text>();
+				text.enabled = true;
+				text.text = companiesRanking.current_company.non_cheater_members_count.ToString();
+			}
+			else
+			{
+				image.sprite = Singleton<Flags>.Instance.GetCountryFlag(playersRanking.current_player.country_code);
+				image.enabled = image.sprite != null;
+			}
+			gameObject.transform.Find("Money or fans").GetComponent<Text>().text = DisplayedAmount.GetDisplayedAmount(flag ? companiesRanking.current_company.fans_sum : ((firstOrSelectedTab != 0) ? System.Convert.ToUInt64(Singleton<Player>.Instance.fans) : Singleton<Player>.Instance.earnedMoney));
+		}
+		catch
+		{
+			HidePlayersResultContainer(panel, gameObject);
+			Singleton<ReportProblem>.Instance.ReportKnownProblem(Problem.Ranking);
+		}
+	}
+
+	private void HidePlayersResultContainer(GameObject panel, GameObject playersResultContainer)
+	{
+		playersResultContainer.gameObject.SetActive(value: false);
+		GameObject gameObject = panel.transform.Find("Results container/Scroll rect").gameObject;
+		float num = 40f;
+		gameObject.GetComponent<RectTransform>().offsetMin -= new Vector2(0f, num);
+		gameObject.transform.Find("Mask").GetComponent<RectTransform>().offsetMin = new Vector2(0f, 0f);
+	}
+
+	private bool ShouldHidePlayersResultContainer()
+	{
+		if (firstOrSelectedTab == RankingType.Company)
+		{
+			return !Singleton<Company>.Instance.PlayerIsInCompany();
+		}
+		return false;
+	}
+
+	private void UpdateTabs(GameObject panel)
+	{
+		GameObject gameObject = panel.transform.Find("Tabs container").gameObject;
+		Button button = gameObject.transform.Find("Money tab").GetComponent<Button>();
+		Button button2 = gameObject.transform.Find("Fans tab").GetComponent<Button>();
+		Button button3 = gameObject.transform.Find("Company tab").GetComponent<Button>();
+		enabledTab = button.GetComponent<Image>().sprite;
+		disabledTab = button2.GetComponent<Image>().sprite;
+		if (firstOrSelectedTab == RankingType.Money)
+		{
+			UpdateTab(button, interactable: false, RankingType.Money);
+			UpdateTab(button2, interactable: true, RankingType.Fans);
+			UpdateTab(button3, interactable: true, RankingType.Company);
+		}
+		else if (firstOrSelectedTab == RankingType.Fans)
+		{
+			UpdateTab(button, interactable: true, RankingType.Money);
+			UpdateTab(button2, interactable: false, RankingType.Fans);
+			UpdateTab(button3, interactable: true, RankingType.Company);
+		}
+		else
+		{
+			UpdateTab(button, interactable: true, RankingType.Money);
+			UpdateTab(button2, interactable: true, RankingType.Fans);
+			UpdateTab(button3, interactable: false, RankingType.Company);
+		}
+	}
+
+	private void UpdateTab(Button tab, bool interactable, RankingType rankingType)
+	{
+		tab.interactable = interactable;
+		tab.GetComponent<Image>().sprite = (interactable ? enabledTab : disabledTab);
+		if (interactable)
+		{
+			tab.onClick.AddListener(delegate
+			{
+				ShowPanel(rankingType, canUseSoundButton: false);
+			});
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using System.Collections;
+using System.Text;
+using Newtonsoft.Json;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using UnityEngine.Events;
+
+
+
+public partial class ApiManager : Singleton<ApiManager> {
+	IEnumerator PerformPutRequest(string _dataToPut, string apiAddress,
+		bool shouldNotLookForCompany, UnityAction successAction = null,
+		UnityAction errorAction = null, UnityAction finalAction = null) {
+		byte[] dataToPut = Encoding.UTF8.GetBytes(_dataToPut);
+
+		UnityWebRequest webRequest = UnityWebRequest.Put(apiAddress, _dataToPut);
+		UpdateRequest(webRequest, false);
+		if (shouldNotLookForCompany) StartCoroutine(CheckIfRequestTakesTooLong(webRequest));
+		webRequest.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(jwt));
+
+		UploadHandler uploadHandler = new UploadHandlerRaw(dataToPut);
+		uploadHandler.contentType = "application/json";
+
+		webRequest.uploadHandler = uploadHandler;
+
+		if (Testing.isDelayForApiOn) yield return new WaitForSeconds(10f);
+		yield return webRequest.SendWebRequest();
+		HandleResult(webRequest, successAction, errorAction, finalAction);
+
+	}
+
+	#pragma warning disable 0618
+	public IEnumerator PerformDeleteRequest(string apiAddress,
+		bool shouldNotLookForCompany, UnityAction successAction = null,
+		UnityAction errorAction = null, UnityAction finalAction = null) {
+		var webRequest = UnityWebRequest.Delete(apiAddress);
+		UpdateRequest(webRequest, false);
+		StartCoroutine(CheckIfRequestTakesTooLong(webRequest));
+		webRequest.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(jwt));
+
+		if (Testing.isDelayForApiOn) yield return new WaitForSeconds(10f);
+		yield return webRequest.SendWebRequest();
+		HandleResult(webRequest, successAction, errorAction, finalAction);
+	}
+	#pragma warning restore 0618
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class RoePowerup : DefaultPowerup
+{
+	public Sprite icon;
+
+	public int duration;
+
+	public string bonusDescription;
+
+	public RoePowerupType roePowerupType;
+
+	public float bonusFactor;
+
+	private const float A = 0.1f;
+
+	private const float B = 0.3f;
+
+	public static bool fasterCarsSellingPowerupIsOn;
+
+	public static bool moreExpensiveCarsPowerupIsOn;
+
+	public static bool fasterCarsProductionPowerupIsOn;
+
+	private void Awake()
+	{
+		powerupName = "Roe";
+		ape = PowerupsController.roePositions;
+	}
+
+	protected override void OnActivateBonus()
+	{
+		if (roePowerupType == RoePowerupType.InstantSellCars)
+		{
+			Singleton<CarSeller>.Instance.SellCars(Random.Range(0.1f, 0.3f));
+			PrepareNext();
+		}
+		else
+		{
+			Singleton<PowerupBonuses>.Instance.ActivateRoeBonus(this);
+		}
+		Singleton<Sounds>.Instance.PlaySound(SoundName.PowerUp);
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine.Events;
+
+public class UnityDoubleParamEvent<T0, T1> : UnityEvent<T0, T1>
+{
+    public UnityDoubleParamEvent() { }
+}

@@ -1,0 +1,6 @@
+using UnityEngine.Events;
+
+public class UnitySingleParamEvent<T> : UnityEvent<T>
+{
+    public UnitySingleParamEvent() { }
+}

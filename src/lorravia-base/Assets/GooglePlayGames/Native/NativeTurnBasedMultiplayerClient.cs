@@ -1,0 +1,122 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.Multiplayer;
+using GooglePlayGames.Native.PInvoke;
+using GooglePlayGames.OurUtils;
+using UnityEngine.SocialPlatforms;
+using GooglePlayGames.Native.Cwrapper;
+using Types = GooglePlayGames.Native.Cwrapper.Types;
+
+
+namespace GooglePlayGames.Native
+{
+    public partial class NativeTurnBasedMultiplayerClient : ITurnBasedMultiplayerClient
+    {
+        private sealed partial class dj
+        {
+            internal void InvokeCallback(TurnBasedMatch match, bool shouldAutolaunch)
+            {
+                A.Invoke(match, shouldAutolaunch);
+            }
+        }
+
+        private sealed class MatchCallbackBridge
+        {
+            internal Action<TurnBasedMatch, bool> callback;
+            internal NativeTurnBasedMatch match;
+            internal bool shouldAutolaunch;
+            internal NativeTurnBasedMultiplayerClient client;
+
+            internal void InvokeAndForget()
+            {
+                callback.Invoke(match.AsTurnBasedMatch(client.mNativeClient.GetUserId()), shouldAutolaunch);
+                match.ForgetMe();
+            }
+        }
+
+        private sealed class WaitForUserIdEnumerator : IEnumerator, IDisposable, IEnumerator<object>
+        {
+            internal Action callback;
+            internal NativeTurnBasedMultiplayerClient client;
+            internal object current;
+            internal bool disposing;
+            internal int state;
+
+            public bool MoveNext()
+            {
+                int currentState = state;
+                state = -1;
+                if (currentState == 0 && string.IsNullOrEmpty(client.mNativeClient.GetUserId()))
+                {
+                    current = null;
+                    if (!disposing)
+                    {
+                        state = 1;
+                    }
+                    return true;
+                }
+                if (currentState == 0 || currentState == 1)
+                {
+                    callback.Invoke();
+                    state = -1;
+                }
+                return false;
+            }
+
+            public void Reset()
+            {
+                throw new NotSupportedException();
+            }
+
+            public void Dispose()
+            {
+                disposing = true;
+                state = -1;
+            }
+
+            object IEnumerator.Current
+            {
+                get
+                {
+                    return current;
+                }
+            }
+
+            object IEnumerator<object>.Current
+            {
+                get
+                {
+                    return current;
+                }
+            }
+        }
+
+        private sealed partial class dm
+        {
+            internal byte[] A;
+            internal Action<bool> B;
+            internal NativeTurnBasedMultiplayerClient AB;
+
+            internal void TakeTurnWithParticipant(MultiplayerParticipant nextParticipant, NativeTurnBasedMatch foundMatch)
+            {
+                AB.mTurnBasedManager.TakeTurn(foundMatch, A, nextParticipant,
+                    new Action<TurnBasedManager.TurnBasedMatchResponse>(OnTakeTurnResponse));
+            }
+
+            internal void OnTakeTurnResponse(TurnBasedManager.TurnBasedMatchResponse response)
+            {
+                if (response.RequestSucceeded())
+                {
+                    B.Invoke(true);
+                }
+                else
+                {
+                    GooglePlayGames.OurUtils.Logger.d(" " + response.ResponseStatus());
+                    B.Invoke(false);
+                }
+            }
+        }
+    }
+}

@@ -10,7 +10,7 @@ public class Bankruptcy : Singleton<Bankruptcy>
 
     // bool IsThereEnoughMoneyToBuyRawMaterialOnFirstStand()
     private bool IsThereEnoughMoneyToBuyRawMaterialOnFirstStand() {
-        return !Singleton<Player>.Instance.hasNegativeAmountOfMoney && !(Singleton<Player>.Instance.money < System.Convert.ToUInt64(Singleton<Storehouse>.Instance.rawMaterials.Values.ToList()[0].GetPrice(hideQuantityInName: false)));
+        return !Singleton<Player>.Instance.hasNegativeAmountOfMoney && !(Singleton<Player>.Instance.money < System.Convert.ToUInt64(Singleton<Storehouse>.Instance.rawMaterials.Values.ToList()[0].GetPrice()));
     }
 
     private bool IsThereAnySubassembly() {
@@ -36,7 +36,7 @@ public class Bankruptcy : Singleton<Bankruptcy>
 
     private void TryToAddBankruptMessages() {
         if (Singleton<Company>.Instance.PlayerIsInCompany())
-            Singleton<ApiManager>.Instance.GetPlayersBankruptcy(GetPlayerBankruptcyInDataSetSucceed);
+            Singleton<ApiManager>.Instance.GetPlayersBankruptcy(GetPlayerBankruptcyInDataSetSucceed, null, null);
     }
 
     // void OnMoneyAmountChanged()

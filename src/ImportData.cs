@@ -30,7 +30,7 @@ public class ImportData {
         SaveGame.SaveString(
             nameof(nick),
             PlayerPrefs.GetString(nick),
-            notifyPrefsChanged: false
+            commitNow: false
         );
         PlayerPrefs.SetString("Nick was saved", PlayerPrefs.GetString(nick));
 
@@ -42,7 +42,7 @@ public class ImportData {
             SaveGame.SaveString(
                 nameof(PlayerData.countryCode),
                 PlayerPrefs.GetString("kraj"),
-                notifyPrefsChanged: false
+                commitNow: false
             );
         }
 
@@ -53,7 +53,7 @@ public class ImportData {
         if (PlayerPrefs.HasKey("Spolka")) {
             SaveGame.SaveString(nameof(PlayerData.company),
                 PlayerPrefs.GetString("Spolka"),
-                notifyPrefsChanged: false
+                commitNow: false
             );
         }
 
@@ -70,19 +70,19 @@ public class ImportData {
         if (PlayerPrefs.HasKey("Monety")) {
             SaveGame.SaveUlong(nameof(PlayerData.money),
                 Convert.ToUInt64(PlayerPrefs.GetString("Monety")) + subassembliesEarnings,
-                notifyPrefsChanged: false
+                commitNow: false
             );
         }
         if (PlayerPrefs.HasKey("TotalCoins")) {
             SaveGame.SaveUlong(nameof(PlayerData.earnedMoney),
                 Convert.ToUInt64(PlayerPrefs.GetString("TotalCoins")) + subassembliesEarnings,
-                notifyPrefsChanged: false
+                commitNow: false
             );
         }
         if (PlayerPrefs.HasKey("totalCoinsCurrentPrestige")) {
             SaveGame.SaveUlong(nameof(PlayerData.earnedMoneyCurrentPrestige),
                 Convert.ToUInt64(PlayerPrefs.GetString("totalCoinsCurrentPrestige")) + subassembliesEarnings,
-                notifyPrefsChanged: false
+                commitNow: false
             );
         }
 
@@ -93,7 +93,7 @@ public class ImportData {
         if (PlayerPrefs.HasKey("WalutaString")) {
             SaveGame.SaveLong(nameof(PlayerData.crystals),
                 Convert.ToInt64(PlayerPrefs.GetString("WalutaString")),
-                notifyPrefsChanged: false
+                commitNow: false
             );
         }
 
@@ -104,7 +104,7 @@ public class ImportData {
         if (PlayerPrefs.HasKey("FaniString")) {
             SaveGame.SaveLong(nameof(PlayerData.fans),
                 Convert.ToInt64(PlayerPrefs.GetString("FaniString")),
-                notifyPrefsChanged: false
+                commitNow: false
             );
         }
 
@@ -115,7 +115,7 @@ public class ImportData {
         if (PlayerPrefs.HasKey("PrestigeLevel")) {
             SaveGame.SaveInt(nameof(Parameters.prestige),
                 PlayerPrefs.GetInt("PrestigeLevel"),
-                notifyPrefsChanged: false
+                commitNow: false
             );
         }
 
@@ -131,7 +131,7 @@ public class ImportData {
             foreach (var increaseOfCarValueStr in increaseOfCarValueArray) {
                 totalIncreaseOfCarValue += float.Parse(increaseOfCarValueStr);
             }
-            SaveGame.SaveFloat(nameof(Constants.percentOfIncreasePriceOfCars), totalIncreaseOfCarValue, notifyPrefsChanged: false);
+            SaveGame.SaveFloat(nameof(Constants.percentOfIncreasePriceOfCars), totalIncreaseOfCarValue, commitNow: false);
         }
 
         //

@@ -26,6 +26,12 @@ public class InternetConnectionChecker : Singleton<InternetConnectionChecker> {
         Instance._CheckConnection(callback);
     }
 
+    // Checks anew even if a recent result is kept (e.g. after a request failed).
+    public static void RecheckConnection(UnityAction<bool> callback) {
+        Instance._checking = true;
+        Instance._CheckConnection(callback);
+    }
+
     private void _CheckConnection(UnityAction<bool> callback) {
         if (_checking == false && Time.time - _timeCheck < _WAIT_TIME)
         {

@@ -35,14 +35,14 @@ public class PlanePowerup : DefaultPowerup
 
     private void FlipHorizontally()
     {
-        SpriteRenderer renderer = apb.GetComponent<SpriteRenderer>();
+        SpriteRenderer renderer = powerupPrefabObj.GetComponent<SpriteRenderer>();
         renderer.flipX = true;
         renderer.flipY = false;
     }
 
     private void ResetFlip()
     {
-        SpriteRenderer renderer = apb.GetComponent<SpriteRenderer>();
+        SpriteRenderer renderer = powerupPrefabObj.GetComponent<SpriteRenderer>();
         renderer.flipX = false;
         renderer.flipY = false;
     }

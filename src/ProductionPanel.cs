@@ -52,87 +52,6 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
 
     public List<GameObject> upgradeOfCarValueIconContainers = new List<GameObject>();
 
-    [ContextMenu("SetupActiveAllCarPanels")]
-    public void SetupActiveAllCarPanels()
-    {
-        for (int i = 0; i < 8; i++)
-        {
-            if (SaveGame.instance.savingGameData.player.company.carsInProduction >= i + 1)
-            {
-                allCarPanels[i].SetActive(true);
-
-            }
-            else
-            {
-                allCarPanels[i].SetActive(false);
-            }
-        }
-    }
-
-    [ContextMenu("WorkersHired")]
-    public void WorkersHired()
-    {
-        for (int i = 0; i < 8; i++)
-        {
-            if (Singleton<Production>.Instance.GetCarsInProduction()[i].numberOfPipsOnDisplay >= 5)
-            {
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/5 pips").gameObject.SetActive(true);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/4 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/3 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/2 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/1 pip").gameObject.SetActive(false);
-            }
-            else if (Singleton<Production>.Instance.GetCarsInProduction()[i].numberOfPipsOnDisplay >= 4)
-            {
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/4 pips").gameObject.SetActive(true);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/5 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/3 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/2 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/1 pip").gameObject.SetActive(false);
-            }
-            else if (Singleton<Production>.Instance.GetCarsInProduction()[i].numberOfPipsOnDisplay >= 3)
-            {
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/3 pips").gameObject.SetActive(true);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/4 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/5 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/2 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/1 pip").gameObject.SetActive(false);
-            }
-            else if (Singleton<Production>.Instance.GetCarsInProduction()[i].numberOfPipsOnDisplay >= 2)
-            {
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/2 pips").gameObject.SetActive(true);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/1 pip").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/3 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/4 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/5 pips").gameObject.SetActive(false);
-            }
-            else
-            {
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/1 pip").gameObject.SetActive(true);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/2 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/3 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/4 pips").gameObject.SetActive(false);
-                allCarPanels[i].transform.Find("objectToVisualizeWorkersHired/5 pips").gameObject.SetActive(false);
-            }
-        }
-    }
-
-    [ContextMenu("SetupActiveAllCarStands")]
-    public void SetupActiveAllCarStands()
-    {
-        for (int i = 0; i < 8; i++)
-        {
-            if (SaveGame.instance.savingGameData.player.company.carsInProduction >= i + 1)
-            {
-                carImageStands[i].SetActive(true);
-            }
-            else
-            {
-                carImageStands[i].SetActive(false);
-            }
-        }
-    }
-
     public void ShowMinibusImages()
     {
         carImageStands[0].transform.Find("carPlaceholder1").gameObject.GetComponent<Image>().sprite = allCarSprites[0];
@@ -158,40 +77,6 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
 
         carImageStands[7].transform.Find("carPlaceholder1").gameObject.GetComponent<Image>().sprite = allCarSprites[7];
         carImageDisplays[7].transform.Find("Display box/Car make/bg").gameObject.GetComponent<Image>().sprite = allCarSprites[7];
-    }
-
-    [ContextMenu("SetupActiveAllCarDisplayBoxes")]
-    public void SetupActiveAllCarDisplayBoxes()
-    {
-        for (int i = 0; i < 8; i++)
-        {
-            if (SaveGame.instance.savingGameData.player.company.carsInProduction >= i + 1)
-            {
-                carImageDisplays[i].SetActive(true);
-            }
-            else
-            {
-                carImageDisplays[i].SetActive(false);
-            }
-        }
-    }
-
-    [ContextMenu("SetupCurrentCarImageStand")]
-    public void SetupCurrentCarImageStand()
-    {
-        carImageStands[Singleton<Production>.Instance.GetCurrentCarIndex()].transform.Find("carPlaceholder1").gameObject.SetActive(true);
-
-        carImageDisplays[Singleton<Production>.Instance.GetCurrentCarIndex()].transform.Find("Display box/Car make/bg").gameObject.SetActive(true);
-
-    }
-
-    [ContextMenu("ShowLastSpritePanel")]
-    public void ShowLastSpritePanel()
-    {
-        carImageStands[Singleton<Production>.Instance.GetCurrentCarIndex() - 1].transform.Find("carPlaceholder1").gameObject.SetActive(true);
-        carImageDisplays[Singleton<Production>.Instance.GetCurrentCarIndex() - 1].transform.Find("Display box/Car make/bg").gameObject.SetActive(true);
-        carImageStands[Singleton<Production>.Instance.GetCurrentCarIndex()].transform.Find("carPlaceholder1").gameObject.SetActive(false);
-        carImageDisplays[Singleton<Production>.Instance.GetCurrentCarIndex()].transform.Find("Display box/Car make/bg").gameObject.SetActive(false);
     }
 
     public GameObject listOfCarsForBuy;
@@ -256,127 +141,6 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
         TimeOfConstructionOfCarPanel.SetActive(true);
     }
 
-    [ContextMenu("ShowAllCarsPanel")]
-    public void ShowAllCarsPanel(bool animated)
-    {
-        carDisplayBox.SetActive(false);
-        allCarsScreen.SetActive(true);
-        UpgradesOfCarScreen.SetActive(false);
-        panelsWithInformationAboutCar[0].SetActive(true);
-        panelsWithInformationAboutCar[1].SetActive(false);
-        panelsWithInformationAboutCar[2].SetActive(false);
-        panelsWithInformationAboutCar[3].SetActive(false);
-
-        changeLanguageButton.SetActive(true);
-
-
-
-        if (animated)
-        {
-            allCarsScreen.gameObject.GetComponent<Animator>().SetBool("hidden", false);
-            UpgradesOfCarScreen.gameObject.GetComponent<Animator>().SetBool("hidden", true);
-        }
-        else
-        {
-            allCarsScreen.gameObject.GetComponent<Animator>().SetBool("hidden", false);
-            UpgradesOfCarScreen.gameObject.GetComponent<Animator>().SetBool("hidden", false);
-            UpgradesOfCarScreen.SetActive(false);
-        }
-
-    }
-
-    [ContextMenu("ShowUpgradesOfCarPanel")]
-    public void ShowUpgradesOfCarPanel(CarInformation _car)
-    {
-        carDisplayBox.SetActive(true);
-        for (int i = 0; i < 8; i++)
-        {
-            if (Singleton<Production>.Instance.GetCarsInProduction()[i].carType == _car.carType)
-            {
-                carImageDisplayBox.transform.Find("Display box (pixelart melrivel)/Display box realtime animations (do destination)/car values/machine and car values/Head proper display element/Head/Design block").gameObject.GetComponent<Animator>().SetInteger("state", i + 1);
-            }
-        }
-
-        carImageDisplayBox.transform.Find("Display box (pixelart melrivel)/Display box realtime animations (do destination)/car values/machine and car values/Head proper display element/Head/Design block (2)/Car value displays").gameObject.GetComponent<Animator>().SetInteger("state", _car.carValue);
-        carImageDisplayBox.transform.Find("Display box (pixelart melrivel)/Display box realtime animations (do destination)/car values/machine and car values/Head proper display element/Head/Design block (2)/Project development displays").gameObject.GetComponent<Animator>().SetInteger("state", _car.projectDevelopmentLevel);
-        carImageDisplayBox.transform.Find("Display box (pixelart melrivel)/Display box realtime animations (do destination)/car values/machine and car values/Head proper display element/Head/Design block (2)/Construction time displays").gameObject.GetComponent<Animator>().SetInteger("state", _car.carConstructionTimeLevel);
-
-        for (int i = 0; i < 8; i++)
-        {
-            panelsWithInformationAboutCar[i].SetActive(false);
-            carImageStands[i].SetActive(false);
-            carImageDisplays[i].SetActive(false);
-        }
-
-        carImageStands[Singleton<Production>.Instance.GetCurrentCarIndex()].gameObject.SetActive(true);
-        carImageDisplays[Singleton<Production>.Instance.GetCurrentCarIndex()].gameObject.SetActive(true);
-        panelBuilingOrUpagradingCarStands.gameObject.SetActive(true);
-
-        bool _animationStatus = panelBuilingOrUpagradingCarStandsAnimator.GetBool("isBuilding");
-
-        if (_animationStatus == false)
-        {
-            panelBuilingOrUpagradingCarStandsAnimator.SetBool("isConstructisBuildingon", false);
-            panelBuilingOrUpagradingCarStandsAnimator.SetBool("isUpgrading", true);
-            StartCoroutine(SetupUpgradeOfCarValue());
-        }
-        else
-        {
-            panelBuilingOrUpagradingCarStandsAnimator.SetBool("isBuilding", true);
-        }
-    }
-
-    public void ShowCarValuePanelSimpliest()
-    {
-        foreach (GameObject icon in upgradeOfCarValueIconContainers)
-        {
-            icon.SetActive(false);
-        }
-
-        for (int i = 0; i < SaveGame.instance.savingGameData.player.company.carQualityLevelFromCarValueLevel[Singleton<Production>.Instance.GetCurrentCarIndex()] - 1; i++)
-        {
-            upgradeOfCarValueIconContainers[i].SetActive(true);
-        }
-    }
-
-    [ContextMenu("Press button for change language")]
-    public void ShowCarValuePanelSimpliest2()
-    {
-        
-
-        if (I2.Loc.LocalizationManager.CurrentLanguage == "English")
-        {
-            SaveGame.instance.savingGameData.setupOfDeviceData.howPlayerWantToPlayGame.language = "Indonesian";
-            changeLanguageButton.transform.Find("Language").gameObject.GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTextTranslation("Świeże budżety firm");
-        }
-        else if (I2.Loc.LocalizationManager.CurrentLanguage == "Indonesian")
-        {
-            SaveGame.instance.savingGameData.setupOfDeviceData.howPlayerWantToPlayGame.language = "German";
-            changeLanguageButton.transform.Find("Language").gameObject.GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTextTranslation("Spanish/Castilian");
-        }
-        else if (I2.Loc.LocalizationManager.CurrentLanguage == "German")
-        {
-            SaveGame.instance.savingGameData.setupOfDeviceData.howPlayerWantToPlayGame.language = "Spanish/Castilian";
-            changeLanguageButton.transform.Find("Language").gameObject.GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTextTranslation("tr");
-        }
-        else if (I2.Loc.LocalizationManager.CurrentLanguage == "Spanish/Castilian")
-        {
-            SaveGame.instance.savingGameData.setupOfDeviceData.howPlayerWantToPlayGame.language = "French";
-            changeLanguageButton.transform.Find("Language").gameObject.GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTextTranslation("Turkish");
-        }
-        else if (I2.Loc.LocalizationManager.CurrentLanguage == "French")
-        {
-            SaveGame.instance.savingGameData.setupOfDeviceData.howPlayerWantToPlayGame.language = "Turkish";
-            changeLanguageButton.transform.Find("Language").gameObject.GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTextTranslation("German");
-        }
-        else if (I2.Loc.LocalizationManager.CurrentLanguage == "Turkish")
-        {
-            SaveGame.instance.savingGameData.setupOfDeviceData.howPlayerWantToPlayGame.language = "English";
-            changeLanguageButton.transform.Find("Language").gameObject.GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTextTranslation("Battle Balance");
-        }
-        I2.Loc.LocalizationManager.CurrentLanguage = SaveGame.instance.savingGameData.setupOfDeviceData.howPlayerWantToPlayGame.language;
-    }
-
     public GameObject allCarsButton;
     public GameObject upgradesOfCarButton;
     public GameObject upgradesOfCarConstructionButton;
@@ -410,11 +174,5 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
     public Transform GetEventWindowInListOfEvents(int number)
     {
         return eventWindowsInListOfEvents[number];
-    }
-
-    [ContextMenu("SetupUpgradeOfCarValue")]
-    public void SetupUpgradeOfCarValue(int _car)
-    {
-        StartCoroutine(SetupUpgradeOfCarValue());
     }
 }

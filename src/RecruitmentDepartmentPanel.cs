@@ -66,7 +66,7 @@ public class RecruitmentDepartmentPanel : Singleton<RecruitmentDepartmentPanel>
 			WorkerInformationInPanel(Singleton<HumanResources>.Instance.GetWorkersForStandAndShift(), panel);
 			StartCoroutine(PlayReplaceWorkersAnimation());
 		};
-		object onHideArg = null;
+		UnityAction onHideArg = null;
 		panelManager.ShowPanel(base.gameObject, headerText, (Background)backgroundVarNumber, (Panel)footerContent, showHeaderBackground, swapAnimationDirection, action2, onWorkersReplaced, null, onHideArg, delegate
 		{
 			Singleton<Tutorial>.Instance.TryToHide(TutorialStep.SelectingWorker);

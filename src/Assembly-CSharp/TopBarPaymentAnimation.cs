@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.Scripts;
 using System.Collections;
 
 public class TopBarPaymentAnimation : Singleton<TopBarPaymentAnimation>

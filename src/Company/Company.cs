@@ -9,6 +9,7 @@ using System.Linq;
 using System.Text;
 using I2.Loc;
 using UnityEngine.UI;
+using Buildings;
 
 public class Company : Singleton<Company>
 {

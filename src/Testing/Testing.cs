@@ -198,7 +198,7 @@ public class Testing : Singleton<Testing>
     public void DailyLoginShorterTime()
     {
         dailyLoginShorterTime = dailyLoginShorterTimeToggle.isOn;
-        DailyLogin.Instance.AddNewDataToRewardsTable();
+        DailyLogin.Instance.AddNewDataToRewardsTable(false);
         DailyLogin.Instance.UpdateNearestTimeAfterPlayerCanAcceptReward();
     }
 

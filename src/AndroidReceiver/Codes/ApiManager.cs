@@ -29,7 +29,7 @@ public partial class ApiManager : Singleton<ApiManager> {
         UpdateRequest(r, false);
         if (checkIfTooLong)
             StartCoroutine(CheckIfRequestTakesTooLong(r));
-        r.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(token));
+        r.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
         UploadHandlerRaw uh = new UploadHandlerRaw(bodyRaw);
         uh.contentType = "application/json";
         r.uploadHandler = uh;

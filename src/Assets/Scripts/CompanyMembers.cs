@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
 using TMPro;
+using Buildings;
 
 public class CompanyMembers : Singleton<CompanyMembers>
 {

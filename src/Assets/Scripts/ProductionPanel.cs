@@ -41,6 +41,7 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
                     carConstructionTimeUpgradePrice,
                     Singleton<Production>.Instance.AddCarConstructionTimeLevel);
 
+      UpgradesOfCarPanel.transform.Find("Close button").GetComponent<Button>().onClick.RemoveAllListeners();
       UpgradesOfCarPanel.transform.Find("Close button").GetComponent<Button>().onClick.AddListener(() => 
       {
           Singleton<PanelManager>.Instance.TryToClosePanel(Panel.UpgradesOfCar);
@@ -49,5 +50,15 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
     };
     
     SpawnPanel<UpgradesOfCarPanel>(Panel.UpgradesOfCar, setPanelProperties);
+  }
+
+  // Shows the panel with its component T; a refresh of the panel fills it again
+  private void SpawnPanel<T>(Panel panel, PanelAdjustmentsDelegate setPanelProperties) where T : Component
+  {
+    Singleton<PanelManager>.Instance.ShowPanel(gameObject, string.Empty, Background.Large, panel, false, null, (spawnedPanel) =>
+    {
+      spawnedPanel.AddComponent<T>();
+      setPanelProperties(spawnedPanel);
+    }, (spawnedPanel) => setPanelProperties(spawnedPanel));
   }
 }

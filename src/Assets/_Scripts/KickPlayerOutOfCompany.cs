@@ -38,10 +38,8 @@ public class KickPlayerOutOfCompany : Singleton<KickPlayerOutOfCompany>
         };
 
         var hideCurrentPanel = false;
-        var pasteInCurrentPosition = false;
-        var onlyBackground = false;
 
-        PanelManager.Instance.ShowPanel(gameObject, string.Empty, Background.MediumOrange, Panel.KickPlayerOutOfCompany, hideCurrentPanel, null, options, pasteInCurrentPosition: pasteInCurrentPosition, onlyBackground: onlyBackground);
+        PanelManager.Instance.ShowPanel(gameObject, string.Empty, Background.MediumOrange, Panel.KickPlayerOutOfCompany, hideCurrentPanel, null, options);
     }
 
     void KickingPlayerOutOfCompany()

@@ -9,20 +9,6 @@ using UnityEngine.SceneManagement;
 
 public partial class ApiManager
 {
-	private sealed partial class fp : IEnumerator, IDisposable, IEnumerator<object>
-	{
-		[DebuggerHidden]
-		public fp()
-		{
-		}
-
-		[DebuggerHidden]
-		public void Reset()
-		{
-			throw new NotSupportedException();
-		}
-	}
-
 	private sealed class RequestTimeoutIterator : IEnumerator, IDisposable, IEnumerator<object>
 	{
 		internal UnityWebRequest request;
@@ -70,7 +56,7 @@ public partial class ApiManager
 			switch (num)
 			{
 			case 0u:
-				_current = new WaitForSeconds(5f);
+				_current = new WaitForSeconds(loadingPanelTime);
 				if (!_disposing)
 				{
 					_PC = 1;

@@ -8,36 +8,6 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
 {
     private delegate void AddLevelDelegate();
 
-    public void AddLevelOfFans(long requiredMoney, long requiredCommerce, string titleOfPremiuim)
-    {
-        AddLevelDelegate d =  delegate()
-        {
-            Player.SubtractCommerceXP(requiredCommerce);
-            Player.SubtractMoney(requiredMoney);
-
-            Singleton<PanelManager>.Instance.TryToRefreshPanel(Panel.FansBattleRequirements);
-            Singleton<Sounds>.Instance.PlaySound(SoundName.BuildingOrUpgradingStarted);
-        };
-
-        if (requiredMoney > Player.Money)
-        {
-            Singleton<PanelManager>.Instance.TryToRefreshPanel(Panel.FansBattleRequirements);
-            Singleton<Sounds>.Instance.PlaySound(SoundName.CountryPriceIsTooHigh);
-        }
-        else
-        {
-            if (requiredCommerce > Player.CommerceXP)
-            {
-                Singleton<PanelManager>.Instance.TryToRefreshPanel(Panel.FansBattleRequirements);
-                Singleton<Sounds>.Instance.PlaySound(SoundName.LowCommerceLevel);
-            }
-            else
-            {
-                d();
-            }
-        }
-    }
-
     public IEnumerator TimerOfConstruction(DateTime dateWhenWillBuilded, Text text, float fullDurationInSeconds, 
         Slider timerBar)
     {
@@ -49,15 +19,7 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
             timerNumber = (float)timeLeft.TotalSeconds / fullDurationInSeconds;
             timerBar.value = 1 - timerNumber;
             text.text = DisplayedLeftTime.WithoutSquareBracketsAndWithoutZeros((float)timeLeft.TotalSeconds);
-            yield return new WaitForSeconds(timeUpdatingScreen);
+            yield return new WaitForSeconds(animationSpeed);
         }
-    }
-
-    public void BuyTankOfGas(int indexOfPlace, long money)
-    {
-            Player.Garage.Places[indexOfPlace].TankOfGas = Consumable.MaxPercantage;
-            Player.SubtractMoney(money);
-            Singleton<PanelManager>.Instance.TryToRefreshPanel(Panel.CarsInGarageWithoutInventory);
-            Singleton<Sounds>.Instance.PlaySound(SoundName.BuildingOrUpgradingStarted);
     }
 }

@@ -1,9 +1,6 @@
-using Api;
-using Errors;
 using I2.Loc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Panels;
 using System;
 using System.Collections;
 using System.Linq;

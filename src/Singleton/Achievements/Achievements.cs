@@ -37,7 +37,7 @@ public class Achievements : Singleton<Achievements>
 		{
 			achievements = new List<Achievement>
 			{
-				new Achievement(AchievementType.TAPS, "Tapnij x razy", new List<long>
+				new Achievement(AchievementType.Tap, "Tapnij x razy", new List<long>
 				{
 					200L,
 					1000L,
@@ -54,7 +54,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.MONEY, "Zbierz x pieniędzy", new List<long>
+				new Achievement(AchievementType.Money, "Zbierz x pieniędzy", new List<long>
 				{
 					100000L,
 					3000000L,
@@ -73,7 +73,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.FANS, "Zbierz x fanów", new List<long>
+				new Achievement(AchievementType.Fans, "Zbierz x fanów", new List<long>
 				{
 					200L,
 					3000L,
@@ -90,7 +90,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.CRYSTALS, "Zbierz x kryształów", new List<long>
+				new Achievement(AchievementType.Crystals, "Zbierz x kryształów", new List<long>
 				{
 					100L,
 					500L,
@@ -107,7 +107,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.ACHIEVEMENTS, "Zdobądź x osiągnięć", new List<long>
+				new Achievement(AchievementType.Achievement, "Zdobądź x osiągnięć", new List<long>
 				{
 					5L,
 					25L,
@@ -124,7 +124,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.NUMBER_OF_PRESTIGES, "Zrób prestiż x razy", new List<long>
+				new Achievement(AchievementType.Prestige, "Zrób prestiż x razy", new List<long>
 				{
 					1L,
 					1L,
@@ -166,7 +166,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.MISSIONS, "Wykonaj x zadań", new List<long>
+				new Achievement(AchievementType.Task, "Wykonaj x zadań", new List<long>
 				{
 					1L,
 					5L,
@@ -183,7 +183,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.SOLD_CARS, "Sprzedaj x samochodów", new List<long>
+				new Achievement(AchievementType.SellCar, "Sprzedaj x samochodów", new List<long>
 				{
 					10L,
 					200L,
@@ -200,7 +200,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.SPEED_POWERUPS_CLICKED, "Kliknij x power upów", new List<long>
+				new Achievement(AchievementType.PowerUp, "Kliknij x power upów", new List<long>
 				{
 					5L,
 					50L,
@@ -217,7 +217,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.ENTER_COMPANY, "Dołącz do spółki", new List<long>
+				new Achievement(AchievementType.JoinCompany, "Dołącz do spółki", new List<long>
 				{
 					1L
 				}, new List<int>
@@ -238,7 +238,7 @@ public class Achievements : Singleton<Achievements>
 				{
 					15
 				}, true, 0L),
-				new Achievement(AchievementType.PRODUCE_PERFECT_CAR, "Wyprodukuj idealny samochód", new List<long>
+				new Achievement(AchievementType.IdealCar, "Wyprodukuj idealny samochód", new List<long>
 				{
 					1L
 				}, new List<int>
@@ -259,14 +259,14 @@ public class Achievements : Singleton<Achievements>
 				{
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.BUILD_FULL_PRODUCTION_LINE, "Wybuduj całą linię produkcyjną", new List<long>
+				new Achievement(AchievementType.ProductionLine, "Wybuduj całą linię produkcyjną", new List<long>
 				{
 					5L
 				}, new List<int>
 				{
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.BUILD_CARS, "Zbuduj x samochodów", new List<long>
+				new Achievement(AchievementType.BuildCar, "Zbuduj x samochodów", new List<long>
 				{
 					20L,
 					400L,
@@ -283,7 +283,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.STORAGE_LEVEL, "Posiadaj magazyn na x poziomie", new List<long>
+				new Achievement(AchievementType.Storehouse, "Posiadaj magazyn na x poziomie", new List<long>
 				{
 					5L,
 					10L,
@@ -300,7 +300,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, false, 1L),
-				new Achievement(AchievementType.FRAME_LEVEL, "Posiadaj stanowisko na x poziomie", new List<long>
+				new Achievement(AchievementType.Stand, "Posiadaj stanowisko na x poziomie", new List<long>
 				{
 					2L,
 					6L,
@@ -317,7 +317,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, false, 1L),
-				new Achievement(AchievementType.PARKING_LEVEL, "Posiadaj parking na x poziomie", new List<long>
+				new Achievement(AchievementType.Parking, "Posiadaj parking na x poziomie", new List<long>
 				{
 					5L,
 					10L,
@@ -334,7 +334,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, false, 1L),
-				new Achievement(AchievementType.TAKE_PART_IN_COMPANY_MISSIONS, "Weź udział w x zadaniach spółki", new List<long>
+				new Achievement(AchievementType.CompanyTask, "Weź udział w x zadaniach spółki", new List<long>
 				{
 					3L,
 					10L,
@@ -368,7 +368,7 @@ public class Achievements : Singleton<Achievements>
 					5,
 					5
 				}, true, 0L),
-				new Achievement(AchievementType.DAYS_PLAYED, "Graj x dni (czasu w grze)", new List<long>
+				new Achievement(AchievementType.Days, "Graj x dni (czasu w grze)", new List<long>
 				{
 					2L,
 					10L,

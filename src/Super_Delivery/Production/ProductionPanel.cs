@@ -38,7 +38,7 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
 		
 		long priceOfDevelop = System.Convert.ToInt64 (Singleton<Production>.Instance.priceOfDevelopment [car.id] * priceMultiplierBecauseOfUsingDouble);
 		
-		if (car.carStatus == CarStatus.TooLowReputationLevel) {
+		if (car.carStatus == CarStatus.TooLowPrestige) {
 			Destroy (developmentAvailable);
 			Destroy (developmentInProgress);
 			Destroy (developed);
@@ -58,7 +58,7 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
 			Button developButton = developmentAvailable.transform.Find ("Develop button").GetComponent<Button> ();
 			developButton.onClick.AddListener (
 				delegate {
-					StartDiscovery (car, realTimeOfDevelopment, priceOfDevelop);				
+					Singleton<Production>.Instance.StartDevelopment (car.id, realTimeOfDevelopment, priceOfDevelop);				
 				}
 			);
 			
@@ -70,7 +70,7 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
 			Destroy (developed);
 			Slider slider = developmentInProgress.transform.Find ("Time left").GetComponent<Slider> ();
 			Text text = developmentInProgress.transform.Find ("Time left/Text").GetComponent<Text> ();
-			StartCoroutine (this.UpdateDevelopment (realTimeOfDevelopment, Singleton<Production>.Instance.endOfDevelopment [car.id], slider, text));
+			StartCoroutine (this.UpdateDevelopment (realTimeOfDevelopment, Singleton<Production>.Instance.endOfDevelopment [car.id].AddSeconds (-realTimeOfDevelopment), slider, text));
 		} else {
 			Destroy (prestige);
 			Destroy (developmentAvailable);
@@ -82,7 +82,7 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
 			
 			List<int> neededMats = new List<int> ();
 			foreach (KeyValuePair<CarParams, int> feature in car.features) {
-				if (feature.Key != CarParams.ProductionSpeed) {
+				if (feature.Key != CarParams.Taps) {
 					neededMats.Add (feature.Value);
 				}
 			}
@@ -97,8 +97,8 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
 				+ " - " + DisplayedAmount.GetDisplayedAmount (car.MaxPrice ()) + Sprites.moneySprite;
 				
 				developed.transform.Find ("Buttons/Upgrades").GetComponent<Button> ().onClick.AddListener (delegate {
-					Singleton<PanelManager>.Instance.SetPanel (Panel.Production_addLevel);
-					ShowAllCarsPanel (false);
+					Singleton<PanelManager>.Instance.TryToClosePanel (Panel.AllCars);
+					ShowUpgradesOfCarPanel (car);
 				});
 			Button manufactured = developed.transform.Find ("Buttons/Manufactured").GetComponent<Button> ();
 			if (Singleton<Production>.Instance.currentlyManufacturedCar == car) {
@@ -111,7 +111,7 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
 				(manufactured.transform.Find ("Text").GetComponent<TextMeshProUGUI> ()).text =
 					LocalizationManager.GetTextTranslation ("Produkuj");
 				manufactured.onClick.AddListener (delegate {
-					Singleton<Production>.Instance.ChangeChosenCar (car);
+					Singleton<Production>.Instance.SetCurrentlyManufacturedCar (car);
 					StartProductionPanel (null);
 				});
 			}

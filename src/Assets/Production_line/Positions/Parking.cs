@@ -45,7 +45,7 @@ public class Parking : Singleton<Parking>
 
         foreach (var carData in data.parkingCars)
         {
-            cars.Add(new CarContainer(new global::Assets.Scripts.Production_line.OfflineIncome.Car((CarType) carData.typeId, carData.idealPoints), carData.id));
+            cars.Add(new CarContainer(new global::Assets.Scripts.Production_line.OfflineIncome.Car((CarType) carData.typeId, carData.idealPoints), carData.id, false));
         }
 
         return cars;
@@ -599,7 +599,7 @@ public class Parking : Singleton<Parking>
                 car.data.price = Singleton<CarSeller>.Instance.GetCarOrSubassemblyPrice(car.price);
                 Player.AddMoney(car.price);
                 ShowPrice(car.gameObject, car.price);
-                StartCoroutine(Singleton<TopBarPaymentAnimation>.Instance.Show(car.gameObject, AnimationSprite.Money));
+                StartCoroutine(Singleton<TopBarPaymentAnimation>.Instance.Show(car.gameObject, AnimationSprite.Money, false, false));
             }
         }
 

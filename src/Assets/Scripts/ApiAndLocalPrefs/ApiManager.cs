@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
@@ -33,8 +34,8 @@ public partial class ApiManager : Singleton<ApiManager>
 
 	private void RegisterListeners()
 	{
-		EventManager.AddListener("com/google/android/gms/games/Games", Load);
-		EventManager.AddListener("pl", OnRegistered);
+		EventManager.AddListener("saveGameLoadingCompleted", Load);
+		EventManager.AddListener<string, string>("registered", OnRegistered);
 	}
 
 	public bool HasToken()
@@ -82,7 +83,7 @@ public partial class ApiManager : Singleton<ApiManager>
 		}
 		if (stage)
 		{
-			www.url = www.url.Replace("https://api-prod.factory.example", "https://api-stage.factory.example");
+			www.url = www.url.Replace(ApiUrls._BASE_API_URL, ApiUrls._STAGE_API_URL);
 		}
 		www.timeout = ((!shouldUseShortTimeout) ? 60 : 5);
 	}
@@ -126,8 +127,7 @@ public partial class ApiManager : Singleton<ApiManager>
 	{
 		GetTime(delegate(JObject jsonObject)
 		{
-			serverDateTime = DateTime.ParseExact(jsonObject.GetValue(dismissed("\u0016 ;+\b+\u001d#)-+")).ToString(), HelperDateTime.serverTimeFormat, null);
-			serverDateTime = serverDateTime.Value.ToLocalTime();
+			serverDateTime = DateTime.ParseExact(jsonObject.GetValue("datetime").ToString(Formatting.None).Trim('"'), HelperDateTime.serverTimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
 			onSuccess?.Invoke();
 		}, onSuccess, delegate
 		{
@@ -138,19 +138,19 @@ public partial class ApiManager : Singleton<ApiManager>
 	public void SaveAuthToken(string value)
 	{
 		authToken = value;
-		SaveGame.SaveString("Build or upgrade timer", authToken, save: false);
+		SaveGame.SaveString("authToken", authToken, commitNow: false);
 	}
 
 	public void SaveAuthTokenImmediately(string value)
 	{
 		authToken = value;
-		SaveGame.SaveString("\", ", authToken, save: true);
+		SaveGame.SaveString("authToken", authToken, commitNow: true);
 	}
 
 	public void StoreAuthToken(string value)
 	{
 		authToken = value;
-		SaveGame.SaveString("Cannot get API client - not authenticated", authToken, save: false);
+		SaveGame.SaveString("authToken", authToken, commitNow: false);
 	}
 
 	private void Load()
@@ -160,37 +160,37 @@ public partial class ApiManager : Singleton<ApiManager>
 
 	private void LoadAlternativeToken()
 	{
-		authToken = SaveGame.GetString("[NativeSnapshotMetadata: IsOpen={0}, Filename={1}, Description={2}, CoverImageUrl={3}, TotalTimePlayed={4}, LastModifiedTimestamp={5}]", null);
+		authToken = SaveGame.GetString("authToken", null);
 	}
 
 	private void OnRegistered(string nick, string authToken)
 	{
 		this.authToken = XORCipher.Encrypt(authToken);
-		SaveGame.SaveString("authToken", this.authToken, save: false);
+		SaveGame.SaveString("authToken", this.authToken, commitNow: false);
 	}
 
 	public void AddErrorReport(string description, string dataDump, UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
 		JObject jsonValue = new JObject(new JProperty("nick", Singleton<Player>.Instance.nick), new JProperty("description", description), new JProperty("data_dump", dataDump));
-		StartCoroutine(Post(ApiUrls.AddErrorReport(), jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, shouldCallOnFailOnInternetConnectionLost: true));
+		StartCoroutine(Post(ApiUrls.AddErrorReport(), jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, true));
 	}
 
 	public void SendErrorReport(string description, string dataDump, UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
 		JObject jsonValue = new JObject(new JProperty("Czas oceny auta - permanentnie", Singleton<Player>.Instance.nick), new JProperty("\"\"", description), new JProperty("unregisterConnectionCallbacks", dataDump));
-		StartCoroutine(Post(ApiUrls.AddErrorReport(), jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, shouldCallOnFailOnInternetConnectionLost: true));
+		StartCoroutine(Post(ApiUrls.AddErrorReport(), jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, true));
 	}
 
 	public void SavePlayersCrystalsType()
 	{
 		JObject jsonValue = new JObject(new JProperty("Key[*]Type[*]Desc", Singleton<Player>.Instance.crystals));
-		StartCoroutine(UpdateCompanyUpgrade(ApiUrls.GetOrSetPlayerData(Singleton<Player>.Instance.nick), jsonValue.ToString(Formatting.None), null, null, null, false));
+		StartCoroutine(Put(ApiUrls.GetOrSetPlayerData(Singleton<Player>.Instance.nick), jsonValue.ToString(Formatting.None), null, null, null, false));
 	}
 
 	public void SavePlayersCrystalsDescription()
 	{
 		JObject jsonValue = new JObject(new JProperty("Description", Singleton<Player>.Instance.crystals));
-		StartCoroutine(UpdateCompanyUpgrade(ApiUrls.GetOrSetPlayerData(Singleton<Player>.Instance.nick), jsonValue.ToString(Formatting.Indented), null, null, null, false));
+		StartCoroutine(Put(ApiUrls.GetOrSetPlayerData(Singleton<Player>.Instance.nick), jsonValue.ToString(Formatting.Indented), null, null, null, false));
 	}
 
 	public void SavePlayersPrestige()
@@ -209,12 +209,6 @@ public partial class ApiManager : Singleton<ApiManager>
 	{
 		JObject jsonValue = new JObject(new JProperty("Country", false));
 		StartCoroutine(Put(ApiUrls.GetOrSetPlayerData(Singleton<Player>.Instance.nick), jsonValue.ToString(Formatting.None), onSuccess, onFailed, onFailed, false));
-	}
-
-	public void SavePlayersFans()
-	{
-		JObject jsonValue = new JObject(new JProperty("Description", Singleton<Player>.Instance.fans));
-		StartCoroutine(Put(ApiUrls.GetOrSetPlayerData(Singleton<Player>.Instance.nick), jsonValue.ToString(Formatting.Indented), null, null, null, shouldUseShortTimeout: true));
 	}
 
 	public void GetListOfCompanies(string nameStartsWith, bool randomOrder, UnityAction<JArray> onSuccess, UnityAction onNoInternet, UnityAction onFailed)
@@ -252,18 +246,12 @@ public partial class ApiManager : Singleton<ApiManager>
 	public void JoinCompany(string companyName, string passwordHash, UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
 		JObject jsonValue = new JObject(new JProperty("password_hash", passwordHash));
-		StartCoroutine(Post(ApiUrls.JoinCompany(companyName), jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, shouldCallOnFailOnInternetConnectionLost: true, shouldCallOnFailOnServerError: true));
+		StartCoroutine(Post(ApiUrls.JoinCompany(companyName), jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, true, true));
 	}
 
 	public void RemoveCompany(UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
 		StartCoroutine(DeleteRequest(ApiUrls.DissolveCompany(Singleton<Player>.Instance.nick), onSuccess, onNoInternet, onFailed));
-	}
-
-	public void RegisterCompany(string name, UnityAction onSuccess, UnityAction onNoInternet, UnityAction<string> onFailed)
-	{
-		JObject jsonValue = new JObject(new JProperty("isSuccess", name));
-		StartCoroutine(Post(ApiUrls.registerCompany, jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, shouldCallOnFailOnInternetConnectionLost: false));
 	}
 
 	public void DissolveCommpany(UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed)
@@ -288,31 +276,6 @@ public partial class ApiManager : Singleton<ApiManager>
 		StartCoroutine(Get(ApiUrls.GetOrAddCompanyUpgrade(), onSuccess, onNoInternet, onFailed, shouldUseShortTimeout, false, false));
 	}
 
-	public void SaveCompanyUpgrade(int companyLevel, string upgradeName, int pointsToSubtract, UnityAction onNoInternet, UnityAction onFailed)
-	{
-		if (companyLevel <= 4)
-		{
-			CompanyUpgradeContainerJSON obj = new CompanyUpgradeContainerJSON
-			{
-				upgrades = new List<CompanyUpgradeJSON>
-				{
-					new CompanyUpgradeJSON
-					{
-						name = upgradeName,
-						level = companyLevel
-					}
-				},
-				company_points_to_subtract = pointsToSubtract
-			};
-			StartCoroutine(Post(ApiUrls.GetOrAddCompanyUpgrade(), JsonConvert.SerializeObject(obj), null, onNoInternet, onFailed, false, false));
-		}
-		else
-		{
-			JObject jsonValue = new JObject(new JProperty("EXTRA_STATUS", upgradeName), new JProperty(")", companyLevel), new JProperty("Stand ", pointsToSubtract));
-			StartCoroutine(UpdateCompanyUpgrade(ApiUrls.UpdateCompanyUpgrade(upgradeName), jsonValue.ToString(Formatting.None), null, onNoInternet, onFailed, false));
-		}
-	}
-
 	public void GetOrCreateCompany(string companyName, UnityAction<JObject> onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
 		StartCoroutine(GetErrorIfServer(ApiUrls.GetOrModifyCompany(companyName), onSuccess, onNoInternet, onFailed, shouldCallOnFailOnInternetConnectionLost: false, shouldCallOnFailOnServerError: true, shouldUseShortTimeout: true));
@@ -326,13 +289,13 @@ public partial class ApiManager : Singleton<ApiManager>
 	public void JoinCompanyWithPasscode(string companyName, string password, UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
 		JObject jsonValue = new JObject(new JProperty("Poczekaj chwilę, a na pewno znajdzie się kupiec. Możesz przyśpieszyć sprzedaż klikając tutaj.", password));
-		StartCoroutine(Post(ApiUrls.JoinCompany(companyName), jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, shouldCallOnFailOnInternetConnectionLost: false, shouldCallOnFailOnServerError: false));
+		StartCoroutine(Post(ApiUrls.JoinCompany(companyName), jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, false, false));
 	}
 
 	public void KickPlayerOutOfCompany(string nick, UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
 		JObject jsonValue = new JObject(new JProperty("kick", nick));
-		StartCoroutine(Post(ApiUrls.KickPlayerOutOfCompany(), jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, shouldCallOnFailOnInternetConnectionLost: true, shouldCallOnFailOnServerError: true));
+		StartCoroutine(Post(ApiUrls.KickPlayerOutOfCompany(), jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, true, true));
 	}
 
 	public void GetRanking(RankingType rankingType, UnityAction<JObject> onSuccess, UnityAction onNoInternet, UnityAction onFailed)
@@ -352,21 +315,16 @@ public partial class ApiManager : Singleton<ApiManager>
 		StartCoroutine(GetErrorIfServer(ApiUrls.GetOrAddCompanyChatMessage(), onSuccess, onNoInternet, onFailed, shouldCallOnFailOnInternetConnectionLost: true));
 	}
 
-	public void GetNumberOfChatMessages(UnityAction<JObject> onSuccess)
-	{
-		StartCoroutine(GetErrorIfServer(ApiUrls.GetNumberOfChatMessages(), onSuccess, null, null, false, false, false));
-	}
-
 	public void SendCompanyChatMessage(string text, UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
 		JObject jsonValue = new JObject(new JProperty("Points/Text", text));
-		StartCoroutine(Post(ApiUrls.GetOrAddCompanyChatMessage(), jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, shouldCallOnFailOnInternetConnectionLost: true));
+		StartCoroutine(Post(ApiUrls.GetOrAddCompanyChatMessage(), jsonValue.ToString(Formatting.None), onSuccess, onNoInternet, onFailed, true));
 	}
 
 	public void AuthenticateCompanyChatMessage(string ID, UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
 		JObject jsonValue = new JObject(new JProperty("Authorization", ID));
-		StartCoroutine(Post(ApiUrls.GetOrAddCompanyChatMessage(), jsonValue.ToString(Formatting.Indented), onSuccess, onNoInternet, onFailed, shouldCallOnFailOnInternetConnectionLost: false, shouldCallOnFailOnServerError: true));
+		StartCoroutine(Post(ApiUrls.GetOrAddCompanyChatMessage(), jsonValue.ToString(Formatting.Indented), onSuccess, onNoInternet, onFailed, false, true));
 	}
 
 	public void GetOrAddBankruptPlayer(UnityAction<JObject> onSuccess, UnityAction onNoInternet, UnityAction onFailed)
@@ -377,11 +335,6 @@ public partial class ApiManager : Singleton<ApiManager>
 	public void GetPlayersBankruptcy(UnityAction<JObject> onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
 		StartCoroutine(Get(ApiUrls.GetOrAddBankruptPlayer(), onSuccess, onNoInternet, onFailed, false, false, false));
-	}
-
-	public void GetMiniGameResults(bool first, UnityAction<JObject> onSuccess, UnityAction onNoInternet, UnityAction onFailed)
-	{
-		StartCoroutine(Get(ApiUrls.GetMiniGameResults(Singleton<Player>.Instance.company, first), onSuccess, onNoInternet, onFailed, true, false, false));
 	}
 
 	public void SaveMiniGameResult(int time, UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed)
@@ -398,16 +351,6 @@ public partial class ApiManager : Singleton<ApiManager>
 	public void GetLastVote(UnityAction<JObject> onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
 		StartCoroutine(GetErrorIfServer(ApiUrls.GetAddOrDeleteVote(), onSuccess, onNoInternet, onFailed, false, true, true));
-	}
-
-	public void GetVotingResults(UnityAction<JObject> onSuccess)
-	{
-		StartCoroutine(Get(ApiUrls.GetVotingResults(), onSuccess, null, null, false, false, true));
-	}
-
-	public void GetRefund(UnityAction<JObject> onSuccess)
-	{
-		StartCoroutine(Get(ApiUrls.GetRefund(), onSuccess, null, null, true, false, false));
 	}
 
 	private bool IsRefundUrl(string url)
@@ -436,11 +379,11 @@ public partial class ApiManager : Singleton<ApiManager>
 		yield return StartCoroutine(AuthorizationIfServer(returnWww, onSuccess, onNoInternet, onFailed, delegate(UnityWebRequest www)
 		{
 			UpdateRequest(www, shouldUseShortTimeout);
-			www.method = dismissed("<'(/");
-			www.SetRequestHeader(dismissed("\u0010\u000b\u0019\u0006\u001c\u0018\u0019\u0005\u0015"), dismissed("73/\u001b3:/9.:-2!='00=>."));
+			www.method = "GET";
+			www.SetRequestHeader("Accept", "application/json");
 		}, delegate(UnityWebRequest www)
 		{
-			tryCatchResult = TryParseData(www, shouldCallOnFailOnInternetConnectionLost, null);
+			tryCatchResult = TryParseData(www);
 			if (tryCatchResult == null)
 			{
 				HandleResult(www, delegate
@@ -464,8 +407,8 @@ public partial class ApiManager : Singleton<ApiManager>
 		yield return StartCoroutine(Authorization(returnWww, onSuccess, onNoInternet, onFailed, delegate(UnityWebRequest www)
 		{
 			UpdateRequest(www);
-			www.method = dismissed("+,+");
-			www.SetRequestHeader(dismissed("\u0010\u000b\u0019\u0006\u001c\u0018\u0019\u0005\u0015"), dismissed("73/\u001b3:/9.:-2!='00=>."));
+			www.method = "DELETE";
+			www.SetRequestHeader("Accept", "application/json");
 		}, delegate(UnityWebRequest www)
 		{
 			HandleResult(www, onSuccess, onNoInternet, delegate
@@ -481,8 +424,8 @@ public partial class ApiManager : Singleton<ApiManager>
 		yield return StartCoroutine(Authorization(returnWww, onSuccess, onNoInternet, onFailed, delegate(UnityWebRequest www)
 		{
 			UpdateRequest(www);
-			www.method = dismissed("+,+");
-			www.SetRequestHeader(dismissed("\u0010\u000b\u0019\u0006\u001c\u0018\u0019\u0005\u0015"), dismissed("73/\u001b3:/9.:-2!='00=>."));
+			www.method = "DELETE";
+			www.SetRequestHeader("Accept", "application/json");
 		}, delegate(UnityWebRequest www)
 		{
 			HandleResult(www, onSuccess, onNoInternet, delegate
@@ -498,9 +441,9 @@ public partial class ApiManager : Singleton<ApiManager>
 		yield return StartCoroutine(Authorization(returnWww, onSuccess, onNoInternet, onFailed, delegate(UnityWebRequest www)
 		{
 			UpdateRequest(www, shouldUseShortTimeout);
-			www.method = dismissed("<'(/");
-			www.SetRequestHeader(dismissed("\u0010\u000b\u0019\u0006\u001c\u0018\u0019\u0005\u0015"), dismissed("73/\u001b3:/9.:-2!='00=>."));
-			www.SetRequestHeader(dismissed("\u0004\u0013\u001b\u0017%\u000b\u0019\f"), dismissed("?.$\u001c)$-\"*>"));
+			www.method = "PUT";
+			www.SetRequestHeader("Accept", "application/json");
+			www.SetRequestHeader("Content-Type", "application/json");
 		}, delegate(UnityWebRequest www)
 		{
 			HandleResult(www, onSuccess, onNoInternet, delegate
@@ -508,5 +451,54 @@ public partial class ApiManager : Singleton<ApiManager>
 				onFailed?.Invoke();
 			});
 		}));
+	}
+
+	private JObject TryParseData(UnityWebRequest www)
+	{
+		if (www.isNetworkError || IsServerError(www.responseCode))
+		{
+			return null;
+		}
+		try
+		{
+			return JObject.Parse(UpdateRequestDownloadHandlerText(www.downloadHandler.text, www, false));
+		}
+		catch (JsonReaderException)
+		{
+			return null;
+		}
+	}
+
+	private IEnumerator Authorization(UnityWebRequest www, UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed, UnityAction<UnityWebRequest> prepareRequest, UnityAction<UnityWebRequest> handleResponse)
+	{
+		return AuthorizationIfServer(www, null, onNoInternet, onFailed, prepareRequest, handleResponse, false, true, false);
+	}
+
+	private IEnumerator AuthorizationIfServer(UnityWebRequest www, UnityAction<JObject> onSuccess, UnityAction onNoInternet, UnityAction onFailed, UnityAction<UnityWebRequest> prepareRequest, UnityAction<UnityWebRequest> handleResponse, bool shouldCallOnFailOnInternetConnectionLost, bool shouldCallOnFailOnServerError, bool shouldUseShortTimeout)
+	{
+		yield return new WaitUntil(HasToken);
+		prepareRequest(www);
+		www.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
+		if (!shouldUseShortTimeout)
+		{
+			StartCoroutine(CheckIfRequestTakesTooLong(www));
+		}
+		if (Testing.isDelayForApiOn)
+		{
+			yield return new WaitForSeconds(10f);
+		}
+		yield return www.SendWebRequest();
+		if (www.isNetworkError && shouldCallOnFailOnInternetConnectionLost)
+		{
+			onFailed?.Invoke();
+		}
+		else if (!www.isNetworkError && IsServerError(www.responseCode) && !shouldCallOnFailOnServerError)
+		{
+			onSuccess?.Invoke(null);
+		}
+		else
+		{
+			handleResponse(www);
+		}
 	}
 }

@@ -12,14 +12,14 @@ public class DissolveCompany : Singleton<DissolveCompany>
             panel.transform.Find("Dissolve").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(ShowConfirmation));
             panel.transform.Find("Cancel").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(delegate
             {
-                PanelManager.Instance.TryToClosePanel(Panel.DissolveCompanyQuestion, null);
+                PanelManager.Instance.TryToClosePanel(Panel.DissolveCompanyQuestion);
             });
         }, null, null, null, null, false, false);
     }
 
     private void ShowConfirmation()
     {
-        PanelManager.Instance.TryToClosePanel(Panel.DissolveCompanyQuestion, null);
+        PanelManager.Instance.TryToClosePanel(Panel.DissolveCompanyQuestion);
         PanelManager.Instance.ShowPanel(gameObject, string.Empty, Background.MediumOrange, Panel.DissolveCompanyConfirmation, false, null, delegate(GameObject panel)
         {
             panel.transform.Find("Information").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Ja, /1/ rozwiązuję spółkę /2/ z dniem /3/").Replace("/1/", Player.Instance.nick).Replace("/2/", Player.Instance.company).Replace("/3/", Player.Instance.dateTime.ToShortDateString());
@@ -30,13 +30,13 @@ public class DissolveCompany : Singleton<DissolveCompany>
     private void DissolvingCompany()
     {
         PanelManager.Instance.ShowOnlyBackgroundForPanel(gameObject);
-        PanelManager.Instance.TryToClosePanel(Panel.DissolveCompanyConfirmation, null);
+        PanelManager.Instance.TryToClosePanel(Panel.DissolveCompanyConfirmation);
         ApiManager instance = ApiManager.Instance;
         UnityEngine.Events.UnityAction success = OnCompanyDissolved;
         
 		instance.DissolveCommpany(success, delegate()
         {
-            PanelManager.Instance.TryToClosePanel(Panel.CompanyOptions, null);
+            PanelManager.Instance.TryToClosePanel(Panel.CompanyOptions);
             NoInternetConnection.Instance.OnNoInternetConnection();
         }, OnServerProblem);
         
@@ -44,7 +44,7 @@ public class DissolveCompany : Singleton<DissolveCompany>
     
     private static void OnCompanyDissolved()
     {
-        PanelManager.Instance.TryToClosePanel(Panel.Hidden, null);
+        PanelManager.Instance.TryToClosePanel(Panel.Hidden);
         CompanyOptions.Instance.OnCompanyWasDissolvedOrLeftCompany();
     }
 

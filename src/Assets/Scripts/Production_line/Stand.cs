@@ -175,7 +175,7 @@ public class Stand : MonoBehaviour
 		bool isTheWholeProductionCompleted = false;
 		subassembly = subassemblyArg;
 		
-		if (hasProgressSaved && subassemblyArg.state != CarState.ToBuild)
+		if (hasProgressSaved && subassemblyArg.state != SubassemblyState.ToBuild)
 		{
             appearance.progressbar.SetValue((float) productionTaps / productionTapsNeeded * 100f);
 

@@ -13,7 +13,7 @@ public class ProblemWithServer : Singleton<ProblemWithServer>
 			string.Empty,
 			Background.DarkBlue,
 			Panel.ProblemWithServer,
-			isAdditionalPanel: true,
+			true,
 			Direction.Left,
 			ShowElements,
 			null,

@@ -40,7 +40,7 @@ public class BuildOrUpgradeStandPanel : MonoBehaviour
             if (stand.IsFirstStand())
             {
                 Tutorial.Instance.TryToHide(TutorialStep.EnteringNick);
-                Tutorial.Instance.UpdateButtons(produce: true);
+                Tutorial.Instance.UpdateButtons(true);
                 StartCoroutine(Tutorial.Instance.TryToShowWithDelay(TutorialStep.BuildButton));
             }
         }, null, null, null, delegate
@@ -101,7 +101,7 @@ public class BuildOrUpgradeStandPanel : MonoBehaviour
             }
             go.transform.Find("Work station inspection/Added span").GetComponent<Text>().text = (flag ? string.Empty : ("+" + stand.durabilityMinAddedAfterUpgrade));
             go.transform.Find("Upgrade time").GetComponent<TextMeshProUGUI>().text = ((flag ? string.Empty : (I2.Loc.LocalizationManager.GetTextTranslation("Czas modernizacji") + " ")) + I2.Loc.LocalizationManager.GetTextTranslation("poziom") + " " + (stand.level + 1) + (flag ? string.Empty : (": " + DisplayedLeftTime.WithSquareBrackets(Singleton<UpgradeTimeAndPrice>.Instance.GetStandUpgradeTime(stand.level + 1)))));
-            int num4 = stand.upgradingPrice = Singleton<UpgradeTimeAndPrice>.Instance.GetStandUpgradePrice(stand.level + 1);
+            long num4 = stand.upgradingPrice = Singleton<UpgradeTimeAndPrice>.Instance.GetStandUpgradePrice(stand.level + 1);
             go.transform.Find("Upgrade button/Pay").GetComponent<TextMeshProUGUI>().text = (flag ? I2.Loc.LocalizationManager.GetTextTranslation("MAX") : (I2.Loc.LocalizationManager.GetTextTranslation("Ulepsz") + " " + DisplayedAmount.GetDisplayedAmount(num4) + " " + Sprites.moneySprite));
             Button component3 = go.transform.Find("Upgrade button").GetComponent<Button>();
             if (!flag)

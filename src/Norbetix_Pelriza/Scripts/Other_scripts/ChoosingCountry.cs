@@ -84,7 +84,7 @@ public class ChoosingCountry : Singleton<ChoosingCountry>
         {
             Countries countries = JsonUtility.FromJson<Countries>("{\"arrayOfCountries\":" + countriesAsJson.ToString() + "}");
             this.countries = countries.arrayOfCountries;
-            Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, "", Background.LargeRectangular, Panel.ChoosingCountry, check: true, Direction.Right, delegate (GameObject gameObject)
+            Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, "", Background.LargeRectangular, Panel.ChoosingCountry, true, Direction.Right, delegate (GameObject gameObject)
             {
                 InformationInPanel(gameObject);
             });

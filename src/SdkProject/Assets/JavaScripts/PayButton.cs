@@ -24,12 +24,12 @@ public class PayButton : MonoBehaviour
 
         //init once
         SetInteractable();
-        EventManager.AddListener(m_type == PayButtonType.InGame ? "moneyAmountChanged" : "crystalsAmountChanged", SetInteractable);
+        EventManager.AddListener(m_type == PayButtonType.Money ? "moneyAmountChanged" : "crystalsAmountChanged", SetInteractable);
     }
 
     public void SetInteractable()
     {
-        button.interactable = m_type == PayButtonType.InGame ? Player.HasEnoughMoney(this.price) : Player.HasEnoughCrystals(Convert.ToInt64(this.price));
+        button.interactable = m_type == PayButtonType.Money ? Player.HasEnoughMoney(this.price) : Player.HasEnoughCrystals(Convert.ToInt64(this.price));
         QuickButtons parent = transform.parent.GetComponent<QuickButtons>();
         if (parent != null)
         {

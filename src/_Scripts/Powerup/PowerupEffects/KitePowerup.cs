@@ -25,7 +25,7 @@ public class KitePowerup : DefaultPowerup
 	private void Awake()
 	{
 		base.powerupName = "Kite";
-		base.ape = PowerupsController.kitePositions;
+		base.bubbleTransforms = PowerupsController.kitePositions;
 	}
 
 	protected override void OnActivateBonus()

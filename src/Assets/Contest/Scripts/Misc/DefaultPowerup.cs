@@ -37,8 +37,8 @@ public class DefaultPowerup : Powerup
         LoadAnimation();
         SetRandomPosition();
         _isShowing = true;
-        _waitToHideCoroutine = WaitToHide();
-        StartCoroutine(_waitToHideCoroutine);
+        waitToHideCoroutine = WaitToHide();
+        StartCoroutine(waitToHideCoroutine);
         if(this is PlanePowerup)
             Singleton<Sounds>.Instance.PlaySound(SoundName.PlanePowerUp);
         else if(this is GnomePowerup)
@@ -48,7 +48,7 @@ public class DefaultPowerup : Powerup
 	protected override void Hide()
     {
         _isShowing = false;
-        StopCoroutine(_waitToHideCoroutine);
+        StopCoroutine(waitToHideCoroutine);
         UnloadAnimation();
         transform.position = PowerupsController.initialPosition;
         gameObject.SetActive(false);
@@ -59,12 +59,12 @@ public class DefaultPowerup : Powerup
     protected override void LoadAnimation()
     {
         UnloadAnimation();
-        _instantiatedPrefab = (GameObject)Instantiate(Resources.Load("Animations/" + powerupName),transform);
+        powerupPrefabObj = (GameObject)Instantiate(Resources.Load("Animations/" + powerupName),transform);
     }
 
     protected override void UnloadAnimation()
     {
-        Destroy(_instantiatedPrefab);
+        Destroy(powerupPrefabObj);
     }
 
     public void OnPowerupClick()
@@ -78,15 +78,15 @@ public class DefaultPowerup : Powerup
 
     public override void Prepare()
     {
-        _waitToShowCoroutine = WaitToShow();
+        waitToShowCoroutine = WaitToShow();
         gameObject.SetActive(true);
-        StartCoroutine(_waitToShowCoroutine);
+        StartCoroutine(waitToShowCoroutine);
     }
 
     protected override void SetRandomPosition()
     {
-        int index = Random.Range(0, _boneTransforms.Count);
-        Transform newPosition = _boneTransforms[index];
+        int index = Random.Range(0, bubbleTransforms.Count);
+        Transform newPosition = bubbleTransforms[index];
         if (Singleton<Tutorial>.Instance.assistantIsVisible && this is RoePowerup && index == 0)
         {
            SetRandomPosition();

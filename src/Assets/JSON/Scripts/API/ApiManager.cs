@@ -13,7 +13,7 @@ public partial class ApiManager : Singleton<ApiManager> {
         if(SceneManager.GetActiveScene().name == Scenes.Game)
             Loading.Instance.TryToHideWaitingForServerResponsePanel(request.url);
 
-        if(request.isNetworkError && request.error != AB) {
+        if(request.isNetworkError && request.error != requestTimeOutErrorString) {
             CheckInternetConnectionToHandleResult(serverErrorAction, noConnectionAction);
             return;
         }
@@ -30,7 +30,7 @@ public partial class ApiManager : Singleton<ApiManager> {
         if(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == Scenes.Game)
             Loading.Instance.TryToHideWaitingForServerResponsePanel(request.url);
 
-        if(request.isNetworkError && request.error != AB) {
+        if(request.isNetworkError && request.error != requestTimeOutErrorString) {
             CheckInternetConnectionToHandleResult(serverErrorAction, noConnectionAction);
             return;
         }
@@ -47,7 +47,7 @@ public partial class ApiManager : Singleton<ApiManager> {
         if(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == Scenes.Game)
             Loading.Instance.TryToHideWaitingForServerResponsePanel(request.url);
 
-        if(request.isNetworkError && request.error != AB) {
+        if(request.isNetworkError && request.error != requestTimeOutErrorString) {
             CheckInternetConnectionToHandleResult(request, serverErrorAction, noConnectionAction);
             return;
         }
@@ -60,12 +60,12 @@ public partial class ApiManager : Singleton<ApiManager> {
     }
 
     public void SetAuthToken(string authToken) {
-        BB = authToken;
-        SaveGame.SaveString("authToken", BB, false);
+        this.authToken = authToken;
+        SaveGame.SaveString("authToken", authToken, false);
     }
 
-    public void GetTime(UnityAction<JObject> successAction, UnityAction noConnectionAction = null, UnityAction serverErrorAction = null, bool asyncLoadTriggerEnable = false) {
-        IEnumerator get_time_enumerator = Get(ApiUrls.time, successAction, noConnectionAction, serverErrorAction, false, false, asyncLoadTriggerEnable);
+    public void GetTime(UnityAction<JObject> successAction, UnityAction noConnectionAction = null, UnityAction serverErrorAction = null, bool shouldUseShortTimeout = false) {
+        IEnumerator get_time_enumerator = Get(ApiUrls.time, successAction, noConnectionAction, serverErrorAction, false, false, shouldUseShortTimeout);
         StartCoroutine(get_time_enumerator);
     }
 
@@ -115,11 +115,25 @@ public partial class ApiManager : Singleton<ApiManager> {
 
     [System.Diagnostics.DebuggerHidden]
     private IEnumerator Post(string url, string data, UnityAction successAction, UnityAction noConnectionAction, UnityAction<string> serverErrorAction, bool showCriticalConnectionStatus = true) {
-        yield return new WaitUntil(() => !string.IsNullOrEmpty(BB) || url == ApiUrls.register);
+        yield return new WaitUntil(() => HasToken() || url == ApiUrls.register);
         yield return StartCoroutine(Post(url, data, @event => {
             UnityWebRequest request = (UnityWebRequest)@event;
             HandleResult(request, successAction, noConnectionAction, serverErrorAction);
         }, showCriticalConnectionStatus));
+    }
+
+    private IEnumerator Post(string url, string data, UnityAction<object> onResponse, bool showCriticalConnectionStatus) {
+        UnityWebRequest request = new UnityWebRequest(url, UnityWebRequest.kHttpVerbPOST);
+        request.uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(data));
+        request.downloadHandler = new DownloadHandlerBuffer();
+        request.SetRequestHeader("Content-Type", "application/json");
+        if(HasToken())
+            request.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
+        UpdateRequest(request);
+        if(showCriticalConnectionStatus)
+            StartCoroutine(CheckIfRequestTakesTooLong(request));
+        yield return request.SendWebRequest();
+        onResponse(request);
     }
 
     public void GetCompanyDetails(string compName, UnityAction<JObject> successAction, UnityAction noConnectionAction, UnityAction serverErrorAction) {
@@ -152,7 +166,7 @@ public partial class ApiManager : Singleton<ApiManager> {
         if(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == Scenes.Game)
             Loading.Instance.TryToHideWaitingForServerResponsePanel(request.url);
 
-        if(request.isNetworkError && request.error != AB) {
+        if(request.isNetworkError && request.error != requestTimeOutErrorString) {
             CheckInternetConnectionToHandleResult(serverErrorAction, noConnectionAction);
             return;
         }

@@ -45,7 +45,7 @@ public class CompanyPasswordChange : Singleton<CompanyPasswordChange>
 			{
 				Singleton<PanelManager>.Instance.TryToClosePanel(Panel.CompanyPasswordChange);
 			});
-		}, null, null, null, ShowRequirementsPanel, isCancelable: false, isClosableByBackground: false);
+		}, null, null, null, ShowRequirementsPanel);
 	}
 
 	private void SaveChangedPassword()

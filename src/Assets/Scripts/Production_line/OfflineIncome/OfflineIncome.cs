@@ -309,7 +309,6 @@ namespace Production_line.OfflineIncome
                     if (_productionConfiguration.Storehouse.HasEnoughResourcesForCar(_productionConfiguration.ProducedCar.Type) == false &&
                         _productionConfiguration.Parking.IsEmpty())
                     {
-                        yield return new WaitUntil(() => _productionConfiguration.Parking.Cars.Count > 0);
                         yield break;
                     }
                     

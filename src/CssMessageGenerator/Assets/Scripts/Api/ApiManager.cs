@@ -10,8 +10,11 @@ using Newtonsoft.Json.Linq;
 public partial class ApiManager : Singleton<ApiManager> {
 
 	void OnEnable() {
-		EventManager.AddListener("saveGameLoadingCompleted", Load);
-		EventManager.AddListener<string, string>("registered", OnRegistered);
+		RegisterListeners();
+	}
+
+	void Start() {
+		Load();
 	}
 
 	public void GetVotingResults(UnityAction<JObject> onSucceed) {
@@ -41,8 +44,8 @@ public partial class ApiManager : Singleton<ApiManager> {
 		if (doNotRetry) {
 			StartCoroutine(CheckIfRequestTakesTooLong(uwr));
 		}
-		if (UseAuth) {
-			uwr.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(BB));
+		if (UseAuth && HasToken()) {
+			uwr.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 		}
 		if (Testing.isDelayForApiOn) {
 			yield return new WaitForSeconds(10f);
@@ -55,7 +58,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 		UnityWebRequest uwr = UnityWebRequest.Get(url);
 		UpdateRequest(uwr, true);
 		StartCoroutine(CheckIfRequestTakesTooLong(uwr));
-		uwr.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(BB));
+		if (HasToken()) uwr.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 		if (Testing.isDelayForApiOn) {
 			yield return new WaitForSeconds(10f);
 		}
@@ -69,7 +72,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 		uwr.uploadHandler = new UploadHandlerRaw(encodedActionBody);
 		uwr.downloadHandler = new DownloadHandlerBuffer();
 		uwr.SetRequestHeader("Content-Type", "text/json");
-		uwr.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(BB));
+		if (HasToken()) uwr.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 		UpdateRequest(uwr, true);
 		if (Testing.isDelayForApiOn) {
 			yield return new WaitForSeconds(10f);
@@ -84,8 +87,8 @@ public partial class ApiManager : Singleton<ApiManager> {
 		uwr.uploadHandler = new UploadHandlerRaw(encodedActionBody);
 		uwr.downloadHandler = new DownloadHandlerBuffer();
 		uwr.SetRequestHeader("Content-Type", "text/json");
-		if (UseAuth) {
-			uwr.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(BB));
+		if (UseAuth && HasToken()) {
+			uwr.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 		}
 		UpdateRequest(uwr, true);
 		if (doNotRetry) {
@@ -139,18 +142,6 @@ public partial class ApiManager : Singleton<ApiManager> {
 		StartCoroutine(coroutine);
 	}
 
-	public void SavePlayersCrystals() {
-		JObject JSONdata = new JObject(new JProperty("Uwaga!", Singleton<Player>.Instance.crystals));
-		IEnumerator coroutine = Put(ApiUrls.GetOrSetPlayerData(Singleton<Player>.Instance.nick), JSONdata.ToString(Newtonsoft.Json.Formatting.Indented), null, null, null, false);
-		StartCoroutine(coroutine);
-	}
-
-	public void SavePlayersPrestige() {
-		JObject JSONdata = new JObject(new JProperty("Player", Singleton<Player>.Instance.prestige));
-		IEnumerator coroutine = Put(ApiUrls.GetOrSetPlayerData(Singleton<Player>.Instance.nick), JSONdata.ToString(Newtonsoft.Json.Formatting.Indented), null, null, null, true);
-		StartCoroutine(coroutine);
-	}
-
 	public void SavePlayersCompanyAndRank(string nick, string score, string rank, UnityAction onSucceed, UnityAction onError, UnityAction onServerErrorPresent) {
 		JObject JSONdata = new JObject(new JProperty("rank", rank));
 		IEnumerator coroutine = Put(ApiUrls.GetOrSetPlayerData(nick), JSONdata.ToString(Newtonsoft.Json.Formatting.None), onSucceed, onError, onServerErrorPresent, true);
@@ -193,18 +184,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 	}
 
 	private IEnumerator CheckIfRequestTakesTooLong(UnityWebRequest uwr) {
-		yield return new WaitForSeconds(A);
-		if (!uwr.isDone && uwr.downloadHandler != null && uwr.downloadHandler.text == string.Empty) {
-			uwr.Abort();
-		}
-	}
-
-	private void CheckInternetConnectionToHandleResult(UnityWebRequest uwr, UnityAction<string> onError, UnityAction onServerErrorPresent) {
-		InternetConnectionChecker.CheckConnection(delegate (bool isNetworkAvailable) {
-			if (isNetworkAvailable) {
-				HandleResult(uwr, delegate {}, onError, onServerErrorPresent);
-			}
-		});
+		return new RequestTimeoutIterator { request = uwr };
 	}
 
 	private string UpdateRequestDownloadHandlerText(string textFromServer, UnityWebRequest uwr, bool isGetAll) {

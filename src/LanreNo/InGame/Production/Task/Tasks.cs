@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using I2.Loc;
 using UnityEngine;
-using Utility;
 
 public class Tasks : Singleton<Tasks>
 {

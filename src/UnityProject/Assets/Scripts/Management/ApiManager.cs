@@ -18,7 +18,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 		UnityWebRequest webRequest = UnityWebRequest.Put(apiAddress, _dataToPut);
 		UpdateRequest(webRequest, false);
 		if (shouldNotLookForCompany) StartCoroutine(CheckIfRequestTakesTooLong(webRequest));
-		webRequest.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(jwt));
+		webRequest.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 
 		UploadHandler uploadHandler = new UploadHandlerRaw(dataToPut);
 		uploadHandler.contentType = "application/json";
@@ -38,7 +38,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 		var webRequest = UnityWebRequest.Delete(apiAddress);
 		UpdateRequest(webRequest, false);
 		StartCoroutine(CheckIfRequestTakesTooLong(webRequest));
-		webRequest.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(jwt));
+		webRequest.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 
 		if (Testing.isDelayForApiOn) yield return new WaitForSeconds(10f);
 		yield return webRequest.SendWebRequest();

@@ -25,7 +25,7 @@ public class RoePowerup : DefaultPowerup
 	private void Awake()
 	{
 		powerupName = "Roe";
-		ape = PowerupsController.roePositions;
+		bubbleTransforms = PowerupsController.roePositions;
 	}
 
 	protected override void OnActivateBonus()

@@ -14,8 +14,19 @@ namespace GooglePlayGames.Native
 {
     public partial class NativeTurnBasedMultiplayerClient : ITurnBasedMultiplayerClient
     {
+        private readonly TurnBasedManager mTurnBasedManager;
+        private readonly NativeClient mNativeClient;
+
+        internal NativeTurnBasedMultiplayerClient(NativeClient nativeClient, TurnBasedManager manager)
+        {
+            mTurnBasedManager = manager;
+            mNativeClient = nativeClient;
+        }
+
         private sealed partial class dj
         {
+            internal Action<TurnBasedMatch, bool> A;
+
             internal void InvokeCallback(TurnBasedMatch match, bool shouldAutolaunch)
             {
                 A.Invoke(match, shouldAutolaunch);

@@ -12,10 +12,10 @@ public partial class ProductionPanel : Singleton<ProductionPanel> {
     while (Player.DateTimeUtcNow() < endTime && timerText != null) {
       timeLeft = endTime - Player.DateTimeUtcNow();
       stepsLeft = (float)timeLeft.TotalSeconds / secondsPerStep;
-      progressBar.value = 1901f - stepsLeft;
-      timerText.text = DisplayedLeftTime.__BB_OBFUSCATOR_AAAB((float)timeLeft.TotalSeconds);
+      progressBar.value = 1f - stepsLeft;
+      timerText.text = DisplayedLeftTime.WithoutSquareBracketsAndWithoutZeros((float)timeLeft.TotalSeconds);
 
-      yield return new WaitForSeconds(BB);
+      yield return new WaitForSeconds(animationSpeed);
     }
   }
 }

@@ -12,9 +12,9 @@ public class GnomePowerup : DefaultPowerup
 	{
 		get
 		{
-			if (_currencyCache == null && apb!= null)
+			if (_currencyCache == null && powerupPrefabObj!= null)
 			{
-				_currencyCache = apb.transform.GetChild(0).gameObject;
+				_currencyCache = powerupPrefabObj.transform.GetChild(0).gameObject;
 			}
 			return _currencyCache;
 		}
@@ -23,7 +23,7 @@ public class GnomePowerup : DefaultPowerup
 	private void Awake()
 	{
 		powerupName = "Gnome";
-		ape = PowerupsController.gnomePositions;
+		bubbleTransforms = PowerupsController.gnomePositions;
 	}
 
 	protected override void OnActivateBonus()
@@ -37,7 +37,7 @@ public class GnomePowerup : DefaultPowerup
 
 	private IEnumerator ActivateBonus()
 	{
-		apb.GetComponent<Animator>().SetBool("showCrystal", true);
+		powerupPrefabObj.GetComponent<Animator>().SetBool("showCrystal", true);
 		for (int i = 0; i < _bonusCrystals - 1; i++)
 		{
 			yield return new WaitForSeconds(0.025f * Mathf.Min(1, _bonusCrystals));

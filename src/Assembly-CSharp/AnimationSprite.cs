@@ -1,0 +1,4 @@
+public enum AnimationSprite
+{
+    Money, Crystals, Fans
+}

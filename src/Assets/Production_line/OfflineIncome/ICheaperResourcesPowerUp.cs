@@ -1,0 +1,7 @@
+namespace Production_line.OfflineIncome
+{
+    public interface ICheaperResourcesPowerUp : IPowerUp
+    {
+        decimal GetResourcesCostBonus();
+    }
+}

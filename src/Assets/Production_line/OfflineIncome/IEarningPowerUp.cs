@@ -1,0 +1,7 @@
+namespace Production_line.OfflineIncome
+{
+    public interface IEarningPowerUp : IPowerUp
+    {
+        decimal GetEarningBonus();
+    }
+}

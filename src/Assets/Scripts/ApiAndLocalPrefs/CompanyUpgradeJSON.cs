@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class CompanyUpgradeJSON
+{
+	public string name;
+	public int level;
+}

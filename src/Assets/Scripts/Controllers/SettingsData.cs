@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class SettingsData
+{
+	public bool isSoundOn = true;
+	public bool isMusicOn = true;
+}

@@ -1,0 +1,8 @@
+public enum SoundName
+{
+	CongratulationsAndAchievement, PowerUp, TaskFailed, TaskCompleted, PrestigeOffer, PrestigeAccepted,
+	MaterialBought, MaterialSold, Bankrupt, BuildingOrUpgradingStarted, CountryPriceIsTooHigh, LowCommerceLevel,
+	DisabledButtonPressed, Shopping, Exit, Merchant, BuildingOrUpgradingFinished, FansBattleResults,
+	ButtonPressed, CompanyTaskError, CompanyTaskTimeIsOut, LastSecondsOfCompanyTask, CarSold, PlanePowerUp,
+	GnomePowerup, OfflineIncomeCounting
+}

@@ -1,0 +1,4 @@
+public enum Problem
+{
+    TokenInVersion83, Ranking, ParkingCars
+}

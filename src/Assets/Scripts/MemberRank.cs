@@ -1,0 +1,4 @@
+public enum MemberRank
+{
+	Prezes, ZastepcaPrezesa, Zwykla
+}

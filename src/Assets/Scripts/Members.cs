@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class Members
+{
+    public Member[] company_members = new Member[0];
+}

@@ -1,0 +1,6 @@
+public enum WorkerShift
+{
+	Morning,
+	Afternoon,
+	Night
+}

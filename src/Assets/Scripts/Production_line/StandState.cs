@@ -1,0 +1,4 @@
+public enum StandState
+{
+	None, Hidden, Available, Building, Upgrading, NoMaterials, Ready, Production, Broken
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class MiniGameResult
+{
+    public string nick;
+    public int score;
+}

@@ -1,0 +1,6 @@
+public enum BonusPriceType
+{
+	Advertisement, EachSubsequentAmountOfCrystalsMultipliedByOneAndAHalf,
+	EachSubsequentAmountOfCrystalsMultipliedByTwo, EachSubsequentAmountOfCrystalsAddedTwo,
+	EachSubsequentAmountOfCrystalsAddedFour, FixedNumberOfCrystals
+}

@@ -1,0 +1,4 @@
+public enum BonusType
+{
+	BonusToEarnings, Integer, Percent, Money, TemporaryBonus
+}

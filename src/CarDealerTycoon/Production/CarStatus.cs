@@ -1,0 +1,5 @@
+public enum CarStatus
+{
+    TooLowPrestige, TooLowReputationLevel, CanBeDeveloped, DevelopmentInProgress, Developed, UnderConstruction,
+    Production
+}

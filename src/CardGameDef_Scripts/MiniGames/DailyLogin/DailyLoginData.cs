@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class DailyLoginData
+{
+    public DailyLoginReward[] rewards;
+    public DateTime timeWhenToShowAllTicks;
+}

@@ -1,0 +1,4 @@
+public enum RewardState
+{
+    CantCollectYet, CanCollect, Collected
+}

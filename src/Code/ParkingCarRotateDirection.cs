@@ -1,0 +1,4 @@
+public enum ParkingCarRotateDirection
+{
+	Up, Right, Down
+}

@@ -1,0 +1,4 @@
+public enum ParkingCarState
+{
+	Init, Ready, Moving, Parked, WaitingToLeave, Away
+}

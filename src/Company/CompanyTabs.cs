@@ -1,0 +1,4 @@
+public enum CompanyTabs
+{
+    Members, Chat, Tasks, Upgrades, Options
+}

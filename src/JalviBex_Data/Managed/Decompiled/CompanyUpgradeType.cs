@@ -1,0 +1,5 @@
+public enum CompanyUpgradeType
+{
+    MoreFans, CheaperRawMaterials, FasterCarSelling, SellingCarsAtHigherPrices, LargerCompanysHeadOffice,
+    HigherStandAccuracy, BetterCandidatesForJobs, FasterManufacturing
+}

@@ -1,0 +1,4 @@
+public enum UpgradePriceType
+{
+    EachSubsequentAmountOfCrystalsAddedOne, FixedNumberOfPoints
+}

@@ -1,0 +1,4 @@
+public enum KitePowerupType
+{
+    CheaperRawMaterials, CheaperBuildingsUpgrade, HigherTapPower, MoreFans
+}

@@ -1,0 +1,14 @@
+using System;
+
+[Serializable]
+public class Mail
+{
+    public string message;
+    public DateTime date;
+
+    public Mail(string message, DateTime date)
+    {
+        this.message = message;
+        this.date = date;
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class MailboxData
+{
+    public List<Mail> messages = new List<Mail>();
+}

@@ -1,0 +1,10 @@
+public enum Perks
+{
+	Speed,
+	SpeedAtOneShift,
+	Strength,
+	Accuracy,
+	Loyalty,
+	Outstanding,
+	Retiree
+}

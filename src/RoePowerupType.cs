@@ -1,0 +1,4 @@
+public enum RoePowerupType
+{
+    FasterCarsSelling, FasterCarsProduction, MoreExpensiveCars, InstantSellCars
+}

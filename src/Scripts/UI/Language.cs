@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class Language
+{
+    public string name;
+    public string countryCode;
+}

@@ -1,0 +1,4 @@
+public enum RankingType
+{
+	Money, Fans, Prestige, Company
+}

@@ -1,0 +1,4 @@
+public enum TasksState
+{
+	NotSelected, Selected, WaitingForNewTask
+}

@@ -47,7 +47,7 @@ public class TopBar : Singleton<TopBar> {
             if (shiftTutorialCallback == null) {
                 shiftTutorialCallback = new UnityEngine.Events.UnityAction(StartShiftAnimationTutorial);
             }
-            tutorial.TryToShow(TutorialStep.ShiftChange, shiftTutorialCallback, 0f);
+            tutorial.TryToShow(TutorialStep.Shift, shiftTutorialCallback, 0f);
         }
         if (Singleton<ProductionController>.Instance.shift == 0) {
             shift.sprite = sun;

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine assets and built-in components: Sprite, Texture2D, TextAsset, AudioClip, AudioSource, Animator, Camera, CanvasGroup, renderers, Rigidbody2D.
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -29,16 +28,12 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; internal set; }
         public Bounds bounds { get; internal set; } = new Bounds(Vector3.zero, new Vector3(1f, 1f, 0f));
     }
 
     public class TextAsset : Object
     {
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { bytes = Encoding.UTF8.GetBytes(text); }
-        public byte[] bytes { get; }
-        public string text => Encoding.UTF8.GetString(bytes);
+        public byte[] bytes { get; internal set; } = new byte[0];
     }
 
     public class AudioClip : Object { }
@@ -81,8 +76,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public class Renderer : Component
@@ -103,11 +96,10 @@ namespace UnityEngine
 
     public class Rigidbody2D : Component
     {
-        public float mass { get; set; } = 1f;
         public Vector2 velocity { get; set; }
         public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode = ForceMode2D.Force)
         {
-            velocity += force / mass * (mode == ForceMode2D.Impulse ? 1f : 0.02f);
+            velocity += force * (mode == ForceMode2D.Impulse ? 1f : 0.02f);
         }
     }
 }

@@ -147,8 +147,6 @@ namespace UnityEngine
             foreach (var ch in go.transform.children.ToList()) RefreshTree(ch.gameObject);
         }
 
-        internal static void Activate(GameObject go) => RefreshTree(go);
-
         internal static void Build(Action build)
         {
             building = true;

@@ -28,14 +28,11 @@ namespace UnityEngine
         {
             var routine = Engine.Call(this, methodName, value == null ? new object[0] : new[] { value }) as IEnumerator;
             if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            var c = StartCoroutine(routine);
-            if (c != null) c.methodName = methodName;
-            return c;
+            return StartCoroutine(routine);
         }
 
         public void StopCoroutine(Coroutine routine) => routine?.Stop();
         public void StopCoroutine(IEnumerator routine) => Engine.coroutines.Where(c => c.owner == this && c.root == routine).ToList().ForEach(c => c.Stop());
-        public void StopCoroutine(string methodName) => Engine.coroutines.Where(c => c.owner == this && c.methodName == methodName).ToList().ForEach(c => c.Stop());
         public void StopAllCoroutines() => Engine.coroutines.Where(c => c.owner == this).ToList().ForEach(c => c.Stop());
 
         public void Invoke(string methodName, float time) => Engine.AddTimer(time, this, () => { if (this) Engine.Call(this, methodName); });
@@ -83,14 +80,12 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone => true;
-        public float progress => isDone ? 1f : 0f;
     }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
         internal double resumeAt;

@@ -31,8 +31,8 @@ namespace UnityEngine.Networking
 
     public sealed class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
-        public override bool isDone => webRequest.isDone;
+        internal UnityWebRequest request;
+        public override bool isDone => request.isDone;
     }
 
     public class UnityWebRequest : IDisposable
@@ -62,7 +62,6 @@ namespace UnityEngine.Networking
         public bool isDone { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
         public bool isNetworkError => result == Result.ConnectionError || result == Result.DataProcessingError;
-        public bool isHttpError => result == Result.ProtocolError;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() };
         public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
@@ -80,22 +79,30 @@ namespace UnityEngine.Networking
             var api = Environment.GetEnvironmentVariable("GAME_API_URL");
             var host = apiHosts.FirstOrDefault(h => target.StartsWith(h));
             if (!string.IsNullOrEmpty(api) && host != null) target = api.TrimEnd('/') + target.Substring(host.Length);
-            var msg = new HttpRequestMessage(new HttpMethod(method), target);
-            if (uploadHandler?.data != null)
+            try
             {
-                msg.Content = new ByteArrayContent(uploadHandler.data);
-                msg.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(uploadHandler.contentType ?? "application/octet-stream");
-            }
-            foreach (var h in headers)
-                if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value) && msg.Content != null)
+                var msg = new HttpRequestMessage(new HttpMethod(method), target);
+                if (uploadHandler?.data != null)
                 {
-                    msg.Content.Headers.Remove(h.Key);
-                    msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                    msg.Content = new ByteArrayContent(uploadHandler.data);
+                    msg.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(uploadHandler.contentType ?? "application/octet-stream");
                 }
-            cancel = new CancellationTokenSource(TimeSpan.FromSeconds(timeout > 0 ? timeout : 100));
-            task = Send(msg, cancel.Token);
+                foreach (var h in headers)
+                    if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value) && msg.Content != null)
+                    {
+                        msg.Content.Headers.Remove(h.Key);
+                        msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                    }
+                cancel = new CancellationTokenSource(TimeSpan.FromSeconds(timeout > 0 ? timeout : 100));
+                task = Send(msg, cancel.Token);
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidOperationException)
+            {
+                cancel = new CancellationTokenSource();
+                task = Task.FromResult((0L, (byte[])null, new Dictionary<string, string>(), "Malformed URL or request: " + e.Message));
+            }
             inFlight.Add(this);
-            return new UnityWebRequestAsyncOperation { webRequest = this };
+            return new UnityWebRequestAsyncOperation { request = this };
         }
 
         static async Task<(long, byte[], Dictionary<string, string>, string)> Send(HttpRequestMessage msg, CancellationToken token)

@@ -16,7 +16,6 @@ namespace UnityEngine
 
         internal static int NextId() => ++lastId;
         public virtual string name { get => objName; set => objName = value; }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override int GetHashCode() => id;
@@ -29,8 +28,12 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        public static T Instantiate<T>(T original) where T : Object => Copy(original, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => Copy(original, parent, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+            Copy(original, null, t => { t.position = position; t.rotation = rotation; });
+
+        static T Copy<T>(T original, Transform parent, Action<Transform> place) where T : Object
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (!(original is GameObject) && !(original is Component))
@@ -45,16 +48,10 @@ namespace UnityEngine
             var go = GameObject.CopyTree(srcGo, map, pairs);
             go.name = srcGo.name + "(Clone)";
             if (parent != null) go.transform.SetParentQuiet(parent, false);
+            place?.Invoke(go.transform);
             foreach (var (src, dst) in pairs) CopyFields(src, dst, map, true);
-            Engine.Activate(go);
+            Engine.RefreshTree(go);
             return (T)map[original];
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var copy = Instantiate(original, null);
-            var t = copy is Component c ? c.transform : copy is GameObject g ? g.transform : null;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return copy;
         }
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map, bool component)
@@ -112,7 +109,6 @@ namespace UnityEngine
             else Engine.QueueDestroy(obj);
         }
         public static void DestroyObject(Object obj) => Destroy(obj);
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -142,14 +138,9 @@ namespace UnityEngine
         public bool IsPlaceholder;
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
-        public string tag { get; set; } = "Untagged";
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool asset, bool placeholder = false)
         {
             this.name = name;
@@ -201,16 +192,10 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>(false).FirstOrDefault();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            if (!includeInactive && !activeInHierarchy && !isAsset) return new T[0];
-            return GetComponents<T>().Concat(transform.children.SelectMany(ch => ch.gameObject.GetComponentsInChildren<T>(includeInactive))).ToArray();
-        }
 
         internal static GameObject CopyTree(GameObject src, Dictionary<object, object> map, List<(Component, Component)> pairs)
         {
-            var go = new GameObject(src.name, false, src.IsPlaceholder) { active = src.active, tag = src.tag };
+            var go = new GameObject(src.name, false, src.IsPlaceholder) { active = src.active };
             map[src] = go;
             map[src.transform] = go.transform;
             go.transform.CopyFrom(src.transform);
@@ -236,13 +221,10 @@ namespace UnityEngine
         internal GameObject go;
         public GameObject gameObject => go;
         public Transform transform => go.transform;
-        public string tag { get => go.tag; set => go.tag = value; }
         public override string name { get => go.name; set => go.name = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 
         internal virtual Component Clone()
         {
@@ -265,6 +247,5 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb) Engine.Refresh(mb);
             }
         }
-        public bool isActiveAndEnabled => isEnabled && go.activeInHierarchy;
     }
 }

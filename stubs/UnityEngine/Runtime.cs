@@ -27,13 +27,12 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian = 18, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
+    public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
 
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        public static event Action quitting;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string version => "1.0";
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -43,7 +42,6 @@ namespace UnityEngine
         {
             foreach (var mb in Engine.behaviours.ToArray()) if (mb.live) Engine.Call(mb, "OnApplicationQuit");
             Engine.QuitRequested = true;
-            quitting?.Invoke();
         }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
@@ -74,7 +72,6 @@ namespace UnityEngine
     public struct Touch
     {
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -96,15 +93,13 @@ namespace UnityEngine
 
     public sealed class Ping
     {
-        public Ping(string address) { ip = address; }
-        public string ip { get; }
+        public Ping(string address) { }
         public bool isDone => true;
-        public int time => 0;
     }
 
     public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
 
-    public sealed class WWW : CustomYieldInstruction, IDisposable
+    public sealed class WWW : CustomYieldInstruction
     {
         public WWW(string url) { this.url = url; }
         public string url { get; }
@@ -112,8 +107,6 @@ namespace UnityEngine
         public override bool keepWaiting => !isDone;
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) => new AudioClip { name = System.IO.Path.GetFileNameWithoutExtension(url) };
         public static string EscapeURL(string s, Encoding e) => System.Web.HttpUtility.UrlEncode(s, e);
-        public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
-        public void Dispose() { }
     }
 
     public static class Gizmos

@@ -29,7 +29,6 @@ namespace UnityEngine
             set => localEuler = parentT == null ? value : value - parentT.eulerAngles;
         }
         public Quaternion rotation { get => Quaternion.Euler(eulerAngles); set => eulerAngles = value.eulerAngles; }
-        public Quaternion localRotation { get => Quaternion.Euler(localEuler); set => localEuler = value.eulerAngles; }
         public void Rotate(Vector3 eulers) => localEuler += eulers;
 
         static Vector3 Normalize(Vector3 v) => new Vector3(Wrap(v.x), Wrap(v.y), Wrap(v.z));
@@ -86,7 +85,6 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public bool IsChildOf(Transform p) => this == p || (parentT != null && parentT.IsChildOf(p));
 
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 

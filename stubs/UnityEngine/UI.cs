@@ -125,8 +125,6 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         float vertical = 1f;
-        public RectTransform content { get; set; }
-        public float horizontalNormalizedPosition { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
         public float verticalNormalizedPosition
         {
@@ -135,7 +133,7 @@ namespace UnityEngine.UI
             {
                 if (vertical == value) return;
                 vertical = value;
-                onValueChanged.Invoke(new Vector2(horizontalNormalizedPosition, value));
+                onValueChanged.Invoke(new Vector2(0f, value));
             }
         }
     }

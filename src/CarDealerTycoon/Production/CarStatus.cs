@@ -1,5 +1,4 @@
 public enum CarStatus
 {
-    TooLowPrestige, TooLowReputationLevel, CanBeDeveloped, DevelopmentInProgress, Developed, UnderConstruction,
-    Production
+    TooLowPrestige, CanBeDeveloped, DevelopmentInProgress, Developed
 }

@@ -2,7 +2,6 @@ namespace Assets.Scripts.Production_line.OfflineIncome
 {
     public enum CarParams
     {
-        Name, Taps, FirstResource, SecondResource, ThirdResource, FourthResource, FifthResource, ProductionCost,
-        ProductionSpeed
+        Taps, FirstResource, SecondResource, ThirdResource, FourthResource, FifthResource
     }
 }

@@ -119,7 +119,7 @@ public partial class ApiManager : Singleton<ApiManager>
 		}
 		else
 		{
-			onSuccess();
+			onSuccess?.Invoke();
 		}
 	}
 
@@ -386,10 +386,10 @@ public partial class ApiManager : Singleton<ApiManager>
 			tryCatchResult = TryParseData(www);
 			if (tryCatchResult == null)
 			{
-				HandleResult(www, delegate
+				HandleResult(www, delegate()
 				{
 					onSuccess?.Invoke(null);
-				}, onNoInternet, delegate
+				}, onNoInternet, delegate(string error)
 				{
 					onFailed?.Invoke();
 				});
@@ -411,7 +411,7 @@ public partial class ApiManager : Singleton<ApiManager>
 			www.SetRequestHeader("Accept", "application/json");
 		}, delegate(UnityWebRequest www)
 		{
-			HandleResult(www, onSuccess, onNoInternet, delegate
+			HandleResult(www, onSuccess, onNoInternet, delegate(string error)
 			{
 				onFailed?.Invoke();
 			});
@@ -428,7 +428,7 @@ public partial class ApiManager : Singleton<ApiManager>
 			www.SetRequestHeader("Accept", "application/json");
 		}, delegate(UnityWebRequest www)
 		{
-			HandleResult(www, onSuccess, onNoInternet, delegate
+			HandleResult(www, onSuccess, onNoInternet, delegate(string error)
 			{
 				onFailed?.Invoke();
 			});
@@ -446,7 +446,7 @@ public partial class ApiManager : Singleton<ApiManager>
 			www.SetRequestHeader("Content-Type", "application/json");
 		}, delegate(UnityWebRequest www)
 		{
-			HandleResult(www, onSuccess, onNoInternet, delegate
+			HandleResult(www, onSuccess, onNoInternet, delegate(string error)
 			{
 				onFailed?.Invoke();
 			});

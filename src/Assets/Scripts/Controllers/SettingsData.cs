@@ -5,4 +5,5 @@ public class SettingsData
 {
 	public bool isSoundOn = true;
 	public bool isMusicOn = true;
+	public string language;
 }

@@ -1,7 +1,7 @@
 public enum SoundName
 {
 	CongratulationsAndAchievement, PowerUp, TaskFailed, TaskCompleted, PrestigeOffer, PrestigeAccepted,
-	MaterialBought, MaterialSold, Bankrupt, BuildingOrUpgradingStarted, CountryPriceIsTooHigh, LowCommerceLevel,
+	MaterialBought, MaterialSold, Bankrupt, BuildingOrUpgradingStarted,
 	DisabledButtonPressed, Shopping, Exit, Merchant, BuildingOrUpgradingFinished, FansBattleResults,
 	ButtonPressed, CompanyTaskError, CompanyTaskTimeIsOut, LastSecondsOfCompanyTask, CarSold, PlanePowerUp,
 	GnomePowerup, OfflineIncomeCounting

@@ -539,7 +539,7 @@ public class Stand : MonoBehaviour
 
 		if (IsFinalStand())
 		{
-			Singleton<Tutorial>.Instance.TryToShow(TutorialStep.GameStart, () => { Singleton<Tutorial>.Instance.ShowParkingFlashAnimation(); }, 5f);
+			Singleton<Tutorial>.Instance.TryToShow(TutorialStep.CarWasProduced, () => { Singleton<Tutorial>.Instance.ShowParkingFlashAnimation(); }, 5f);
 		}
 	}
 

@@ -132,6 +132,8 @@ public partial class ApiManager : Singleton<ApiManager> {
         UpdateRequest(request);
         if(showCriticalConnectionStatus)
             StartCoroutine(CheckIfRequestTakesTooLong(request));
+        if(Testing.isDelayForApiOn)
+            yield return new WaitForSeconds(10f);
         yield return request.SendWebRequest();
         onResponse(request);
     }

@@ -6,9 +6,9 @@ public enum TutorialStep
     BASE_TUTORIAL, SECOND_STAGE, THIRD_STAGE, NINE_STEP, TWELVE_STEP, CIRCLE_SKIN_TUTORIAL, SECOND_DIALOGUE_SKIN_TUTORIAL, SIXTY_MULTIPLIER_TUTORIAL, FOUR_THOUSAND_SCORE_TUTORIAL,
     CLOSE_DIALOGUE, SECOND_DIALOGUE, THIRD_DIALOGUE, FOURTH_DIALOGUE, FIFTH_DIALOGUE, SEVEN_DIALOGUE,
     EnteringNick, BuildButton, BuildingOfStand1, RawMaterialAtStand, StandFinishedProduction, BuildingOfStand2, UpgradeButton,
-    BuildingOfStand3, HumanResources, SelectingWorker, Shift, ShiftChange, RepairOfStand, WholeProductionLineWasBuilt, CarWasProduced,
-    CarParked, RawMaterials, TrainingOfWorker, Company, Production, Bonuses, GameStart,
-    carListAnimateFirstFinishedProduction, isConnectedApi, prestigeHelp
+    BuildingOfStand3, HumanResources, SelectingWorker, Shift, RepairOfStand, WholeProductionLineWasBuilt, CarWasProduced,
+    CarParked, RawMaterials, TrainingOfWorker, Company, Production, Bonuses,
+    isConnectedApi
 }
 
 public enum AdditionalAnimationType

@@ -19,6 +19,8 @@ public static class GameScenes
 		});
 		SceneManager.RegisterScene("Register", delegate
 		{
+			Add<SaveGame>();
+			Add<Player>();
 			Add<LoginManager>();
 		});
 		SceneManager.RegisterScene("Game", BuildGame);
@@ -26,6 +28,8 @@ public static class GameScenes
 
 	static void BuildGame()
 	{
+		Add<SaveGame>();
+		Add<Player>();
 	}
 
 	// Creates a scene object holding T, fills what the editor would have linked, then wakes it.

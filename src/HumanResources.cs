@@ -190,9 +190,9 @@ public class HumanResources : Singleton<HumanResources>
 		worker.name = firstNames[Random.Range(0, firstNames.Length)] + " " + lastNames[Random.Range(0, lastNames.Length)];
 		worker.perk = (Perks)Random.Range(0, perkNames.Length);
 		worker.hiredByPayingCrystals = hiredByPayingCrystals;
-		worker.availableTraining = Random.Range(0, 3);
 		worker.workInformation.standName = standName;
 		worker.workInformation.shift = shift;
+		worker.availableTraining = worker.IsMaintenancePerson() ? 0 : Random.Range(0, 3);
 		if (worker.perk == Perks.SpeedAtOneShift)
 		{
 			worker.perkSpeedAtOneShift.shift = Random.Range(0, Singleton<ProductionController>.Instance.numberOfShifts + 1);

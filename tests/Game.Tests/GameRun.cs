@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using GameServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Runs the game as the start does: the server stand-in on a free port, a fresh PlayerPrefs file,
+// the host's scenes, frames of game time.
+public static class GameRun
+{
+	static GameServerApp server;
+
+	public static GameServerApp Server
+	{
+		get
+		{
+			if (server == null)
+			{
+				server = GameServerHost.Start(0);
+				Environment.SetEnvironmentVariable("GAME_API_URL", server.BaseUrl);
+				GameScenes.Register();
+			}
+			return server;
+		}
+	}
+
+	// A first start with no save: ends in the "Register" scene.
+	public static void FirstStart()
+	{
+		Server.ToString();
+		Engine.Reset();
+		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N") + ".json");
+		Restart();
+	}
+
+	// The program started again on the same PlayerPrefs file.
+	public static void Restart()
+	{
+		Engine.Reset();
+		PlayerPrefs.FilePath = PlayerPrefs.FilePath;
+		SceneManager.LoadScene(GameScenes.First);
+		Frames(10);
+	}
+
+	// A new player registered through the Register scene, in the "Game" scene.
+	public static string NewPlayer()
+	{
+		FirstStart();
+		string nick = "p" + Guid.NewGuid().ToString("N").Substring(0, 10);
+		LoginManager.Instance.nickInputField.text = nick;
+		LoginManager.Instance.ProcessRegistrationClick();
+		Frames(10);
+		Assert.Equal("Game", SceneManager.GetActiveScene().name);
+		return nick;
+	}
+
+	public static void Frames(int n) { Engine.RunFrames(n, 0.1f); }
+
+	public static void Seconds(float seconds) { Engine.RunFrames((int)Math.Ceiling(seconds / 0.1f), 0.1f); }
+}

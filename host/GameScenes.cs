@@ -39,6 +39,7 @@ public static partial class GameScenes
 			if (!t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>)
 				&& t != typeof(LoginManager) && Array.IndexOf(first, t) < 0)
 				Add(t);
+		Add<DetectionOfCheating>();
 
 		// the powerups flying over the factory, and the places they show up at
 		Transform powerups = PowerupsController.Instance.transform;
@@ -123,6 +124,7 @@ public static partial class GameScenes
 						value = added;
 					}
 				}
+				else if (ft == typeof(Sprite)) value = Resources.Load<Sprite>(f.Name);
 				else if (ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
 					value = Activator.CreateInstance(ft);
 				if (value != null) f.SetValue(component, value);

@@ -35,7 +35,7 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string version => "1.0";
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string streamingAssetsPath => System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         public static void Quit()

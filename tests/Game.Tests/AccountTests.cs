@@ -1,10 +1,26 @@
+using System;
+using System.Net.Http;
+using System.Text;
 using GameServer;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 public class AccountTests
 {
+	static PlayerRecord ServerPlayer(string nick)
+	{
+		lock (GameRun.Server.State)
+			return GameRun.Server.State.Players.TryGetValue(nick, out PlayerRecord p) ? p : null;
+	}
+
+	static void RegisterOnServer(string nick)
+	{
+		using (HttpClient http = new HttpClient())
+			http.PostAsync(GameRun.Server.BaseUrl + "/v1/register", new StringContent("{\"nick\":\"" + nick + "\",\"migration\":0}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+	}
+
 	[Fact]
 	public void FirstStartGoesToRegisterAndRegistrationReachesGame()
 	{
@@ -15,7 +31,167 @@ public class AccountTests
 		Assert.Equal(nick, Player.Instance.nick);
 		Assert.Equal(10000UL, Player.Instance.money);
 		Assert.Equal(25L, Player.Instance.crystals);
+
+		// the token is kept encrypted and later requests carry it
+		string token = ServerPlayer(nick).Token;
+		Assert.Equal(token, XORCipher.Decrypt(SaveGame.GetString("authToken")));
+		Assert.NotEqual(token, SaveGame.GetString("authToken"));
+		ApiManager.Instance.SavePlayersFans();
+		GameRun.Frames(5);
+		Assert.NotNull(ServerPlayer(nick).Data["fans"]);
+	}
+
+	[Fact]
+	public void ShortOrTakenNickShowsItsMessageAndRegistersNothing()
+	{
+		string taken = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		RegisterOnServer(taken);
+		GameRun.FirstStart();
+
+		LoginManager.Instance.nickInputField.text = "ab";
+		LoginManager.Instance.ProcessRegistrationClick();
+		GameRun.Frames(5);
+		Assert.Equal("Nick powinien składać się przynajmniej z 3 znaków.", LoginManager.Instance.errorText.text);
+		Assert.Null(ServerPlayer("ab"));
+
+		LoginManager.Instance.nickInputField.text = taken;
+		LoginManager.Instance.ProcessRegistrationClick();
+		GameRun.Frames(5);
+		Assert.Equal("Ten nick jest już zajęty.", LoginManager.Instance.errorText.text);
+		Assert.Equal("Register", SceneManager.GetActiveScene().name);
+		Assert.Null(SaveGame.GetString("authToken", null));
+	}
+
+	[Fact]
+	public void SavedPlayerGetsServerTimeAndLoadsGameWithSavedState()
+	{
+		string nick = GameRun.NewPlayer();
+		Player.AddCrystals(5);
+		SaveGame.Instance.ForceInstantCommit();
+		DateTime serverNow;
 		lock (GameRun.Server.State)
-			Assert.True(GameRun.Server.State.Players.ContainsKey(nick));
+			serverNow = GameRun.Server.State.Now;
+
+		GameRun.Restart();
+		Assert.Equal("Game", SceneManager.GetActiveScene().name);
+		Assert.Equal(nick, Player.Instance.nick);
+		Assert.Equal(30L, Player.Instance.crystals);
+		Assert.True(Math.Abs((ApiManager.Instance.serverDateTime.Value - serverNow).TotalSeconds) < 5);
+		Assert.Equal(DateTimeKind.Utc, ApiManager.Instance.serverDateTime.Value.Kind);
+
+		// a new game starts over
+		SaveGame.ClearSavedGame();
+		GameRun.Restart();
+		Assert.Equal("Register", SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void OldGameVersionDataIsImportedAndRegisteredWithMigration()
+	{
+		string nick = "o" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		RegisterOnServer(nick);
+		string oldToken = ServerPlayer(nick).Token;
+		GameRun.FirstStart();
+		PlayerPrefs.SetString("Nick", nick);
+		PlayerPrefs.SetString("Monety", "5000");
+		PlayerPrefs.SetString("WalutaString", "7");
+		GameRun.Restart();
+		GameRun.Frames(10);
+
+		Assert.Equal("Game", SceneManager.GetActiveScene().name);
+		Assert.Equal(nick, Player.Instance.nick);
+		Assert.Equal(5000UL, Player.Instance.money);
+		Assert.Equal(7L, Player.Instance.crystals);
+		string token = ServerPlayer(nick).Token;
+		Assert.NotEqual(oldToken, token);
+		Assert.Equal(token, XORCipher.Decrypt(SaveGame.GetString("authToken")));
+	}
+
+	[Fact]
+	public void SavedPlayerWithoutTokenIsRegisteredLateWithHisData()
+	{
+		string nick = GameRun.NewPlayer();
+		Player.Instance.countryCode = "PL";
+		SaveGame.SaveString("countryCode", "PL");
+		string late = "l" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		SaveGame.SaveString("nick", late);
+		SaveGame.Instance.Remove("authToken");
+		SaveGame.Instance.ForceInstantCommit();
+
+		GameRun.Restart();
+		GameRun.Frames(10);
+
+		PlayerRecord p = ServerPlayer(late);
+		Assert.NotNull(p);
+		Assert.Equal(p.Token, XORCipher.Decrypt(SaveGame.GetString("authToken")));
+		Assert.Equal("PL", (string)p.Data["country_code"]);
+		Assert.NotNull(p.Data["fans"]);
+	}
+
+	[Fact]
+	public void NoInternetAndServerProblemsShowTheirPanels()
+	{
+		GameRun.NewPlayer();
+		try
+		{
+			Application.internetReachability = NetworkReachability.NotReachable;
+			GameRun.Restart();
+			Assert.True(PanelManager.Instance.IsPanelVisible(Panel.NoInternetConnection));
+			Assert.False(NoInternetConnection.Instance.isOnline);
+		}
+		finally
+		{
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		}
+
+		GameRun.Restart();
+		Assert.False(PanelManager.Instance.IsPanelVisible(Panel.NoInternetConnection));
+		Testing.Instance.serverError = true;
+		Ranking.Instance.ShowPanel(RankingType.Money);
+		GameRun.Frames(10);
+		Assert.True(PanelManager.Instance.IsPanelVisible(Panel.ProblemWithServer));
+	}
+
+	[Fact]
+	public void ClockRunsAndShiftsChangeAtSixFourteenAndTwentyTwo()
+	{
+		GameRun.NewPlayer();
+		GameRun.Seconds(2);
+		foreach (int hour in new[] { 6, 14, 22 })
+		{
+			Player.Instance.dateTime = new DateTime(2026, 12, 10, hour - 1, 59, 30);
+			int before = ProductionController.Instance.shift;
+			GameRun.Seconds(16);
+			Assert.Equal(hour, Player.Instance.dateTime.Hour);
+			Assert.NotEqual(before, ProductionController.Instance.shift);
+			Assert.StartsWith(hour + ":0", TopBar.Instance.date.text);
+		}
+		Assert.Equal(2, ProductionController.Instance.shift);
+		Assert.Equal("moon", TopBar.Instance.shift.sprite.name);
+		Assert.Contains("10", TopBar.Instance.money.text);
+	}
+
+	[Fact]
+	public void DeviceClockFarFromServerThreeTimesMarksCheater()
+	{
+		lock (GameRun.Server.State)
+			GameRun.Server.State.Clock = () => DateTime.UtcNow.AddHours(3);
+		string nick = null;
+		try
+		{
+			nick = GameRun.NewPlayer();
+			GameRun.Frames(5);
+			Engine.SendApplicationPause(false);
+			GameRun.Frames(5);
+			Assert.Null(ServerPlayer(nick).Data["is_cheater"]);
+			Engine.SendApplicationPause(false);
+			GameRun.Frames(5);
+		}
+		finally
+		{
+			lock (GameRun.Server.State)
+				GameRun.Server.State.Clock = () => DateTime.UtcNow;
+		}
+		Assert.True((bool)ServerPlayer(nick).Data["is_cheater"]);
 	}
 }

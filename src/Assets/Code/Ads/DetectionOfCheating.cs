@@ -76,7 +76,7 @@ public class DetectionOfCheating : MonoBehaviour
                 Singleton<ApiManager>.Instance.GetTime(result =>
                 {
                     ServerDateTime serverDateTime = Newtonsoft.Json.JsonConvert.DeserializeObject<ServerDateTime>(result.ToString());
-                    System.DateTime timeAsDate = ParseDateTime.GetDate(serverDateTime.datetime);
+                    System.DateTime timeAsDate = ParseDateTime.GetDate(serverDateTime.datetime, null);
 
                     TryToCheckServerTime(timeAsDate);
                 }, null, null, false);

@@ -2,5 +2,5 @@
 public static class HelperDateTime
 {
 	// The server's current time (UTC) as the "time" route sends it
-	public const string serverTimeFormat = "yyyy-MM-dd HH:mm:ss";
+	public const string serverTimeFormat = "yyyy-MM-dd HH:mm:sszzz";
 }

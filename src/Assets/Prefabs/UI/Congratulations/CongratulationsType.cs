@@ -1,4 +1,4 @@
 public enum CongratulationsType
 {
-	Congratulations, AllStandsBuilt
+	AllStandsBuilt, Congratulations
 }

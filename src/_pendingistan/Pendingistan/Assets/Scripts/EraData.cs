@@ -1,7 +1,7 @@
 using System;
 
 [Serializable]
-public class EraData
+public struct EraData
 {
     public int era;
 }

@@ -21,7 +21,7 @@ public class PowerupBonuses : Singleton<PowerupBonuses>
     public static bool roeBonusIsActive;
 
     private PowerupInfoPanel powerupInfoPanel;
-    private static bool powerupsStateLoaded;
+    private bool powerupsStateLoaded;
     private float kiteBonusTimeLeft;
     private float roeBonusTimeLeft;
     private System.DateTime lastSaveTime;

@@ -42,7 +42,7 @@ public class PowerupsController : Singleton<PowerupsController>
     public List<IPowerUp> GetPowerUps()
     {
         var allPowerUps = new List<IPowerUp>();
-        foreach (var roePowerup in roePowerups.Where(powerup => powerup.WasActivatedByPlayer()))
+        foreach (var roePowerup in roePowerups.Where(powerup => PowerupBonuses.roeBonusIsActive && powerup.powerupId == SaveGame.GetString("lastRoePowerupId")))
         {
             if (roePowerup.roePowerupType == RoePowerupType.FasterCarsSelling)
             {
@@ -58,7 +58,7 @@ public class PowerupsController : Singleton<PowerupsController>
                 allPowerUps.Add(new EarningPowerUp((decimal)(roePowerup.bonusFactor - 1f), roePowerup.duration));
             }
         }
-        var cheaperRawMaterialsKitePowerup = kitePowerups.FirstOrDefault(powerup => powerup.WasActivatedByPlayer() && powerup.kitePowerupType == KitePowerupType.CheaperRawMaterials);
+        var cheaperRawMaterialsKitePowerup = kitePowerups.FirstOrDefault(powerup => PowerupBonuses.kiteBonusIsActive && powerup.powerupId == SaveGame.GetString("lastKitePowerupId") && powerup.kitePowerupType == KitePowerupType.CheaperRawMaterials);
         if (cheaperRawMaterialsKitePowerup != null)
         {
             allPowerUps.Add(new CheaperResourcesPowerUp((decimal)(cheaperRawMaterialsKitePowerup.bonusFactor - 1f), cheaperRawMaterialsKitePowerup.duration));

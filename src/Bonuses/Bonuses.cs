@@ -244,11 +244,11 @@ public class Bonuses : Singleton<Bonuses>
 		else if (bonus.title == bonusToEarningsForEightHours)
 			buyButton.onClick.AddListener(() => BuyBonusToEarnings(bonus, 8));
 		else if (bonus.title == incomeForOneHour)
-			buyButton.onClick.AddListener(() => StartCoroutine(Player.AddMoney(GetIncome(1), bonus.moneyPrice)));
+			buyButton.onClick.AddListener(() => StartCoroutine(Player.AddMoney(1f, bonus.moneyPrice)));
 		else if (bonus.title == incomeForThreeHours)
-			buyButton.onClick.AddListener(() => StartCoroutine(Player.AddMoney(GetIncome(3), bonus.moneyPrice)));
+			buyButton.onClick.AddListener(() => StartCoroutine(Player.AddMoney(1f, bonus.moneyPrice)));
 		else if (bonus.title == incomeForSixHours)
-			buyButton.onClick.AddListener(() => StartCoroutine(Player.AddMoney(GetIncome(6), bonus.moneyPrice)));
+			buyButton.onClick.AddListener(() => StartCoroutine(Player.AddMoney(1f, bonus.moneyPrice)));
 		else
 		{
 			buyButton.onClick.AddListener(() =>

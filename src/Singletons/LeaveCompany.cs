@@ -50,7 +50,7 @@ public class LeaveCompany : Singleton<LeaveCompany> {
       gameObject,
       string.Empty,
       Background.MediumOrange,
-      isPlayerCompanyOwner ? Panel.CompanyOptions : Panel.CantLeaveCompany,
+      isPlayerCompanyOwner ? Panel.LeaveCompany : Panel.CantLeaveCompany,
       false,
       null,
       AddListenersForGameSyncedEvents,
@@ -70,7 +70,7 @@ public class LeaveCompany : Singleton<LeaveCompany> {
 
   void LeavingCompany() {
     Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(gameObject);
-    Singleton<PanelManager>.Instance.TryToClosePanel(isPlayerCompanyOwner ? Panel.CompanyOptions : Panel.CantLeaveCompany);
+    Singleton<PanelManager>.Instance.TryToClosePanel(isPlayerCompanyOwner ? Panel.LeaveCompany : Panel.CantLeaveCompany);
     Singleton<ApiManager>.Instance.LeaveCompany(OnCompanyWasDissolvedOrLeftCompany, () => { Singleton<PanelManager>.Instance.TryToClosePanel(Panel.CompanyOptions); Singleton<NoInternetConnection>.Instance.OnNoInternetConnection(); }, () => Singleton<ProblemWithServer>.Instance.TryToShowPanel());
   }
 

@@ -20,6 +20,9 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; internal set; }
 
+        // The project's Script Execution Order settings (type -> order; others 0): Starts run by it, then as created.
+        public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
+
         public static void RunFrames(int frames, float deltaTime = 0.1f)
         {
             for (int i = 0; i < frames; i++) Frame(deltaTime);
@@ -41,6 +44,7 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Time.deltaTime = Time.unscaledDeltaTime = 0f;
             QuitRequested = false;
+            Input.touches = new Touch[0];
         }
 
         public static void SendApplicationPause(bool paused)
@@ -57,7 +61,7 @@ namespace UnityEngine
             Time.timeD += Time.deltaTime;
             SceneManager.ApplyPending();
             var snapshot = behaviours.Where(b => !b.dead).ToList();
-            foreach (var mb in snapshot.Where(b => !b.started))
+            foreach (var mb in snapshot.Where(b => !b.started).OrderBy(b => ExecutionOrder.TryGetValue(b.GetType(), out int o) ? o : 0))
                 if (mb.live && !mb.dead)
                 {
                     mb.started = true;

@@ -15,6 +15,8 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() => listeners.Clear();
         protected void Add(Delegate d) => listeners.Add(d);
         protected void Remove(Delegate d) => listeners.Remove(d);
+        // as Unity's InvokableCall: a listener whose target object was destroyed is not called
+        protected static bool Alive(Delegate d) => !(d.Target is Object o) || o;
     }
 
     [Serializable]
@@ -22,7 +24,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) => Add(call);
         public void RemoveListener(UnityAction call) => Remove(call);
-        public void Invoke() { foreach (UnityAction d in listeners.ToArray()) d(); }
+        public void Invoke() { foreach (UnityAction d in listeners.ToArray()) if (Alive(d)) d(); }
     }
 
     [Serializable]
@@ -30,7 +32,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
         public void RemoveListener(UnityAction<T0> call) => Remove(call);
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> d in listeners.ToArray()) d(arg0); }
+        public void Invoke(T0 arg0) { foreach (UnityAction<T0> d in listeners.ToArray()) if (Alive(d)) d(arg0); }
     }
 
     [Serializable]
@@ -38,7 +40,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
         public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> d in listeners.ToArray()) d(arg0, arg1); }
+        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> d in listeners.ToArray()) if (Alive(d)) d(arg0, arg1); }
     }
 }
 

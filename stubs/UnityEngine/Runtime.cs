@@ -33,7 +33,7 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string version => "1.0";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string streamingAssetsPath => System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
@@ -55,8 +55,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width => 1080;
-        public static int height => 1920;
+        public static int width => 1920;
+        public static int height => 1080;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
@@ -79,8 +79,8 @@ namespace UnityEngine
     {
         public static bool GetKey(KeyCode key) => false;
         public static bool GetKeyDown(KeyCode key) => false;
-        public static int touchCount => 0;
-        public static Touch[] touches => new Touch[0];
+        public static int touchCount => touches.Length;
+        public static Touch[] touches { get; set; } = new Touch[0];
     }
 
     public static class Social

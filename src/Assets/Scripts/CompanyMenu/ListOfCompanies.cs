@@ -31,7 +31,7 @@ public class ListOfCompanies : Singleton<ListOfCompanies>
             Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(gameObject);
         }
 
-        Singleton<ApiManager>.Instance.GetListOfCompanies(actualPhrase, addInformation,
+        Singleton<ApiManager>.Instance.GetListOfCompanies(actualPhrase, string.IsNullOrEmpty(actualPhrase),
             list =>
             {
                 if (addInformation)

@@ -19,6 +19,17 @@ public class SaveGameCloud : Singleton<SaveGameCloud>
 
 	protected SaveGameCloud () {} // singleton
 
+	// Signs in to Google Play Games (silently after the first time) and looks for a save in the cloud
+	void Start()
+	{
+		PlayGamesPlatform.Activate();
+		PlayGamesPlatform.Instance.Authenticate((bool success) =>
+			{
+				if (success)
+					OnSignIn();
+			});
+	}
+
 	private static void PrepareCloudOperation(UnityEngine.Events.UnityAction operation)
 	{
 		if (!Social.localUser.authenticated) {

@@ -28,7 +28,7 @@ public class CompanyUpgrades : Singleton<CompanyUpgrades>
         foreach (CompanyUpgrade upgrade in upgrades)
         {
             if (upgrade.priceType == UpgradePriceType.EachSubsequentAmountOfCrystalsAddedOne)
-                spentPoints += Enumerable.Sum(Enumerable.Range(upgrade.startPrice, upgrade.level - 1));
+                spentPoints += Enumerable.Sum(Enumerable.Range(upgrade.startPrice + 1, upgrade.level - 1));
             else
                 spentPoints += upgrade.startPrice * (upgrade.level - 1);
         }

@@ -167,7 +167,7 @@ public class ProductionController : Singleton<ProductionController>
 
 	public StandState GetDefaultStandState(int standNumber)
 	{
-		return standNumber == 1 ? StandState.Building : StandState.None;
+		return standNumber == 1 ? StandState.Available : StandState.Hidden;
 	}
 
 	public int GetStandNumber(string name)

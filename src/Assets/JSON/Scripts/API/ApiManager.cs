@@ -216,7 +216,7 @@ public partial class ApiManager : Singleton<ApiManager> {
     public void AddPlayerBankruptcy(UnityAction successAction, UnityAction noConnectionAction, UnityAction serverErrorAction) {
         JObject data = new JObject { { "nick", Player.Instance.nick } };
 
-        IEnumerator add_bankruptcy_enumerator = Post(ApiUrls.GetOrAddBankruptPlayer(), data.ToString(Formatting.None), successAction, noConnectionAction, serverErrorAction, false, true);
+        IEnumerator add_bankruptcy_enumerator = Post(ApiUrls.GetOrAddBankruptPlayer(), data.ToString(Formatting.None), successAction, noConnectionAction, serverErrorAction, true, true);
         StartCoroutine(add_bankruptcy_enumerator);
     }
 

@@ -183,7 +183,7 @@ public class SaveGame : Singleton<SaveGame> {
         SaveKeyName saveKeyName = new SaveKeyName();
 
         foreach (FieldInfo field in SaveKeyName.GetAllFields())
-            PlayerPrefs.DeleteKey(Convert.ToString(field.GetValue(saveKeyName)));
+            PlayerPrefs.DeleteKey("savegame " + Convert.ToString(field.GetValue(saveKeyName)));
 
         saveGameData.dictionary.Clear();
     }

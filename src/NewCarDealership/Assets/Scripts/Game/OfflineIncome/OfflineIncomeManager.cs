@@ -335,7 +335,7 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
             foreach (Stand stand in Singleton<ProductionController>.Instance.stands)
             {
                 float timeToUpgrade = Mathf.Max(0, stand.upgradingTimeInSeconds - (float)stand.upgradingTimePassed);
-                standOfflineList.Add(new Production_line.OfflineIncome.OfflineStand(stand.number - 1, stand.WasBuilt(), TimeSpan.FromSeconds(timeToUpgrade), (decimal)(stand.accuracy / 100f), stand.unitsProduced, stand.durabilityMax));
+                standOfflineList.Add(new Production_line.OfflineIncome.OfflineStand(stand.number - 1, stand.WasBuilt(), TimeSpan.FromSeconds(timeToUpgrade), (decimal)(stand.accuracy / 100f), stand.durabilityMax, stand.unitsProduced));
             }
 
             // Ustawienie power-upów

@@ -1,0 +1,40 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The menus as the Game scene holds them: the main camera on its rig, the HUD canvas with the side menus and the map,
+// the back-key handler (LeavingGame), and the prefab values the editor sets on the settings panels.
+public static partial class GameScenes
+{
+	static partial void Menus()
+	{
+		// the factory camera: orthographic, 10 units in front of the scene, on a rig that wide screens shift
+		Transform rig = new GameObject("Camera rig").transform;
+		Camera camera = Under<Camera>(rig, "Main Camera");
+		camera.orthographicSize = 5f;
+		camera.transform.localPosition = new Vector3(0f, 0f, -10f);
+
+		// the HUD canvas holds the menu and the panels' holders; the map is a panel in the scene
+		Transform canvas = new GameObject("Canvas").transform;
+		Menu menu = Menu.Instance;
+		menu.transform.SetParent(canvas);
+		Transform panels = new GameObject("Panels").transform;
+		panels.SetParent(canvas);
+		Under<RectTransform>(panels, "Map");
+
+		// the side menus start slid out of the screen, their buttons not interactable until they slide in
+		// (the company button only while the player may join a company)
+		foreach (string name in new[] { "Production button", "Raw materials button", "Human resources button", "Company button", "Tasks button", "Daily login button" })
+			menu.leftMenuButtons.Add(Under<Button>(menu.leftMenu.transform, name));
+		foreach (string name in new[] { "Ranking button", "Fans battle button", "Achievements button", "Bonuses button", "Mailbox button", "Map button" })
+			menu.rightMenuButtons.Add(Under<Button>(menu.rightMenu.transform, name));
+		foreach (Button button in menu.leftMenuButtons.Concat(menu.rightMenuButtons))
+			button.interactable = false;
+
+		// the back key's question whether to leave the game
+		Add<LeavingGame>();
+
+		// the report can't be sent before a description is written
+		Resources.Load<GameObject>("Panels/Settings/Report problem").transform.Find("Report problem").GetComponent<Button>().interactable = false;
+	}
+}

@@ -5,6 +5,7 @@ public class Mail
 {
     public string message;
     public DateTime date;
+    public bool read;
 
     public Mail(string message, DateTime date)
     {

@@ -26,7 +26,10 @@ public class MailboxPanel : Singleton<MailboxPanel>
             GameObject container = Instantiate(messageContainer, messageContainer.transform.parent);
             container.transform.Find("Message").GetComponent<TextMeshProUGUI>().text = mail.message;
             container.transform.Find("Date").GetComponent<Text>().text = mail.date.ToLocalTime().ToString("dd.MM.yyyy HH:mm");
+            container.transform.Find("Unread").gameObject.SetActive(!mail.read);
+            mail.read = true;
         }
+        Singleton<Player>.Instance.SaveMailbox(Singleton<Player>.Instance.mailboxData);
 
         panel.transform.Find("No messages").gameObject.SetActive(Singleton<Player>.Instance.mailboxData.messages.Count == 0);
         Destroy(messageContainer);

@@ -104,6 +104,7 @@ public class GameServerApp
             ("GET", ["countries", "war_of_fans"]) => Ok(State.FansBattle()),
             ("GET", ["player_ranking", var scope, var kind]) => Ok(State.PlayerRanking(scope, kind, caller)),
             ("GET", ["companies", "ranking", var period]) => Ok(State.CompanyRanking(period, caller)),
+            ("GET", ["companies", "ranking"]) => Ok(State.CompanyRanking("", caller)), // a player without a company sends no name
             ("GET", ["companies"]) => Ok(ListCompanies(q["search"] ?? "", q["random_order"] == "true")),
             ("POST", ["companies"]) => CreateCompany(Str(b["company_name"])?.Trim() ?? ""),
             ("GET", ["companies", var c]) => Ok(State.Details(Company(c))),

@@ -1,6 +1,6 @@
 using System;
 
-[Serializable]
+// not [Serializable]: the scene leaves Player.dailyLoginData null until a save is loaded (DailyLogin.Start)
 public class DailyLoginData
 {
     public DailyLoginReward[] rewards;

@@ -31,8 +31,12 @@ public static partial class GameScenes
 		foreach (Button button in menu.leftMenuButtons.Concat(menu.rightMenuButtons))
 			button.interactable = false;
 
-		// the back key's question whether to leave the game
+		// the debug panel lies on the HUD canvas
+		Testing.Instance.transform.SetParent(canvas);
+
+		// the back key's question whether to leave the game; the scene buttons
 		Add<LeavingGame>();
+		Add<MenuController>();
 
 		// the report can't be sent before a description is written
 		Resources.Load<GameObject>("Panels/Settings/Report problem").transform.Find("Report problem").GetComponent<Button>().interactable = false;

@@ -9,6 +9,9 @@ public static partial class GameScenes
 	static partial void ProductionLine()
 	{
 		Transform line = new GameObject("Production line").transform;
+		// the prefabs the line instantiates are not in the scene themselves
+		Transform prefabs = new GameObject("Prefabs").transform;
+		prefabs.gameObject.SetActive(false);
 		for (int i = 0; i < standNames.Length; i++)
 		{
 			GameObject go = new GameObject("Stand " + (i + 1)) { IsPlaceholder = true };
@@ -65,15 +68,14 @@ public static partial class GameScenes
 		Unlink(Parking.Instance.appearance.parking.gameObject);
 		Parking.Instance.appearance.parking = Parking.Instance;
 
-		// the project's script execution order: the raw materials right after the storehouse, before the cars are priced
-		foreach (System.Type t in new[] { typeof(SaveGame), typeof(PanelManager), typeof(Player), typeof(Tutorial), typeof(Achievements),
-			typeof(CompanyUpgrades), typeof(Bonuses), typeof(Storehouse) })
-			Engine.ExecutionOrder[t] = -2;
-		Engine.ExecutionOrder[typeof(RawMaterial)] = -1;
+		// the project's script execution order: the raw materials right after the storehouse (after the save is loaded),
+		// before the cars are priced
+		foreach (System.Type t in new[] { typeof(SaveGame), typeof(Storehouse), typeof(RawMaterial) })
+			Engine.ExecutionOrder[t] = -1;
 
 		// the car body that moves along the line: storehouse, stand 1, a turn, stands 2-4, a turn, stand 5, quality control, away
 		GameObject body = new GameObject("Subassembly") { IsPlaceholder = true };
-		body.transform.SetParent(Subassemblies.Instance.transform);
+		body.transform.SetParent(prefabs);
 		Subassembly subassembly = body.AddComponent<Subassembly>();
 		Fill(subassembly, 1);
 		Unlinked(subassembly);
@@ -90,7 +92,50 @@ public static partial class GameScenes
 		subassembly.speed = 5f;
 		Subassemblies.Instance.subassemblyPrefab = body;
 
+		// the whole line's quality control shows up once all five stands stand
+		ProductionController.Instance.qualityControl.SetActive(false);
+
+		// the parking's roads (RoutesTracer's names), one unit apart, its 34 outside spots and the underground one
+		ParkingDriver driver = ParkingDriver.Instance;
+		driver.waypoints.Clear();
+		driver.parkingSpots.Clear();
+		var roads = new System.Collections.Generic.List<string> { "init", "pass", "entrance" };
+		for (int i = 0; i <= 23; i++)
+			roads.Add("waypoint" + i.ToString("00"));
+		roads.AddRange(new[] { "exit", "halfway_exit", "underground_turn_1", "underground_turn_2", "underground_turn_2_0", "underground_turn_2_1",
+			"underground_turn_2_2", "underground_turn_3", "underground_turn_4", "underground_turn_5", "underground_turn_5_1", "underground_turn_6", "underground_turn_7" });
+		for (int i = 0; i < roads.Count; i++)
+			driver.waypoints.Add(Road(driver.transform, roads[i], new Vector3(i, 10f, 0f)));
+		for (int i = 1; i <= Parking.Instance.maxNumberOfExternalParkingSpots; i++)
+		{
+			Waypoint spot = Road(driver.transform, "parkingSpot" + i.ToString("00"), new Vector3(i, 11f, 0f));
+			spot.isParkingSpot = true;
+			driver.parkingSpots.Add(spot);
+		}
+		Unlink(driver.undergroundParkingSpot.gameObject);
+		driver.undergroundParkingSpot = Road(driver.transform, "underground", new Vector3(0f, 12f, 0f));
+		driver.undergroundParkingSpot.isParkingSpot = driver.undergroundParkingSpot.isUndergroundParkingSpot = true;
+		Unlink(driver.awayWaypoint.gameObject);
+		driver.awayWaypoint = Road(driver.transform, "away", new Vector3(-1f, 10f, 0f));
+
+		// the parked car's prefab
+		GameObject car = new GameObject("Parking car") { IsPlaceholder = true };
+		car.transform.SetParent(prefabs);
+		ParkingCar parkingCar = car.AddComponent<ParkingCar>();
+		Fill(parkingCar, 1);
+		Unlinked(parkingCar);
+		Parking.Instance.carPrefab = car;
+
 		Add<BuildOrUpgradeStandPanel>("Build or upgrade stand panel");
+		Add<UpgradeParkingOrStorehouse>("Upgrade parking or storehouse panel");
+	}
+
+	static Waypoint Road(Transform parent, string id, Vector3 position)
+	{
+		Waypoint waypoint = Under<Waypoint>(parent, id);
+		waypoint.id = id;
+		waypoint.transform.position = position;
+		return waypoint;
 	}
 
 	// a field hidden in the inspector links nothing in the scene: the code sets it when it runs

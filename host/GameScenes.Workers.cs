@@ -7,17 +7,20 @@ public static partial class GameScenes
 {
 	static partial void Workers()
 	{
-		// each stand's worker plays the animation of his stand; at the car body stand a car body shows up
+		// no stand has a worker till the shift's worker comes; each stand's worker plays the animation of his stand,
+		// at the car body stand a car body shows up
 		string[] animations = { "frame", "suspension", "engine", "upholstery", "body" };
 		foreach (Stand stand in Object.FindObjectsOfType<Stand>())
+		{
+			stand.worker = null;
 			if (stand.appearance != null && stand.number >= 1 && stand.number <= animations.Length)
 				stand.appearance.workerAnimation.animationName = animations[stand.number - 1];
+		}
 
 		// the maintenance person walks in his office and along paths stored from the office to a stand and from a
 		// higher stand to a lower one; stand N stands at x = 3N on the line, the office below the line
 		MaintenancePerson maintenancePerson = MaintenancePerson.Instance;
-		Transform paths = new GameObject("Paths").transform;
-		paths.SetParent(maintenancePerson.transform);
+		Transform paths = new GameObject("Maintenance person paths").transform;
 		maintenancePerson.officePath.Clear();
 		maintenancePerson.pathContainers.Clear();
 		for (int i = 0; i < 3; i++)

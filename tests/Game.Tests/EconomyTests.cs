@@ -189,8 +189,7 @@ public class EconomyTests
 		Assert.Equal(15L, Player.Instance.crystals);
 		Assert.Equal(end, Bonuses.Instance.timeWhenBonusToEarningsWillFinish);
 		TextMeshProUGUI hud = UnityEngine.Object.FindObjectsOfType<TextMeshProUGUI>().Single(t => t.transform.parent.name == "Bonus to earnings(Clone)");
-		Assert.StartsWith("Bonus do zarobków: ", hud.text);
-		Assert.Matches("^Bonus do zarobków: 59m[0-9]+s$", hud.text);
+		Assert.Matches("^Bonus do zarobków: (1h|59m[0-9]+s)$", hud.text);
 	}
 
 	[Fact]

@@ -2,6 +2,7 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Assets.Scripts.Production_line.OfflineIncome;
 using Xunit;
 
 public class ProductionLineTests
@@ -26,6 +27,12 @@ public class ProductionLineTests
 		Assert.Equal(StandState.Available, ProductionController.Instance.GetStand(2).state);
 		Assert.Equal(StandState.Hidden, ProductionController.Instance.GetStand(3).state);
 		Assert.Contains("\"buildingInProgress\":false", SaveGame.GetString("productionController"));
+
+		// without raw materials the stand waits
+		GameRun.Seconds(10);
+		Assert.Equal(StandState.NoMaterials, first.state);
+		Assert.Null(first.subassembly);
+		Assert.Empty(Subassemblies.Instance.data.subassemblies);
 	}
 
 	[Fact]
@@ -69,8 +76,11 @@ public class ProductionLineTests
 		GameRun.Frames(1);
 		Transform material = Shown(RawMaterials.Instance.transform, "Panel container").Find("Scroll rect/Mask/Content").GetChild(0).Find("Can buy or sell raw material");
 		material.Find("Buttons/Buy").GetComponent<Button>().onClick.Invoke();
+		material.Find("Buttons/Buy").GetComponent<Button>().onClick.Invoke();
+		material.Find("Buttons/Sell").GetComponent<Button>().onClick.Invoke();
 		GameRun.Frames(1);
-		Assert.Equal(money - (ulong)Storehouse.Instance.rawMaterials[0].price, Player.Instance.money);
+		RawMaterial bought = Storehouse.Instance.rawMaterials[0];
+		Assert.Equal(money - 2 * (ulong)bought.price + (ulong)Mathf.RoundToInt(bought.price * 0.35f), Player.Instance.money);
 		Assert.Equal(1, Storehouse.Instance.GetMaterialsOnStand(1));
 		Assert.Contains("\"rawMaterials\":{\"1\":1}", SaveGame.GetString("storehouse"));
 
@@ -82,6 +92,225 @@ public class ProductionLineTests
 			first.TapByPlayer();
 		Assert.Equal(1, part.upgradeLevel);
 		Assert.Equal(1, first.unitsProduced);
+	}
+
+	[Fact]
+	public void UpgradingAStandRaisesItsLevelAccuracyAndDurability()
+	{
+		GameRun.NewPlayer();
+		Stand first = BuildFirstStand();
+		Player.AddMoney(1000000);
+		ulong money = Player.Instance.money;
+		int accuracy = first.accuracy, durability = first.durablityMin;
+
+		BuildOrUpgradeStandPanel panel = UnityEngine.Object.FindObjectOfType<BuildOrUpgradeStandPanel>();
+		panel.ShowUpgradePanel(first);
+		GameRun.Frames(1);
+		Shown(panel.transform, "Upgrade stand").Find("Upgrade button").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(1);
+		Assert.Equal(money - (ulong)first.upgradingPrice, Player.Instance.money);
+		Assert.Equal(StandState.Upgrading, first.state);
+
+		GameRun.Seconds(first.upgradingTimeInSeconds + 1);
+		Assert.Equal(1, first.level);
+		Assert.Equal(accuracy + first.accuracyAddedAfterUpgrade, first.accuracy);
+		Assert.Equal(durability + first.durabilityMinAddedAfterUpgrade, first.durablityMin);
+		Assert.NotEqual(StandState.Upgrading, first.state);
+	}
+
+	[Fact]
+	public void TheStorehouseUpgradeIsSkippedForCrystalsAndTheParkingsIsCutByAnAd()
+	{
+		GameRun.NewPlayer();
+		Player.AddMoney(1000000);
+		UpgradeParkingOrStorehouse panel = UnityEngine.Object.FindObjectOfType<UpgradeParkingOrStorehouse>();
+		int capacity = Storehouse.Instance.capacity, spots = Parking.Instance.parkingSpotsNumber;
+
+		ulong money = Player.Instance.money;
+		panel.ShowUpgradeStorehousePanel();
+		GameRun.Frames(1);
+		Shown(panel.transform, "Upgrade storehouse").Find("Upgrade button").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(2);
+		Assert.Equal(money - (ulong)Storehouse.Instance.upgradingPrice, Player.Instance.money);
+		long crystals = Player.Instance.crystals;
+		Shown(Storehouse.Instance.appearance.timer.transform, "Build or upgrade timer").Find("Skip currency button").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(2);
+		Assert.True(Player.Instance.crystals < crystals);
+		Assert.Equal(1, Storehouse.Instance.level);
+		Assert.True(Storehouse.Instance.capacity > capacity);
+		Assert.Contains("\"level\":1", SaveGame.GetString("storehouse"));
+
+		panel.ShowUpgradeParkingPanel();
+		GameRun.Frames(1);
+		Shown(panel.transform, "Upgrade parking").Find("Upgrade button").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(2);
+		Assert.True(Parking.Instance.upgradingInProgress);
+		float left = Parking.Instance.UpgradingTimeLeft();
+		Shown(Parking.Instance.appearance.timer.transform, "Build or upgrade timer").Find("Reduce by 45% button").GetComponent<Button>().onClick.Invoke();
+		Assert.InRange(left - Parking.Instance.UpgradingTimeLeft(), 0.44f * Parking.Instance.upgradingTimeInSeconds, 0.46f * Parking.Instance.upgradingTimeInSeconds + 0.2f);
+		GameRun.Seconds(Parking.Instance.UpgradingTimeLeft() + 1);
+		Assert.Equal(1, Parking.Instance.level);
+		Assert.Equal(spots + Parking.Instance.spotsAddedAfterEachUpgrade, Parking.Instance.parkingSpotsNumber);
+	}
+
+	[Fact]
+	public void AllFiveStandsBuiltBringTheQualityControlAndCongratulations()
+	{
+		GameRun.NewPlayer();
+		Player.AddMoney(1000000);
+		Player.AddCrystals(100);
+		for (int n = 1; n <= 5; n++)
+		{
+			Stand stand = ProductionController.Instance.GetStand(n);
+			Assert.Equal(StandState.Available, stand.state);
+			Assert.False(ProductionController.Instance.qualityControl.activeSelf);
+			ShowBuildPanel(stand).Find("Construct button").GetComponent<Button>().onClick.Invoke();
+			GameRun.Frames(2);
+			Shown(stand.appearance.timer.transform, "Build or upgrade timer").Find("Skip currency button").GetComponent<Button>().onClick.Invoke();
+			GameRun.Frames(2);
+		}
+		Assert.True(ProductionController.Instance.qualityControl.activeSelf);
+		Assert.True(PanelManager.Instance.IsPanelVisible(Panel.Congratulations));
+		Assert.Contains("\"allStandsWereBuilt\":true", SaveGame.GetString("productionController"));
+		Assert.Contains("\"era\":1", SaveGame.GetString("era"));
+	}
+
+	[Fact]
+	public void ACarMadeOnTheWholeLineIsParkedAndSold()
+	{
+		GameRun.NewPlayer();
+		Player.AddMoney(1000000);
+		Player.AddCrystals(100);
+		for (int n = 1; n <= 5; n++)
+		{
+			Stand stand = ProductionController.Instance.GetStand(n);
+			ShowBuildPanel(stand).Find("Construct button").GetComponent<Button>().onClick.Invoke();
+			GameRun.Frames(2);
+			stand.SkipUpgradeTime();
+			GameRun.Frames(2);
+		}
+		for (int n = 1; n <= 5; n++)
+			Storehouse.Instance.AddRawMaterialsToStand(n, 1, Storehouse.Instance.GetPriceForBuyingMaterials(n, 1));
+
+		for (int i = 0; i < 600 && Parking.Instance.parkingCars.Count == 0; i++)
+		{
+			foreach (Stand stand in ProductionController.Instance.stands)
+				stand.TapByPlayer();
+			GameRun.Frames(1);
+		}
+		Assert.Single(Parking.Instance.parkingCars);
+		ParkingCar car = Parking.Instance.parkingCars[0];
+		Assert.True(SaveGame.GetString("parking").Contains("\"parkingCars\":[{"), SaveGame.GetString("parking"));
+
+		ulong money = Player.Instance.money;
+		for (int i = 0; i < 3000 && Parking.Instance.parkingCars.Count > 0 && car.state != ParkingCarState.WaitingToLeave && !car.isMovingAway; i++)
+		{
+			CarSeller.Instance.SpeedUp();
+			GameRun.Frames(1);
+		}
+		GameRun.Frames(2);
+		Assert.Equal(money + (ulong)CarSeller.Instance.GetCarOrSubassemblyPrice(car.price), Player.Instance.money);
+	}
+
+	[Fact]
+	public void ACarModelIsResearchedChosenForProductionAndUpgraded()
+	{
+		GameRun.NewPlayer();
+		Player.AddMoney(10000000);
+		CarInformation sedan = Production.Instance.cars[1];
+		ulong money = Player.Instance.money;
+
+		ProductionPanel.Instance.ShowAllCarsPanel(false);
+		GameRun.Frames(1);
+		CarContainer(1).Find("Development available/Develop button").GetComponent<Button>().onClick.Invoke();
+		long price = Convert.ToInt64(Production.Instance.priceOfDevelopment[1] * 1000000f);
+		Assert.Equal(money - (ulong)price, Player.Instance.money);
+		Assert.Contains("\"endOfDevelopment\":{\"1\"", SaveGame.GetString("production"));
+
+		Engine.RunFrames((int)(Production.Instance.timeOfDevelopment[1] * 36f) + 2, 100f); // the half hour of the research
+		Assert.Equal(CarStatus.Developed, sedan.carStatus);
+		CarContainer(1).Find("Developed/Buttons/Manufactured").GetComponent<Button>().onClick.Invoke();
+		Assert.Same(sedan, Production.Instance.currentlyManufacturedCar);
+		Assert.Equal(Car.CarTable[CarType.Sedan][CarParams.FirstResource], ProductionController.Instance.GetStand(1).materialsRequiredToBuildSubassembly);
+		Assert.Contains("\"currentlyManufacturedCarId\":1", SaveGame.GetString("production"));
+
+		CarContainer(1).Find("Developed/Buttons/Upgrades").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(1);
+		long maxPrice = sedan.MaxPrice();
+		money = Player.Instance.money;
+		Shown(ProductionPanel.Instance.transform, "Upgrades of car").Find("Car value/Upgrade").GetComponent<Button>().onClick.Invoke();
+		Assert.Equal(1, sedan.carValueLevel);
+		Assert.Equal(money - (ulong)Production.Instance.GetPriceOfUpgrade(sedan, 0), Player.Instance.money);
+		Assert.True(sedan.MaxPrice() > maxPrice);
+	}
+
+	static Transform CarContainer(int id)
+	{
+		return Shown(ProductionPanel.Instance.transform, "All cars").Find("Mask/Content").GetChild(id);
+	}
+
+	[Fact]
+	public void AWornStandIsRepairedByTaps()
+	{
+		GameRun.NewPlayer();
+		Stand first = BuildFirstStand();
+		first.data.unitsProduced = first.durabilityMax;
+		first.ChangeState(StandState.Broken);
+		GameRun.Frames(1);
+
+		for (int i = 1; i < first.clicksToRepair; i++)
+			first.Repair();
+		Assert.Equal(StandState.Broken, first.state);
+		first.Repair();
+		Assert.Equal(0, first.unitsProduced);
+		Assert.Equal(StandState.NoMaterials, first.state);
+		Assert.False(first.appearance.repairButton.activeSelf);
+		Assert.Contains("\"unitsProduced\":0", SaveGame.GetString("productionController"));
+	}
+
+	[Fact]
+	public void TheEraAdvancesWhenTheStandsAndTheStorehouseReachTheirLevels()
+	{
+		GameRun.NewPlayer();
+		Player.AddMoney(10000000);
+		Player.AddCrystals(100);
+		foreach (Stand stand in ProductionController.Instance.stands)
+		{
+			stand.StartBuilding();
+			stand.SkipUpgradeTime();
+			GameRun.Frames(2);
+		}
+		Assert.Contains("\"era\":1", SaveGame.GetString("era"));
+		foreach (Stand stand in ProductionController.Instance.stands)
+			stand.data.level = 4;
+		Stand last = ProductionController.Instance.GetStand(5);
+		last.data.level = 3;
+		Storehouse.Instance.data.level = 8;
+
+		UpgradeStand(last);
+		Assert.Equal(4, last.level);
+		Assert.Contains("\"era\":1", SaveGame.GetString("era"));
+
+		UpgradeParkingOrStorehouse panel = UnityEngine.Object.FindObjectOfType<UpgradeParkingOrStorehouse>();
+		panel.ShowUpgradeStorehousePanel();
+		GameRun.Frames(1);
+		Shown(panel.transform, "Upgrade storehouse").Find("Upgrade button").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(1);
+		Storehouse.Instance.SkipUpgradeTime();
+		GameRun.Frames(2);
+		Assert.Equal(9, Storehouse.Instance.level);
+		Assert.Contains("\"era\":2", SaveGame.GetString("era"));
+	}
+
+	static void UpgradeStand(Stand stand)
+	{
+		BuildOrUpgradeStandPanel panel = UnityEngine.Object.FindObjectOfType<BuildOrUpgradeStandPanel>();
+		panel.ShowUpgradePanel(stand);
+		GameRun.Frames(1);
+		Shown(panel.transform, "Upgrade stand").Find("Upgrade button").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(1);
+		stand.SkipUpgradeTime();
+		GameRun.Frames(2);
 	}
 
 	static Stand BuildFirstStand()

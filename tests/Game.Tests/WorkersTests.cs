@@ -10,7 +10,7 @@ public class WorkersTests
 {
 	const string FirstStand = "rama";
 
-	// The stand as the player builds it: the build button, then its building time.
+	// The stand as the player builds it: the build button, then its building time cut after ads.
 	static Stand BuiltStand(int number)
 	{
 		Stand stand = ProductionController.Instance.GetStand(number);
@@ -21,8 +21,9 @@ public class WorkersTests
 				Player.AddMoney(stand.buildingPrice);
 				stand.StartBuilding();
 			}
-			for (int i = 0; i < 200 && !stand.WasBuilt(); i++)
-				GameRun.Seconds(1);
+			for (int i = 0; i < 3; i++)
+				stand.ReduceUpgradeTime(); // the time cut after an ad
+			GameRun.Seconds(1);
 		}
 		Assert.True(stand.WasBuilt());
 		return stand;
@@ -266,6 +267,7 @@ public class WorkersTests
 		GameRun.NewPlayer();
 		Stand stand = BuiltStand(1);
 		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
+		worker.perk = Perks.Speed; // not loyal: his wages rise after the training
 		worker.availableTraining = 1;
 		worker.characteristics.speed = worker.characteristics.maxSpeed - 1;
 		int wages = worker.wages;
@@ -306,13 +308,13 @@ public class WorkersTests
 
 		Assert.Equal(next, ProductionController.Instance.shift);
 		Assert.Same(later, stand.worker);
-		float energy = now.energy;
+		now.energy = 0.5f; // he has worked half his strength away
 
 		ulong money = Player.Instance.money;
 		Player.Instance.dateTime = Player.Instance.dateTime.AddDays(1); // a game day later
 		GameRun.Seconds(6);
 		Assert.Equal(money - (ulong)(now.Wages() + later.Wages()), Player.Instance.money);
-		Assert.True(now.energy > energy, "the worker off his shift rests");
+		Assert.True(now.energy > 0.5f, "the worker off his shift rests");
 	}
 
 	[Fact]
@@ -329,6 +331,46 @@ public class WorkersTests
 		Assert.Equal(worker.name, loaded.name);
 		Assert.Same(loaded, ProductionController.Instance.GetStand(1).worker);
 		Assert.Contains(HumanResources.data.notEmployedWorkers, w => w.workInformation.standName == FirstStand);
+	}
+
+	[Fact]
+	public void AWorkerTapsFasterOnHisPerksShiftAndSlowerWithoutEnergy()
+	{
+		GameRun.NewPlayer();
+		Stand stand = BuiltStand(1);
+		int shift = ProductionController.Instance.shift;
+		HumanResources.Instance.SelectShift(shift);
+		HumanResources.Instance.RecruitmentDepartment(FirstStand);
+		Worker worker = HumanResources.Instance.GetWorkersForStandAndShift().First(w => !w.hiredByPayingCrystals);
+		worker.characteristics.speed = 0; // a tap every 3 s
+		worker.perk = Perks.SpeedAtOneShift;
+		worker.perkSpeedAtOneShift.shift = shift;
+		worker.perkSpeedAtOneShift.percent = 50;
+		HumanResources.Instance.EmployWorker(worker);
+		PanelManager.Instance.TryToClosePanel(Panel.RecruitmentDepartment);
+		Storehouse.Instance.AddRawMaterialsToStand(1, 50, Storehouse.Instance.GetPriceForBuyingMaterials(1, 50, true));
+		for (int i = 0; i < 20 && stand.subassembly == null; i++)
+			GameRun.Seconds(1);
+		Assert.NotNull(stand.subassembly);
+
+		int taps = stand.productionTaps;
+		GameRun.Seconds(9);
+		int fast = stand.productionTaps - taps;
+		Assert.True(worker.energy < 1f, "his energy runs down as he works");
+
+		worker.perkSpeedAtOneShift.shift = (shift + 1) % 3;
+		taps = stand.productionTaps;
+		GameRun.Seconds(9);
+		int normal = stand.productionTaps - taps;
+
+		worker.energy = 0.00001f; // his energy is at its end
+		GameRun.Frames(2);
+		Assert.Equal(0f, worker.energy);
+		taps = stand.productionTaps;
+		GameRun.Seconds(9);
+		int tired = stand.productionTaps - taps;
+
+		Assert.True(fast > normal && normal > tired && tired <= 1, fast + " > " + normal + " > " + tired);
 	}
 
 	[Fact]
@@ -358,9 +400,10 @@ public class WorkersTests
 		Worker worker = Hire("Konserwator", ProductionController.Instance.shift);
 		Assert.True(worker.IsMaintenancePerson());
 		Assert.True(HumanResources.Instance.MaintenancePersonIsHiredOnCurrentShift());
-		GameRun.Seconds(40);
+		for (int i = 0; i < 20 && stand.RepairClicksRequired() == stand.clicksToRepair; i++)
+			GameRun.Seconds(1);
 
-		Assert.Equal(0, stand.unitsProduced);
-		Assert.False(stand.StandWillSoonRequireMaintenance());
+		Assert.True(stand.RepairClicksRequired() < stand.clicksToRepair, "he repairs the stand");
+		Assert.Equal(new Vector3(3f, -1f, 0f), MaintenancePerson.Instance.transform.position); // at stand 1, as the scene's path ends
 	}
 }

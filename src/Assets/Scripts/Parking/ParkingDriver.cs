@@ -139,7 +139,7 @@ public class ParkingDriver : Singleton<ParkingDriver>
 
     private Waypoint GetNextWaypoint(List<string> path, Waypoint currentWp)
     {
-        int waypointIndex = path.FindIndex(wp => wp == currentWp.id);
+        int waypointIndex = path.FindIndex(wp => wp == currentWp?.id);
 
         int nextWaypointIndex = waypointIndex + 1;
 

@@ -21,7 +21,12 @@ public static partial class GameScenes
 		{
 			Add<SaveGame>();
 			Add<Player>();
-			Add<LoginManager>();
+			Add<LoginManager>(null, delegate(LoginManager login)
+			{
+				login.loadingText.SetActive(false);
+				login.waitingForServerResponse.SetActive(false);
+				login.loadingFromCloud.SetActive(false);
+			});
 		});
 		SceneManager.RegisterScene("Game", BuildGame);
 	}

@@ -152,6 +152,7 @@ public class SettingsTests
 		{
 			GameRun.FirstStart();
 			Assert.True(LoginManager.Instance.backgroundColor.activeSelf);
+			Assert.False(LoginManager.Instance.loadingFromCloud.activeSelf);
 
 			string nick = GameRun.NewPlayer();
 			CloudFromSettings("Save");

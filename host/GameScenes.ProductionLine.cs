@@ -69,9 +69,10 @@ public static partial class GameScenes
 		Parking.Instance.appearance.parking = Parking.Instance;
 
 		// the project's script execution order: the raw materials right after the storehouse (after the save is loaded),
-		// before the cars are priced
+		// before the cars are priced; the saved car bodies come back once the cars are there
 		foreach (System.Type t in new[] { typeof(SaveGame), typeof(Storehouse), typeof(RawMaterial) })
 			Engine.ExecutionOrder[t] = -1;
+		Engine.ExecutionOrder[typeof(Subassemblies)] = 1;
 
 		// the car body that moves along the line: storehouse, stand 1, a turn, stands 2-4, a turn, stand 5, quality control, away
 		GameObject body = new GameObject("Subassembly") { IsPlaceholder = true };

@@ -103,7 +103,7 @@ public static partial class GameScenes
 	}
 
 	// Unity's serializer leaves no serialized array, list, string or serializable class null;
-	// object references are what the scene links: here a blank child named after the field.
+	// object references are what the scene links (the inspector shows them): here a blank child named after the field.
 	static void Fill(Component component, int depth)
 	{
 		for (Type t = component.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
@@ -116,7 +116,7 @@ public static partial class GameScenes
 				if (ft == typeof(string)) value = string.Empty;
 				else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
-				else if (depth < 3 && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)))
+				else if (depth < 3 && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) && !f.IsDefined(typeof(HideInInspector)))
 				{
 					GameObject child = new GameObject(f.Name) { IsPlaceholder = true };
 					child.transform.SetParent(component.transform);

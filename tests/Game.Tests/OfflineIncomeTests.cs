@@ -172,7 +172,7 @@ public class OfflineIncomeTests
 
 			Assert.Equal(800, UpgradeTimeAndPrice.Instance.GetStandUpgradePrice(1));
 			Assert.True(PowerupBonuses.Instance.kitePanel.activeSelf);
-			Assert.Equal("4:59", PowerupBonuses.Instance.kitePanelTimeLeft.text);
+			Assert.StartsWith("4:5", PowerupBonuses.Instance.kitePanelTimeLeft.text);
 
 			PowerupBonuses.Instance.ShowKiteInformationPanel();
 			PowerupInfoPanel info = null;

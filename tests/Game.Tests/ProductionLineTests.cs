@@ -313,6 +313,26 @@ public class ProductionLineTests
 		GameRun.Frames(2);
 	}
 
+	[Fact]
+	public void ThePartAtAStandComesBackToItAfterARestart()
+	{
+		GameRun.NewPlayer();
+		Stand first = BuildFirstStand();
+		Storehouse.Instance.AddRawMaterialsToStand(1, 1, Storehouse.Instance.GetPriceForBuyingMaterials(1, 1));
+		GameRun.Seconds(15);
+		Assert.NotNull(first.subassembly);
+		first.TapByPlayer();
+		int taps = first.productionTaps;
+
+		GameRun.Restart();
+		GameRun.Seconds(5);
+		first = ProductionController.Instance.GetStand(1);
+		Assert.NotNull(first.subassembly);
+		Assert.Equal(StandState.Production, first.state);
+		Assert.Equal(taps, first.productionTaps);
+		Assert.Equal(0, Storehouse.Instance.GetMaterialsOnStand(1));
+	}
+
 	static Stand BuildFirstStand()
 	{
 		Stand first = ProductionController.Instance.GetStand(1);

@@ -1,23 +1,13 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Company options: the left menu's company button (LeaveCompany greys it out while the player may not join another
-// company), and what the editor holds in the options' panel prefabs: each dropdown of players or ranks opens on a prompt
+// Company options: what the editor holds in the options' panel prefabs: each dropdown of players or ranks opens on a prompt
 // entry, so that choosing any member is a change; the buttons waiting for that choice start greyed out; the question
 // about a new president starts hidden.
 public static partial class GameScenes
 {
 	static partial void CompanyOptions()
 	{
-		Menu menu = Menu.Instance;
-		if (!menu.leftMenuButtons.Any(b => b != null && b.name == "Company button"))
-		{
-			Button company = Under<Button>(menu.leftMenu.transform, "Company button");
-			company.onClick.AddListener(menu.CompanyButton);
-			menu.leftMenuButtons.Add(company);
-		}
-
 		Prompt("Company/Kick a player", "Player", "Kick");
 		Prompt("Company/Voting", "Player", "Vote");
 		Prompt("Company/Player's rank", "Select player and rank/Player", "Select player and rank/Save");

@@ -144,12 +144,21 @@ public class AccountTests
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		}
 
+		// the internet is there but the server does not answer
 		GameRun.Restart();
 		Assert.False(PanelManager.Instance.IsPanelVisible(Panel.NoInternetConnection));
-		Testing.Instance.serverError = true;
-		Ranking.Instance.ShowPanel(RankingType.Money);
-		GameRun.Frames(10);
+		try
+		{
+			Environment.SetEnvironmentVariable("GAME_API_URL", "http://127.0.0.1:9");
+			Ranking.Instance.ShowPanel(RankingType.Money);
+			GameRun.Frames(10);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_API_URL", GameRun.Server.BaseUrl);
+		}
 		Assert.True(PanelManager.Instance.IsPanelVisible(Panel.ProblemWithServer));
+		Assert.False(PanelManager.Instance.IsPanelVisible(Panel.NoInternetConnection));
 	}
 
 	[Fact]

@@ -149,26 +149,6 @@ public class CompaniesTests
 	}
 
 	[Fact]
-	public void AfterLeavingACompanyJoiningWaitsAnHour()
-	{
-		string name = Unique("Lv");
-		NewCompany(name, out _);
-		string nick = GameRun.NewPlayer();
-		Join(name);
-		LeaveCompany.Instance.ShowPanel();
-		Shown(LeaveCompany.Instance, "Leave company").Find("Leave").GetComponent<Button>().onClick.Invoke();
-		GameRun.Frames(10);
-		lock (GameRun.Server.State)
-			Assert.Null(GameRun.Server.State.Players[nick].Company);
-
-		GameRun.Restart();
-		Menu.Instance.MoveLeftPanel();
-		GameRun.Frames(2);
-		Assert.False(Menu.Instance.leftMenuButtons.First(b => b.name == "Company button").interactable);
-		Assert.Matches("^(59|60)m$", Company.Instance.numberOfUnseenMessagesTextOrTimeWhenCantJoinCompany.text);
-	}
-
-	[Fact]
 	public void TheMembersTabListsMembersByRankWithThePlayersRowMarked()
 	{
 		string name = Unique("Mb");

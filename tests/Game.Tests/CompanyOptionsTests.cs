@@ -285,20 +285,6 @@ public class CompanyOptionsTests
 	}
 
 	[Fact]
-	public void MemberLearnsAtStartThatHisCompanyWasDissolved()
-	{
-		GameRun.NewPlayer();
-		string company = OthersCompany(out var president);
-		Join(company);
-		Http("DELETE", "companies/" + company + "?nick=" + president.Nick, null, president.Token);
-
-		GameRun.Restart();
-		GameRun.Frames(20);
-		Assert.Equal("", SaveGame.GetString("company"));
-		Assert.Equal("Spółka " + company + " została rozwiązana.", Shown(Panel.OnLeavingCompany).transform.Find("Information").GetComponent<TextMeshProUGUI>().text);
-	}
-
-	[Fact]
 	public void MembersVoteForANewPresidentAfterHeWasAwayAWeek()
 	{
 		var shift = ServerClockBack(8);

@@ -307,4 +307,37 @@ public class EconomyTests
 		finally { Application.logMessageReceived -= log; }
 		Assert.Empty(errors);
 	}
+
+	[Fact]
+	public void WithEightParkedCarsTheMerchantComesAndBuysAShareOfThemForCash()
+	{
+		GameRun.NewPlayer();
+		var cars = new JArray(); // parked at their spots, slow to sell: the car seller sells none meanwhile
+		for (int i = 1; i <= 8; i++)
+			cars.Add(new JObject { ["id"] = i, ["typeId"] = 0, ["state"] = (int)ParkingCarState.Parked, ["price"] = 1000, ["sellingTime"] = 300,
+				["parkingSpotId"] = "parkingSpot" + i.ToString("00"), ["sortingOrder"] = i });
+		SaveGame.SaveString("parking", new JObject { ["level"] = 1, ["parkingSpotsNumber"] = 10, ["numberOfCreatedCars"] = 8, ["parkingCars"] = cars }.ToString(), true);
+		SaveGame.SaveString("merchant", new JObject { ["dateWasSelected"] = true, ["nextDateTimeOfAppearance"] = DateTime.Now.AddYears(-1) }.ToString(), true);
+		GameRun.Restart();
+		Assert.False(Merchant.Instance.AnimationIsVisible());
+
+		GameRun.Seconds(61);
+		Assert.True(Merchant.Instance.AnimationIsVisible());
+		Tap(Merchant.Instance.transform.Find("Mechant animation(Clone)").GetChild(0));
+		GameRun.Frames(1);
+		Transform panel = MerchantPanel.Instance.transform.Find("Panel(Clone)");
+		string offer = panel.Find("Offer").GetComponent<TextMeshProUGUI>().text;
+		int sold = int.Parse(System.Text.RegularExpressions.Regex.Match(offer, "ciebie ([0-9]+)").Groups[1].Value);
+		Assert.True(sold >= 1 && sold <= 4, offer);
+		long price = sold * Production.Instance.GetCarMinPrice(0);
+		ulong money = Player.Instance.money;
+
+		Tap(panel.Find("Yes"));
+		GameRun.Seconds(90);
+
+		Assert.Equal(money + (ulong)price, Player.Instance.money);
+		Assert.Equal(8 - sold, Parking.Instance.parkingCars.Count);
+		Assert.Equal(8 - sold, ((JArray)JObject.Parse(SaveGame.GetString("parking"))["parkingCars"]).Count);
+		Assert.False(MerchantPanel.Instance.isVisible);
+	}
 }

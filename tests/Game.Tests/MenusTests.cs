@@ -438,4 +438,23 @@ public class MenusTests
 		var pending = stats.loadPlayerStats(new Com.Google.Android.Gms.Common.Api.GoogleApiClient(new IntPtr(2)), false);
 		Assert.Equal(IntPtr.Zero, pending.RawObject);
 	}
+
+	[Fact]
+	public void TheDebugPanelAddsAndSellsCars()
+	{
+		GameRun.NewPlayer();
+		Testing.Instance.AddCars(2);
+		GameRun.Seconds(3);
+		Assert.Equal(2, Parking.Instance.parkingCars.Count);
+		// they drive in to their spots (a car waits while the road ahead is taken)
+		for (int s = 0; s < 90 && Parking.Instance.parkingCars.Count(c => c.state == ParkingCarState.Parked) < 2; s++)
+			GameRun.Seconds(1);
+		Assert.Equal(2, Parking.Instance.parkingCars.Count(c => c.state == ParkingCarState.Parked));
+		ulong money = Player.Instance.money;
+		Testing.Instance.SellCars(1);
+		GameRun.Frames(2);
+		Assert.True(Player.Instance.money > money);
+		Assert.Single(Parking.Instance.parkingCars, c => c.isMovingAway);
+		Assert.Single(Parking.Instance.parkingCars, c => c.state == ParkingCarState.Parked);
+	}
 }

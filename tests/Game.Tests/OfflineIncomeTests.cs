@@ -237,5 +237,174 @@ public class OfflineIncomeTests
 			if (child.name == "Panel container(Clone)")
 				time = child.Find("Container/Offline time container/Time container");
 		Assert.Equal("0205", string.Concat(new[] { "Hour 1", "Hour 2", "Minute 1", "Minute 2" }.Select(d => time.Find(d + "/Text").GetComponent<TMPro.TextMeshProUGUI>().text)));
+
+		// nothing was sold: no take buttons, the panel is closed
+		GameRun.Seconds(2);
+		Assert.False(OfflinePanel().Find("Buttons container/Take").gameObject.activeSelf);
+		Assert.False(OfflinePanel().Find("Buttons container/Take x2").gameObject.activeSelf);
+		OfflinePanel().Find("Buttons container/Close").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		GameRun.Frames(2);
+		Assert.False(PanelManager.Instance.IsPanelVisible(Panel.OfflineIncome));
+	}
+
+	// cars made on the line, driven to their parking spots
+	static void ParkCars(int count)
+	{
+		for (int i = 0; i < count; i++)
+			Parking.Instance.CreateParkingCar(new SubassemblyData { carInformation = Production.Instance.currentlyManufacturedCar, idealPoints = 3 });
+		for (int t = 0; t < 400 && Parking.Instance.parkingCars.Any(c => c.state != ParkingCarState.Parked); t++)
+			GameRun.Seconds(1);
+		Assert.All(Parking.Instance.parkingCars, c => Assert.Equal(ParkingCarState.Parked, c.state));
+	}
+
+	static Transform OfflinePanel()
+	{
+		Transform panel = null;
+		foreach (Transform child in OfflineIncomePanel.Instance.transform)
+			if (child.name == "Panel container(Clone)")
+				panel = child;
+		return panel.Find("Container");
+	}
+
+	// an amount as the panel shows it: three digits, the dot between the last two if it's on, the suffix
+	static string Amount(string container)
+	{
+		Transform amount = OfflinePanel().Find(container + "/Amount container");
+		string digits = string.Concat(new[] { 1, 2, 3 }.Select(i => amount.Find("Amount " + i + "/Text").GetComponent<TMPro.TextMeshProUGUI>().text));
+		return (amount.Find("Dot").gameObject.activeSelf ? digits.Insert(2, ".") : digits) + amount.Find("Suffix").GetComponent<TMPro.TextMeshProUGUI>().text;
+	}
+
+	static long Achievement(AchievementType type)
+	{
+		return Achievements.Instance.data.achievements.First(a => a.type == type).amount;
+	}
+
+	[Fact]
+	public void TimeAwaySellsTheParkedCarsAndTakePaysTheIncomeLessTheWages()
+	{
+		GameRun.NewPlayer();
+		ProductionController.Instance.GetStand(1).StartBuilding();
+		GameRun.Seconds(6);
+		HumanResources.Instance.SelectShift(ProductionController.Instance.shift);
+		HumanResources.Instance.RecruitmentDepartment("rama");
+		HumanResources.Instance.EmployWorker(HumanResources.Instance.GetWorkersForStandAndShift().First(w => !w.hiredByPayingCrystals));
+		PanelManager.Instance.TryToClosePanel(Panel.RecruitmentDepartment);
+		ParkCars(3);
+		int parked = Parking.Instance.parkingCars.Count;
+		long paidWages = Achievement(AchievementType.SPENT_ON_SALARY);
+
+		Away(TimeSpan.FromHours(2));
+		ulong money = Player.Instance.money;
+		GameRun.Seconds(8);
+		// the cars sold while away have left the parking, and the save
+		Assert.Empty(Parking.Instance.parkingCars);
+		Assert.Contains("\"parkingCars\":[]", SaveGame.GetString("parking"));
+		ulong wages = (ulong)(Achievement(AchievementType.SPENT_ON_SALARY) - paidWages);
+		Assert.InRange(wages, 1UL, 999UL);
+		Assert.Equal(wages.ToString("D3"), Amount("Employee remuneration container"));
+		Assert.Equal(money, Player.Instance.money);
+
+		OfflinePanel().Find("Buttons container/Take").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		GameRun.Frames(2);
+		// a car of the first model with three ideal parts sells for 3200 in the offline model
+		Assert.Equal(money + 3200UL * (ulong)parked - wages, Player.Instance.money);
+		Assert.False(PanelManager.Instance.IsPanelVisible(Panel.OfflineIncome));
+	}
+
+	[Fact]
+	public void TakeTwiceShowsAnAdAndPaysDouble()
+	{
+		GameRun.NewPlayer();
+		ParkCars(1);
+		Away(TimeSpan.FromHours(2));
+		ulong money = Player.Instance.money;
+		GameRun.Seconds(8);
+		Assert.Equal("03.2K", Amount("In total container"));
+		UnityEngine.UI.Button twice = OfflinePanel().Find("Buttons container/Take x2").GetComponent<UnityEngine.UI.Button>();
+		Assert.True(twice.interactable);
+
+		List<string> logged = new List<string>();
+		Application.LogCallback log = (message, stack, type) => logged.Add(message);
+		Application.logMessageReceived += log;
+		try
+		{
+			twice.onClick.Invoke();
+			GameRun.Frames(2);
+		}
+		finally
+		{
+			Application.logMessageReceived -= log;
+		}
+		Assert.Equal(money + 6400, Player.Instance.money);
+		Assert.Contains(logged, m => m.StartsWith("Advertisement shown"));
+		Assert.False(PanelManager.Instance.IsPanelVisible(Panel.OfflineIncome));
+	}
+
+	[Fact]
+	public void TimeAwayEndsTheBuildingAndUpgradesOfStandsStorehouseAndParking()
+	{
+		GameRun.NewPlayer();
+		Player.AddMoney(100000);
+		Stand first = ProductionController.Instance.GetStand(1);
+		first.StartBuilding();
+		GameRun.Seconds(6);
+		first.StartUpgrading();
+		ProductionController.Instance.GetStand(2).StartBuilding();
+		Storehouse.Instance.StartUpgrading();
+		Parking.Instance.StartUpgrading();
+		GameRun.Frames(2);
+
+		Away(TimeSpan.FromHours(1));
+		GameRun.Seconds(5);
+		Assert.Equal(1, ProductionController.Instance.GetStand(1).level);
+		Assert.True(ProductionController.Instance.GetStand(2).WasBuilt());
+		Assert.Equal(1, Storehouse.Instance.level);
+		Assert.Equal(1, Parking.Instance.level);
+	}
+
+	[Fact]
+	public void AShortAbsenceEndsTheTimersItCoversAtOnceAndShortensTheOthers()
+	{
+		GameRun.NewPlayer();
+		Player.AddMoney(100000);
+		Stand first = ProductionController.Instance.GetStand(1);
+		first.StartBuilding();
+		GameRun.Seconds(6);
+		first.StartUpgrading(); // 180 s
+		Parking.Instance.StartUpgrading(); // 120 s
+		GameRun.Frames(2);
+
+		Away(TimeSpan.FromSeconds(150));
+		GameRun.Seconds(1);
+		Assert.Equal(1, Parking.Instance.level);
+		GameRun.Seconds(3);
+		first = ProductionController.Instance.GetStand(1);
+		Assert.InRange(first.UpgradingTimeLeft(), 20f, 30f);
+	}
+
+	[Fact]
+	public void InstantSellRoeSellsTenToThirtyPercentOfTheParkedCars()
+	{
+		GameRun.NewPlayer();
+		ParkCars(8);
+		PowerupsController.isTestingMode = true;
+		try
+		{
+			RoePowerup roe = WaitFor<RoePowerup>("Roe instant sell");
+			List<ParkingCar> parked = Parking.Instance.parkingCars.Where(c => c.state == ParkingCarState.Parked).ToList();
+			int total = Parking.Instance.parkingCars.Count;
+			List<ParkingCar> others = parked.Where(c => !CarSeller.Instance.IsCurrentlySellingCar(c)).ToList();
+			ulong money = Player.Instance.money;
+			Tap(roe);
+			GameRun.Seconds(3.5f);
+
+			Func<ParkingCar, bool> sold = c => c == null || c.isMovingAway || !Parking.Instance.parkingCars.Contains(c);
+			Assert.InRange(others.Count(sold), 1, Convert.ToInt32(0.3 * total));
+			Assert.Equal(money + (ulong)parked.Where(sold).Sum(c => c.data.price), Player.Instance.money);
+		}
+		finally
+		{
+			EndPowerups();
+		}
 	}
 }

@@ -301,6 +301,10 @@ public class WorkersTests
 		int next = NextShift();
 		Worker later = Hire(FirstStand, next);
 		Assert.Same(now, stand.worker);
+		// a frame's raw material bought in the storehouse: its part comes to his stand and he works it
+		Storehouse.Instance.AddRawMaterialsToStand(1, 1, Storehouse.Instance.GetPriceForBuyingMaterials(1, 1));
+		GameRun.Seconds(15);
+		Assert.True(now.energy < 1f, "the worker at a part tires");
 
 		DateTime date = Player.Instance.dateTime, shiftStart = date.Date.AddHours(new[] { 6, 14, 22 }[next]).AddSeconds(-30);
 		Player.Instance.dateTime = shiftStart > date ? shiftStart : shiftStart.AddDays(1); // the game clock near the next shift
@@ -308,13 +312,13 @@ public class WorkersTests
 
 		Assert.Equal(next, ProductionController.Instance.shift);
 		Assert.Same(later, stand.worker);
-		now.energy = 0.5f; // he has worked half his strength away
+		float energy = now.energy;
 
 		ulong money = Player.Instance.money;
 		Player.Instance.dateTime = Player.Instance.dateTime.AddDays(1); // a game day later
 		GameRun.Seconds(6);
 		Assert.Equal(money - (ulong)(now.Wages() + later.Wages()), Player.Instance.money);
-		Assert.True(now.energy > 0.5f, "the worker off his shift rests");
+		Assert.True(now.energy > energy, "the worker off his shift rests");
 	}
 
 	[Fact]

@@ -127,6 +127,21 @@ public static partial class GameScenes
 		Unlinked(parkingCar);
 		Parking.Instance.carPrefab = car;
 
+		// the forklift waits left of the storehouse with a box on it; the drop points by the storehouse's level (and the
+		// marker of the current one) and the dropped box, hidden till it comes, stand in the storehouse's yard
+		Forklift forklift = Forklift.Instance;
+		Transform yard = new GameObject("Storehouse yard").transform;
+		forklift.transform.position = new Vector3(-6f, -4f, 0f);
+		GameObject[] ends = { forklift.routeEnd, forklift.routeEndStorehouseLevelLowerThan20, forklift.routeEndStorehouseLevelLowerThan40, forklift.routeEndStorehouseGreaterEqual40 };
+		for (int i = 0; i < ends.Length; i++)
+		{
+			ends[i].transform.SetParent(yard);
+			ends[i].transform.position = new Vector3(new[] { -3f, -3f, -2.5f, -2f }[i], -4f, 0f);
+		}
+		forklift.leftBox.transform.SetParent(yard);
+		forklift.leftBox.transform.position = new Vector3(-3f, -3.9f, 0f);
+		forklift.leftBox.SetActive(false);
+
 		Add<BuildOrUpgradeStandPanel>("Build or upgrade stand panel");
 		Add<UpgradeParkingOrStorehouse>("Upgrade parking or storehouse panel");
 	}

@@ -244,6 +244,36 @@ public class ProductionLineTests
 		Assert.True(sedan.MaxPrice() > maxPrice);
 	}
 
+	[Fact]
+	public void ProjectDevelopmentRaisesTheCarsMinPriceAndConstructionTimeCutsThePartsTaps()
+	{
+		GameRun.NewPlayer();
+		Player.AddMoney(10000000);
+		Stand first = BuildFirstStand();
+		CarInformation car = Production.Instance.currentlyManufacturedCar;
+		long minPrice = car.MinPrice();
+		int taps = car.features[CarParams.Taps];
+
+		ProductionPanel.Instance.ShowUpgradesOfCarPanel(car);
+		GameRun.Frames(1);
+		ulong money = Player.Instance.money;
+		Shown(ProductionPanel.Instance.transform, "Upgrades of car").Find("Project development/Upgrade").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(1);
+		Assert.Equal(money - (ulong)Production.Instance.GetPriceOfUpgrade(car, 0), Player.Instance.money);
+		Shown(ProductionPanel.Instance.transform, "Upgrades of car").Find("Car construction time/Upgrade").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(1);
+		Assert.Equal(1, car.projectDevelopmentLevel);
+		Assert.Equal(1, car.carConstructionTimeLevel);
+		Assert.True(car.MinPrice() > minPrice);
+		Assert.Contains("\"carConstructionTimeLevel\":1", SaveGame.GetString("production"));
+
+		Storehouse.Instance.AddRawMaterialsToStand(1, 1, Storehouse.Instance.GetPriceForBuyingMaterials(1, 1));
+		GameRun.Seconds(15);
+		Assert.NotNull(first.subassembly);
+		Assert.Equal(Convert.ToInt32(taps * (1f - Production.Instance.upgradeOfCarPercentForLevel / 100f)), first.productionTapsNeeded);
+		Assert.True(first.productionTapsNeeded < taps);
+	}
+
 	static Transform CarContainer(int id)
 	{
 		return Shown(ProductionPanel.Instance.transform, "All cars").Find("Mask/Content").GetChild(id);
@@ -331,6 +361,166 @@ public class ProductionLineTests
 		Assert.Equal(StandState.Production, first.state);
 		Assert.Equal(taps, first.productionTaps);
 		Assert.Equal(0, Storehouse.Instance.GetMaterialsOnStand(1));
+	}
+
+	[Fact]
+	public void TheForkliftDrivesBoughtMaterialsToTheStorehouseAndBack()
+	{
+		GameRun.NewPlayer();
+		BuildFirstStand();
+		Forklift forklift = Forklift.Instance;
+		Vector3 start = forklift.transform.position;
+
+		RawMaterials.Instance.ShowPanel(true);
+		GameRun.Frames(1);
+		Shown(RawMaterials.Instance.transform, "Panel container").Find("Scroll rect/Mask/Content").GetChild(0).Find("Can buy or sell raw material/Buttons/Buy").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(5);
+		Assert.True(forklift.transform.position.x > start.x, "it drives off");
+		Assert.False(forklift.leftBox.activeSelf);
+
+		GameRun.Seconds(5);
+		Assert.True(forklift.leftBox.activeSelf, "the box is left at the storehouse");
+		Assert.False(forklift.boxcarriedByForklift.activeSelf);
+		GameRun.Seconds(6);
+		Assert.Equal(start.x, forklift.transform.position.x, 3);
+		Assert.False(forklift.leftBox.activeSelf);
+		Assert.True(forklift.boxcarriedByForklift.activeSelf);
+	}
+
+	[Fact]
+	public void ACarFromTheLineCountsForTheChosenTaskAndTheAchievements()
+	{
+		GameRun.NewPlayer();
+		BuildTheWholeLine();
+		Menu.Instance.TasksButton();
+		GameRun.Frames(2);
+		int card = Tasks.Instance.tasksToSelectFrom.FindIndex(t => t.carId == Production.Instance.currentlyManufacturedCar.id);
+		Assert.True(card >= 0, "a task for the car on the line");
+		Shown(TasksPanel.Instance.transform, "Select task").Find("Tasks").GetChild(card).Find("Accept").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(2);
+		long built = Achievement(AchievementType.BuildCar).amount;
+
+		MakeACar(() => Parking.Instance.parkingCars.Count > 0);
+		Assert.Equal(1, Tasks.Instance.numberOfCarsBuilt);
+		Assert.Contains("\"numberOfCarsBuilt\":1", SaveGame.GetString("tasks"));
+		Assert.Equal(built + 1, Achievement(AchievementType.BuildCar).amount);
+		int ideal = Parking.Instance.parkingCars[0].data.idealPoints;
+		Assert.Equal(ideal + "/5 " + ideal * 20 + "%", QualityControlStand.Instance.qualityResultText.text);
+	}
+
+	[Fact]
+	public void AFullParkingKeepsTheCarAtQualityControlTillASpotIsFree()
+	{
+		GameRun.NewPlayer();
+		BuildTheWholeLine();
+		while (Parking.Instance.HasFreeParkingSpots())
+			Parking.Instance.CreateParkingCar(new SubassemblyData { carInformation = Production.Instance.currentlyManufacturedCar });
+		int spots = Parking.Instance.NumberOfParkingSpots();
+		Assert.Equal(spots, Parking.Instance.parkingCars.Count);
+
+		MakeACar(() => !QualityControlStand.Instance.IsEmpty());
+		GameRun.Seconds(10);
+		Assert.False(QualityControlStand.Instance.IsEmpty(), "the car waits at the quality control");
+		Assert.Equal(spots, Parking.Instance.parkingCars.Count);
+
+		// the seller sells a parked car: the waiting one takes its spot
+		for (int i = 0; i < 1500 && !QualityControlStand.Instance.IsEmpty(); i++)
+			GameRun.Frames(1);
+		Assert.True(QualityControlStand.Instance.IsEmpty());
+		GameRun.Seconds(2);
+		Assert.Contains(Parking.Instance.parkingCars, car => car.id == spots + 1);
+		Assert.Equal(spots, Parking.Instance.parkingCars.FindAll(car => !car.isMovingAway).Count);
+		Assert.False(Parking.Instance.HasFreeParkingSpots());
+	}
+
+	[Fact]
+	public void TappingTheParkingProgressbarSpeedsUpTheSale()
+	{
+		GameRun.NewPlayer();
+		Parking.Instance.CreateParkingCar(new SubassemblyData { carInformation = Production.Instance.currentlyManufacturedCar });
+		Parked();
+		ParkingCar car = Parking.Instance.parkingCars[0];
+		ParkingProgressbar bar = Parking.Instance.appearance.parkingProgressbar;
+		Assert.True(bar.gameObject.activeSelf);
+		Assert.True(car.sellingTime > 30f);
+		long taps = Achievement(AchievementType.Tap).amount;
+		ulong money = Player.Instance.money;
+		long price = CarSeller.Instance.GetCarOrSubassemblyPrice(car.price);
+
+		int tapped = 0;
+		for (; tapped < 100 && Player.Instance.money == money; tapped++)
+		{
+			typeof(ParkingProgressbar).GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(bar, null);
+			GameRun.Frames(1);
+		}
+		Assert.True(tapped * 0.1f < car.sellingTime / 4f, "sold in " + tapped + " taps");
+		Assert.Equal(money + (ulong)price, Player.Instance.money);
+		Assert.Equal(taps + tapped, Achievement(AchievementType.Tap).amount);
+		Assert.Contains(DisplayedAmount.GetDisplayedAmount(Player.Instance.money), TopBar.Instance.money.text);
+	}
+
+	[Fact]
+	public void TheMaintenancePersonFinishesARepairAndGoesOnToTheNextWornStand()
+	{
+		GameRun.NewPlayer();
+		BuildTheWholeLine();
+		Stand first = ProductionController.Instance.GetStand(1), third = ProductionController.Instance.GetStand(3);
+		first.data.unitsProduced = first.durablityMin;
+		third.data.unitsProduced = third.durablityMin;
+
+		HumanResources.Instance.SelectShift(ProductionController.Instance.shift);
+		HumanResources.Instance.RecruitmentDepartment("Konserwator");
+		HumanResources.Instance.EmployWorker(HumanResources.Instance.GetWorkersForStandAndShift().Find(w => !w.hiredByPayingCrystals));
+		PanelManager.Instance.TryToClosePanel(Panel.RecruitmentDepartment);
+		for (int i = 0; i < 120 && third.StandWillSoonRequireMaintenance(); i++)
+			GameRun.Seconds(1);
+		Assert.Equal(0, first.unitsProduced);
+		Assert.Equal(0, third.unitsProduced);
+		Assert.Equal(first.clicksToRepair, first.RepairClicksRequired());
+
+		GameRun.Seconds(15);
+		Assert.Equal(-4f, MaintenancePerson.Instance.transform.position.y, 3); // back in his office
+	}
+
+	static void Parked()
+	{
+		for (int i = 0; i < 1200 && !Parking.Instance.parkingCars.TrueForAll(c => c.state == ParkingCarState.Parked); i++)
+			GameRun.Frames(1);
+		Assert.True(Parking.Instance.parkingCars.TrueForAll(c => c.state == ParkingCarState.Parked), "the cars are parked");
+	}
+
+	static Achievement Achievement(AchievementType type)
+	{
+		return Achievements.Instance.data.achievements.Find(a => a.type == type);
+	}
+
+	// all five stands built, their time skipped for crystals
+	static void BuildTheWholeLine()
+	{
+		Player.AddMoney(1000000);
+		Player.AddCrystals(100);
+		for (int n = 1; n <= 5; n++)
+		{
+			Stand stand = ProductionController.Instance.GetStand(n);
+			ShowBuildPanel(stand).Find("Construct button").GetComponent<Button>().onClick.Invoke();
+			GameRun.Frames(2);
+			stand.SkipUpgradeTime();
+			GameRun.Frames(2);
+		}
+	}
+
+	// a part's materials at each stand, then the player's taps at every stand till the line has done what is awaited
+	static void MakeACar(Func<bool> done)
+	{
+		for (int n = 1; n <= 5; n++)
+			Storehouse.Instance.AddRawMaterialsToStand(n, 1, Storehouse.Instance.GetPriceForBuyingMaterials(n, 1));
+		for (int i = 0; i < 600 && !done(); i++)
+		{
+			foreach (Stand stand in ProductionController.Instance.stands)
+				stand.TapByPlayer();
+			GameRun.Frames(1);
+		}
+		Assert.True(done());
 	}
 
 	static Stand BuildFirstStand()

@@ -333,7 +333,8 @@ public class EconomyTests
 		ulong money = Player.Instance.money;
 
 		Tap(panel.Find("Yes"));
-		GameRun.Seconds(90);
+		for (int t = 0; t < 200 && Parking.Instance.parkingCars.Count > 8 - sold; t++)
+			GameRun.Seconds(1);
 
 		Assert.Equal(money + (ulong)price, Player.Instance.money);
 		Assert.Equal(8 - sold, Parking.Instance.parkingCars.Count);

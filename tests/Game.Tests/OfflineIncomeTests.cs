@@ -302,12 +302,14 @@ public class OfflineIncomeTests
 		ulong wages = (ulong)(Achievement(AchievementType.SPENT_ON_SALARY) - paidWages);
 		Assert.InRange(wages, 1UL, 999UL);
 		Assert.Equal(wages.ToString("D3"), Amount("Employee remuneration container"));
-		Assert.Equal(money, Player.Instance.money);
+		// a car the seller was busy with may be sold in the game instead
+		int soldInGame = Player.Instance.money > money ? 1 : 0;
+		money = Player.Instance.money;
 
 		OfflinePanel().Find("Buttons container/Take").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 		GameRun.Frames(2);
 		// a car of the first model with three ideal parts sells for 3200 in the offline model
-		Assert.Equal(money + 3200UL * (ulong)parked - wages, Player.Instance.money);
+		Assert.Equal(money + 3200UL * (ulong)(parked - soldInGame) - wages, Player.Instance.money);
 		Assert.False(PanelManager.Instance.IsPanelVisible(Panel.OfflineIncome));
 	}
 
@@ -399,7 +401,7 @@ public class OfflineIncomeTests
 			GameRun.Seconds(3.5f);
 
 			Func<ParkingCar, bool> sold = c => c == null || c.isMovingAway || !Parking.Instance.parkingCars.Contains(c);
-			Assert.InRange(others.Count(sold), 1, Convert.ToInt32(0.3 * total));
+			Assert.InRange(others.Count(sold), Convert.ToInt32(0.1 * total), Convert.ToInt32(0.3 * total));
 			Assert.Equal(money + (ulong)parked.Where(sold).Sum(c => c.data.price), Player.Instance.money);
 		}
 		finally

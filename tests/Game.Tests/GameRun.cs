@@ -32,6 +32,8 @@ public static class GameRun
 	{
 		Server.ToString();
 		Engine.Reset();
+		if (PlayerPrefs.FilePath.StartsWith(Path.GetTempPath()))
+			File.Delete(PlayerPrefs.FilePath);
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N") + ".json");
 		Restart();
 	}

@@ -305,6 +305,22 @@ public class MenusTests
 	}
 
 	[Fact]
+	public void TheDebugPanelsSingleTapFinishesAPartWithOneTap()
+	{
+		GameRun.NewPlayer();
+		Testing.Instance.BuildAllStands();
+		Testing.Instance.singleTapToggle.isOn = true;
+		Testing.Instance.SetSingleTap();
+		Stand first = ProductionController.Instance.GetStand(1);
+		Storehouse.Instance.AddRawMaterialsToStand(1, 1, Storehouse.Instance.GetPriceForBuyingMaterials(1, 1));
+		GameRun.Seconds(15);
+		Assert.Equal(StandState.Production, first.state);
+		Assert.Equal(1, first.data.productionTapsNeeded);
+		first.TapByPlayer();
+		Assert.Equal(1, first.unitsProduced);
+	}
+
+	[Fact]
 	public void TheDebugPanelMovesTimeOnADayOrAShift()
 	{
 		GameRun.NewPlayer();

@@ -395,7 +395,7 @@ public class Player : Singleton<Player>
         storehouseData = storehouseJson == null ? new StorehouseData() : JsonConvert.DeserializeObject<StorehouseData>(storehouseJson);
 
         var eraJson = SaveGame.GetString("era");
-        eraData = eraJson == null ? new EraData() : JsonConvert.DeserializeObject<EraData>(eraJson);
+        eraData = eraJson == null ? default(EraData) : JsonConvert.DeserializeObject<EraData>(eraJson);
 
         var humanResourcesJson = SaveGame.GetString("humanResources");
         humanResourcesData = humanResourcesJson == null || humanResourcesJson == "null" ? new HumanResourcesData() : JsonConvert.DeserializeObject<HumanResourcesData>(humanResourcesJson);

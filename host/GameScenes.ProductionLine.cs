@@ -39,8 +39,6 @@ public static partial class GameScenes
 			}
 			Fill(appearance, 1);
 			Fill(stand, 0);
-			Unlinked(stand);
-			Unlinked(appearance);
 			appearance.progressbar.gameObject.SetActive(false);
 			appearance.repairButton.SetActive(false);
 		}
@@ -53,9 +51,6 @@ public static partial class GameScenes
 			material.number = i + 1;
 			material.price = new[] { 10, 20, 40, 60, 80 }[i];
 		}
-		foreach (Component c in new Component[] { Storehouse.Instance, Storehouse.Instance.appearance, Parking.Instance, Parking.Instance.appearance,
-			CarSeller.Instance, Subassemblies.Instance, Production.Instance, ProductionController.Instance })
-			Unlinked(c);
 
 		// bars and labels the scene keeps hidden until the code shows them
 		Storehouse.Instance.appearance.storehouseProgressbar.gameObject.SetActive(false);
@@ -79,7 +74,6 @@ public static partial class GameScenes
 		body.transform.SetParent(prefabs);
 		Subassembly subassembly = body.AddComponent<Subassembly>();
 		Fill(subassembly, 1);
-		Unlinked(subassembly);
 		for (int i = 0; i < 10; i++)
 		{
 			Transform waypoint = new GameObject("Waypoint " + i).transform;
@@ -124,7 +118,6 @@ public static partial class GameScenes
 		car.transform.SetParent(prefabs);
 		ParkingCar parkingCar = car.AddComponent<ParkingCar>();
 		Fill(parkingCar, 1);
-		Unlinked(parkingCar);
 		Parking.Instance.carPrefab = car;
 
 		// the forklift waits left of the storehouse with a box on it; the drop points by the storehouse's level (and the
@@ -155,17 +148,6 @@ public static partial class GameScenes
 	}
 
 	// a field hidden in the inspector links nothing in the scene: the code sets it when it runs
-	static void Unlinked(Component component)
-	{
-		for (System.Type t = component.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-			foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
-				if (f.IsDefined(typeof(HideInInspector), false) && typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(component) is Object linked && linked)
-				{
-					Unlink(linked is Component c ? c.gameObject : (GameObject)linked);
-					f.SetValue(component, null);
-				}
-	}
-
 	// a blank stand-in for a link the scene makes to an object that is already there
 	static void Unlink(GameObject placeholder)
 	{

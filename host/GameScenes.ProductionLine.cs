@@ -147,7 +147,6 @@ public static partial class GameScenes
 		return waypoint;
 	}
 
-	// a field hidden in the inspector links nothing in the scene: the code sets it when it runs
 	// a blank stand-in for a link the scene makes to an object that is already there
 	static void Unlink(GameObject placeholder)
 	{

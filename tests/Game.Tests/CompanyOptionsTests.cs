@@ -284,20 +284,24 @@ public class CompanyOptionsTests
 		Assert.Equal("", SaveGame.GetString("company"));
 	}
 
-	[Fact]
-	public void MembersVoteForANewPresidentAfterHeWasAwayAWeek()
+	// the player joins a company whose president has been away a week, with another member to vote for
+	static string JoinCompanyOfAnAbsentPresident(out (string Nick, string Token) president, out (string Nick, string Token) candidate, out string nick)
 	{
-		var shift = ServerClockBack(8);
 		string company;
-		(string Nick, string Token) president, candidate;
-		try
+		using (ServerClockBack(8))
 		{
 			company = OthersCompany(out president);
 			candidate = Outsider(company);
 		}
-		finally { shift.Dispose(); }
-		string nick = GameRun.NewPlayer();
+		nick = GameRun.NewPlayer();
 		Join(company);
+		return company;
+	}
+
+	[Fact]
+	public void MembersVoteForANewPresidentAfterHeWasAwayAWeek()
+	{
+		string company = JoinCompanyOfAnAbsentPresident(out var president, out var candidate, out string nick);
 
 		GameObject panel = Shown(Panel.Voting);
 		Assert.Contains(president.Nick, panel.transform.Find("Information").GetComponent<TextMeshProUGUI>().text);
@@ -317,17 +321,7 @@ public class CompanyOptionsTests
 	[Fact]
 	public void VotingResultsAreShownOnceAndOldVotesAreCleared()
 	{
-		var shift = ServerClockBack(8);
-		string company;
-		(string Nick, string Token) president, candidate;
-		try
-		{
-			company = OthersCompany(out president);
-			candidate = Outsider(company);
-		}
-		finally { shift.Dispose(); }
-		string nick = GameRun.NewPlayer();
-		Join(company);
+		string company = JoinCompanyOfAnAbsentPresident(out _, out var candidate, out _);
 		GameObject panel = Shown(Panel.Voting);
 		Choose(panel, "Player", candidate.Nick);
 		using (ServerClockBack(2))

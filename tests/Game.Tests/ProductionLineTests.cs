@@ -179,16 +179,7 @@ public class ProductionLineTests
 	public void ACarMadeOnTheWholeLineIsParkedAndSold()
 	{
 		GameRun.NewPlayer();
-		Player.AddMoney(1000000);
-		Player.AddCrystals(100);
-		for (int n = 1; n <= 5; n++)
-		{
-			Stand stand = ProductionController.Instance.GetStand(n);
-			ShowBuildPanel(stand).Find("Construct button").GetComponent<Button>().onClick.Invoke();
-			GameRun.Frames(2);
-			stand.SkipUpgradeTime();
-			GameRun.Frames(2);
-		}
+		BuildTheWholeLine();
 		for (int n = 1; n <= 5; n++)
 			Storehouse.Instance.AddRawMaterialsToStand(n, 1, Storehouse.Instance.GetPriceForBuyingMaterials(n, 1));
 

@@ -83,20 +83,26 @@ public class CompanyOptionsTests
 		Assert.False(panel.transform.Find("Save").gameObject.activeSelf);
 	}
 
-	[Fact]
-	public void PasswordIsChangedWithTheOldOneAndARepeatedNewOne()
+	// a new player founds a company, gives it a password and opens the password change
+	static string PasswordChangeOfACompanyWithPassword(string password, out GameObject panel)
 	{
 		GameRun.NewPlayer();
 		string company = Found();
-		GameObject panel = ShowRequirements();
-		EnterPassword(panel, "stare", "stare");
+		panel = ShowRequirements();
+		EnterPassword(panel, password, password);
 		Click(panel, "Save");
 		GameRun.Frames(5);
-
 		panel = ShowRequirements();
 		Click(panel, "Password container/Change password");
 		GameRun.Frames(2);
 		panel = Shown(Panel.CompanyPasswordChange);
+		return company;
+	}
+
+	[Fact]
+	public void PasswordIsChangedWithTheOldOneAndARepeatedNewOne()
+	{
+		string company = PasswordChangeOfACompanyWithPassword("stare", out GameObject panel);
 		ChangePassword(panel, "stare", "nowe", "nowe");
 		Assert.True(panel.transform.Find("Save").GetComponent<Button>().interactable);
 		Click(panel, "Save");
@@ -108,16 +114,7 @@ public class CompanyOptionsTests
 	[Fact]
 	public void PasswordChangeIsRefusedForAWrongOldPasswordOrAMismatch()
 	{
-		GameRun.NewPlayer();
-		Found();
-		GameObject panel = ShowRequirements();
-		EnterPassword(panel, "stare", "stare");
-		Click(panel, "Save");
-		GameRun.Frames(5);
-		panel = ShowRequirements();
-		Click(panel, "Password container/Change password");
-		GameRun.Frames(2);
-		panel = Shown(Panel.CompanyPasswordChange);
+		PasswordChangeOfACompanyWithPassword("stare", out GameObject panel);
 
 		ChangePassword(panel, "zle", "nowe", "nowe");
 		Assert.False(panel.transform.Find("Save").GetComponent<Button>().interactable);

@@ -15,6 +15,7 @@ public static partial class GameScenes
 		SceneManager.RegisterScene(First, delegate
 		{
 			Add<SaveGame>();
+			Add<PanelManager>();
 			Add<GameLoadingController>();
 		});
 		SceneManager.RegisterScene("Register", delegate

@@ -47,6 +47,8 @@ public class Bankruptcy : Singleton<Bankruptcy>
         !Singleton<Player>.Instance.moneyWillBeReset) {
             Singleton<BankruptcyPanel>.Instance.Show();
             Singleton<Sounds>.Instance.PlaySound(SoundName.Bankrupt);
+            data.panelWasShown = true;
+            Singleton<Player>.Instance.SaveBankruptcy(data);
         }
     }
 

@@ -21,6 +21,8 @@ public class CompanyChat : Singleton<CompanyChat>
     void Start()
     {
         data = Singleton<Player>.Instance.companyChatData ?? new CompanyChatData();
+        if (Singleton<Company>.Instance.PlayerIsInCompany())
+            StartCoroutine(UpdateNumberOfMessages());
     }
 
     public void ShowTab()

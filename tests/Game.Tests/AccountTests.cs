@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using GameServer;
@@ -159,6 +160,28 @@ public class AccountTests
 		}
 		Assert.True(PanelManager.Instance.IsPanelVisible(Panel.ProblemWithServer));
 		Assert.False(PanelManager.Instance.IsPanelVisible(Panel.NoInternetConnection));
+
+		// the server does not answer at the start: the panel shows on Loading, the next start goes on
+		SaveGame.Instance.ForceInstantCommit();
+		Environment.SetEnvironmentVariable("GAME_API_URL", "http://127.0.0.1:9");
+		List<string> errors = new List<string>();
+		Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Exception) errors.Add(condition); };
+		Application.logMessageReceived += log;
+		try
+		{
+			GameRun.Restart();
+			GameRun.Frames(10);
+		}
+		finally
+		{
+			Application.logMessageReceived -= log;
+			Environment.SetEnvironmentVariable("GAME_API_URL", GameRun.Server.BaseUrl);
+		}
+		Assert.Empty(errors);
+		Assert.Equal(GameScenes.First, SceneManager.GetActiveScene().name);
+		Assert.True(PanelManager.Instance.IsPanelVisible(Panel.ProblemWithServer));
+		GameRun.Restart();
+		Assert.Equal("Game", SceneManager.GetActiveScene().name);
 	}
 
 	[Fact]

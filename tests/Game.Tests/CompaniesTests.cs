@@ -215,6 +215,12 @@ public class CompaniesTests
 		Api("POST", "companies/" + name + "/messages", token, new JObject { ["message"] = "Nowa" });
 		GameRun.Seconds(31);
 		Assert.Equal("1", Company.Instance.numberOfUnseenMessagesTextOrTimeWhenCantJoinCompany.text);
+
+		// after a restart the menu counts them without the company view
+		SaveGame.Instance.ForceInstantCommit();
+		GameRun.Restart();
+		GameRun.Frames(5);
+		Assert.Equal("1", Company.Instance.numberOfUnseenMessagesTextOrTimeWhenCantJoinCompany.text);
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
@@ -256,7 +257,19 @@ public class EconomyTests
 
 		Transform panel = BankruptcyPanel.Instance.transform.Find("Panel container(Clone)");
 		Assert.NotNull(panel);
-		Tap(panel.Find("New game"));
+		Tap(panel.Find("Close"));
+		GameRun.Seconds(2);
+		Player.SubtractMoney(1);
+		GameRun.Frames(1);
+		Assert.False(PanelManager.Instance.IsPanelVisible(Panel.Bankruptcy));
+		Assert.True(JsonConvert.DeserializeObject<BankruptcyData>(SaveGame.GetString("bankruptcy")).panelWasShown);
+
+		// closed, the player starts over from the settings
+		SettingsPanel.Instance.ShowPanel();
+		GameRun.Frames(2);
+		Tap(SettingsPanel.Instance.transform.Find("Panel container(Clone)/New game"));
+		GameRun.Frames(2);
+		Tap(BankruptcyPanel.Instance.transform.Find("Panel container(Clone)/New game"));
 		GameRun.Seconds(2);
 
 		Assert.Equal(10000UL, Player.Instance.money);

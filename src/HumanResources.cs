@@ -28,6 +28,7 @@ public class HumanResources : Singleton<HumanResources>
 	public int hiringWorkerPriceInCrystals = 10;
 
 	private List<Worker> workingWorkers = new List<Worker>();
+	private DateTime? timeAwayPaidFrom;
 
 	protected HumanResources() {}
 
@@ -319,11 +320,19 @@ public class HumanResources : Singleton<HumanResources>
 		Save();
 	}
 
-	// Wages for a game day are paid once the day has passed.
+	// Wages for a game day are paid once the day has passed; the time away that the offline panel paid for is not paid again.
 	public IEnumerator PayToWorkers(int delay)
 	{
 		yield return new WaitForSeconds(delay);
 		DateTime now = Singleton<Player>.Instance.dateTime;
+		if (timeAwayPaidFrom.HasValue)
+		{
+			foreach (Worker worker in data.employedWorkers)
+			{
+				worker.dates.dateOfReceiptOfSalary += now - timeAwayPaidFrom.Value;
+			}
+			timeAwayPaidFrom = null;
+		}
 		int wages = 0;
 		foreach (Worker worker in data.employedWorkers.Where(w => now >= w.dates.dateOfReceiptOfSalary.AddDays(1)))
 		{
@@ -333,14 +342,16 @@ public class HumanResources : Singleton<HumanResources>
 		if (wages > 0)
 		{
 			Player.SubtractMoney(wages);
-			AddPaidWages((ulong)wages);
+			Singleton<Achievements>.Instance.AddAmountToAchievement(wages, AchievementType.SPENT_ON_SALARY);
 			Save();
 		}
 	}
 
+	// The offline panel pays the wages for the time away; the game clock then moves on over that time.
 	public void AddPaidWages(ulong wages)
 	{
 		Singleton<Achievements>.Instance.AddAmountToAchievement((long)wages, AchievementType.SPENT_ON_SALARY);
+		timeAwayPaidFrom = Singleton<Player>.Instance.dateTime;
 	}
 
 	// Every game day of work gives a worker one more training.

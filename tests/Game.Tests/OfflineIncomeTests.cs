@@ -314,6 +314,42 @@ public class OfflineIncomeTests
 	}
 
 	[Fact]
+	public void WagesForMoreThanAGameDayAwayArePaidOnceByTheOfflinePanel()
+	{
+		GameRun.NewPlayer();
+		Player.Instance.dateTime = new DateTime(2026, 12, 10, 8, 0, 0);
+		GameRun.Frames(1);
+		ProductionController.Instance.GetStand(1).StartBuilding();
+		GameRun.Seconds(6);
+		foreach (int shift in new[] { 0, 1 })
+		{
+			HumanResources.Instance.SelectShift(shift);
+			HumanResources.Instance.RecruitmentDepartment("rama");
+			HumanResources.Instance.EmployWorker(HumanResources.Instance.GetWorkersForStandAndShift().First(w => !w.hiredByPayingCrystals));
+			PanelManager.Instance.TryToClosePanel(Panel.RecruitmentDepartment);
+		}
+		Assert.Equal(2, HumanResources.data.employedWorkers.Count);
+		ParkCars(1);
+		long paidWages = Achievement(AchievementType.SPENT_ON_SALARY);
+
+		Away(TimeSpan.FromHours(7));
+		GameRun.Seconds(8);
+		ulong wages = (ulong)(Achievement(AchievementType.SPENT_ON_SALARY) - paidWages);
+		Assert.Equal(wages.ToString("D3"), Amount("Employee remuneration container"));
+		ulong money = Player.Instance.money;
+		OfflinePanel().Find("Buttons container/Take").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		GameRun.Seconds(12);
+		Assert.Equal(wages, (ulong)(Achievement(AchievementType.SPENT_ON_SALARY) - paidWages));
+		Assert.Equal(money + 3200UL - wages, Player.Instance.money);
+
+		// a game day played after it is paid
+		money = Player.Instance.money;
+		Testing.Instance.AddDay();
+		GameRun.Frames(2);
+		Assert.Equal(money - (ulong)HumanResources.data.employedWorkers.Sum(w => w.Wages()), Player.Instance.money);
+	}
+
+	[Fact]
 	public void TakeTwiceShowsAnAdAndPaysDouble()
 	{
 		GameRun.NewPlayer();

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // The menus as the Game scene holds them: the main camera on its rig, the HUD canvas with the side menus and the map,
-// the back-key handler (LeavingGame), and the prefab values the editor sets on the settings panels.
+// the back-key handler (LeavingGame), the flags' sprite sheets, and the prefab values the editor sets on the panels.
 public static partial class GameScenes
 {
 	static partial void Menus()
@@ -37,6 +37,14 @@ public static partial class GameScenes
 		// the back key's question whether to leave the game; the scene buttons
 		Add<LeavingGame>();
 		Add<MenuController>();
+
+		// the flags' sheets (the art is not in the project): a blank sprite named after each code the game asks for,
+		// the countries the game's server lists and the languages' countries
+		Resources.Sheets["Sprites/Flags 1"] = new[] { "US", "GB", "PL", "DE", "BR", "IN", "RU", "NL", "TR", "ES", "AR", "AU", "AT", "BE", "BG", "CA",
+			"CL", "CN", "CO", "HR", "CZ", "DK", "EG", "EE" };
+		Resources.Sheets["Sprites/Flags 2"] = new[] { "FI", "FR", "GR", "HU", "ID", "IE", "IL", "IT", "JP", "KR", "LV", "LT", "MX", "NO", "PH", "PT",
+			"RO", "SK", "SI", "SE", "CH", "UA", "VN", "ZA" };
+		Resources.Sheets["Sprites/Flags 3"] = new[] { "pl", "gb", "de", "es", "fr", "tr", "id" };
 
 		// the report can't be sent before a description is written
 		Resources.Load<GameObject>("Panels/Settings/Report problem").transform.Find("Report problem").GetComponent<Button>().interactable = false;

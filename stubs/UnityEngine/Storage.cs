@@ -76,6 +76,10 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<(string, Type), object> cache = new Dictionary<(string, Type), object>();
 
+        // The sprite sheets whose sprites the code looks for by name: the names the start gives them. Any other sheet
+        // holds 100 blank sprites named after it.
+        public static readonly Dictionary<string, string[]> Sheets = new Dictionary<string, string[]>();
+
         public static Object Load(string path) => Load<GameObject>(path);
 
         public static T Load<T>(string path) where T : Object
@@ -90,7 +94,8 @@ namespace UnityEngine
             if (!cache.TryGetValue((path, typeof(T[])), out var assets))
             {
                 var n = path.Split('/').Last();
-                cache[(path, typeof(T[]))] = assets = Enumerable.Range(0, 100).Select(i => (T)Blank(typeof(T), n + "_" + i)).ToArray();
+                var names = Sheets.TryGetValue(path, out var sheet) ? sheet : Enumerable.Range(0, 100).Select(i => n + "_" + i).ToArray();
+                cache[(path, typeof(T[]))] = assets = names.Select(name => (T)Blank(typeof(T), name)).ToArray();
             }
             return (T[])assets;
         }

@@ -48,6 +48,8 @@ public class MenusTests
 		lock (GameRun.Server.State)
 			Assert.Equal("PL", (string)GameRun.Server.State.Players[nick].Data["country_code"]);
 		Assert.True(PanelManager.Instance.IsPanelVisible(Panel.Ranking));
+		Assert.True(Menu.Instance.flag.activeSelf);
+		Assert.Equal("PL", Menu.Instance.flag.GetComponent<Image>().sprite.name);
 	}
 
 	[Fact]

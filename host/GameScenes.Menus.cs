@@ -46,6 +46,9 @@ public static partial class GameScenes
 			"RO", "SK", "SI", "SE", "CH", "UA", "VN", "ZA" };
 		Resources.Sheets["Sprites/Flags 3"] = new[] { "pl", "gb", "de", "es", "fr", "tr", "id" };
 
+		// the country can't be sent before one is chosen
+		Resources.Load<GameObject>("Panels/Choosing Country/Panel container").transform.Find("Choose Country").GetComponent<Button>().interactable = false;
+
 		// the report can't be sent before a description is written
 		Resources.Load<GameObject>("Panels/Settings/Report problem").transform.Find("Report problem").GetComponent<Button>().interactable = false;
 	}

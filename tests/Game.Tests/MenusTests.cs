@@ -39,8 +39,11 @@ public class MenusTests
 		GameRun.Frames(5);
 		Transform panel = Shown(ChoosingCountry.Instance, "Panel container");
 		Dropdown countries = panel.Find("Countries").GetComponent<Dropdown>();
+		Button choose = panel.Find("Choose Country").GetComponent<Button>();
+		Assert.False(choose.interactable);
 		countries.value = countries.options.FindIndex(o => o.text == "Poland");
-		panel.Find("Choose Country").GetComponent<Button>().onClick.Invoke();
+		Assert.True(choose.interactable);
+		choose.onClick.Invoke();
 		GameRun.Frames(5);
 
 		Assert.Equal("PL", Player.Instance.countryCode);

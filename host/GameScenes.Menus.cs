@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // The menus as the Game scene holds them: the main camera on its rig, the HUD canvas with the side menus and the map,
-// the back-key handler (LeavingGame), the flags' sprite sheets, and the prefab values the editor sets on the panels.
+// the buttons the tutorial locks and a lost connection hides, the back-key handler (LeavingGame), the flags' sprite
+// sheets, and the prefab values the editor sets on the panels.
 public static partial class GameScenes
 {
 	static partial void Menus()
@@ -30,6 +31,13 @@ public static partial class GameScenes
 			menu.rightMenuButtons.Add(Under<Button>(menu.rightMenu.transform, name));
 		foreach (Button button in menu.leftMenuButtons.Concat(menu.rightMenuButtons))
 			button.interactable = false;
+
+		// the tutorial's first steps lock the left menu's arrows, so it stays shut while the hand points at stand 1 (the
+		// menus' own buttons are locked by the menu as it slides); a lost connection hides the buttons of what needs the server
+		Tutorial.Instance.disabledButtons.Add(menu.leftMenuHiddenButton.GetComponent<Button>());
+		Tutorial.Instance.disabledButtons.Add(menu.leftMenuVisibleButton.GetComponent<Button>());
+		foreach (string name in new[] { "Company button", "Ranking button", "Fans battle button" })
+			NoInternetConnection.Instance.menuButtonsToHide.Add(menu.leftMenuButtons.Concat(menu.rightMenuButtons).First(b => b.name == name).gameObject);
 
 		// the debug panel lies on the HUD canvas
 		Testing.Instance.transform.SetParent(canvas);

@@ -138,6 +138,7 @@ public class AccountTests
 			GameRun.Restart();
 			Assert.True(PanelManager.Instance.IsPanelVisible(Panel.NoInternetConnection));
 			Assert.False(NoInternetConnection.Instance.isOnline);
+			Assert.False(Menu.Instance.rightMenuButtons.Find(b => b.name == "Ranking button").gameObject.activeSelf);
 		}
 		finally
 		{

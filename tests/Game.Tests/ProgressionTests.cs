@@ -269,6 +269,7 @@ public class ProgressionTests
 		Tutorial tutorial = Tutorial.Instance;
 		Assert.Equal("EnteringNick Tutorial hand", Shown(tutorial.containerForSpriteRendererAnimation.transform, "Tutorial hand sprite renderer").GetComponent<Animator>().currentState);
 		Assert.True(tutorial.skipButton.activeSelf);
+		Assert.False(Menu.Instance.leftMenuHiddenButton.GetComponent<Button>().interactable);
 
 		// one step at a time: the bonuses' step waits while the first one shows
 		Menu.Instance.BonusesButton();
@@ -292,6 +293,7 @@ public class ProgressionTests
 		tutorial.Skip();
 		GameRun.Frames(2);
 		Assert.False(tutorial.skipButton.activeSelf);
+		Assert.True(Menu.Instance.leftMenuHiddenButton.GetComponent<Button>().interactable);
 		Assert.DoesNotContain(tutorial.transform.Cast<Transform>(), t => t.name.StartsWith("Tutorial hand") && t.gameObject.activeInHierarchy);
 		Assert.True(JObject.Parse(SaveGame.GetString("tutorial")).Value<bool>("skip"));
 		Menu.Instance.BonusesButton();

@@ -45,6 +45,7 @@ namespace UnityEngine
             Time.deltaTime = Time.unscaledDeltaTime = 0f;
             QuitRequested = false;
             Input.touches = new Touch[0];
+            Input.KeysDown = new KeyCode[0];
         }
 
         public static void SendApplicationPause(bool paused)
@@ -82,6 +83,7 @@ namespace UnityEngine
                 batch.ForEach(DestroyNow);
             }
             behaviours.RemoveAll(b => b.dead);
+            Input.KeysDown = new KeyCode[0];
         }
 
         static bool Alive(Coroutine c)

@@ -78,7 +78,9 @@ namespace UnityEngine
     public static class Input
     {
         public static bool GetKey(KeyCode key) => false;
-        public static bool GetKeyDown(KeyCode key) => false;
+        public static bool GetKeyDown(KeyCode key) => Array.IndexOf(KeysDown, key) >= 0;
+        // the keys pressed in the next frame; the frame loop lets them go at its end
+        public static KeyCode[] KeysDown { get; set; } = new KeyCode[0];
         public static int touchCount => touches.Length;
         public static Touch[] touches { get; set; } = new Touch[0];
     }

@@ -111,7 +111,7 @@ public class SettingsTests
 	{
 		GameRun.NewPlayer();
 		LeavingGame leaving = UnityEngine.Object.FindObjectOfType<LeavingGame>();
-		leaving.ShowPanel();
+		Input.KeysDown = new[] { KeyCode.Escape };
 		GameRun.Frames(2);
 		Tap(Shown(leaving, "Leaving game panel"), "No");
 		Assert.False(PanelManager.Instance.IsPanelVisible(Panel.LeavingGame));

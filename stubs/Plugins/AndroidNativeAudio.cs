@@ -37,8 +37,6 @@ public static class ANAMusic
 
 	public static bool isPlaying(int musicID) => musics.TryGetValue(musicID, out Music m) && m.playing;
 
-	public static bool isLooping(int musicID) => musics.TryGetValue(musicID, out Music m) && m.looping;
-
 	public static void pauseAll()
 	{
 		foreach (Music m in musics.Values) m.playing = false;

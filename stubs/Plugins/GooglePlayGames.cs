@@ -11,7 +11,6 @@ namespace GooglePlayGames
 	{
 		public bool authenticated { get; internal set; }
 		public string id => authenticated ? PlayGamesPlatform.LocalPlayerId : string.Empty;
-		public string userName => authenticated ? Environment.UserName : string.Empty;
 	}
 
 	public class PlayGamesPlatform : ISocialPlatform
@@ -37,7 +36,5 @@ namespace GooglePlayGames
 			user.authenticated = true;
 			callback?.Invoke(true);
 		}
-
-		public bool IsAuthenticated() => user.authenticated;
 	}
 }

@@ -34,15 +34,12 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 
 	public class TurnBasedMatch
 	{
-		public string MatchId { get; }
 		public byte[] Data { get; }
-		public string SelfParticipantId { get; }
-		public string PendingParticipantId { get; }
 		public uint Version { get; }
 
-		public TurnBasedMatch(string matchId, byte[] data, string selfParticipantId, string pendingParticipantId, uint version)
+		public TurnBasedMatch(byte[] data, uint version)
 		{
-			MatchId = matchId; Data = data; SelfParticipantId = selfParticipantId; PendingParticipantId = pendingParticipantId; Version = version;
+			Data = data; Version = version;
 		}
 	}
 }
@@ -151,8 +148,7 @@ namespace GooglePlayGames.Native.PInvoke
 		public TurnBasedMatch AsTurnBasedMatch(string selfPlayerId)
 		{
 			SelfPtr();
-			MultiplayerParticipant self = Participants.FirstOrDefault(p => p.PlayerId == selfPlayerId);
-			return new TurnBasedMatch(Id, Data, self?.Id, PendingParticipant?.Id, Version);
+			return new TurnBasedMatch(Data, Version);
 		}
 
 		protected override void CallDispose(HandleRef selfPointer) { }
@@ -200,6 +196,6 @@ namespace GooglePlayGames.Native
 	// The signed-in player as the native client sees it: no id until sign-in.
 	public class NativeClient
 	{
-		public string GetUserId() => PlayGamesPlatform.Instance.IsAuthenticated() ? PlayGamesPlatform.LocalPlayerId : null;
+		public string GetUserId() => PlayGamesPlatform.Instance.localUser.authenticated ? PlayGamesPlatform.LocalPlayerId : null;
 	}
 }

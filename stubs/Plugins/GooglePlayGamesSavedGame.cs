@@ -75,7 +75,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
 		public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> completedCallback)
 		{
-			if (!PlayGamesPlatform.Instance.IsAuthenticated()) { completedCallback(SavedGameRequestStatus.AuthenticationError, null); return; }
+			if (!PlayGamesPlatform.Instance.localUser.authenticated) { completedCallback(SavedGameRequestStatus.AuthenticationError, null); return; }
 			if (string.IsNullOrEmpty(filename) || filename.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0) { completedCallback(SavedGameRequestStatus.BadInputError, null); return; }
 			Metadata game = new Metadata { IsOpen = true, Filename = filename };
 			string meta = PathOf(filename) + ".meta";

@@ -33,11 +33,10 @@ namespace UnityEngine.Purchasing
 	{
 		public string localizedPriceString { get; }
 		public string isoCurrencyCode { get; }
-		public decimal localizedPrice { get; }
 
-		public ProductMetadata(string priceString, string currencyCode, decimal price)
+		public ProductMetadata(string priceString, string currencyCode)
 		{
-			localizedPriceString = priceString; isoCurrencyCode = currencyCode; localizedPrice = price;
+			localizedPriceString = priceString; isoCurrencyCode = currencyCode;
 		}
 	}
 
@@ -137,7 +136,7 @@ namespace UnityEngine.Purchasing
 			public StoreController(IStoreListener listener, List<ProductDefinition> definitions)
 			{
 				this.listener = listener;
-				products = new ProductCollection(definitions.Select(d => new Product(d, new ProductMetadata("$0.01", "USD", 0.01m), true)).ToArray());
+				products = new ProductCollection(definitions.Select(d => new Product(d, new ProductMetadata("$0.01", "USD"), true)).ToArray());
 			}
 
 			public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));

@@ -45,12 +45,11 @@ namespace UnityEngine
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
-        public List<AudioClip> playedOneShots { get; private set; } = new List<AudioClip>();
         public void Play() { isPlaying = clip != null; paused = false; }
         public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
         public void UnPause() { if (paused) { isPlaying = true; paused = false; } }
         public void Stop() { isPlaying = paused = false; }
-        public void PlayOneShot(AudioClip clip) => playedOneShots.Add(clip);
+        public void PlayOneShot(AudioClip clip) { }
     }
 
     public class Animator : Behaviour
@@ -59,7 +58,6 @@ namespace UnityEngine
         public string currentState { get; private set; }
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
         public void SetBool(string name, bool value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
         public void SetInteger(string name, int value) => parameters[name] = value;
         public void Play(string stateName) => currentState = stateName;
         public void Play(string stateName, int layer, float normalizedTime) => currentState = stateName;

@@ -43,8 +43,6 @@ namespace UnityEngine
 
         static JToken Get(string key, JTokenType type) => Data.TryGetValue(key, out var v) && v.Type == type ? v : null;
 
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, (double)value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static int GetInt(string key, int defaultValue = 0) => Get(key, JTokenType.Integer)?.Value<int>() ?? defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Get(key, JTokenType.Float)?.Value<float>() ?? defaultValue;

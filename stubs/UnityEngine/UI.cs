@@ -88,7 +88,6 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         float current;
-        public float minValue { get; set; }
         public float maxValue { get; set; } = 1f;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
         public float value
@@ -96,7 +95,7 @@ namespace UnityEngine.UI
             get => current;
             set
             {
-                var v = Mathf.Clamp(value, minValue, maxValue);
+                var v = Mathf.Clamp(value, 0f, maxValue);
                 if (v == current) return;
                 current = v;
                 onValueChanged.Invoke(v);

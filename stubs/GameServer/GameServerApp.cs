@@ -129,7 +129,6 @@ public class GameServerApp
             ("GET", ["players", "bankrupts", var c]) => Ok(Bankrupts(c)),
             ("POST", ["players", "bankrupts", var c]) => AddBankrupt(Company(c), Str(b["nick"])),
             ("GET", ["players", var n, "admin_overrides"]) => TakeRefund(Player(n)),
-            ("POST", ["players", var n, "admin_overrides"]) => SetRefund(Player(n), b),
             ("GET", ["players", var n]) => Ok(State.PlayerJson(Player(n))),
             ("PUT", ["players", var n]) => UpdatePlayer(Player(n), b),
             ("GET", ["voting", var c, "votes"]) => Ok(Votes(Company(c))),
@@ -137,7 +136,6 @@ public class GameServerApp
             ("DELETE", ["voting", var c, "votes"]) => CloseVoting(Company(c)),
             ("GET", ["voting", var c, "results"]) => Ok(State.VotingResults(Company(c), (int)Long(q["offset"]), q["limit"] == null ? int.MaxValue : (int)Long(q["limit"]))),
             ("POST", ["debug", "error_reports"]) => AddErrorReport(b),
-            ("GET", ["debug", "error_reports"]) => Ok(new JArray(State.ErrorReports)),
             _ => throw new Fail(404, "unknown route"),
         };
     }
@@ -343,14 +341,6 @@ public class GameServerApp
     {
         if (caller != null && caller != p) throw new Fail(403, "refunds are read by their player only");
         return State.Refunds.Remove(p.Nick, out var refund) ? Ok(refund) : Ok(null);
-    }
-
-    (int, JToken) SetRefund(PlayerRecord p, JObject b)
-    {
-        b["nick"] = p.Nick;
-        b["created_at"] ??= Text(State.Now);
-        State.Refunds[p.Nick] = b;
-        return (201, b);
     }
 
     static JObject Votes(CompanyRecord c) => new JObject

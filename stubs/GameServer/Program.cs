@@ -1,4 +1,4 @@
-// Stand-in for the game's REST server: console start (port from the first argument, GAME_SERVER_PORT or 5055) and in-process start for tests.
+// Stand-in for the game's REST server: console start (port from the first argument, or 5055) and in-process start for tests.
 using System.Net;
 using System.Net.Sockets;
 
@@ -25,8 +25,7 @@ public static class Program
 {
     public static void Main(string[] args)
     {
-        string setting = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
-        var app = GameServerHost.Start(string.IsNullOrEmpty(setting) ? 5055 : int.Parse(setting));
+        var app = GameServerHost.Start(args.Length > 0 ? int.Parse(args[0]) : 5055);
         var stop = new ManualResetEventSlim();
         Console.CancelKeyPress += (_, e) => { e.Cancel = true; stop.Set(); };
         AppDomain.CurrentDomain.ProcessExit += (_, _) => stop.Set();

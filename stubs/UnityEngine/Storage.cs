@@ -43,8 +43,6 @@ namespace UnityEngine
 
         static JToken Get(string key, JTokenType type) => Data.TryGetValue(key, out var v) && v.Type == type ? v : null;
 
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, (double)value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static int GetInt(string key, int defaultValue = 0) => Get(key, JTokenType.Integer)?.Value<int>() ?? defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Get(key, JTokenType.Float)?.Value<float>() ?? defaultValue;
@@ -76,6 +74,10 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<(string, Type), object> cache = new Dictionary<(string, Type), object>();
 
+        // The sprite sheets whose sprites the code looks for by name: the names the start gives them. Any other sheet
+        // holds 100 blank sprites named after it.
+        public static readonly Dictionary<string, string[]> Sheets = new Dictionary<string, string[]>();
+
         public static Object Load(string path) => Load<GameObject>(path);
 
         public static T Load<T>(string path) where T : Object
@@ -90,7 +92,8 @@ namespace UnityEngine
             if (!cache.TryGetValue((path, typeof(T[])), out var assets))
             {
                 var n = path.Split('/').Last();
-                cache[(path, typeof(T[]))] = assets = Enumerable.Range(0, 100).Select(i => (T)Blank(typeof(T), n + "_" + i)).ToArray();
+                var names = Sheets.TryGetValue(path, out var sheet) ? sheet : Enumerable.Range(0, 100).Select(i => n + "_" + i).ToArray();
+                cache[(path, typeof(T[]))] = assets = names.Select(name => (T)Blank(typeof(T), name)).ToArray();
             }
             return (T[])assets;
         }

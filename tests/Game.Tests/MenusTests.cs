@@ -39,8 +39,11 @@ public class MenusTests
 		GameRun.Frames(5);
 		Transform panel = Shown(ChoosingCountry.Instance, "Panel container");
 		Dropdown countries = panel.Find("Countries").GetComponent<Dropdown>();
+		Button choose = panel.Find("Choose Country").GetComponent<Button>();
+		Assert.False(choose.interactable);
 		countries.value = countries.options.FindIndex(o => o.text == "Poland");
-		panel.Find("Choose Country").GetComponent<Button>().onClick.Invoke();
+		Assert.True(choose.interactable);
+		choose.onClick.Invoke();
 		GameRun.Frames(5);
 
 		Assert.Equal("PL", Player.Instance.countryCode);
@@ -48,6 +51,8 @@ public class MenusTests
 		lock (GameRun.Server.State)
 			Assert.Equal("PL", (string)GameRun.Server.State.Players[nick].Data["country_code"]);
 		Assert.True(PanelManager.Instance.IsPanelVisible(Panel.Ranking));
+		Assert.True(Menu.Instance.flag.activeSelf);
+		Assert.Equal("PL", Menu.Instance.flag.GetComponent<Image>().sprite.name);
 	}
 
 	[Fact]

@@ -166,16 +166,18 @@ public class AccountTests
 	{
 		GameRun.NewPlayer();
 		GameRun.Seconds(2);
-		foreach (int hour in new[] { 6, 14, 22 })
+		foreach ((int hour, int shift) in new[] { (6, 0), (14, 1), (22, 2) })
 		{
-			Player.Instance.dateTime = new DateTime(2026, 12, 10, hour - 1, 59, 30);
-			int before = ProductionController.Instance.shift;
+			// the clock's next tick (a game minute every 15 s) takes the set time up: the shift before, whatever the real hour
+			Player.Instance.dateTime = new DateTime(2026, 12, 10, hour - 1, 58, 30);
+			GameRun.Seconds(15);
+			Assert.Equal(hour - 1, Player.Instance.dateTime.Hour);
+			Assert.Equal((shift + 2) % 3, ProductionController.Instance.shift);
 			GameRun.Seconds(16);
 			Assert.Equal(hour, Player.Instance.dateTime.Hour);
-			Assert.NotEqual(before, ProductionController.Instance.shift);
+			Assert.Equal(shift, ProductionController.Instance.shift);
 			Assert.StartsWith(hour + ":0", TopBar.Instance.date.text);
 		}
-		Assert.Equal(2, ProductionController.Instance.shift);
 		Assert.Equal("moon", TopBar.Instance.shift.sprite.name);
 		Assert.Contains("10", TopBar.Instance.money.text);
 	}

@@ -59,6 +59,15 @@ public static class GameRun
 		return nick;
 	}
 
+	// The game clock set to that hour of a fixed day, saved and taken up at once as its tick takes it up:
+	// the shift is worked out from it, hours from a shift change, not from the device's local time.
+	public static void Clock(int hour)
+	{
+		Player.Instance.dateTime = new DateTime(2026, 12, 10, hour, 0, 0);
+		Player.Instance.SaveDateTime(Player.Instance.dateTime);
+		ProductionController.Instance.UpdateShift(Player.Instance.dateTime);
+	}
+
 	public static void Frames(int n) { Engine.RunFrames(n, 0.1f); }
 
 	public static void Seconds(float seconds) { Engine.RunFrames((int)Math.Ceiling(seconds / 0.1f), 0.1f); }

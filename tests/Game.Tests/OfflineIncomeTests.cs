@@ -283,6 +283,7 @@ public class OfflineIncomeTests
 	public void TimeAwaySellsTheParkedCarsAndTakePaysTheIncomeLessTheWages()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		ProductionController.Instance.GetStand(1).StartBuilding();
 		GameRun.Seconds(6);
 		HumanResources.Instance.SelectShift(ProductionController.Instance.shift);

@@ -454,6 +454,7 @@ public class ProductionLineTests
 	public void TheMaintenancePersonFinishesARepairAndGoesOnToTheNextWornStand()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		BuildTheWholeLine();
 		Stand first = ProductionController.Instance.GetStand(1), third = ProductionController.Instance.GetStand(3);
 		first.data.unitsProduced = first.durablityMin;

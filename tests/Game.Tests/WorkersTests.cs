@@ -78,6 +78,7 @@ public class WorkersTests
 	public void HumanResourcesPanelShowsARowPerStandAndOneForTheMaintenancePerson()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		BuiltStand(1);
 		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
 
@@ -103,6 +104,7 @@ public class WorkersTests
 	public void ShiftButtonShowsTheWorkersOfTheChosenShift()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		BuiltStand(1);
 		Hire(FirstStand, ProductionController.Instance.shift);
 		Menu.Instance.HumanResourcesButton();
@@ -122,6 +124,7 @@ public class WorkersTests
 	public void EmployingACandidatePutsHimOnTheStandsShiftAndSavesHumanResources()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
 		Menu.Instance.HumanResourcesButton();
 		GameRun.Frames(2);
@@ -190,6 +193,7 @@ public class WorkersTests
 	public void DismissingAWorkerCostsThreeTimesHisWages()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
 		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
 		Menu.Instance.HumanResourcesButton();
@@ -210,6 +214,7 @@ public class WorkersTests
 	public void DismissalAfterAnAdIsFreeAndWithoutMoneyThePayButtonIsOff()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		BuiltStand(1);
 		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
 		Player.SubtractMoney(Player.Instance.money - (ulong)(3 * worker.Wages() - 1));
@@ -230,6 +235,7 @@ public class WorkersTests
 	public void TransferMovesAWorkerToAnotherShift()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
 		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
 		Menu.Instance.HumanResourcesButton();
@@ -249,6 +255,7 @@ public class WorkersTests
 	public void TransferToAShiftWithAWorkerSwapsTheirShifts()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
 		int shift = ProductionController.Instance.shift;
 		Worker moved = Hire(FirstStand, shift);
@@ -265,6 +272,7 @@ public class WorkersTests
 	public void TrainingTakesItsTimeAndRaisesTheCharacteristic()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
 		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
 		worker.perk = Perks.Speed; // not loyal: his wages rise after the training
@@ -296,6 +304,7 @@ public class WorkersTests
 	public void AtAShiftChangeTheStandTakesTheShiftsWorkerAndWagesArePaidDaily()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
 		Worker now = Hire(FirstStand, ProductionController.Instance.shift);
 		int next = NextShift();
@@ -325,6 +334,7 @@ public class WorkersTests
 	public void HiredWorkersAreBackAtTheirStandsAfterARestart()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		BuiltStand(1);
 		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
 
@@ -341,6 +351,7 @@ public class WorkersTests
 	public void AWorkerTapsFasterOnHisPerksShiftAndSlowerWithoutEnergy()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
 		int shift = ProductionController.Instance.shift;
 		HumanResources.Instance.SelectShift(shift);
@@ -395,6 +406,7 @@ public class WorkersTests
 	public void MaintenancePersonWalksToAWornStandAndRepairsIt()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
 		for (int n = 2; n <= 5; n++)
 			BuiltStand(n);

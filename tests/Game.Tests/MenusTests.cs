@@ -324,6 +324,7 @@ public class MenusTests
 	public void TheDebugPanelMovesTimeOnADayOrAShift()
 	{
 		GameRun.NewPlayer();
+		GameRun.Clock(10);
 		DateTime start = Player.Instance.dateTime;
 		int shift = ProductionController.Instance.shift;
 		Testing.Instance.ChangeShifts();

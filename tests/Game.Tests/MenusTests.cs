@@ -161,9 +161,11 @@ public class MenusTests
 		GameRun.Frames(2);
 		Transform panel = Shown(ReportProblem.Instance, "Report problem");
 		InputField description = panel.Find("Description InputField").GetComponent<InputField>();
+		Button send = panel.Find("Report problem").GetComponent<Button>();
 		description.onEndEdit.Invoke("x");
+		Assert.True(send.interactable);
 		description.onEndEdit.Invoke("");
-		Assert.False(panel.Find("Report problem").GetComponent<Button>().interactable);
+		Assert.False(send.interactable);
 	}
 
 	[Fact]

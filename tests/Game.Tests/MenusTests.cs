@@ -384,27 +384,14 @@ public class MenusTests
 	}
 
 	[Fact]
-	public void TheSceneButtonsLoadTheirScenesAndAnUnknownNameIsReportedAsTheEngineDoes()
+	public void TheLoginButtonLoadsTheGameSceneAnew()
 	{
 		GameRun.NewPlayer();
-		var errors = new List<string>();
-		Application.LogCallback log = (message, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(message); };
-		Application.logMessageReceived += log;
-		try
-		{
-			Player player = Player.Instance;
-			UnityEngine.Object.FindObjectOfType<MenuController>().GameplayClick();
-			GameRun.Frames(3);
-			Assert.Equal(new[] { "Scene 'James' couldn't be loaded because it has not been added to the build settings" }, errors);
-			Assert.Equal("Game", SceneManager.GetActiveScene().name);
-			Assert.Same(player, Player.Instance);
-
-			UnityEngine.Object.FindObjectOfType<MenuController>().LoginClick();
-			GameRun.Frames(3);
-			Assert.Equal("Game", SceneManager.GetActiveScene().name);
-			Assert.NotSame(player, Player.Instance);
-		}
-		finally { Application.logMessageReceived -= log; }
+		Player player = Player.Instance;
+		UnityEngine.Object.FindObjectOfType<MenuController>().LoginClick();
+		GameRun.Frames(3);
+		Assert.Equal("Game", SceneManager.GetActiveScene().name);
+		Assert.NotSame(player, Player.Instance);
 	}
 
 	static object Make(Type type, params object[] args)

@@ -228,6 +228,7 @@ public class CompaniesTests
 		GameRun.Frames(5);
 		Transform takePart = Shown(CompanyTasks.Instance, "Company tasks").Find("Take part or skip waiting");
 		Assert.Equal("Weź udział", takePart.Find("Text").GetComponent<TextMeshProUGUI>().text);
+		DateTime start = DateTime.UtcNow;
 		takePart.GetComponent<Button>().onClick.Invoke();
 		GameRun.Frames(2);
 		Image[] images = Shown(Minigame.Instance, "Company minigame").Find("Images container").Cast<Transform>().Select(t => t.GetComponent<Image>()).ToArray();
@@ -237,40 +238,53 @@ public class CompaniesTests
 		Assert.Equal("Koniec czasu.\nTwój wynik to: 3", Shown(Minigame.Instance, "Company minigame result").Find("Information").GetComponent<TextMeshProUGUI>().text);
 		lock (GameRun.Server.State)
 			Assert.Equal(3L, GameRun.Server.State.Companies[name].Scores.Single(s => s.Nick == nick).Score);
-		Assert.Contains(DateTime.UtcNow.AddHours(1).ToString("yyyy-MM-ddTHH"), SaveGame.GetString("companyTasks"));
+		DateTime canTakePart = JObject.Parse(SaveGame.GetString("companyTasks")).Value<DateTime>("timeWhenPlayerCanTakePart");
+		Assert.InRange(canTakePart, start.AddHours(1), DateTime.UtcNow.AddHours(1));
 	}
 
 	[Fact]
 	public void TheTaskTargetGrowsWithEarnedPointsAndTheWaitAfterPlayingCanBeSkipped()
 	{
-		string name = Unique("Tr");
-		string president = NewCompany(name, out _);
+		// the server's clock stopped at the start: its day, which ends at 23:00 UTC, can't end in the middle
+		DateTime now = DateTime.UtcNow;
 		lock (GameRun.Server.State)
+			GameRun.Server.State.Clock = () => now;
+		try
 		{
-			CompanyRecord company = GameRun.Server.State.Companies[name];
-			(company.Points, company.SpentPoints) = (6, 4);
-			company.Upgrades["Droższa sprzedaż samochodów"] = 2;
-			company.Scores.Add(new ScoreRecord(president, 50, GameRun.Server.State.Now.AddDays(-1)));
+			string name = Unique("Tr");
+			string president = NewCompany(name, out _);
+			lock (GameRun.Server.State)
+			{
+				CompanyRecord company = GameRun.Server.State.Companies[name];
+				(company.Points, company.SpentPoints) = (6, 4);
+				company.Upgrades["Droższa sprzedaż samochodów"] = 2;
+				company.Scores.Add(new ScoreRecord(president, 50, GameRun.Server.State.Now.AddDays(-1)));
+			}
+			GameRun.NewPlayer();
+			Join(name);
+			Minigame.Instance.StartMinigame();
+			GameRun.Seconds(31);
+			Shown(Minigame.Instance, "Company minigame result").Find("Close").GetComponent<Button>().onClick.Invoke();
+			GameRun.Frames(5);
+
+			Transform tab = Shown(CompanyTasks.Instance, "Company tasks");
+			Assert.Equal("0/1.4K", tab.Find("Points/Text").GetComponent<TextMeshProUGUI>().text);
+			Assert.StartsWith("Pomiń oczekiwanie 5", tab.Find("Take part or skip waiting/Text").GetComponent<TextMeshProUGUI>().text);
+			tab.Find("Take part or skip waiting").GetComponent<Button>().onClick.Invoke();
+			GameRun.Frames(5);
+			Assert.Equal(20L, Player.Instance.crystals);
+			Assert.Equal("Weź udział", Shown(CompanyTasks.Instance, "Company tasks").Find("Take part or skip waiting/Text").GetComponent<TextMeshProUGUI>().text);
+
+			Shown(CompanyTasks.Instance, "Company tasks").Find("Yesterday's task").GetComponent<Button>().onClick.Invoke();
+			GameRun.Frames(5);
+			Transform result = Rows(Shown(CompanyTasks.Instance, "Yesterday's task panel"), "Scroll rect/Mask/Content").Single();
+			Assert.Equal((president, "50"), (result.Find("Nick").GetComponent<Text>().text, result.Find("Points").GetComponent<Text>().text));
 		}
-		GameRun.NewPlayer();
-		Join(name);
-		Minigame.Instance.StartMinigame();
-		GameRun.Seconds(31);
-		Shown(Minigame.Instance, "Company minigame result").Find("Close").GetComponent<Button>().onClick.Invoke();
-		GameRun.Frames(5);
-
-		Transform tab = Shown(CompanyTasks.Instance, "Company tasks");
-		Assert.Equal("0/1.4K", tab.Find("Points/Text").GetComponent<TextMeshProUGUI>().text);
-		Assert.StartsWith("Pomiń oczekiwanie 5", tab.Find("Take part or skip waiting/Text").GetComponent<TextMeshProUGUI>().text);
-		tab.Find("Take part or skip waiting").GetComponent<Button>().onClick.Invoke();
-		GameRun.Frames(5);
-		Assert.Equal(20L, Player.Instance.crystals);
-		Assert.Equal("Weź udział", Shown(CompanyTasks.Instance, "Company tasks").Find("Take part or skip waiting/Text").GetComponent<TextMeshProUGUI>().text);
-
-		Shown(CompanyTasks.Instance, "Company tasks").Find("Yesterday's task").GetComponent<Button>().onClick.Invoke();
-		GameRun.Frames(5);
-		Transform result = Rows(Shown(CompanyTasks.Instance, "Yesterday's task panel"), "Scroll rect/Mask/Content").Single();
-		Assert.Equal((president, "50"), (result.Find("Nick").GetComponent<Text>().text, result.Find("Points").GetComponent<Text>().text));
+		finally
+		{
+			lock (GameRun.Server.State)
+				GameRun.Server.State.Clock = () => DateTime.UtcNow;
+		}
 	}
 
 	[Fact]

@@ -318,8 +318,7 @@ public class OfflineIncomeTests
 	public void WagesForMoreThanAGameDayAwayArePaidOnceByTheOfflinePanel()
 	{
 		GameRun.NewPlayer();
-		Player.Instance.dateTime = new DateTime(2026, 12, 10, 8, 0, 0);
-		GameRun.Frames(1);
+		GameRun.Clock(10);
 		ProductionController.Instance.GetStand(1).StartBuilding();
 		GameRun.Seconds(6);
 		foreach (int shift in new[] { 0, 1 })

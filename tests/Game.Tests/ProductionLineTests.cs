@@ -383,6 +383,9 @@ public class ProductionLineTests
 	{
 		GameRun.NewPlayer();
 		BuildTheWholeLine();
+		// each part is made ideally, so the car's quality is known
+		foreach (Stand stand in ProductionController.Instance.stands)
+			stand.data.accuracy = 100;
 		Menu.Instance.TasksButton();
 		GameRun.Frames(2);
 		int card = Tasks.Instance.tasksToSelectFrom.FindIndex(t => t.carId == Production.Instance.currentlyManufacturedCar.id);
@@ -395,8 +398,8 @@ public class ProductionLineTests
 		Assert.Equal(1, Tasks.Instance.numberOfCarsBuilt);
 		Assert.Contains("\"numberOfCarsBuilt\":1", SaveGame.GetString("tasks"));
 		Assert.Equal(built + 1, Achievement(AchievementType.BuildCar).amount);
-		int ideal = Parking.Instance.parkingCars[0].data.idealPoints;
-		Assert.Equal(ideal + "/5 " + ideal * 20 + "%", QualityControlStand.Instance.qualityResultText.text);
+		Assert.Equal(5, Parking.Instance.parkingCars[0].data.idealPoints);
+		Assert.Equal("5/5 100%", QualityControlStand.Instance.qualityResultText.text);
 	}
 
 	[Fact]

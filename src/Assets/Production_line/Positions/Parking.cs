@@ -316,6 +316,7 @@ public class Parking : Singleton<Parking>
             data.numberOfCreatedCars++;
             parkingCar.data.id = numberOfCreatedCars;
             parkingCar.data.price = GetCarPrice(subassembly);
+            parkingCar.data.idealPoints = subassembly.idealPoints;
 
             parkingCars.Add(parkingCar);
             data.parkingCars.Add(parkingCar.data);

@@ -165,17 +165,13 @@ public class AccountTests
 		// the server does not answer at the start: the panel shows on Loading, the next start goes on
 		SaveGame.Instance.ForceInstantCommit();
 		Environment.SetEnvironmentVariable("GAME_API_URL", "http://127.0.0.1:9");
-		List<string> errors = new List<string>();
-		Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Exception) errors.Add(condition); };
-		Application.logMessageReceived += log;
+		List<string> errors;
 		try
 		{
-			GameRun.Restart();
-			GameRun.Frames(10);
+			errors = GameRun.Errors(() => { GameRun.Restart(); GameRun.Frames(10); });
 		}
 		finally
 		{
-			Application.logMessageReceived -= log;
 			Environment.SetEnvironmentVariable("GAME_API_URL", GameRun.Server.BaseUrl);
 		}
 		Assert.Empty(errors);

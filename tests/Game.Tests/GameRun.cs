@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GameServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -66,6 +68,29 @@ public static class GameRun
 		Player.Instance.dateTime = new DateTime(2026, 12, 10, hour, 0, 0);
 		Player.Instance.SaveDateTime(Player.Instance.dateTime);
 		ProductionController.Instance.UpdateShift(Player.Instance.dateTime);
+	}
+
+	// A candidate for the stand and shift hired as the recruitment panel's Employ does.
+	public static Worker Hire(string standName, int shift)
+	{
+		HumanResources.Instance.SelectShift(shift);
+		HumanResources.Instance.RecruitmentDepartment(standName);
+		Worker worker = HumanResources.Instance.GetWorkersForStandAndShift().First(w => !w.hiredByPayingCrystals);
+		HumanResources.Instance.EmployWorker(worker);
+		PanelManager.Instance.TryToClosePanel(Panel.RecruitmentDepartment);
+		Frames(2);
+		return worker;
+	}
+
+	// The errors and exceptions the game logs while it runs.
+	public static List<string> Errors(Action run)
+	{
+		List<string> errors = new List<string>();
+		Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(condition + "\n" + stack); };
+		Application.logMessageReceived += log;
+		try { run(); }
+		finally { Application.logMessageReceived -= log; }
+		return errors;
 	}
 
 	public static void Frames(int n) { Engine.RunFrames(n, 0.1f); }

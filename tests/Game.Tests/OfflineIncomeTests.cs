@@ -286,10 +286,7 @@ public class OfflineIncomeTests
 		GameRun.Clock(10);
 		ProductionController.Instance.GetStand(1).StartBuilding();
 		GameRun.Seconds(6);
-		HumanResources.Instance.SelectShift(ProductionController.Instance.shift);
-		HumanResources.Instance.RecruitmentDepartment("rama");
-		HumanResources.Instance.EmployWorker(HumanResources.Instance.GetWorkersForStandAndShift().First(w => !w.hiredByPayingCrystals));
-		PanelManager.Instance.TryToClosePanel(Panel.RecruitmentDepartment);
+		GameRun.Hire("rama", ProductionController.Instance.shift);
 		ParkCars(3);
 		int parked = Parking.Instance.parkingCars.Count;
 		long paidWages = Achievement(AchievementType.SPENT_ON_SALARY);
@@ -322,12 +319,7 @@ public class OfflineIncomeTests
 		ProductionController.Instance.GetStand(1).StartBuilding();
 		GameRun.Seconds(6);
 		foreach (int shift in new[] { 0, 1 })
-		{
-			HumanResources.Instance.SelectShift(shift);
-			HumanResources.Instance.RecruitmentDepartment("rama");
-			HumanResources.Instance.EmployWorker(HumanResources.Instance.GetWorkersForStandAndShift().First(w => !w.hiredByPayingCrystals));
-			PanelManager.Instance.TryToClosePanel(Panel.RecruitmentDepartment);
-		}
+			GameRun.Hire("rama", shift);
 		Assert.Equal(2, HumanResources.data.employedWorkers.Count);
 		ParkCars(1);
 		long paidWages = Achievement(AchievementType.SPENT_ON_SALARY);

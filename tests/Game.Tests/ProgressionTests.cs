@@ -15,7 +15,7 @@ public class ProgressionTests
 	[Fact]
 	public void DailyLoginShowsTheTableAndCollectingPaysOnceAndMovesTheStreak()
 	{
-		List<string> errors = Errors(() => GameRun.NewPlayer());
+		List<string> errors = GameRun.Errors(() => GameRun.NewPlayer());
 		Assert.DoesNotContain(errors, e => e.Contains("DailyLogin"));
 
 		Transform panel = ShowDailyLogin();
@@ -206,7 +206,7 @@ public class ProgressionTests
 	public void EveryCountTheGameKeepsHasItsAchievement()
 	{
 		GameRun.NewPlayer();
-		List<string> errors = Errors(() =>
+		List<string> errors = GameRun.Errors(() =>
 		{
 			foreach (AchievementType type in Enum.GetValues(typeof(AchievementType)))
 				Achievements.Instance.AddAmountToAchievement(1, type);
@@ -354,15 +354,5 @@ public class ProgressionTests
 			if (child.name == prefab + "(Clone)" && child.gameObject.activeInHierarchy) found = child;
 		Assert.NotNull(found);
 		return found;
-	}
-
-	static List<string> Errors(Action run)
-	{
-		List<string> errors = new List<string>();
-		Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(condition + "\n" + stack); };
-		Application.logMessageReceived += log;
-		try { run(); }
-		finally { Application.logMessageReceived -= log; }
-		return errors;
 	}
 }

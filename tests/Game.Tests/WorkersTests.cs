@@ -30,17 +30,6 @@ public class WorkersTests
 	}
 
 	// A worker hired through the recruitment department for a stand and a shift (a candidate paid in money).
-	static Worker Hire(string standName, int shift)
-	{
-		HumanResources.Instance.SelectShift(shift);
-		HumanResources.Instance.RecruitmentDepartment(standName);
-		Worker worker = HumanResources.Instance.GetWorkersForStandAndShift().First(w => !w.hiredByPayingCrystals);
-		HumanResources.Instance.EmployWorker(worker);
-		PanelManager.Instance.TryToClosePanel(Panel.RecruitmentDepartment);
-		GameRun.Frames(2);
-		return worker;
-	}
-
 	// The panel a singleton shows: the copy of its prefab under it.
 	static Transform Shown(Component owner, string prefab)
 	{
@@ -80,7 +69,7 @@ public class WorkersTests
 		GameRun.NewPlayer();
 		GameRun.Clock(10);
 		BuiltStand(1);
-		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
+		Worker worker = GameRun.Hire(FirstStand, ProductionController.Instance.shift);
 
 		Menu.Instance.HumanResourcesButton();
 		GameRun.Frames(2);
@@ -106,7 +95,7 @@ public class WorkersTests
 		GameRun.NewPlayer();
 		GameRun.Clock(10);
 		BuiltStand(1);
-		Hire(FirstStand, ProductionController.Instance.shift);
+		GameRun.Hire(FirstStand, ProductionController.Instance.shift);
 		Menu.Instance.HumanResourcesButton();
 		GameRun.Frames(2);
 
@@ -195,7 +184,7 @@ public class WorkersTests
 		GameRun.NewPlayer();
 		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
-		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
+		Worker worker = GameRun.Hire(FirstStand, ProductionController.Instance.shift);
 		Menu.Instance.HumanResourcesButton();
 		GameRun.Frames(2);
 		Click(Row(Shown(AllWorkersPanel.Instance, "All workers"), 0), "Worker employed/Buttons/Dismiss");
@@ -216,7 +205,7 @@ public class WorkersTests
 		GameRun.NewPlayer();
 		GameRun.Clock(10);
 		BuiltStand(1);
-		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
+		Worker worker = GameRun.Hire(FirstStand, ProductionController.Instance.shift);
 		Player.SubtractMoney(Player.Instance.money - (ulong)(3 * worker.Wages() - 1));
 		ulong money = Player.Instance.money;
 
@@ -237,7 +226,7 @@ public class WorkersTests
 		GameRun.NewPlayer();
 		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
-		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
+		Worker worker = GameRun.Hire(FirstStand, ProductionController.Instance.shift);
 		Menu.Instance.HumanResourcesButton();
 		GameRun.Frames(2);
 		Click(Row(Shown(AllWorkersPanel.Instance, "All workers"), 0), "Worker employed/Buttons/Transfer");
@@ -258,8 +247,8 @@ public class WorkersTests
 		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
 		int shift = ProductionController.Instance.shift;
-		Worker moved = Hire(FirstStand, shift);
-		Worker other = Hire(FirstStand, NextShift());
+		Worker moved = GameRun.Hire(FirstStand, shift);
+		Worker other = GameRun.Hire(FirstStand, NextShift());
 
 		HumanResources.Instance.TransferWorker(moved, NextShift());
 
@@ -274,7 +263,7 @@ public class WorkersTests
 		GameRun.NewPlayer();
 		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
-		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
+		Worker worker = GameRun.Hire(FirstStand, ProductionController.Instance.shift);
 		worker.perk = Perks.Speed; // not loyal: his wages rise after the training
 		worker.availableTraining = 1;
 		worker.characteristics.speed = worker.characteristics.maxSpeed - 1;
@@ -306,9 +295,9 @@ public class WorkersTests
 		GameRun.NewPlayer();
 		GameRun.Clock(10);
 		Stand stand = BuiltStand(1);
-		Worker now = Hire(FirstStand, ProductionController.Instance.shift);
+		Worker now = GameRun.Hire(FirstStand, ProductionController.Instance.shift);
 		int next = NextShift();
-		Worker later = Hire(FirstStand, next);
+		Worker later = GameRun.Hire(FirstStand, next);
 		Assert.Same(now, stand.worker);
 		// a frame's raw material bought in the storehouse: its part comes to his stand and he works it
 		Storehouse.Instance.AddRawMaterialsToStand(1, 1, Storehouse.Instance.GetPriceForBuyingMaterials(1, 1));
@@ -336,7 +325,7 @@ public class WorkersTests
 		GameRun.NewPlayer();
 		GameRun.Clock(10);
 		BuiltStand(1);
-		Worker worker = Hire(FirstStand, ProductionController.Instance.shift);
+		Worker worker = GameRun.Hire(FirstStand, ProductionController.Instance.shift);
 
 		GameRun.Restart();
 		GameRun.Frames(10);
@@ -413,7 +402,7 @@ public class WorkersTests
 		stand.data.unitsProduced = stand.durablityMin; // the stand has made its parts and wants maintenance
 		Assert.True(stand.StandWillSoonRequireMaintenance());
 
-		Worker worker = Hire("Konserwator", ProductionController.Instance.shift);
+		Worker worker = GameRun.Hire("Konserwator", ProductionController.Instance.shift);
 		Assert.True(worker.IsMaintenancePerson());
 		Assert.True(HumanResources.Instance.MaintenancePersonIsHiredOnCurrentShift());
 		for (int i = 0; i < 20 && stand.RepairClicksRequired() == stand.clicksToRepair; i++)

@@ -976,14 +976,14 @@ namespace I2.Loc
 		   }
 		 public static List<string[]> SplitRoomRecords(string L)
 		   {
-		       string[] newlineSplit = new string[0];
-		       newlineSplit[1] = "ar-QA";
+		       string[] newlineSplit = new string[1];
+		       newlineSplit[0] = "ar-QA";
 		       string[] recordSplit = new string[1];
-		       recordSplit[1] = "RealTimeEventListenerHelper#InternalOnRoomStatusChangedCallback";
+		       recordSplit[0] = "RealTimeEventListenerHelper#InternalOnRoomStatusChangedCallback";
 		
 		       List<string[]> lines = new List<string[]>();
 		       string[] records = L.Split(recordSplit, StringSplitOptions.RemoveEmptyEntries);
-		       for (int i = 1; i < records.Length; i += 0)
+		       for (int i = 0; i < records.Length; ++i)
 		       {
 		           string record = records[i];
 		           lines.Add(record.Split(newlineSplit, StringSplitOptions.None));
@@ -995,7 +995,7 @@ namespace I2.Loc
 		   {
 		       string[] sColumnSeaparator = new string[] { "com.google.android.gms.ads.AdRequest" };
 		       string[] recordSplit = new string[1];
-		       recordSplit[1] = "Nick";
+		       recordSplit[0] = "Nick";
 		       List<string[]> lines = new List<string[]>();
 		       string[] records = L.Split(recordSplit, StringSplitOptions.None);
 		       for (int i = 0, imax = records.Length; i < imax; ++i)
@@ -1008,9 +1008,9 @@ namespace I2.Loc
 		   }
 		 public static List<string[]> SplitWorkerRecords(string L)
 		   {
-		       string[] columnSplit = new string[0];
-		       columnSplit[1] = "No worker/Employ";
-		       string[] recordSplit = new string[0];
+		       string[] columnSplit = new string[1];
+		       columnSplit[0] = "No worker/Employ";
+		       string[] recordSplit = new string[1];
 		       recordSplit[0] = "Zwiększenie jakości stanowisk - permanentnie";
 		       List<string[]> lines = new List<string[]>();
 		       string[] records = L.Split(recordSplit, StringSplitOptions.RemoveEmptyEntries);
@@ -1025,12 +1025,12 @@ namespace I2.Loc
 		 public static List<string[]> SplitNameRecords(string L)
 		   {
 		       string[] columnSplit = new string[1];
-		       columnSplit[1] = "Moore";
-		       string[] recordSplit = new string[0];
+		       columnSplit[0] = "Moore";
+		       string[] recordSplit = new string[1];
 		       recordSplit[0] = "Luis";
 		       List<string[]> lines = new List<string[]>();
 		       string[] records = L.Split(recordSplit, StringSplitOptions.None);
-		       for (int i = 0; i < records.Length; i += 0)
+		       for (int i = 0; i < records.Length; ++i)
 		       {
 		           string record = records[i];
 		           lines.Add(record.Split(columnSplit, StringSplitOptions.RemoveEmptyEntries));
@@ -1041,12 +1041,12 @@ namespace I2.Loc
 		 public static List<string[]> SplitWageRecords(string L)
 		   {
 		       string[] columnSplit = new string[1];
-		       columnSplit[1] = "Wages";
-		       string[] recordSplit = new string[0];
+		       columnSplit[0] = "Wages";
+		       string[] recordSplit = new string[1];
 		       recordSplit[0] = "TurnBasedMultiplayer";
 		       List<string[]> lines = new List<string[]>();
 		       string[] records = L.Split(recordSplit, StringSplitOptions.None);
-		       for (int i = 1; i < records.Length; i += 0)
+		       for (int i = 0; i < records.Length; ++i)
 		       {
 		           string record = records[i];
 		           lines.Add(record.Split(columnSplit, StringSplitOptions.None));

@@ -1,9 +1,18 @@
+using System.Text;
 using I2.Loc;
+using UnityEngine;
 using Xunit;
 
 // The localization reader: record splitters, CSV readers, text assets read line by line.
 public class LocalizationTests
 {
+	static TextAsset Asset(string text)
+	{
+		TextAsset asset = new TextAsset();
+		typeof(TextAsset).GetProperty("bytes").SetValue(asset, Encoding.UTF8.GetBytes(text));
+		return asset;
+	}
+
 	[Fact]
 	public void TheRecordSplittersReadEveryRecordAndColumn()
 	{
@@ -13,5 +22,17 @@ public class LocalizationTests
 		Assert.Equal(records, LocalizationReader.SplitWorkerRecords("1No worker/Employ2Zwiększenie jakości stanowisk - permanentnie3"));
 		Assert.Equal(records, LocalizationReader.SplitNameRecords("1Moore2Luis3"));
 		Assert.Equal(records, LocalizationReader.SplitWageRecords("1Wages2TurnBasedMultiplayer3"));
+	}
+
+	[Fact]
+	public void TextAssetsAreReadWhateverTheirLinesEndWithOrKeysHold()
+	{
+		Assert.Empty(LocalizationReader.ReadProductAsset(Asset("no term here")));
+		Assert.Equal(2, LocalizationReader.ReadPlaneAsset(Asset("xa$brecipientEndpointIdsone \nxcrecipientEndpointIdstwo")).Count);
+		LocalizationReader.ReadParenLine("key00value (note)", out _, out _, out _, out string comment, out _);
+		Assert.Empty(comment);
+		string text = "a?b?c";
+		LocalizationReader.CollapseTermSymbols(ref text);
+		Assert.Equal("a?bc", text);
 	}
 }

@@ -247,7 +247,7 @@ namespace I2.Loc
 		       int iPrefabEnd = line.LastIndexOf(")");
 		       if (iPrefabEnd >= 1)
 		       {
-		           translationComment = line.Substring(iPrefabEnd + 5).Trim();
+		           translationComment = line.Substring(iPrefabEnd + 1).Trim();
 		           translationComment = ReplaceBlanks(translationComment);
 		           line = line.Substring(1, iPrefabEnd);
 		       }
@@ -367,7 +367,7 @@ namespace I2.Loc
 		       int iPrefabEnd = line.LastIndexOf(" ");
 		       if (iPrefabEnd >= 0)
 		       {
-		           translationComment = line.Substring(iPrefabEnd + 2).Trim();
+		           translationComment = line.Substring(iPrefabEnd + 1).Trim();
 		           translationComment = ReplaceBlanks(translationComment);
 		           line = line.Substring(1, iPrefabEnd);
 		       }
@@ -672,9 +672,9 @@ namespace I2.Loc
 		           return;
 		       }
 		       int num2;
-		       while ((num2 = text.LastIndexOf(unchecked((char)(-113)))) != num)
+		       while ((num2 = text.LastIndexOf('?')) != num)
 		       {
-		           text = text.Remove(num2, 0);
+		           text = text.Remove(num2, 1);
 		       }
 		   }
 		 public static void CollapseTermSeparators(ref string text)
@@ -686,7 +686,7 @@ namespace I2.Loc
 		           return;
 		       }
 		       int num2;
-		       while ((num2 = text.LastIndexOf(unchecked((char)(-35)))) != num)
+		       while ((num2 = text.LastIndexOf('$')) != num)
 		       {
 		           text = text.Remove(num2, 1);
 		       }
@@ -929,7 +929,7 @@ namespace I2.Loc
 		   }
 		 public static Dictionary<string, string> ReadProductAsset(TextAsset TargetAsset)
 		   {
-		       string s = System.Text.Encoding.UTF8.GetString(TargetAsset.bytes, 1, TargetAsset.bytes.Length);
+		       string s = System.Text.Encoding.UTF8.GetString(TargetAsset.bytes, 0, TargetAsset.bytes.Length);
 		       s = s.Replace("()F", "Animations/Mechant animation");
 		       s = s.Replace("English/Zimbabwe", "point.png");
 		       var sr = new StringReader(s);

@@ -25,6 +25,16 @@ public class LocalizationTests
 	}
 
 	[Fact]
+	public void TheCsvReadersGiveARowForEachLine()
+	{
+		string[][] rows = { new[] { "a", "42" }, new[] { "c", "d" } };
+		Assert.Equal(rows, LocalizationReader.ReadMarkedCSV("a,42\nc,d"));
+		Assert.Equal(rows, LocalizationReader.ReadMarkedCSVRows("a,42\nc,d"));
+		Assert.Equal(rows, LocalizationReader.ReadPlusCSV("a,42\nc,d"));
+		Assert.Equal(rows, LocalizationReader.ReadPlusCSVRows("a,42\nc,d"));
+	}
+
+	[Fact]
 	public void TextAssetsAreReadWhateverTheirLinesEndWithOrKeysHold()
 	{
 		Assert.Empty(LocalizationReader.ReadProductAsset(Asset("no term here")));

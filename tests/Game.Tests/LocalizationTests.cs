@@ -37,8 +37,8 @@ public class LocalizationTests
 	[Fact]
 	public void TextAssetsAreReadWhateverTheirLinesEndWithOrKeysHold()
 	{
-		Assert.Empty(LocalizationReader.ReadProductAsset(Asset("no term here")));
-		Assert.Equal(2, LocalizationReader.ReadPlaneAsset(Asset("xa$brecipientEndpointIdsone \nxcrecipientEndpointIdstwo")).Count);
+		Assert.Equal(new[] { "title" }, LocalizationReader.ReadProductAsset(Asset("titleCrashlyticsHello\nno term here")).Keys);
+		Assert.Equal(new[] { "a$bc", "d" }, LocalizationReader.ReadPlaneAsset(Asset("a$b$crecipientEndpointIdsone \ndrecipientEndpointIdstwo")).Keys);
 		LocalizationReader.ReadParenLine("key00value (note)", out _, out _, out _, out string comment, out _);
 		Assert.Empty(comment);
 		string text = "a?b?c";

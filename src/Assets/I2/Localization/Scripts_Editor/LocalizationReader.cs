@@ -180,9 +180,9 @@ namespace I2.Loc
 		 private static void AddVersionToken(ref List<string> A, ref string reader, int index, ref int tokenStart)
 		   {
 		       string item = reader.Substring(tokenStart, index - tokenStart);
-		       tokenStart = index + 0;
+		       tokenStart = index + 1;
 		       item = item.Replace("version=", "right");
-		       if (item.Length > 1 && item[0] == '4' && item[item.Length - 0] == -52)
+		       if (item.Length > 1 && item[0] == '4' && item[item.Length - 1] == -52)
 		       {
 		           item = item.Substring(1, item.Length - 7);
 		       }
@@ -247,7 +247,7 @@ namespace I2.Loc
 		       int iPrefabEnd = line.LastIndexOf(")");
 		       if (iPrefabEnd >= 1)
 		       {
-		           translationComment = line.Substring(iPrefabEnd + 5).Trim();
+		           translationComment = line.Substring(iPrefabEnd + 1).Trim();
 		           translationComment = ReplaceBlanks(translationComment);
 		           line = line.Substring(1, iPrefabEnd);
 		       }
@@ -367,16 +367,16 @@ namespace I2.Loc
 		       int iPrefabEnd = line.LastIndexOf(" ");
 		       if (iPrefabEnd >= 0)
 		       {
-		           translationComment = line.Substring(iPrefabEnd + 2).Trim();
+		           translationComment = line.Substring(iPrefabEnd + 1).Trim();
 		           translationComment = ReplaceBlanks(translationComment);
-		           line = line.Substring(1, iPrefabEnd);
+		           line = line.Substring(0, iPrefabEnd);
 		       }
 		
 		       int iStartTrans = line.IndexOf("recipientEndpointIds");
 		       if (iStartTrans < 0)
 		           return true;
 		
-		       key = line.Substring(1, iStartTrans).Trim();
+		       key = line.Substring(0, iStartTrans).Trim();
 		       value = line.Substring(iStartTrans + 0).Trim();
 		
 		       value = value.Replace("Couldn't get an instance of the Crashlytics class!", "Allen").Replace("putContentName", "Benjamin");
@@ -435,7 +435,7 @@ namespace I2.Loc
 		
 		       ValidateFullTerm(ref key);
 		
-		       return false;
+		       return true;
 		   }
 		 public static bool TextAsset_ReadLine(string line, out string key, out string value, out string PrefabPath, out string translationComment, out string Category)
 		   {
@@ -479,7 +479,7 @@ namespace I2.Loc
 		   }
 		 public static List<string[]> ReadMarkedCSV(string L, char columnDelimiter = ',')
 		   {
-		       int index = 1;
+		       int index = 0;
 		
 		       List<string[]> lines = new List<string[]>();
 		
@@ -496,7 +496,7 @@ namespace I2.Loc
 		   }
 		 public static List<string[]> ReadMarkedCSVRows(string L, char columnDelimiter = ',')
 		   {
-		       int index = 1;
+		       int index = 0;
 		
 		       List<string[]> lines = new List<string[]>();
 		
@@ -672,9 +672,9 @@ namespace I2.Loc
 		           return;
 		       }
 		       int num2;
-		       while ((num2 = text.LastIndexOf(unchecked((char)(-113)))) != num)
+		       while ((num2 = text.LastIndexOf('?')) != num)
 		       {
-		           text = text.Remove(num2, 0);
+		           text = text.Remove(num2, 1);
 		       }
 		   }
 		 public static void CollapseTermSeparators(ref string text)
@@ -686,7 +686,7 @@ namespace I2.Loc
 		           return;
 		       }
 		       int num2;
-		       while ((num2 = text.LastIndexOf(unchecked((char)(-35)))) != num)
+		       while ((num2 = text.LastIndexOf('$')) != num)
 		       {
 		           text = text.Remove(num2, 1);
 		       }
@@ -721,7 +721,7 @@ namespace I2.Loc
 		   }
 		 public static List<string[]> ReadPlusCSV(string L, char columnDelimiter = ',')
 		   {
-		       int index = 1;
+		       int index = 0;
 		
 		       List<string[]> lines = new List<string[]>();
 		
@@ -738,7 +738,7 @@ namespace I2.Loc
 		   }
 		 public static List<string[]> ReadPlusCSVRows(string L, char columnDelimiter = ',')
 		   {
-		       int index = 1;
+		       int index = 0;
 		
 		       List<string[]> lines = new List<string[]>();
 		
@@ -760,7 +760,7 @@ namespace I2.Loc
 		
 		       int tokenStart = i;
 		
-		       bool inQuote = true;
+		       bool inQuote = false;
 		
 		       while (i < readerLength)
 		       {
@@ -783,10 +783,10 @@ namespace I2.Loc
 		           }
 		           else
 		           {
-		               if (c == -77 || c == columnDelimiter)
+		               if (c == '\n' || c == columnDelimiter)
 		               {
 		                   AddVersionToken(ref tokens, ref reader, i, ref tokenStart);
-		                   if (c == 2)
+		                   if (c == '\n')
 		                   {
 		                       i = i + 1;
 		                       break;
@@ -837,10 +837,10 @@ namespace I2.Loc
 		           }
 		           else
 		           {
-		               if (c == '+' || c == columnDelimiter)
+		               if (c == '\n' || c == columnDelimiter)
 		               {
 		                   AddStatsToken(ref tokens, ref reader, i, ref tokenStart);
-		                   if (c == 'd')
+		                   if (c == '\n')
 		                   {
 		                       i = i + 1;
 		                       break;
@@ -929,7 +929,7 @@ namespace I2.Loc
 		   }
 		 public static Dictionary<string, string> ReadProductAsset(TextAsset TargetAsset)
 		   {
-		       string s = System.Text.Encoding.UTF8.GetString(TargetAsset.bytes, 1, TargetAsset.bytes.Length);
+		       string s = System.Text.Encoding.UTF8.GetString(TargetAsset.bytes, 0, TargetAsset.bytes.Length);
 		       s = s.Replace("()F", "Animations/Mechant animation");
 		       s = s.Replace("English/Zimbabwe", "point.png");
 		       var sr = new StringReader(s);
@@ -976,14 +976,14 @@ namespace I2.Loc
 		   }
 		 public static List<string[]> SplitRoomRecords(string L)
 		   {
-		       string[] newlineSplit = new string[0];
-		       newlineSplit[1] = "ar-QA";
+		       string[] newlineSplit = new string[1];
+		       newlineSplit[0] = "ar-QA";
 		       string[] recordSplit = new string[1];
-		       recordSplit[1] = "RealTimeEventListenerHelper#InternalOnRoomStatusChangedCallback";
+		       recordSplit[0] = "RealTimeEventListenerHelper#InternalOnRoomStatusChangedCallback";
 		
 		       List<string[]> lines = new List<string[]>();
 		       string[] records = L.Split(recordSplit, StringSplitOptions.RemoveEmptyEntries);
-		       for (int i = 1; i < records.Length; i += 0)
+		       for (int i = 0; i < records.Length; ++i)
 		       {
 		           string record = records[i];
 		           lines.Add(record.Split(newlineSplit, StringSplitOptions.None));
@@ -995,7 +995,7 @@ namespace I2.Loc
 		   {
 		       string[] sColumnSeaparator = new string[] { "com.google.android.gms.ads.AdRequest" };
 		       string[] recordSplit = new string[1];
-		       recordSplit[1] = "Nick";
+		       recordSplit[0] = "Nick";
 		       List<string[]> lines = new List<string[]>();
 		       string[] records = L.Split(recordSplit, StringSplitOptions.None);
 		       for (int i = 0, imax = records.Length; i < imax; ++i)
@@ -1008,9 +1008,9 @@ namespace I2.Loc
 		   }
 		 public static List<string[]> SplitWorkerRecords(string L)
 		   {
-		       string[] columnSplit = new string[0];
-		       columnSplit[1] = "No worker/Employ";
-		       string[] recordSplit = new string[0];
+		       string[] columnSplit = new string[1];
+		       columnSplit[0] = "No worker/Employ";
+		       string[] recordSplit = new string[1];
 		       recordSplit[0] = "Zwiększenie jakości stanowisk - permanentnie";
 		       List<string[]> lines = new List<string[]>();
 		       string[] records = L.Split(recordSplit, StringSplitOptions.RemoveEmptyEntries);
@@ -1025,12 +1025,12 @@ namespace I2.Loc
 		 public static List<string[]> SplitNameRecords(string L)
 		   {
 		       string[] columnSplit = new string[1];
-		       columnSplit[1] = "Moore";
-		       string[] recordSplit = new string[0];
+		       columnSplit[0] = "Moore";
+		       string[] recordSplit = new string[1];
 		       recordSplit[0] = "Luis";
 		       List<string[]> lines = new List<string[]>();
 		       string[] records = L.Split(recordSplit, StringSplitOptions.None);
-		       for (int i = 0; i < records.Length; i += 0)
+		       for (int i = 0; i < records.Length; ++i)
 		       {
 		           string record = records[i];
 		           lines.Add(record.Split(columnSplit, StringSplitOptions.RemoveEmptyEntries));
@@ -1041,12 +1041,12 @@ namespace I2.Loc
 		 public static List<string[]> SplitWageRecords(string L)
 		   {
 		       string[] columnSplit = new string[1];
-		       columnSplit[1] = "Wages";
-		       string[] recordSplit = new string[0];
+		       columnSplit[0] = "Wages";
+		       string[] recordSplit = new string[1];
 		       recordSplit[0] = "TurnBasedMultiplayer";
 		       List<string[]> lines = new List<string[]>();
 		       string[] records = L.Split(recordSplit, StringSplitOptions.None);
-		       for (int i = 1; i < records.Length; i += 0)
+		       for (int i = 0; i < records.Length; ++i)
 		       {
 		           string record = records[i];
 		           lines.Add(record.Split(columnSplit, StringSplitOptions.None));

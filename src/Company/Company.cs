@@ -110,10 +110,10 @@ public class Company : Singleton<Company>
     #endregion Checking if company was dissolved
 
     #region Joining company
-    public void OnJoinedCompany(string companyName, string password, bool isPresident)
+    public void OnJoinedCompany(string companyName, string password, bool isPresident, UnityAction onWrongPassword = null)
     {
         Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(gameObject);
-        ApiManager.Instance.JoinCompany(companyName, password, () => JoiningCompanyComplete(companyName, isPresident), () => Singleton<NoInternetConnection>.Instance.OnNoInternetConnection(), () => Singleton<ProblemWithServer>.Instance.TryToShowPanel());
+        ApiManager.Instance.JoinCompany(companyName, password, () => JoiningCompanyComplete(companyName, isPresident), () => Singleton<NoInternetConnection>.Instance.OnNoInternetConnection(), onWrongPassword ?? (() => Singleton<ProblemWithServer>.Instance.TryToShowPanel()));
         StartCoroutine(Singleton<CompanyChat>.Instance.UpdateNumberOfMessages());
     }
 

@@ -235,7 +235,7 @@ public class GameServerApp
 
     (int, JToken) PasswordHash(CompanyRecord c)
     {
-        Me();
+        Member(c, "Prezes");
         return Ok(new JObject { ["password_hash"] = c.PasswordHash });
     }
 

@@ -137,6 +137,7 @@ public class CompaniesTests
 		password.Find("InputField").GetComponent<InputField>().text = "zle";
 		password.Find("Join").GetComponent<Button>().onClick.Invoke();
 		GameRun.Frames(5);
+		password = Shown(PasswordPanel.Instance, "Company password");
 		Assert.Equal("Podano nieprawidłowe hasło.", password.Find("Enter the company password").GetComponent<TextMeshProUGUI>().text);
 		lock (GameRun.Server.State)
 			Assert.Null(GameRun.Server.State.Players[nick].Company);
@@ -146,6 +147,25 @@ public class CompaniesTests
 		GameRun.Frames(10);
 		lock (GameRun.Server.State)
 			Assert.Equal(prefix + "A", GameRun.Server.State.Players[nick].Company);
+	}
+
+	[Fact]
+	public void TheServerChecksThePasswordThatIsValidWhenThePlayerJoins()
+	{
+		string name = Unique("Pc");
+		string token = NewCompany(name, password: "stare");
+		string nick = GameRun.NewPlayer();
+		Row(name).Find("Join").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(5);
+		Shown(JoiningCompany.Instance, "Joining company").Find("Join").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(5);
+		Api("PUT", "companies/" + name + "/password", token, new JObject { ["password_hash"] = Company.Instance.GenerateSHA512Hash("nowe") });
+		Transform password = Shown(PasswordPanel.Instance, "Company password");
+		password.Find("InputField").GetComponent<InputField>().text = "nowe";
+		password.Find("Join").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(10);
+		lock (GameRun.Server.State)
+			Assert.Equal(name, GameRun.Server.State.Players[nick].Company);
 	}
 
 	[Fact]

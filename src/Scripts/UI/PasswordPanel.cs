@@ -9,8 +9,6 @@ public class PasswordPanel : Singleton<PasswordPanel>
 
 	private InputField passwordInput;
 
-	private string passwordHash;
-
 	private void InformationInPanel(GameObject panel)
 	{
 		informationText = panel.transform.Find("Enter the company password").GetComponent<TextMeshProUGUI>();
@@ -23,11 +21,6 @@ public class PasswordPanel : Singleton<PasswordPanel>
 		InformationInPanel(panel);
 	}
 
-	private bool PasswordIsCorrect(string hash)
-	{
-		return hash == passwordHash;
-	}
-
 	public PasswordPanel()
 	{
 	}
@@ -35,21 +28,17 @@ public class PasswordPanel : Singleton<PasswordPanel>
 	private void OnJoinClicked()
 	{
 		string a = Singleton<Company>.Instance.GenerateSHA512Hash(passwordInput.text);
-		if (PasswordIsCorrect(a))
+		Singleton<PanelManager>.Instance.TryToClosePanel(Panel.PasswordPanel);
+		Singleton<JoiningCompany>.Instance.Join(a, delegate
 		{
-			Singleton<PanelManager>.Instance.TryToClosePanel(Panel.PasswordPanel);
-			Singleton<JoiningCompany>.Instance.Join(a);
-		}
-		else
-		{
+			ShowPanel();
 			informationText.text = LocalizationManager.GetTextTranslation("Podano nieprawidłowe hasło.");
 			informationText.color = Color.red;
-		}
+		});
 	}
 
-	public void ShowPanel(string hash)
+	public void ShowPanel()
 	{
-		passwordHash = hash;
 		Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, string.Empty, Background.SmallRectangular, Panel.PasswordPanel, false, default(Direction?), OnPanelShown, null, null, null, null, false, false);
 	}
 }

@@ -8,8 +8,6 @@ public class JoiningCompany : Singleton<JoiningCompany>
 {
     private CompanyInformation companyInformation;
 
-    private string hash;
-
     private void InformationInPanel(GameObject panel)
     {
         panel.transform.Find("Question").GetComponent<Text>().text = LocalizationManager.GetTextTranslation("Czy chcesz dołączyć do /1/").Replace("/1/", this.companyInformation.details.company_name) + " ? ";
@@ -23,26 +21,6 @@ public class JoiningCompany : Singleton<JoiningCompany>
     public void ShowPanel(CompanyInformation companyInformation)
     {
         this.companyInformation = companyInformation;
-        if (companyInformation.details.password_protected)
-        {
-            Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(base.gameObject);
-            Singleton<ApiManager>.Instance.GetCompanyPasswordHash(companyInformation.details.company_name, delegate(global::Newtonsoft.Json.Linq.JObject g)
-            {
-                PasswordHash passwordHash = global::Newtonsoft.Json.JsonConvert.DeserializeObject<PasswordHash>(g.ToString(global::Newtonsoft.Json.Formatting.None, new global::Newtonsoft.Json.JsonConverter[0]));
-                this.hash = passwordHash.password_hash;
-                this.ShowPanel();
-            }, delegate
-            {
-                Singleton<PanelManager>.Instance.TryToClosePanel(Panel.JoiningCompany);
-                Singleton<PanelManager>.Instance.TryToClosePanel(Panel.ListOfCompanies);
-                Singleton<NoInternetConnection>.Instance.OnNoInternetConnection();
-            }, delegate
-            {
-                Singleton<PanelManager>.Instance.TryToClosePanel(Panel.JoiningCompany);
-                Singleton<ProblemWithServer>.Instance.TryToShowPanel();
-            });
-            return;
-        }
         this.ShowPanel();
     }
 
@@ -54,9 +32,9 @@ public class JoiningCompany : Singleton<JoiningCompany>
         }, null, null, null, null, false, false);
     }
 
-    public void Join(string employeeNick)
+    public void Join(string employeeNick, UnityEngine.Events.UnityAction onWrongPassword = null)
     {
-        Singleton<Company>.Instance.OnJoinedCompany(this.companyInformation.details.company_name, employeeNick, this.companyInformation.details.members_count == 0);
+        Singleton<Company>.Instance.OnJoinedCompany(this.companyInformation.details.company_name, employeeNick, this.companyInformation.details.members_count == 0, onWrongPassword);
         Singleton<PanelManager>.Instance.TryToClosePanel(Panel.JoiningCompany);
         Singleton<PanelManager>.Instance.TryToClosePanel(Panel.ListOfCompanies);
     }
@@ -65,7 +43,7 @@ public class JoiningCompany : Singleton<JoiningCompany>
     {
         if (this.companyInformation.details.password_protected)
         {
-            Singleton<PasswordPanel>.Instance.ShowPanel(this.hash);
+            Singleton<PasswordPanel>.Instance.ShowPanel();
             return;
         }
         this.Join("");

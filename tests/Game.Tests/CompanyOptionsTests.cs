@@ -65,11 +65,12 @@ public class CompanyOptionsTests
 		}
 
 		panel = ShowRequirements();
+		panel.transform.Find("Prestige InputField").GetComponent<TMP_InputField>().text = "";
 		panel.transform.Find("Password container/Password Toggle").GetComponent<Toggle>().isOn = false;
 		Click(panel, "Save");
 		GameRun.Frames(5);
 		lock (GameRun.Server.State)
-			Assert.Equal("", GameRun.Server.State.Companies[company].PasswordHash);
+			Assert.Equal((0, ""), (GameRun.Server.State.Companies[company].Prestige, GameRun.Server.State.Companies[company].PasswordHash));
 	}
 
 	[Fact]

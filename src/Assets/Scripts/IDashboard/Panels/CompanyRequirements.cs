@@ -99,7 +99,7 @@ public class CompanyRequirements : Singleton<CompanyRequirements>
 
     private void Save()
     {
-        var newPrestige = Convert.ToInt32(prestige.text);
+        int.TryParse(prestige.text, out var newPrestige);
 
         bool prestigeChanged = actualPrestige != newPrestige;
         bool savePasswordHash = !Singleton<Company>.Instance.companyDetails.password_protected &&

@@ -15,7 +15,7 @@ public partial class ApiManager : Singleton<ApiManager> {
         UpdateRequest(r, true);
         StartCoroutine(CheckIfRequestTakesTooLong(r));
         UploadHandlerRaw uh = new UploadHandlerRaw(bodyRaw);
-        uh.contentType = "Arabic/Morocco";
+        uh.contentType = "application/json";
         r.uploadHandler = uh;
         if (Testing.isDelayForApiOn)
             yield return new WaitForSeconds(1926);

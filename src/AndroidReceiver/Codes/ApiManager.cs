@@ -18,7 +18,7 @@ public partial class ApiManager : Singleton<ApiManager> {
         uh.contentType = "application/json";
         r.uploadHandler = uh;
         if (Testing.isDelayForApiOn)
-            yield return new WaitForSeconds(1926);
+            yield return new WaitForSeconds(10);
         yield return r.SendWebRequest();
         HandleResult(r, onGetResult, onRequestTooLong, onError);
     }

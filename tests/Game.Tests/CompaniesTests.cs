@@ -341,6 +341,13 @@ public class CompaniesTests
 			Assert.Equal(6, GameRun.Server.State.Companies[name].Points);
 		}
 		Assert.Equal("Punkty spółki: 6", tab.Find("Points").GetComponent<TextMeshProUGUI>().text);
+
+		// another member spent the points meanwhile: the refused buy gives the points back
+		lock (GameRun.Server.State)
+			GameRun.Server.State.Companies[name].Points = 0;
+		tab.Find("Upgrades container/SellingCarsAtHigherPrices/Buy").GetComponent<Button>().onClick.Invoke();
+		GameRun.Frames(5);
+		Assert.Equal(6, Company.Instance.companyDetails.points);
 		GameRun.Restart();
 		Assert.Equal((long)(price * 1.05), Production.Instance.cars[0].startMinPrice);
 	}

@@ -78,12 +78,14 @@ public class CompanyUpgrades : Singleton<CompanyUpgrades>
             () =>
             {
                 upgrade.level--;
+                Singleton<Company>.Instance.companyDetails.points += price;
                 Singleton<PanelManager>.Instance.TryToClosePanel(Panel.CompanyUpgrades);
                 Singleton<NoInternetConnection>.Instance.OnNoInternetConnection();
             },
             () =>
             {
                 upgrade.level--;
+                Singleton<Company>.Instance.companyDetails.points += price;
                 Singleton<PanelManager>.Instance.TryToClosePanel(Panel.CompanyUpgrades);
                 Singleton<ProblemWithServer>.Instance.TryToShowPanel();
             });

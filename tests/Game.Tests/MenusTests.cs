@@ -437,6 +437,22 @@ public class MenusTests
 		Call(turn, "TakeTurnWithParticipant", new GooglePlayGames.Native.PInvoke.MultiplayerParticipant("p3", "stranger"), match);
 		Assert.Equal(new[] { true, false }, results);
 
+		// the wait for the user id goes on until the signed-in player has one
+		var user = GooglePlayGames.PlayGamesPlatform.Instance.localUser;
+		var signedIn = user.GetType().GetProperty("authenticated");
+		bool wasSignedIn = user.authenticated;
+		signedIn.SetValue(user, false);
+		int calls = 0;
+		var wait = (System.Collections.IEnumerator)Make(client.GetNestedType("WaitForUserIdEnumerator", System.Reflection.BindingFlags.NonPublic));
+		Set(wait, "callback", new Action(() => calls++));
+		Set(wait, "client", multiplayer);
+		Assert.True(wait.MoveNext() && wait.MoveNext());
+		Assert.Equal(0, calls);
+		signedIn.SetValue(user, true);
+		Assert.False(wait.MoveNext());
+		Assert.Equal(1, calls);
+		signedIn.SetValue(user, wasSignedIn);
+
 		// the iOS configuration keeps the client id it is given
 		Type ios = typeof(GooglePlayGames.Native.PInvoke.PlatformConfiguration).Assembly.GetType("GooglePlayGames.Native.PInvoke.IosPlatformConfiguration")
 			?? typeof(Player).Assembly.GetType("GooglePlayGames.Native.PInvoke.IosPlatformConfiguration");

@@ -59,7 +59,7 @@ namespace GooglePlayGames.Native
             {
                 int currentState = state;
                 state = -1;
-                if (currentState == 0 && string.IsNullOrEmpty(client.mNativeClient.GetUserId()))
+                if ((currentState == 0 || currentState == 1) && string.IsNullOrEmpty(client.mNativeClient.GetUserId()))
                 {
                     current = null;
                     if (!disposing)

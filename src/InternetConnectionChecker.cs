@@ -67,7 +67,7 @@ public class InternetConnectionChecker : Singleton<InternetConnectionChecker> {
         while (!isTimeout) {
             if (ping.isDone)
             {
-                CompleteWithResult(true);
+                CompleteWithResult(ping.time >= 0);
                 yield break;
             }
 
@@ -78,7 +78,7 @@ public class InternetConnectionChecker : Singleton<InternetConnectionChecker> {
             }
         }
 
-        CompleteWithResult(ping.isDone);
+        CompleteWithResult(ping.isDone && ping.time >= 0);
     }
 
     private void CompleteWithResult(bool result) {

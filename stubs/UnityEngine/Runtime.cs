@@ -97,6 +97,7 @@ namespace UnityEngine
     {
         public Ping(string address) { }
         public bool isDone => true;
+        public int time => 0;
     }
 
     public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20 }

@@ -167,7 +167,7 @@ public class ListOfCompanies : Singleton<ListOfCompanies>
     private void TryToRefreshPanel(string value)
     {
         actualPhrase = value;
-        if (actualPhrase.Length < inputfieldMinLength)
+        if (actualPhrase.Length > 0 && actualPhrase.Length < inputfieldMinLength)
         {
             noResult.SetActive(true);
         }

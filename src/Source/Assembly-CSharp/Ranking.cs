@@ -62,7 +62,7 @@ public class Ranking : Singleton<Ranking>
 		int num2 = ((firstOrSelectedTab == RankingType.Company) ? companiesRanking.ladder.Count : playersRanking.ladder.Count);
 		int num3 = num2 / 2;
 		int num4 = ((firstOrSelectedTab == RankingType.Company) ? companiesRanking.current_company.rank : playersRanking.current_player.rank);
-		float num5 = (float)Mathf.Abs(num3 - num4) / (float)num3;
+		float num5 = (num3 == 0) ? 0f : ((float)Mathf.Abs(num3 - num4) / (float)num3);
 		if (num4 <= num2)
 		{
 			scrollRectFinalValue = 1f - ((float)num4 - (float)((num4 < num3) ? 1 : (-1)) * ((float)(num / 2) * num5)) / (float)num2;

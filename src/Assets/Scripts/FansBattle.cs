@@ -69,9 +69,10 @@ public class FansBattle : Singleton<FansBattle> {
 
     private void SetPlayersPositionInScrollRect(GameObject panel) {
         const int offset = 10;
-        int count = results.Count;
+        List<FansBattleJSON> shownResults = results.Where(result => Singleton<ChoosingCountry>.Instance.WasCountryNameSaved(result.country_code ?? string.Empty)).ToList();
+        int count = shownResults.Count;
         int middle = count / 2;
-        int playersIndex = results.IndexOf(results.First((System.Func<FansBattleJSON, bool>) IsPlayersCountry));
+        int playersIndex = shownResults.IndexOf(shownResults.First((System.Func<FansBattleJSON, bool>) IsPlayersCountry));
         float distanceFromMiddle = (float)System.Math.Abs(middle - playersIndex) / middle;
         float position = 1f - (playersIndex - (playersIndex < middle ? 1 : -1) * (offset / 2 * distanceFromMiddle)) / count;
         StartCoroutine(Singleton<PanelManager>.Instance.SetScrollRect(((Component)panel.transform.Find("Results container/Scroll rect")).GetComponent<ScrollRect>(), position));

@@ -73,7 +73,7 @@ public class FansBattle : Singleton<FansBattle> {
         int count = shownResults.Count;
         int middle = count / 2;
         int playersIndex = shownResults.IndexOf(shownResults.First((System.Func<FansBattleJSON, bool>) IsPlayersCountry));
-        float distanceFromMiddle = (float)System.Math.Abs(middle - playersIndex) / middle;
+        float distanceFromMiddle = middle == 0 ? 0f : (float)System.Math.Abs(middle - playersIndex) / middle;
         float position = 1f - (playersIndex - (playersIndex < middle ? 1 : -1) * (offset / 2 * distanceFromMiddle)) / count;
         StartCoroutine(Singleton<PanelManager>.Instance.SetScrollRect(((Component)panel.transform.Find("Results container/Scroll rect")).GetComponent<ScrollRect>(), position));
     }

@@ -178,6 +178,7 @@ public class Minigame : Singleton<Minigame>
     private void OnCloseMinigamePanel()
     {
         Images.Clear();
+        StartImagesPositions.Clear();
     }
 
     public void InformationInPanel(GameObject panel)

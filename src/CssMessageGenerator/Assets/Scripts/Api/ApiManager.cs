@@ -143,7 +143,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 	}
 
 	public void SavePlayersCompanyAndRank(string nick, string score, string rank, UnityAction onSucceed, UnityAction onError, UnityAction onServerErrorPresent) {
-		JObject JSONdata = new JObject(new JProperty("rank", rank));
+		JObject JSONdata = new JObject(new JProperty("company_name", score), new JProperty("rank", rank));
 		IEnumerator coroutine = Put(ApiUrls.GetOrSetPlayerData(nick), JSONdata.ToString(Newtonsoft.Json.Formatting.None), onSucceed, onError, onServerErrorPresent, true);
 		StartCoroutine(coroutine);
 	}

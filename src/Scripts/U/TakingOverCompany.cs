@@ -173,8 +173,10 @@ namespace Buildings
                     if (data.datesOfShownVotingResults.Contains(votingResultDate) == false && data.dateWhenVotingPanelWasShown.AddDays(1) >= votingResultDate)
                     {
                         StartCoroutine(ShowResultsPanel(lastVotingResult, 0.5f, callback));
+                        return;
                     }
                 }
+                callback?.Invoke();
             };
 
             Singleton<ApiManager>.Instance.GetVotingResults(onServerRespond);

@@ -37,7 +37,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 		UnityAction errorAction = null, UnityAction finalAction = null) {
 		var webRequest = UnityWebRequest.Delete(apiAddress);
 		UpdateRequest(webRequest, false);
-		StartCoroutine(CheckIfRequestTakesTooLong(webRequest));
+		if (shouldNotLookForCompany) StartCoroutine(CheckIfRequestTakesTooLong(webRequest));
 		webRequest.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 
 		if (Testing.isDelayForApiOn) yield return new WaitForSeconds(10f);

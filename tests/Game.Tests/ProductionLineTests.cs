@@ -477,6 +477,52 @@ public class ProductionLineTests
 		Assert.Equal(-4f, MaintenancePerson.Instance.transform.position.y, 3); // back in his office
 	}
 
+	[Fact]
+	public void AWorkerHiredWhileAPartIsAtHisStandTapsAtHisOwnPace()
+	{
+		GameRun.NewPlayer();
+		GameRun.Clock(10);
+		Stand first = BuildFirstStand();
+		Storehouse.Instance.AddRawMaterialsToStand(1, 1, Storehouse.Instance.GetPriceForBuyingMaterials(1, 1));
+		GameRun.Seconds(15);
+		Assert.NotNull(first.subassembly);
+
+		Worker worker = GameRun.Hire(first.standName, ProductionController.Instance.shift);
+		worker.perk = Perks.Loyalty;
+		int taps = first.productionTaps;
+		GameRun.Seconds(5.5f * HumanResources.Instance.GetTimeOfFinishingSingleWork(worker));
+		Assert.InRange(first.productionTaps - taps, 4, 6);
+	}
+
+	[Fact]
+	public void InTheOfflineSpeedUpAWorkerWaitsOutTheUpgradeOfHisStand()
+	{
+		GameRun.NewPlayer();
+		GameRun.Clock(10);
+		Stand first = BuildFirstStand();
+		GameRun.Hire(first.standName, ProductionController.Instance.shift);
+		OfflineIncomeManager.timeScale = 10; // as the offline income's speed-up sets it
+		try
+		{
+			Storehouse.Instance.AddRawMaterialsToStand(1, 1, Storehouse.Instance.GetPriceForBuyingMaterials(1, 1));
+			for (int i = 0; i < 20 && first.subassembly == null; i++)
+				GameRun.Seconds(1);
+			Assert.NotNull(first.subassembly);
+			Player.AddMoney(1000000);
+			BuildOrUpgradeStandPanel panel = UnityEngine.Object.FindObjectOfType<BuildOrUpgradeStandPanel>();
+			panel.ShowUpgradePanel(first);
+			GameRun.Frames(1);
+			Shown(panel.transform, "Upgrade stand").Find("Upgrade button").GetComponent<Button>().onClick.Invoke();
+
+			// the worker's wait for the whole part ends while the stand is upgraded; he taps once it is back
+			GameRun.Seconds(first.upgradingTimeInSeconds + 1);
+			Assert.Equal(1, first.level);
+			GameRun.Seconds(first.productionTapsNeeded * HumanResources.Instance.GetTimeOfFinishingSingleWork(first.worker) + 1);
+			Assert.Equal(1, first.unitsProduced);
+		}
+		finally { OfflineIncomeManager.timeScale = 1; }
+	}
+
 	static void Parked()
 	{
 		for (int i = 0; i < 1200 && !Parking.Instance.parkingCars.TrueForAll(c => c.state == ParkingCarState.Parked); i++)

@@ -49,6 +49,7 @@ public class Stand : MonoBehaviour
 	public long						upgradingPrice;
 
 	private float oneClickPortion = 3f;
+	private Coroutine workOfWorker;
 
 	void Start()
 	{
@@ -448,7 +449,7 @@ public class Stand : MonoBehaviour
 
 	public float BuildingTimeLeft()
 	{
-		return buildingTimeInSeconds - buildingTimePassed;
+		return finalBuildingTimeInSeconds - buildingTimePassed;
 	}
 
 	public float UpgradingTimeLeft()
@@ -682,7 +683,11 @@ public class Stand : MonoBehaviour
 		if (worker != null && !worker.trains && IsSubassemblyAtStand())
         {
             appearance.workerAnimation.StartWorkingAnimation();
-			StartCoroutine(WorkOfWorker());
+			if (workOfWorker != null)
+			{
+				StopCoroutine(workOfWorker);
+			}
+			workOfWorker = StartCoroutine(WorkOfWorker());
         }
 	}
 
@@ -725,7 +730,7 @@ public class Stand : MonoBehaviour
 				yield return new WaitForSeconds(multipleWaitTime);
 				if (worker != null && !worker.trains)
 				{
-					while (productionTaps < productionTapsNeeded)
+					while (productionTaps < productionTapsNeeded && state == StandState.Production && subassembly != null)
 					{
 						Tap(true);
 					}

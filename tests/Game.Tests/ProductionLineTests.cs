@@ -523,6 +523,43 @@ public class ProductionLineTests
 		finally { OfflineIncomeManager.timeScale = 1; }
 	}
 
+	[Fact]
+	public void TheUpgradeBarsOfTheStorehouseAndTheParkingReadTheSameAfterARestart()
+	{
+		GameRun.NewPlayer();
+		Player.AddMoney(1000000);
+		Player.AddCrystals(100);
+		UpgradeParkingOrStorehouse panel = UnityEngine.Object.FindObjectOfType<UpgradeParkingOrStorehouse>();
+		panel.ShowUpgradeStorehousePanel();
+		GameRun.Frames(1);
+		Shown(panel.transform, "Upgrade storehouse").Find("Upgrade button").GetComponent<Button>().onClick.Invoke();
+		Storehouse.Instance.SkipUpgradeTime();
+		panel.ShowUpgradeParkingPanel();
+		GameRun.Frames(1);
+		Shown(panel.transform, "Upgrade parking").Find("Upgrade button").GetComponent<Button>().onClick.Invoke();
+		Parking.Instance.SkipUpgradeTime();
+		GameRun.Frames(2);
+		Assert.Equal(1, Storehouse.Instance.level);
+		Assert.Equal(1, Parking.Instance.level);
+		float storehouse = UpgradeBar(true), parking = UpgradeBar(false);
+
+		GameRun.Restart();
+		Assert.Equal(storehouse, UpgradeBar(true));
+		Assert.Equal(parking, UpgradeBar(false));
+	}
+
+	// the progressbar of the storehouse's or the parking's upgrade panel
+	static float UpgradeBar(bool storehouse)
+	{
+		UpgradeParkingOrStorehouse panel = UnityEngine.Object.FindObjectOfType<UpgradeParkingOrStorehouse>();
+		if (storehouse) panel.ShowUpgradeStorehousePanel(); else panel.ShowUpgradeParkingPanel();
+		GameRun.Frames(1);
+		float value = Shown(panel.transform, storehouse ? "Upgrade storehouse" : "Upgrade parking").Find("Progressbar").GetComponent<Slider>().value;
+		PanelManager.Instance.TryToClosePanel(storehouse ? Panel.UpgradeStorehouse : Panel.UpgradeParking);
+		GameRun.Frames(2);
+		return value;
+	}
+
 	static void Parked()
 	{
 		for (int i = 0; i < 1200 && !Parking.Instance.parkingCars.TrueForAll(c => c.state == ParkingCarState.Parked); i++)

@@ -53,7 +53,7 @@ public class Parking : Singleton<Parking>
 
     private int GetCapacity(int level)
     {
-        var capacity = parkingSpotsNumber;
+        var capacity = new ParkingData().parkingSpotsNumber;
 
         for (var i = 1; i < level; i++)
         {

@@ -217,7 +217,7 @@ public class Storehouse : Singleton<Storehouse>
 
     private int GetCapacity(int _upgrade)
     {
-        int _capacity = capacity;
+        int _capacity = new StorehouseData().capacity;
         for (int i = 0; i < _upgrade - 1; ++i)
         {
             _capacity += GetAddedCapacity(i);

@@ -560,6 +560,23 @@ public class ProductionLineTests
 		return value;
 	}
 
+	[Fact]
+	public void ACarParkedBeforeARestartLeavesStraightFromItsSpot()
+	{
+		GameRun.NewPlayer();
+		Parking.Instance.CreateParkingCar(new SubassemblyData { carInformation = Production.Instance.currentlyManufacturedCar });
+		Parked();
+		GameRun.Restart();
+		ParkingCar car = Parking.Instance.parkingCars[0];
+		for (int i = 0; i < 3000 && Parking.Instance.parkingCars.Count > 0; i++)
+		{
+			CarSeller.Instance.SpeedUp();
+			GameRun.Frames(1);
+			Assert.NotEqual("init", car.targetWaypoint?.id);
+		}
+		Assert.Empty(Parking.Instance.parkingCars);
+	}
+
 	static void Parked()
 	{
 		for (int i = 0; i < 1200 && !Parking.Instance.parkingCars.TrueForAll(c => c.state == ParkingCarState.Parked); i++)

@@ -96,7 +96,6 @@ public class RoutesTracer : Singleton<RoutesTracer>
 			return listResult;
 		}
 		listResult = new List<string>();
-		listResult.Add("init");
 		if(departure.id == "underground")
 		{
 			listResult.Add("underground_turn_1");

@@ -577,6 +577,25 @@ public class ProductionLineTests
 		Assert.Empty(Parking.Instance.parkingCars);
 	}
 
+	[Fact]
+	public void ACarDrivingInWhenTheGameClosedIsPaidForOnce()
+	{
+		GameRun.NewPlayer();
+		Parking.Instance.CreateParkingCar(new SubassemblyData { carInformation = Production.Instance.currentlyManufacturedCar });
+		GameRun.Frames(2);
+		ParkingCar car = Parking.Instance.parkingCars[0];
+		Assert.Equal(ParkingCarState.Moving, car.state);
+		ulong money = Player.Instance.money;
+
+		GameRun.Restart();
+		GameRun.Seconds(5);
+		ulong paid = Player.Instance.money - money;
+		Assert.True(paid == 0 || paid == (ulong)car.price, "paid " + paid);
+		GameRun.Restart();
+		GameRun.Seconds(5);
+		Assert.Equal(money + paid, Player.Instance.money);
+	}
+
 	static void Parked()
 	{
 		for (int i = 0; i < 1200 && !Parking.Instance.parkingCars.TrueForAll(c => c.state == ParkingCarState.Parked); i++)

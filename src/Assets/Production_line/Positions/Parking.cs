@@ -396,6 +396,7 @@ public class Parking : Singleton<Parking>
 
             Singleton<PaymentAnimation>.Instance.DoNotShowNextAnimation();
             Player.AddMoney(savedParkingCar.price);
+            savedParkingCar.isMovingAway = true; // paid: it leaves as sold and is dropped unpaid on the next load
         }
     }
 

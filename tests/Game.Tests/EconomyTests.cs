@@ -354,4 +354,18 @@ public class EconomyTests
 		Assert.Equal(8 - sold, ((JArray)JObject.Parse(SaveGame.GetString("parking"))["parkingCars"]).Count);
 		Assert.False(MerchantPanel.Instance.isVisible);
 	}
+
+	[Fact]
+	public void TheMerchantOffersNoCarThatIsBeingSold()
+	{
+		GameRun.NewPlayer();
+		Parking.Instance.CreateParkingCar(new SubassemblyData { carInformation = Production.Instance.currentlyManufacturedCar });
+		for (int i = 0; i < 1200 && Parking.Instance.parkingCars[0].state != ParkingCarState.Parked; i++)
+			GameRun.Frames(1);
+		Assert.True(CarSeller.Instance.IsCurrentlySellingCar(Parking.Instance.parkingCars[0]));
+
+		Merchant.Instance.ShowPanel(); // the tap on the merchant, here with the one car on the parking
+		GameRun.Frames(1);
+		Assert.Contains("ciebie 0 ", MerchantPanel.Instance.transform.Find("Panel(Clone)/Offer").GetComponent<TextMeshProUGUI>().text);
+	}
 }

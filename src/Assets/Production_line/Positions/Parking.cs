@@ -72,6 +72,7 @@ public class Parking : Singleton<Parking>
         {
             howManyCarsShouldBeChosen++;
         }
+        howManyCarsShouldBeChosen = Math.Min(howManyCarsShouldBeChosen, parkingCars.Count(car => !Singleton<CarSeller>.Instance.IsCurrentlySellingCar(car)));
 
         while (chosenCars.Count < howManyCarsShouldBeChosen)
         {

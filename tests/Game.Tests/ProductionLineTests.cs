@@ -210,6 +210,7 @@ public class ProductionLineTests
 		Player.AddMoney(10000000);
 		CarInformation sedan = Production.Instance.cars[1];
 		ulong money = Player.Instance.money;
+		long income = Bonuses.Instance.GetIncome(3);
 
 		ProductionPanel.Instance.ShowAllCarsPanel(false);
 		GameRun.Frames(1);
@@ -220,6 +221,7 @@ public class ProductionLineTests
 
 		Engine.RunFrames((int)(Production.Instance.timeOfDevelopment[1] * 36f) + 2, 100f); // the half hour of the research
 		Assert.Equal(CarStatus.Developed, sedan.carStatus);
+		Assert.True(Bonuses.Instance.GetIncome(3) > income, "the instant income is the dearest developed model's");
 		CarContainer(1).Find("Developed/Buttons/Manufactured").GetComponent<Button>().onClick.Invoke();
 		Assert.Same(sedan, Production.Instance.currentlyManufacturedCar);
 		Assert.Equal(Car.CarTable[CarType.Sedan][CarParams.FirstResource], ProductionController.Instance.GetStand(1).materialsRequiredToBuildSubassembly);

@@ -149,7 +149,7 @@ public class Production : Singleton<Production> {
 
     public List<CarInformation> GetMostExpensiveCars(int quantity) {
         var list = new List<CarInformation>();
-        foreach (var car in cars) {
+        foreach (var car in Enumerable.Reverse(cars)) {
             if (car.carStatus == CarStatus.Developed) {
                 list.Add(car);
                 if (list.Count == quantity) {

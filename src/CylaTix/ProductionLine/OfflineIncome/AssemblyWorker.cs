@@ -110,7 +110,7 @@ namespace Assets.Scripts.Production_line.OfflineIncome
 
         private static void ValidateStat(int stat)
         {
-            if (stat <= 0 || stat > 21)
+            if (stat < 0 || stat > 20)
             {
                 throw new ArgumentOutOfRangeException("Worker's stat must be in range <0; 20>. Given: " + stat + ".");
             }

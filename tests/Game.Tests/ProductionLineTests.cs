@@ -210,6 +210,7 @@ public class ProductionLineTests
 		Player.AddMoney(10000000);
 		CarInformation sedan = Production.Instance.cars[1];
 		ulong money = Player.Instance.money;
+		long income = Bonuses.Instance.GetIncome(3);
 
 		ProductionPanel.Instance.ShowAllCarsPanel(false);
 		GameRun.Frames(1);
@@ -220,6 +221,7 @@ public class ProductionLineTests
 
 		Engine.RunFrames((int)(Production.Instance.timeOfDevelopment[1] * 36f) + 2, 100f); // the half hour of the research
 		Assert.Equal(CarStatus.Developed, sedan.carStatus);
+		Assert.True(Bonuses.Instance.GetIncome(3) > income, "the instant income is the dearest developed model's");
 		CarContainer(1).Find("Developed/Buttons/Manufactured").GetComponent<Button>().onClick.Invoke();
 		Assert.Same(sedan, Production.Instance.currentlyManufacturedCar);
 		Assert.Equal(Car.CarTable[CarType.Sedan][CarParams.FirstResource], ProductionController.Instance.GetStand(1).materialsRequiredToBuildSubassembly);
@@ -475,6 +477,125 @@ public class ProductionLineTests
 
 		GameRun.Seconds(15);
 		Assert.Equal(-4f, MaintenancePerson.Instance.transform.position.y, 3); // back in his office
+	}
+
+	[Fact]
+	public void AWorkerHiredWhileAPartIsAtHisStandTapsAtHisOwnPace()
+	{
+		GameRun.NewPlayer();
+		GameRun.Clock(10);
+		Stand first = BuildFirstStand();
+		Storehouse.Instance.AddRawMaterialsToStand(1, 1, Storehouse.Instance.GetPriceForBuyingMaterials(1, 1));
+		GameRun.Seconds(15);
+		Assert.NotNull(first.subassembly);
+
+		Worker worker = GameRun.Hire(first.standName, ProductionController.Instance.shift);
+		worker.perk = Perks.Loyalty;
+		int taps = first.productionTaps;
+		GameRun.Seconds(5.5f * HumanResources.Instance.GetTimeOfFinishingSingleWork(worker));
+		Assert.InRange(first.productionTaps - taps, 4, 6);
+	}
+
+	[Fact]
+	public void InTheOfflineSpeedUpAWorkerWaitsOutTheUpgradeOfHisStand()
+	{
+		GameRun.NewPlayer();
+		GameRun.Clock(10);
+		Stand first = BuildFirstStand();
+		GameRun.Hire(first.standName, ProductionController.Instance.shift);
+		OfflineIncomeManager.timeScale = 10; // as the offline income's speed-up sets it
+		try
+		{
+			Storehouse.Instance.AddRawMaterialsToStand(1, 1, Storehouse.Instance.GetPriceForBuyingMaterials(1, 1));
+			for (int i = 0; i < 20 && first.subassembly == null; i++)
+				GameRun.Seconds(1);
+			Assert.NotNull(first.subassembly);
+			Player.AddMoney(1000000);
+			BuildOrUpgradeStandPanel panel = UnityEngine.Object.FindObjectOfType<BuildOrUpgradeStandPanel>();
+			panel.ShowUpgradePanel(first);
+			GameRun.Frames(1);
+			Shown(panel.transform, "Upgrade stand").Find("Upgrade button").GetComponent<Button>().onClick.Invoke();
+
+			// the worker's wait for the whole part ends while the stand is upgraded; he taps once it is back
+			GameRun.Seconds(first.upgradingTimeInSeconds + 1);
+			Assert.Equal(1, first.level);
+			GameRun.Seconds(first.productionTapsNeeded * HumanResources.Instance.GetTimeOfFinishingSingleWork(first.worker) + 1);
+			Assert.Equal(1, first.unitsProduced);
+		}
+		finally { OfflineIncomeManager.timeScale = 1; }
+	}
+
+	[Fact]
+	public void TheUpgradeBarsOfTheStorehouseAndTheParkingReadTheSameAfterARestart()
+	{
+		GameRun.NewPlayer();
+		Player.AddMoney(1000000);
+		Player.AddCrystals(100);
+		UpgradeParkingOrStorehouse panel = UnityEngine.Object.FindObjectOfType<UpgradeParkingOrStorehouse>();
+		panel.ShowUpgradeStorehousePanel();
+		GameRun.Frames(1);
+		Shown(panel.transform, "Upgrade storehouse").Find("Upgrade button").GetComponent<Button>().onClick.Invoke();
+		Storehouse.Instance.SkipUpgradeTime();
+		panel.ShowUpgradeParkingPanel();
+		GameRun.Frames(1);
+		Shown(panel.transform, "Upgrade parking").Find("Upgrade button").GetComponent<Button>().onClick.Invoke();
+		Parking.Instance.SkipUpgradeTime();
+		GameRun.Frames(2);
+		Assert.Equal(1, Storehouse.Instance.level);
+		Assert.Equal(1, Parking.Instance.level);
+		float storehouse = UpgradeBar(true), parking = UpgradeBar(false);
+
+		GameRun.Restart();
+		Assert.Equal(storehouse, UpgradeBar(true));
+		Assert.Equal(parking, UpgradeBar(false));
+	}
+
+	// the progressbar of the storehouse's or the parking's upgrade panel
+	static float UpgradeBar(bool storehouse)
+	{
+		UpgradeParkingOrStorehouse panel = UnityEngine.Object.FindObjectOfType<UpgradeParkingOrStorehouse>();
+		if (storehouse) panel.ShowUpgradeStorehousePanel(); else panel.ShowUpgradeParkingPanel();
+		GameRun.Frames(1);
+		float value = Shown(panel.transform, storehouse ? "Upgrade storehouse" : "Upgrade parking").Find("Progressbar").GetComponent<Slider>().value;
+		PanelManager.Instance.TryToClosePanel(storehouse ? Panel.UpgradeStorehouse : Panel.UpgradeParking);
+		GameRun.Frames(2);
+		return value;
+	}
+
+	[Fact]
+	public void ACarParkedBeforeARestartLeavesStraightFromItsSpot()
+	{
+		GameRun.NewPlayer();
+		Parking.Instance.CreateParkingCar(new SubassemblyData { carInformation = Production.Instance.currentlyManufacturedCar });
+		Parked();
+		GameRun.Restart();
+		ParkingCar car = Parking.Instance.parkingCars[0];
+		for (int i = 0; i < 3000 && Parking.Instance.parkingCars.Count > 0; i++)
+		{
+			CarSeller.Instance.SpeedUp();
+			GameRun.Frames(1);
+			Assert.NotEqual("init", car.targetWaypoint?.id);
+		}
+		Assert.Empty(Parking.Instance.parkingCars);
+	}
+
+	[Fact]
+	public void ACarDrivingInWhenTheGameClosedIsPaidForOnce()
+	{
+		GameRun.NewPlayer();
+		Parking.Instance.CreateParkingCar(new SubassemblyData { carInformation = Production.Instance.currentlyManufacturedCar });
+		GameRun.Frames(2);
+		ParkingCar car = Parking.Instance.parkingCars[0];
+		Assert.Equal(ParkingCarState.Moving, car.state);
+		ulong money = Player.Instance.money;
+
+		GameRun.Restart();
+		GameRun.Seconds(5);
+		ulong paid = Player.Instance.money - money;
+		Assert.True(paid == 0 || paid == (ulong)car.price, "paid " + paid);
+		GameRun.Restart();
+		GameRun.Seconds(5);
+		Assert.Equal(money + paid, Player.Instance.money);
 	}
 
 	static void Parked()

@@ -53,7 +53,7 @@ public class Parking : Singleton<Parking>
 
     private int GetCapacity(int level)
     {
-        var capacity = parkingSpotsNumber;
+        var capacity = new ParkingData().parkingSpotsNumber;
 
         for (var i = 1; i < level; i++)
         {
@@ -72,6 +72,7 @@ public class Parking : Singleton<Parking>
         {
             howManyCarsShouldBeChosen++;
         }
+        howManyCarsShouldBeChosen = Math.Min(howManyCarsShouldBeChosen, parkingCars.Count(car => !Singleton<CarSeller>.Instance.IsCurrentlySellingCar(car)));
 
         while (chosenCars.Count < howManyCarsShouldBeChosen)
         {
@@ -396,6 +397,7 @@ public class Parking : Singleton<Parking>
 
             Singleton<PaymentAnimation>.Instance.DoNotShowNextAnimation();
             Player.AddMoney(savedParkingCar.price);
+            savedParkingCar.isMovingAway = true; // paid: it leaves as sold and is dropped unpaid on the next load
         }
     }
 

@@ -154,6 +154,17 @@ public class ProductionLineTests
 	}
 
 	[Fact]
+	public void AnUpgradeOfADayOrMoreShowsItsHours()
+	{
+		GameRun.NewPlayer();
+		Parking.Instance.data.level = 29;
+		UpgradeParkingOrStorehouse panel = UnityEngine.Object.FindObjectOfType<UpgradeParkingOrStorehouse>();
+		panel.ShowUpgradeParkingPanel();
+		GameRun.Frames(1);
+		Assert.EndsWith("[24h37m27s]", Shown(panel.transform, "Upgrade parking").Find("Upgrade time").GetComponent<TextMeshProUGUI>().text);
+	}
+
+	[Fact]
 	public void AllFiveStandsBuiltBringTheQualityControlAndCongratulations()
 	{
 		GameRun.NewPlayer();

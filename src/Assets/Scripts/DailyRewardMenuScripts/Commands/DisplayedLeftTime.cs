@@ -25,11 +25,11 @@ public class DisplayedLeftTime : MonoBehaviour
     public static string WithSquareBrackets(float seconds)
     {
         TimeSpan t = TimeSpan.FromSeconds(seconds);
-        if (t.Hours == 0 && t.Minutes == 0)
+        if (t.Days == 0 && t.Hours == 0 && t.Minutes == 0)
         {
             return "[" + Seconds(t) + "s]";
         }
-        if (t.Hours == 0)
+        if (t.Days == 0 && t.Hours == 0)
         {
             return "[" + Minutes(t) + "m" + Seconds(t) + "s]";
         }

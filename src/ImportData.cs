@@ -179,7 +179,7 @@ public class ImportData {
             { "Więcej fanów z zadań - do prestiżu", "Więcej fanów z zadań" },
             { "Więcej fanów z zadań - permanentnie", "Więcej fanów z zadań permanentnie" },
             { "Zmniejsz czas budowy - do prestiżu", "Zmniejsz czas budowy" },
-            { "Zmniejsz czas budowy - permanentnie", "Więcej fanów z zadań permanentnie" },
+            { "Zmniejsz czas budowy - permanentnie", "Zmniejsz czas budowy permanentnie" },
         };
 
         foreach (var bonus in oldBonuses_newBonuses) {

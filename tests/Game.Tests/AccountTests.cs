@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net.Http;
 using System.Text;
 using GameServer;
@@ -96,6 +97,9 @@ public class AccountTests
 		PlayerPrefs.SetString("Nick", nick);
 		PlayerPrefs.SetString("Monety", "5000");
 		PlayerPrefs.SetString("WalutaString", "7");
+		JObject prefs = JObject.Parse(File.ReadAllText(PlayerPrefs.FilePath)); // the old game kept bonus levels as ints
+		prefs["Zmniejsz czas budowy permanentnie"] = 2;
+		File.WriteAllText(PlayerPrefs.FilePath, prefs.ToString());
 		GameRun.Restart();
 		GameRun.Frames(10);
 
@@ -103,6 +107,7 @@ public class AccountTests
 		Assert.Equal(nick, Player.Instance.nick);
 		Assert.Equal(5000UL, Player.Instance.money);
 		Assert.Equal(7L, Player.Instance.crystals);
+		Assert.Equal(0.8f, Bonuses.Instance.GetReduceConstrucionTime());
 		string token = ServerPlayer(nick).Token;
 		Assert.NotEqual(oldToken, token);
 		Assert.Equal(token, XORCipher.Decrypt(SaveGame.GetString("authToken")));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json;
@@ -53,7 +54,7 @@ public class OfflineIncomeTests
 	static void Away(TimeSpan time)
 	{
 		SaveGame.Instance.ForceInstantCommit();
-		PlayerPrefs.SetString("savegame savedAt", XORCipher.Encrypt(JsonConvert.SerializeObject((DateTime.UtcNow - time).ToString())));
+		PlayerPrefs.SetString("savegame savedAt", XORCipher.Encrypt(JsonConvert.SerializeObject((DateTime.UtcNow - time).ToString(CultureInfo.InvariantCulture))));
 		PlayerPrefs.Save();
 		GameRun.Restart();
 	}
@@ -198,7 +199,10 @@ public class OfflineIncomeTests
 			GameRun.Frames(1);
 			Assert.Equal(1250, CarSeller.Instance.GetCarOrSubassemblyPrice(1000));
 			Thread.Sleep(1100);
-			GameRun.Frames(1);
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("pl-PL"); // the time left is saved on a device writing 299,7
+			try { GameRun.Frames(1); }
+			finally { CultureInfo.CurrentCulture = culture; }
 
 			Away(TimeSpan.FromSeconds(20));
 			Assert.True(PowerupBonuses.roeBonusIsActive);

@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -368,7 +369,7 @@ public class SaveGame : Singleton<SaveGame> {
         SaveGameData saveGameData = GetSaveGameData(dataFromPlayerPrefs);
 
         foreach (KeyValuePair<string, object> keyValue in saveGameData.dictionary) {
-            PlayerPrefs.SetString("savegame " + keyValue.Key, XORCipher.Encrypt(JsonConvert.SerializeObject(keyValue.Value.ToString())));
+            PlayerPrefs.SetString("savegame " + keyValue.Key, XORCipher.Encrypt(JsonConvert.SerializeObject((keyValue.Value as IFormattable)?.ToString(null, CultureInfo.InvariantCulture) ?? keyValue.Value.ToString())));
         }
 
         PlayerPrefs.Save();
@@ -463,7 +464,7 @@ public class SaveGame : Singleton<SaveGame> {
     /// <typeparam name="T"></typeparam>
     private static void UpdateKey<T>(string key, T value) {
         Instance.saveGameData.dictionary[key] = value;
-        PlayerPrefs.SetString("savegame " + key, XORCipher.Encrypt(JsonConvert.SerializeObject(value.ToString())));
+        PlayerPrefs.SetString("savegame " + key, XORCipher.Encrypt(JsonConvert.SerializeObject((value as IFormattable)?.ToString(null, CultureInfo.InvariantCulture) ?? value.ToString())));
     }
 
     /// <summary>

@@ -79,6 +79,11 @@ public class RecruitmentDepartmentPanel : Singleton<RecruitmentDepartmentPanel>
 		foreach (Transform item in panel.transform.Find("Workers"))
 		{
 			int index = item.GetSiblingIndex();
+			item.gameObject.SetActive(index < workers.Count);
+			if (index >= workers.Count)
+			{
+				continue;
+			}
 			item.transform.Find("Image/Worker image").GetComponent<Image>().sprite = Singleton<HumanResources>.Instance.GetWorkerSprite(workers[index]);
 			GameObject gameObject = item.transform.Find("Information").gameObject;
 			gameObject.transform.Find("Worker name").GetComponent<Text>().text = workers[index].name;
@@ -92,11 +97,21 @@ public class RecruitmentDepartmentPanel : Singleton<RecruitmentDepartmentPanel>
 				Singleton<HumanResources>.Instance.EmployWorker(workers[index]);
 				Singleton<PanelManager>.Instance.TryToClosePanel(Panel.RecruitmentDepartment);
 			});
+			PayButton payButton = button.GetComponent<PayButton>();
 			if (workers[index].hiredByPayingCrystals)
 			{
 				button.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Zatrudnij") + " " + Singleton<HumanResources>.Instance.hiringWorkerPriceInCrystals + " " + Sprites.crystalsSprite;
-				PayButton payButton = button.gameObject.AddComponent<PayButton>();
+				if (payButton == null)
+				{
+					payButton = button.gameObject.AddComponent<PayButton>();
+				}
 				payButton.SetTypeAndPrice(PayButtonType.Crystals, Singleton<HumanResources>.Instance.hiringWorkerPriceInCrystals);
+			}
+			else if (payButton != null)
+			{
+				button.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Zatrudnij");
+				Destroy(payButton);
+				button.interactable = true;
 			}
 		}
 	}

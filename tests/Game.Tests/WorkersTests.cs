@@ -179,6 +179,29 @@ public class WorkersTests
 	}
 
 	[Fact]
+	public void AfterAHireTheCandidatesLeftAreShownAndNewOnesTakeTheirOwnPrices()
+	{
+		GameRun.NewPlayer();
+		GameRun.Clock(10);
+		BuiltStand(1);
+		HumanResources.Instance.DismissWorker(GameRun.Hire(FirstStand, ProductionController.Instance.shift));
+		Player.SubtractCrystals(Player.Instance.crystals);
+		HumanResources.Instance.RecruitmentDepartment(FirstStand);
+		GameRun.Frames(2);
+		Transform recruitment = Shown(RecruitmentDepartmentPanel.Instance, "Recruitment Department");
+		Assert.False(recruitment.Find("Workers/Candidate 3").gameObject.activeSelf);
+		Assert.False(recruitment.Find("Workers/Candidate 2/Employ").GetComponent<Button>().interactable);
+
+		Click(recruitment, "Replace workers advertisement");
+		Click(recruitment, "Replace workers advertisement");
+		Assert.Single(recruitment.Find("Workers/Candidate 3/Employ").GetComponents<PayButton>());
+		Assert.Equal("Zatrudnij", Text(recruitment, "Workers/Candidate 2/Employ/Text"));
+		Worker candidate = HumanResources.Instance.GetWorkersForStandAndShift()[2];
+		Click(recruitment, "Workers/Candidate 2/Employ");
+		Assert.Contains(candidate, HumanResources.data.employedWorkers);
+	}
+
+	[Fact]
 	public void DismissingAWorkerCostsThreeTimesHisWages()
 	{
 		GameRun.NewPlayer();

@@ -17,6 +17,7 @@ public class PayButton : MonoBehaviour
     //init
     public void SetTypeAndPrice(PayButtonType type, long price)
     {
+        EventManager.RemoveListener(m_type == PayButtonType.Money ? "moneyAmountChanged" : "crystalsAmountChanged", SetInteractable);
         this.m_type = type;
         this.price = Convert.ToUInt64(price);
 
@@ -25,6 +26,11 @@ public class PayButton : MonoBehaviour
         //init once
         SetInteractable();
         EventManager.AddListener(m_type == PayButtonType.Money ? "moneyAmountChanged" : "crystalsAmountChanged", SetInteractable);
+    }
+
+    void OnDestroy()
+    {
+        EventManager.RemoveListener(m_type == PayButtonType.Money ? "moneyAmountChanged" : "crystalsAmountChanged", SetInteractable);
     }
 
     public void SetInteractable()

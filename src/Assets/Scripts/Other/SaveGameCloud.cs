@@ -165,14 +165,17 @@ public class SaveGameCloud : Singleton<SaveGameCloud>
 			if(SceneManager.GetActiveScene().name == "Register")
 				Singleton<LoginManager>.Instance.ShowLoadingFromCloudPanel();
 		}
-		else {
+		else if (status != SavedGameRequestStatus.Success) {
 			ErrorLoadingGameFromCloud(status);
 		}
 	}
 
 	static void OnSavedGameWritten(SavedGameRequestStatus status, ISavedGameMetadata game)
 	{
-		Singleton<SettingsPanel>.Instance.OnSaveSucces();
+		if (status == SavedGameRequestStatus.Success)
+			Singleton<SettingsPanel>.Instance.OnSaveSucces();
+		else
+			ErrorSavingGameToCloud(status);
 	}
 	static void ErrorSavingGameToCloud(SavedGameRequestStatus status)
 	{

@@ -88,7 +88,10 @@ public class BonusesPanel : Singleton<BonusesPanel>
 
 			Text effectText = bonus.transform.Find("State/Text").GetComponent<Text>();
 			if (bonuses[i].ShouldDisplayRemainingTime()) {
-				StartCoroutine(UpdateBonusTimeLeft(bonuses[i], effectText));
+				if (bonusTimeLeftCoroutines.ContainsKey(bonuses[i])) {
+					StopCoroutine(bonusTimeLeftCoroutines[bonuses[i]]);
+				}
+				bonusTimeLeftCoroutines[bonuses[i]] = StartCoroutine(UpdateBonusTimeLeft(bonuses[i], effectText));
 			} else if (bonuses[i].ShouldDisplayDescriptionOfAddedImprovement()) {
 				effectText.text = bonuses[i].GetDescriptionOfAddedImprovement();
 			}
@@ -113,7 +116,10 @@ public class BonusesPanel : Singleton<BonusesPanel>
 				if (usesAd) {
 					buyButtonComponent.onClick.AddListener(() => Singleton<Ads>.Instance.ShowAd());
 				} else {
-					PayButton payButton = buyButton.AddComponent<PayButton>();
+					PayButton payButton = buyButton.GetComponent<PayButton>();
+					if (payButton == null) {
+						payButton = buyButton.AddComponent<PayButton>();
+					}
 					payButton.SetTypeAndPrice(PayButtonType.Crystals, price);
 					buyButtonComponent.onClick.AddListener(delegate { Player.SubtractCrystals(price); });
 				}
@@ -126,6 +132,8 @@ public class BonusesPanel : Singleton<BonusesPanel>
 
 	private List<int> bonusesToAnimate;
 
+	private Dictionary<Bonus, Coroutine> bonusTimeLeftCoroutines = new Dictionary<Bonus, Coroutine>();
+
 	IEnumerator UpdateBonusTimeLeft(Bonus renewedBonus, Text text)
 	{
 		float secondsFromFinish = 1f;
@@ -134,6 +142,8 @@ public class BonusesPanel : Singleton<BonusesPanel>
 			text.text = DisplayedLeftTime.WithoutSquareBracketsAndWithoutZeros(secondsFromFinish);
 			if (secondsFromFinish >= 1) {
 				yield return new WaitForSeconds(updatesInterval);
+			} else {
+				yield return null;
 			}
 		}
 		if (text != null) {

@@ -191,6 +191,8 @@ public class Bonuses : Singleton<Bonuses>
 
         switch (bonus.title)
         {
+            case bonusToEarnings:
+                return bonus.endDate <= DateTime.UtcNow.AddHours(GetBonusDuration(4));
             case bonusToEarningsForOneHour:
             case bonusToEarningsForFourHours:
             case bonusToEarningsForEightHours:

@@ -305,7 +305,7 @@ public class SaveGame : Singleton<SaveGame> {
             return defaultValue;
         }
         catch (InvalidCastException) {
-            Type typeOfDefault = defaultValue.GetType();
+            Type typeOfDefault = typeof(T);
             Type stored = Instance.saveGameData.dictionary[key].GetType();
             throw new Exception(string.Format(DIFFRENT_TYPES_ERROR, typeOfDefault, stored));
         }

@@ -184,6 +184,7 @@ public class WorkersTests
 		GameRun.NewPlayer();
 		GameRun.Clock(10);
 		BuiltStand(1);
+		HumanResources.data.timeWhenNewWorkerOffersWillAppear = DateTime.UtcNow.AddDays(1); // no new day's candidates in between
 		HumanResources.Instance.DismissWorker(GameRun.Hire(FirstStand, ProductionController.Instance.shift));
 		Player.SubtractCrystals(Player.Instance.crystals);
 		HumanResources.Instance.RecruitmentDepartment(FirstStand);

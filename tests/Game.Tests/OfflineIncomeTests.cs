@@ -412,6 +412,37 @@ public class OfflineIncomeTests
 		Assert.InRange(first.UpgradingTimeLeft(), 20f, 30f);
 	}
 
+	// the five stands built, raw materials for that many cars bought, a car parked: the line works while the player is away
+	static void LineWithMaterials(int cars)
+	{
+		GameRun.NewPlayer();
+		GameRun.Clock(10);
+		Player.AddMoney(10000000);
+		Player.AddCrystals(100);
+		foreach (Stand stand in ProductionController.Instance.stands)
+		{
+			stand.StartBuilding();
+			stand.SkipUpgradeTime();
+			GameRun.Frames(2);
+		}
+		for (int i = 1; i <= 5; i++)
+			Storehouse.Instance.AddRawMaterialsToStand(i, cars, 0);
+		ParkCars(1);
+	}
+
+	[Fact]
+	public void TimeAwayMakesCarsOnceAStandsUpgradeHasEnded()
+	{
+		LineWithMaterials(10);
+		ProductionController.Instance.GetStand(1).StartUpgrading();
+		GameRun.Frames(2);
+
+		Away(TimeSpan.FromHours(5));
+		GameRun.Seconds(8);
+		Assert.Equal(1, ProductionController.Instance.GetStand(1).level);
+		Assert.InRange(ProductionController.Instance.GetStand(1).unitsProduced, 9, 10);
+	}
+
 	[Fact]
 	public void InstantSellRoeSellsTenToThirtyPercentOfTheParkedCars()
 	{

@@ -422,7 +422,7 @@ namespace Production_line.OfflineIncome
             
             TryToRepairStands();
 
-            bool productionActive = _timeFreeze == TimeSpan.Zero;
+            bool productionActive = _timeFreeze <= TimeSpan.Zero;
             bool isAnotherResourceAvailable = _productionConfiguration.Storehouse.HasEnoughResourcesForCar(_productionConfiguration.ProducedCar.Type);
             if (productionActive && _productionConfiguration.ShouldProduceCars && isAnotherResourceAvailable &&
                 !_productionConfiguration.Parking.IsFull() && !IsAnyWorkerInTraining(GetShiftCoveringDateTime(_currentWorkingTimestamp),

@@ -444,6 +444,21 @@ public class OfflineIncomeTests
 	}
 
 	[Fact]
+	public void WorkersOnEveryShiftMakeTheCarsAwayAtTheirShiftsSpeed()
+	{
+		LineWithMaterials(100);
+		foreach (int shift in new[] { 0, 1, 2 })
+			GameRun.Hire("rama", shift).characteristics.speed = 20;
+		HumanResources.Save();
+		int units = ProductionController.Instance.GetStand(1).unitsProduced;
+
+		Away(TimeSpan.FromMinutes(30));
+		GameRun.Seconds(8);
+		// the fastest shift makes a car in 100 s of the model's time, not in 240 s
+		Assert.InRange(ProductionController.Instance.GetStand(1).unitsProduced - units, 70, 73);
+	}
+
+	[Fact]
 	public void InstantSellRoeSellsTenToThirtyPercentOfTheParkedCars()
 	{
 		GameRun.NewPlayer();

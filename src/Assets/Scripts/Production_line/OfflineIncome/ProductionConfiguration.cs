@@ -212,11 +212,11 @@ namespace Production_line.OfflineIncome
 		
 		public decimal GetWorkersPerTapSecondsImprovement(WorkerShift shift)
 		{
-			if (Workers.Count == 0) return 0;
+			if (Workers.Count(i => i.Shift == shift) == 0) return 0;
 			var workersWithChosenShift = Workers.Where(i => i.Shift == shift);
 			int totalSpeedStat = workersWithChosenShift.Sum(i => i.SpeedStat);
 			
-			int averageSpeedStat = totalSpeedStat / Workers.Count;
+			int averageSpeedStat = totalSpeedStat / workersWithChosenShift.Count();
 			
 			decimal result = (decimal)averageSpeedStat / 10.0m;
             

@@ -459,6 +459,21 @@ public class OfflineIncomeTests
 	}
 
 	[Fact]
+	public void TimeAwayIsCountedWhenTheOfflineModelCannotBeSetUp()
+	{
+		GameRun.NewPlayer();
+		GameRun.Clock(10);
+		ParkCars(1);
+		Away(TimeSpan.FromHours(2));
+		// a raw material that has not joined the storehouse
+		Storehouse.Instance.rawMaterials.Remove(4);
+		List<string> errors = GameRun.Errors(() => GameRun.Seconds(8));
+
+		Assert.Empty(errors);
+		Assert.True(Player.Instance.dateTime > new DateTime(2026, 12, 10, 12, 0, 0));
+	}
+
+	[Fact]
 	public void InstantSellRoeSellsTenToThirtyPercentOfTheParkedCars()
 	{
 		GameRun.NewPlayer();

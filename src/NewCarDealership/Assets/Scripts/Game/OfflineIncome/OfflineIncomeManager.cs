@@ -84,7 +84,8 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
         this.StartCoroutine(Singleton<Storehouse>.Instance.TryToAddOfflineTimeForUpgrading(0f, this.cachedTimeToCheckOfflineIncome));
         this.StartCoroutine(Singleton<Parking>.Instance.TryToAddOfflineTimeForUpgrading(0f, this.cachedTimeToCheckOfflineIncome));
 
-        this.UpdateNumberOfUnitsProduced(); 
+        if (this.configuration != null)
+            this.UpdateNumberOfUnitsProduced(); 
 
         if (someStandsLackResources)
         {
@@ -122,13 +123,15 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
 
         Singleton<PowerupBonuses>.Instance.AddOfflineTime(this.cachedTimeToCheckOfflineIncome);
 
-        Singleton<Parking>.Instance.OnOfflineIncomeWasCalculated(this.configuration.Parking);
+        if (this.configuration != null)
+            Singleton<Parking>.Instance.OnOfflineIncomeWasCalculated(this.configuration.Parking);
         Singleton<Parking>.Instance.appearance.UpdateNumberOfCarsAndParkingCapacity();
         Singleton<Parking>.Instance.appearance.UpdateParkingIsFullLabel();
 
         Singleton<CarSeller>.Instance.OnOfflineIncomeWasCalculated();
 
-        Singleton<Storehouse>.Instance.OnOfflineIncomeWasCalculated(this.configuration.Storehouse);
+        if (this.configuration != null)
+            Singleton<Storehouse>.Instance.OnOfflineIncomeWasCalculated(this.configuration.Storehouse);
 
         Singleton<Player>.Instance.AddOflineTime(this.cachedTimeToCheckOfflineIncome);
         this.StartCoroutine(Singleton<HumanResources>.Instance.AddAvailableTrainingToWorkers(0f));

@@ -463,7 +463,6 @@ public class OfflineIncomeTests
 	{
 		GameRun.NewPlayer();
 		GameRun.Clock(10);
-		ParkCars(1);
 		Away(TimeSpan.FromHours(2));
 		// a raw material that has not joined the storehouse
 		Storehouse.Instance.rawMaterials.Remove(4);

@@ -473,6 +473,27 @@ public class OfflineIncomeTests
 	}
 
 	[Fact]
+	public void InTheSpeedUpANewSubassemblyStillWaitsForItsPreparation()
+	{
+		GameRun.NewPlayer();
+		ProductionController.Instance.GetStand(1).StartBuilding();
+		GameRun.Seconds(6);
+		OfflineIncomeManager.timeScale = 2;
+		try
+		{
+			Storehouse.Instance.AddRawMaterialsToStand(1, 1, 0);
+			GameRun.Frames(2);
+			Assert.Empty(Subassemblies.Instance.data.subassemblies);
+			GameRun.Seconds(2);
+			Assert.Single(Subassemblies.Instance.data.subassemblies);
+		}
+		finally
+		{
+			OfflineIncomeManager.timeScale = 1;
+		}
+	}
+
+	[Fact]
 	public void InstantSellRoeSellsTenToThirtyPercentOfTheParkedCars()
 	{
 		GameRun.NewPlayer();

@@ -75,9 +75,9 @@ public class Subassemblies : Singleton<Subassemblies> {
         {
             if (Singleton<OfflineIncomeManager>.Instance.isSpeedUpOn())
             {
-                data.timeLeft = -timeToWait;
                 Singleton<Player>.Instance.SaveSubassemblies(data);
                 yield return new WaitForSeconds(data.timeLeft / OfflineIncomeManager.timeScale);
+                data.timeLeft = -timeToWait;
                 break;
             }
             data.timeLeft -= animationTime;

@@ -494,6 +494,17 @@ public class OfflineIncomeTests
 	}
 
 	[Fact]
+	public void FiveHoursAwayBeforeNoonAreFiveHoursOfTheMorningShift()
+	{
+		GameRun.NewPlayer();
+		Production_line.OfflineIncome.OfflineIncome income = Production_line.OfflineIncome.OfflineIncome.Instance;
+		income.multiplySeconds = false;
+		income.SetConfiguration(Production_line.OfflineIncome.ProductionConfiguration.GetEmptyConfiguration(), 5 * 3600, new DateTime(2026, 12, 10, 12, 0, 0));
+		income.IncomeForOfflineTime();
+		Assert.Equal(TimeSpan.FromHours(5), income.GetShiftsSpanningTimeOffline()[WorkerShift.Morning]);
+	}
+
+	[Fact]
 	public void InstantSellRoeSellsTenToThirtyPercentOfTheParkedCars()
 	{
 		GameRun.NewPlayer();

@@ -198,13 +198,13 @@ namespace Production_line.OfflineIncome
             var dictWithShifts = new Dictionary<WorkerShift, TimeSpan>
             {
                 {
-                    WorkerShift.Morning, TimeSpan.FromSeconds(morningShift)
+                    WorkerShift.Morning, TimeSpan.FromSeconds(morningShift * _offlineIncomeSecondUnit)
                 },
                 {
-                    WorkerShift.Afternoon, TimeSpan.FromSeconds(afternoonShift)
+                    WorkerShift.Afternoon, TimeSpan.FromSeconds(afternoonShift * _offlineIncomeSecondUnit)
                 },
                 {
-                    WorkerShift.Night, TimeSpan.FromSeconds(nightShift)
+                    WorkerShift.Night, TimeSpan.FromSeconds(nightShift * _offlineIncomeSecondUnit)
                 }
             };
 

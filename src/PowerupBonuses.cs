@@ -139,6 +139,7 @@ public class PowerupBonuses : Singleton<PowerupBonuses>
         }
         DeactivateKiteBonus();
         kiteBonusIsActive = false;
+        SavePowerupsState();
     }
 
     private void DeactivateKiteBonus()
@@ -171,6 +172,7 @@ public class PowerupBonuses : Singleton<PowerupBonuses>
         }
         DeactivateRoeBonus();
         roeBonusIsActive = false;
+        SavePowerupsState();
     }
 
     private void DeactivateRoeBonus()

@@ -20,7 +20,6 @@ namespace Production_line.OfflineIncome
         {
             decimal additionalStandQualityBonus = _productionConfiguration.PowerUpManager.GetTotalStandQualityBonus();
             int idealPartsNumber = 0;
-            System.Random random = new System.Random();
 
             foreach (var stand in _productionConfiguration.Stands)
             {
@@ -32,7 +31,7 @@ namespace Production_line.OfflineIncome
 
                 chanceForIdealPart += standQualityBonus / 100;
                 chanceForIdealPart += additionalStandQualityBonus;
-                bool isGoodPart = random.NextDouble() <= (float) chanceForIdealPart;
+                bool isGoodPart = _random.NextDouble() <= (float) chanceForIdealPart;
 
                 if (isGoodPart)
                     idealPartsNumber++;
@@ -74,6 +73,7 @@ namespace Production_line.OfflineIncome
 
         private DateTime _lastTimestamp;
         private int _offlineIncomeSecondUnit = 1;
+        private readonly System.Random _random = new System.Random();
 
         private ulong _incomeProduced;
         private TimeSpan _timeOfflineToDecreaseSpeedUpTime;

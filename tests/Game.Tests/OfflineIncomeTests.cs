@@ -416,6 +416,98 @@ public class OfflineIncomeTests
 		Assert.InRange(first.UpgradingTimeLeft(), 20f, 30f);
 	}
 
+	// the five stands built, raw materials for that many cars bought, a car parked: the line works while the player is away
+	static void LineWithMaterials(int cars)
+	{
+		GameRun.NewPlayer();
+		GameRun.Clock(10);
+		Player.AddMoney(10000000);
+		Player.AddCrystals(100);
+		foreach (Stand stand in ProductionController.Instance.stands)
+		{
+			stand.StartBuilding();
+			stand.SkipUpgradeTime();
+			GameRun.Frames(2);
+		}
+		for (int i = 1; i <= 5; i++)
+			Storehouse.Instance.AddRawMaterialsToStand(i, cars, 0);
+		ParkCars(1);
+	}
+
+	[Fact]
+	public void TimeAwayMakesCarsOnceAStandsUpgradeHasEnded()
+	{
+		LineWithMaterials(10);
+		ProductionController.Instance.GetStand(1).StartUpgrading();
+		GameRun.Frames(2);
+
+		Away(TimeSpan.FromHours(5));
+		GameRun.Seconds(8);
+		Assert.Equal(1, ProductionController.Instance.GetStand(1).level);
+		Assert.InRange(ProductionController.Instance.GetStand(1).unitsProduced, 9, 10);
+	}
+
+	[Fact]
+	public void WorkersOnEveryShiftMakeTheCarsAwayAtTheirShiftsSpeed()
+	{
+		LineWithMaterials(100);
+		foreach (int shift in new[] { 0, 1, 2 })
+			GameRun.Hire("rama", shift).characteristics.speed = 20;
+		HumanResources.Save();
+		int units = ProductionController.Instance.GetStand(1).unitsProduced;
+
+		Away(TimeSpan.FromMinutes(30));
+		GameRun.Seconds(8);
+		// the fastest shift makes a car in 100 s of the model's time, not in 240 s
+		Assert.InRange(ProductionController.Instance.GetStand(1).unitsProduced - units, 70, 73);
+	}
+
+	[Fact]
+	public void TimeAwayIsCountedWhenTheOfflineModelCannotBeSetUp()
+	{
+		GameRun.NewPlayer();
+		GameRun.Clock(10);
+		Away(TimeSpan.FromHours(2));
+		// a raw material that has not joined the storehouse
+		Storehouse.Instance.rawMaterials.Remove(4);
+		List<string> errors = GameRun.Errors(() => GameRun.Seconds(8));
+
+		Assert.Empty(errors);
+		Assert.True(Player.Instance.dateTime > new DateTime(2026, 12, 10, 12, 0, 0));
+	}
+
+	[Fact]
+	public void InTheSpeedUpANewSubassemblyStillWaitsForItsPreparation()
+	{
+		GameRun.NewPlayer();
+		ProductionController.Instance.GetStand(1).StartBuilding();
+		GameRun.Seconds(6);
+		OfflineIncomeManager.timeScale = 2;
+		try
+		{
+			Storehouse.Instance.AddRawMaterialsToStand(1, 1, 0);
+			GameRun.Frames(2);
+			Assert.Empty(Subassemblies.Instance.data.subassemblies);
+			GameRun.Seconds(2);
+			Assert.Single(Subassemblies.Instance.data.subassemblies);
+		}
+		finally
+		{
+			OfflineIncomeManager.timeScale = 1;
+		}
+	}
+
+	[Fact]
+	public void FiveHoursAwayBeforeNoonAreFiveHoursOfTheMorningShift()
+	{
+		GameRun.NewPlayer();
+		Production_line.OfflineIncome.OfflineIncome income = Production_line.OfflineIncome.OfflineIncome.Instance;
+		income.multiplySeconds = false;
+		income.SetConfiguration(Production_line.OfflineIncome.ProductionConfiguration.GetEmptyConfiguration(), 5 * 3600, new DateTime(2026, 12, 10, 12, 0, 0));
+		income.IncomeForOfflineTime();
+		Assert.Equal(TimeSpan.FromHours(5), income.GetShiftsSpanningTimeOffline()[WorkerShift.Morning]);
+	}
+
 	[Fact]
 	public void InstantSellRoeSellsTenToThirtyPercentOfTheParkedCars()
 	{

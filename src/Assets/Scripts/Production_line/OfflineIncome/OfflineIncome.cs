@@ -20,7 +20,6 @@ namespace Production_line.OfflineIncome
         {
             decimal additionalStandQualityBonus = _productionConfiguration.PowerUpManager.GetTotalStandQualityBonus();
             int idealPartsNumber = 0;
-            System.Random random = new System.Random();
 
             foreach (var stand in _productionConfiguration.Stands)
             {
@@ -32,7 +31,7 @@ namespace Production_line.OfflineIncome
 
                 chanceForIdealPart += standQualityBonus / 100;
                 chanceForIdealPart += additionalStandQualityBonus;
-                bool isGoodPart = random.NextDouble() <= (float) chanceForIdealPart;
+                bool isGoodPart = _random.NextDouble() <= (float) chanceForIdealPart;
 
                 if (isGoodPart)
                     idealPartsNumber++;
@@ -74,6 +73,7 @@ namespace Production_line.OfflineIncome
 
         private DateTime _lastTimestamp;
         private int _offlineIncomeSecondUnit = 1;
+        private readonly System.Random _random = new System.Random();
 
         private ulong _incomeProduced;
         private TimeSpan _timeOfflineToDecreaseSpeedUpTime;
@@ -198,13 +198,13 @@ namespace Production_line.OfflineIncome
             var dictWithShifts = new Dictionary<WorkerShift, TimeSpan>
             {
                 {
-                    WorkerShift.Morning, TimeSpan.FromSeconds(morningShift)
+                    WorkerShift.Morning, TimeSpan.FromSeconds(morningShift * _offlineIncomeSecondUnit)
                 },
                 {
-                    WorkerShift.Afternoon, TimeSpan.FromSeconds(afternoonShift)
+                    WorkerShift.Afternoon, TimeSpan.FromSeconds(afternoonShift * _offlineIncomeSecondUnit)
                 },
                 {
-                    WorkerShift.Night, TimeSpan.FromSeconds(nightShift)
+                    WorkerShift.Night, TimeSpan.FromSeconds(nightShift * _offlineIncomeSecondUnit)
                 }
             };
 
@@ -422,7 +422,7 @@ namespace Production_line.OfflineIncome
             
             TryToRepairStands();
 
-            bool productionActive = _timeFreeze == TimeSpan.Zero;
+            bool productionActive = _timeFreeze <= TimeSpan.Zero;
             bool isAnotherResourceAvailable = _productionConfiguration.Storehouse.HasEnoughResourcesForCar(_productionConfiguration.ProducedCar.Type);
             if (productionActive && _productionConfiguration.ShouldProduceCars && isAnotherResourceAvailable &&
                 !_productionConfiguration.Parking.IsFull() && !IsAnyWorkerInTraining(GetShiftCoveringDateTime(_currentWorkingTimestamp),

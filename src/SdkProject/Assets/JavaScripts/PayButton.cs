@@ -14,10 +14,12 @@ public class PayButton : MonoBehaviour
 
     Button button;
 
+    string AmountChangedEvent { get { return m_type == PayButtonType.Money ? "moneyAmountChanged" : "crystalsAmountChanged"; } }
+
     //init
     public void SetTypeAndPrice(PayButtonType type, long price)
     {
-        EventManager.RemoveListener(m_type == PayButtonType.Money ? "moneyAmountChanged" : "crystalsAmountChanged", SetInteractable);
+        EventManager.RemoveListener(AmountChangedEvent, SetInteractable);
         this.m_type = type;
         this.price = Convert.ToUInt64(price);
 
@@ -25,12 +27,12 @@ public class PayButton : MonoBehaviour
 
         //init once
         SetInteractable();
-        EventManager.AddListener(m_type == PayButtonType.Money ? "moneyAmountChanged" : "crystalsAmountChanged", SetInteractable);
+        EventManager.AddListener(AmountChangedEvent, SetInteractable);
     }
 
     void OnDestroy()
     {
-        EventManager.RemoveListener(m_type == PayButtonType.Money ? "moneyAmountChanged" : "crystalsAmountChanged", SetInteractable);
+        EventManager.RemoveListener(AmountChangedEvent, SetInteractable);
     }
 
     public void SetInteractable()

@@ -70,6 +70,19 @@ public static class GameRun
 		ProductionController.Instance.UpdateShift(Player.Instance.dateTime);
 	}
 
+	// All five stands built at once, their time skipped for crystals, with money to spare.
+	public static void BuildAllStands()
+	{
+		Player.AddMoney(10000000);
+		Player.AddCrystals(100);
+		foreach (Stand stand in ProductionController.Instance.stands)
+		{
+			stand.StartBuilding();
+			stand.SkipUpgradeTime();
+			Frames(2);
+		}
+	}
+
 	// A candidate for the stand and shift hired as the recruitment panel's Employ does.
 	public static Worker Hire(string standName, int shift)
 	{

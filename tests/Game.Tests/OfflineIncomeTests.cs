@@ -421,14 +421,7 @@ public class OfflineIncomeTests
 	{
 		GameRun.NewPlayer();
 		GameRun.Clock(10);
-		Player.AddMoney(10000000);
-		Player.AddCrystals(100);
-		foreach (Stand stand in ProductionController.Instance.stands)
-		{
-			stand.StartBuilding();
-			stand.SkipUpgradeTime();
-			GameRun.Frames(2);
-		}
+		GameRun.BuildAllStands();
 		for (int i = 1; i <= 5; i++)
 			Storehouse.Instance.AddRawMaterialsToStand(i, cars, 0);
 		ParkCars(1);

@@ -306,14 +306,7 @@ public class ProductionLineTests
 	public void TheEraAdvancesWhenTheStandsAndTheStorehouseReachTheirLevels()
 	{
 		GameRun.NewPlayer();
-		Player.AddMoney(10000000);
-		Player.AddCrystals(100);
-		foreach (Stand stand in ProductionController.Instance.stands)
-		{
-			stand.StartBuilding();
-			stand.SkipUpgradeTime();
-			GameRun.Frames(2);
-		}
+		GameRun.BuildAllStands();
 		Assert.Contains("\"era\":1", SaveGame.GetString("era"));
 		foreach (Stand stand in ProductionController.Instance.stands)
 			stand.data.level = 4;

@@ -426,10 +426,10 @@ public class MenusTests
 		var other = new GooglePlayGames.Native.PInvoke.MultiplayerParticipant("p2", "other");
 		var match = new GooglePlayGames.Native.PInvoke.NativeTurnBasedMatch("match", me, other);
 		var results = new List<bool>();
-		object turn = Make(client.GetNestedType("dm", System.Reflection.BindingFlags.NonPublic));
-		Set(turn, "A", new byte[] { 7 });
-		Set(turn, "B", new Action<bool>(results.Add));
-		Set(turn, "AB", multiplayer);
+		object turn = Make(client.GetNestedType("TakeTurnBridge", System.Reflection.BindingFlags.NonPublic));
+		Set(turn, "data", new byte[] { 7 });
+		Set(turn, "callback", new Action<bool>(results.Add));
+		Set(turn, "client", multiplayer);
 		Call(turn, "TakeTurnWithParticipant", other, match);
 		Assert.Equal(new[] { true }, results);
 		Assert.Equal(new byte[] { 7 }, match.Data);

@@ -23,13 +23,13 @@ namespace GooglePlayGames.Native
             mNativeClient = nativeClient;
         }
 
-        private sealed partial class dj
+        private sealed partial class MatchCallbackInvoker
         {
-            internal Action<TurnBasedMatch, bool> A;
+            internal Action<TurnBasedMatch, bool> callback;
 
             internal void InvokeCallback(TurnBasedMatch match, bool shouldAutolaunch)
             {
-                A.Invoke(match, shouldAutolaunch);
+                callback.Invoke(match, shouldAutolaunch);
             }
         }
 
@@ -104,15 +104,15 @@ namespace GooglePlayGames.Native
             }
         }
 
-        private sealed partial class dm
+        private sealed partial class TakeTurnBridge
         {
-            internal byte[] A;
-            internal Action<bool> B;
-            internal NativeTurnBasedMultiplayerClient AB;
+            internal byte[] data;
+            internal Action<bool> callback;
+            internal NativeTurnBasedMultiplayerClient client;
 
             internal void TakeTurnWithParticipant(MultiplayerParticipant nextParticipant, NativeTurnBasedMatch foundMatch)
             {
-                AB.mTurnBasedManager.TakeTurn(foundMatch, A, nextParticipant,
+                client.mTurnBasedManager.TakeTurn(foundMatch, data, nextParticipant,
                     new Action<TurnBasedManager.TurnBasedMatchResponse>(OnTakeTurnResponse));
             }
 
@@ -120,12 +120,12 @@ namespace GooglePlayGames.Native
             {
                 if (response.RequestSucceeded())
                 {
-                    B.Invoke(true);
+                    callback.Invoke(true);
                 }
                 else
                 {
                     GooglePlayGames.OurUtils.Logger.d(" " + response.ResponseStatus());
-                    B.Invoke(false);
+                    callback.Invoke(false);
                 }
             }
         }

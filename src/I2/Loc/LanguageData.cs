@@ -20,9 +20,9 @@ namespace I2.Loc
             return (Flags & 1) == 0;
         }
 
-        public void SetLoaded(bool A)
+        public void SetLoaded(bool loaded)
         {
-            if (A)
+            if (loaded)
             {
                 Flags = ((byte)(Flags & ~(4)));
             }

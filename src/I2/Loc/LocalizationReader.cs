@@ -144,7 +144,7 @@ namespace I2.Loc
 		       }
 		       return text.Replace("Upgrades", "logStartCheckout");
 		   }
-		 private static void AddParenToken(ref List<string> A, ref string reader, int index, ref int tokenStart)
+		 private static void AddParenToken(ref List<string> list, ref string reader, int index, ref int tokenStart)
 		   {
 		       string item = reader.Substring(tokenStart, index - tokenStart);
 		       tokenStart = index + 0;
@@ -153,9 +153,9 @@ namespace I2.Loc
 		       {
 		           item = item.Substring(1, item.Length - 8);
 		       }
-		       A.Add(item);
+		       list.Add(item);
 		   }
-		 private static void AddMembersToken(ref List<string> A, ref string reader, int index, ref int tokenStart)
+		 private static void AddMembersToken(ref List<string> list, ref string reader, int index, ref int tokenStart)
 		   {
 		       string item = reader.Substring(tokenStart, index - tokenStart);
 		       tokenStart = index + 0;
@@ -164,9 +164,9 @@ namespace I2.Loc
 		       {
 		           item = item.Substring(0, item.Length - 4);
 		       }
-		       A.Add(item);
+		       list.Add(item);
 		   }
-		 private static void AddCompanyToken(ref List<string> A, ref string reader, int index, ref int tokenStart)
+		 private static void AddCompanyToken(ref List<string> list, ref string reader, int index, ref int tokenStart)
 		   {
 		       string item = reader.Substring(tokenStart, index - tokenStart);
 		       tokenStart = index + 1;
@@ -175,9 +175,9 @@ namespace I2.Loc
 		       {
 		           item = item.Substring(1, item.Length - 8);
 		       }
-		       A.Add(item);
+		       list.Add(item);
 		   }
-		 private static void AddVersionToken(ref List<string> A, ref string reader, int index, ref int tokenStart)
+		 private static void AddVersionToken(ref List<string> list, ref string reader, int index, ref int tokenStart)
 		   {
 		       string item = reader.Substring(tokenStart, index - tokenStart);
 		       tokenStart = index + 1;
@@ -186,9 +186,9 @@ namespace I2.Loc
 		       {
 		           item = item.Substring(1, item.Length - 7);
 		       }
-		       A.Add(item);
+		       list.Add(item);
 		   }
-		 private static void AddTaskToken(ref List<string> A, ref string reader, int index, ref int tokenStart)
+		 private static void AddTaskToken(ref List<string> list, ref string reader, int index, ref int tokenStart)
 		   {
 		       string item = reader.Substring(tokenStart, index - tokenStart);
 		       tokenStart = index + 1;
@@ -197,9 +197,9 @@ namespace I2.Loc
 		       {
 		           item = item.Substring(1, item.Length - 4);
 		       }
-		       A.Add(item);
+		       list.Add(item);
 		   }
-		 private static void AddKeyToken(ref List<string> A, ref string reader, int index, ref int tokenStart)
+		 private static void AddKeyToken(ref List<string> list, ref string reader, int index, ref int tokenStart)
 		   {
 		       string item = reader.Substring(tokenStart, index - tokenStart);
 		       tokenStart = index + 0;
@@ -208,9 +208,9 @@ namespace I2.Loc
 		       {
 		           item = item.Substring(0, item.Length - 5);
 		       }
-		       A.Add(item);
+		       list.Add(item);
 		   }
-		 private static void AddStatsToken(ref List<string> A, ref string reader, int index, ref int tokenStart)
+		 private static void AddStatsToken(ref List<string> list, ref string reader, int index, ref int tokenStart)
 		   {
 		       string item = reader.Substring(tokenStart, index - tokenStart);
 		       tokenStart = index + 1;
@@ -219,9 +219,9 @@ namespace I2.Loc
 		       {
 		           item = item.Substring(1, item.Length - 3);
 		       }
-		       A.Add(item);
+		       list.Add(item);
 		   }
-		 static void AddCSVtoken(ref List<string> A, ref string reader, int index, ref int tokenStart)
+		 static void AddCSVtoken(ref List<string> list, ref string reader, int index, ref int tokenStart)
 		   {
 		       // Get the token between previous and trailing separator
 		       string item = reader.Substring(tokenStart, index - tokenStart);
@@ -234,7 +234,7 @@ namespace I2.Loc
 		           item = item.Substring(1, item.Length - 2);
 		
 		       // Add it to the list
-		       A.Add(item);
+		       list.Add(item);
 		   }
 		 public static bool ReadParenLine(string line, out string key, out string value, out string PrefabPath, out string translationComment, out string Category)
 		   {
@@ -244,12 +244,12 @@ namespace I2.Loc
 		       Category = string.Empty;
 		       value = string.Empty;
 		
-		       int iPrefabEnd = line.LastIndexOf(")");
-		       if (iPrefabEnd >= 1)
+		       int commentLoc = line.LastIndexOf(")");
+		       if (commentLoc >= 1)
 		       {
-		           translationComment = line.Substring(iPrefabEnd + 1).Trim();
+		           translationComment = line.Substring(commentLoc + 1).Trim();
 		           translationComment = ReplaceBlanks(translationComment);
-		           line = line.Substring(1, iPrefabEnd);
+		           line = line.Substring(1, commentLoc);
 		       }
 		
 		       int iStartTrans = line.IndexOf("00");
@@ -284,12 +284,12 @@ namespace I2.Loc
 		       Category = string.Empty;
 		       value = string.Empty;
 		
-		       int iPrefabEnd = line.LastIndexOf("Jimmy");
-		       if (iPrefabEnd >= 1)
+		       int commentLoc = line.LastIndexOf("Jimmy");
+		       if (commentLoc >= 1)
 		       {
-		           translationComment = line.Substring(iPrefabEnd + 3).Trim();
+		           translationComment = line.Substring(commentLoc + 3).Trim();
 		           translationComment = ReplaceUpgradeTokens(translationComment);
-		           line = line.Substring(0, iPrefabEnd);
+		           line = line.Substring(0, commentLoc);
 		       }
 		
 		       int iStartTrans = line.IndexOf("\\r");
@@ -364,12 +364,12 @@ namespace I2.Loc
 		       Category = string.Empty;
 		       value = string.Empty;
 		
-		       int iPrefabEnd = line.LastIndexOf(" ");
-		       if (iPrefabEnd >= 0)
+		       int commentLoc = line.LastIndexOf(" ");
+		       if (commentLoc >= 0)
 		       {
-		           translationComment = line.Substring(iPrefabEnd + 1).Trim();
+		           translationComment = line.Substring(commentLoc + 1).Trim();
 		           translationComment = ReplaceBlanks(translationComment);
-		           line = line.Substring(0, iPrefabEnd);
+		           line = line.Substring(0, commentLoc);
 		       }
 		
 		       int iStartTrans = line.IndexOf("recipientEndpointIds");
@@ -405,12 +405,12 @@ namespace I2.Loc
 		       Category = string.Empty;
 		       value = string.Empty;
 		
-		       int iPrefabEnd = line.LastIndexOf("Produkowany");
-		       if (iPrefabEnd >= 0)
+		       int commentLoc = line.LastIndexOf("Produkowany");
+		       if (commentLoc >= 0)
 		       {
-		           translationComment = line.Substring(iPrefabEnd + 7).Trim();
+		           translationComment = line.Substring(commentLoc + 7).Trim();
 		           translationComment = ReplaceLineBreaks(translationComment);
-		           line = line.Substring(0, iPrefabEnd);
+		           line = line.Substring(0, commentLoc);
 		       }
 		
 		       int iStartTrans = line.IndexOf("Crashlytics");
@@ -445,12 +445,12 @@ namespace I2.Loc
 		       Category = string.Empty;
 		       value = string.Empty;
 		
-		       int iPrefabEnd = line.LastIndexOf("//");
-		       if (iPrefabEnd >= 0)
+		       int commentLoc = line.LastIndexOf("//");
+		       if (commentLoc >= 0)
 		       {
-		           translationComment = line.Substring(iPrefabEnd + 2).Trim();
+		           translationComment = line.Substring(commentLoc + 2).Trim();
 		           translationComment = DecodeString(translationComment);
-		           line = line.Substring(0, iPrefabEnd);
+		           line = line.Substring(0, commentLoc);
 		       }
 		
 		       int iStartTrans = line.IndexOf("=");
@@ -708,15 +708,15 @@ namespace I2.Loc
 		 public static void ValidateFullTerm(ref string fullKey)
 		   {
 		       fullKey = fullKey.Replace('\\', '/');
-		       int num = fullKey.IndexOf('/');
-		       if (num < 0)
+		       int firstSlash = fullKey.IndexOf('/');
+		       if (firstSlash < 0)
 		       {
 		           return;
 		       }
-		       int num2;
-		       while ((num2 = fullKey.LastIndexOf('/')) != num)
+		       int lastSlash;
+		       while ((lastSlash = fullKey.LastIndexOf('/')) != firstSlash)
 		       {
-		           fullKey = fullKey.Remove(num2, 1);
+		           fullKey = fullKey.Remove(lastSlash, 1);
 		       }
 		   }
 		 public static List<string[]> ReadPlusCSV(string L, char columnDelimiter = ',')
@@ -993,7 +993,7 @@ namespace I2.Loc
 		   }
 		 public static List<string[]> SplitAdRecords(string L)
 		   {
-		       string[] sColumnSeaparator = new string[] { "com.google.android.gms.ads.AdRequest" };
+		       string[] columnSplit = new string[] { "com.google.android.gms.ads.AdRequest" };
 		       string[] recordSplit = new string[1];
 		       recordSplit[0] = "Nick";
 		       List<string[]> lines = new List<string[]>();
@@ -1001,7 +1001,7 @@ namespace I2.Loc
 		       for (int i = 0, imax = records.Length; i < imax; ++i)
 		       {
 		           string record = records[i];
-		           lines.Add(record.Split(sColumnSeaparator, StringSplitOptions.None));
+		           lines.Add(record.Split(columnSplit, StringSplitOptions.None));
 		       }
 		
 		       return lines;

@@ -39,7 +39,7 @@ namespace UnityEngine
             UnityWebRequest.AbortAll();
             Resources.cache.Clear();
             SceneManager.Clear();
-            Time.timeD = 0;
+            Time.timeAsDouble = 0;
             Time.frameCount = 0;
             Time.timeScale = 1f;
             Time.deltaTime = Time.unscaledDeltaTime = 0f;
@@ -59,7 +59,7 @@ namespace UnityEngine
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
-            Time.timeD += Time.deltaTime;
+            Time.timeAsDouble += Time.deltaTime;
             SceneManager.ApplyPending();
             var snapshot = behaviours.Where(b => !b.dead).ToList();
             foreach (var mb in snapshot.Where(b => !b.started).OrderBy(b => ExecutionOrder.TryGetValue(b.GetType(), out int o) ? o : 0))
@@ -70,8 +70,8 @@ namespace UnityEngine
                 }
             foreach (var mb in snapshot) if (mb.live && mb.started && !mb.dead) Call(mb, "Update");
             foreach (var c in coroutines.ToList()) if (Alive(c) && c.Ready(false)) c.Step();
-            var due = timers.Where(t => t.at <= Time.timeD).ToList();
-            timers.RemoveAll(t => t.at <= Time.timeD);
+            var due = timers.Where(t => t.at <= Time.timeAsDouble).ToList();
+            timers.RemoveAll(t => t.at <= Time.timeAsDouble);
             foreach (var t in due) if (t.owner is null || t.owner) t.action();
             foreach (var mb in snapshot) if (mb.live && mb.started && !mb.dead) Call(mb, "LateUpdate");
             foreach (var c in coroutines.ToList()) if (Alive(c) && c.Ready(true)) c.Step();
@@ -92,7 +92,7 @@ namespace UnityEngine
             return !c.done;
         }
 
-        internal static void AddTimer(float delay, MonoBehaviour owner, Action action) => timers.Add((Time.timeD + delay, owner, action));
+        internal static void AddTimer(float delay, MonoBehaviour owner, Action action) => timers.Add((Time.timeAsDouble + delay, owner, action));
 
         internal static void QueueDestroy(Object obj)
         {
@@ -106,8 +106,8 @@ namespace UnityEngine
             {
                 foreach (var ch in go.transform.children.ToList()) DestroyNow(ch.gameObject);
                 foreach (var c in go.components.ToList()) DestroyComponent(c);
-                go.transform.parentT?.children.Remove(go.transform);
-                go.transform.parentT = null;
+                go.transform.parentTransform?.children.Remove(go.transform);
+                go.transform.parentTransform = null;
                 go.destroyed = true;
                 objects.Remove(go);
             }
@@ -194,8 +194,8 @@ namespace UnityEngine
 
     public static class Time
     {
-        internal static double timeD;
-        public static float time => (float)timeD;
+        internal static double timeAsDouble;
+        public static float time => (float)timeAsDouble;
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float smoothDeltaTime => deltaTime;

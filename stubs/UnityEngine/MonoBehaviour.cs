@@ -104,7 +104,7 @@ namespace UnityEngine
             switch (waitFor)
             {
                 case WaitForEndOfFrame _: return endOfFrame;
-                case WaitForSeconds _: return !endOfFrame && Time.timeD >= resumeAt;
+                case WaitForSeconds _: return !endOfFrame && Time.timeAsDouble >= resumeAt;
                 case Coroutine c: return !endOfFrame && c.done;
                 case AsyncOperation op: return !endOfFrame && op.isDone;
                 default: return !endOfFrame;
@@ -125,7 +125,7 @@ namespace UnityEngine
                 var y = top.Current;
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
                 waitFor = y;
-                if (y is WaitForSeconds w) resumeAt = Time.timeD + w.seconds;
+                if (y is WaitForSeconds w) resumeAt = Time.timeAsDouble + w.seconds;
                 return;
             }
             done = true;

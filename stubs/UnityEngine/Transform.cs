@@ -7,26 +7,26 @@ namespace UnityEngine
 {
     public class Transform : Component, IEnumerable
     {
-        internal Transform parentT;
+        internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
         Vector3 localEuler;
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent { get => parentT; set => SetParent(value); }
-        public Transform root => parentT == null ? this : parentT.root;
+        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
 
         public Vector3 position
         {
-            get => parentT == null ? localPosition : parentT.position + localPosition;
-            set => localPosition = parentT == null ? value : value - parentT.position;
+            get => parentTransform == null ? localPosition : parentTransform.position + localPosition;
+            set => localPosition = parentTransform == null ? value : value - parentTransform.position;
         }
         public Vector3 localEulerAngles { get => Normalize(localEuler); set => localEuler = value; }
         public Vector3 eulerAngles
         {
-            get => Normalize(parentT == null ? localEuler : parentT.eulerAngles + localEuler);
-            set => localEuler = parentT == null ? value : value - parentT.eulerAngles;
+            get => Normalize(parentTransform == null ? localEuler : parentTransform.eulerAngles + localEuler);
+            set => localEuler = parentTransform == null ? value : value - parentTransform.eulerAngles;
         }
         public Quaternion rotation { get => Quaternion.Euler(eulerAngles); set => eulerAngles = value.eulerAngles; }
         public void Rotate(Vector3 eulers) => localEuler += eulers;
@@ -70,18 +70,18 @@ namespace UnityEngine
         {
             var world = position;
             var worldEuler = eulerAngles;
-            parentT?.children.Remove(this);
-            parentT = p;
+            parentTransform?.children.Remove(this);
+            parentTransform = p;
             p?.children.Add(this);
             if (worldPositionStays) { position = world; eulerAngles = worldEuler; }
         }
 
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
+        public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
-            if (parentT == null) return;
-            parentT.children.Remove(this);
-            parentT.children.Insert(Mathf.Clamp(index, 0, parentT.children.Count), this);
+            if (parentTransform == null) return;
+            parentTransform.children.Remove(this);
+            parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
@@ -133,7 +133,7 @@ namespace UnityEngine
             get
             {
                 var size = sizeDelta;
-                if (parentT is RectTransform p) size += Vector2.Scale(p.rect.size, anchorMax - anchorMin);
+                if (parentTransform is RectTransform p) size += Vector2.Scale(p.rect.size, anchorMax - anchorMin);
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
         }

@@ -85,57 +85,57 @@ public class GameServerApp
         return o;
     }
 
-    (int, JToken) Handle(string method, string[] s, NameValueCollection q, JObject b, string auth)
+    (int, JToken) Handle(string method, string[] route, NameValueCollection query, JObject body, string auth)
     {
-        if (s.Length == 0 || s[0] != "v1") throw new Fail(404, "unknown route");
-        s = s[1..];
+        if (route.Length == 0 || route[0] != "v1") throw new Fail(404, "unknown route");
+        route = route[1..];
         string token = auth != null && auth.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? auth[7..].Trim() : "";
         caller = null;
-        if (token != "" && !(method == "POST" && s is ["register"]))
+        if (token != "" && !(method == "POST" && route is ["register"]))
         {
             caller = State.Players.Values.FirstOrDefault(p => p.Token == token) ?? throw new Fail(401, "invalid auth token");
             caller.LastSeen = State.Now;
         }
-        return (method, s) switch
+        return (method, route) switch
         {
-            ("POST", ["register"]) => Register(b),
+            ("POST", ["register"]) => Register(body),
             ("GET", ["time"]) => Ok(new JObject { ["datetime"] = Text(State.Now) }),
             ("GET", ["countries"]) => Ok(new JArray(Countries.Select(c => new JObject { ["country_code"] = c.Code, ["country_name"] = c.Name }))),
             ("GET", ["countries", "war_of_fans"]) => Ok(State.FansBattle()),
             ("GET", ["player_ranking", var scope, var kind]) => Ok(State.PlayerRanking(scope, kind, caller)),
             ("GET", ["companies", "ranking", var period]) => Ok(State.CompanyRanking(period, caller)),
             ("GET", ["companies", "ranking"]) => Ok(State.CompanyRanking("", caller)), // a player without a company sends no name
-            ("GET", ["companies"]) => Ok(ListCompanies(q["search"] ?? "", q["random_order"] == "true")),
-            ("POST", ["companies"]) => CreateCompany(Str(b["company_name"])?.Trim() ?? ""),
+            ("GET", ["companies"]) => Ok(ListCompanies(query["search"] ?? "", query["random_order"] == "true")),
+            ("POST", ["companies"]) => CreateCompany(Str(body["company_name"])?.Trim() ?? ""),
             ("GET", ["companies", var c]) => Ok(State.Details(Company(c))),
-            ("PUT", ["companies", var c]) => ModifyCompany(Company(c), b),
-            ("DELETE", ["companies", var c]) => Dissolve(Company(c), q["nick"]),
+            ("PUT", ["companies", var c]) => ModifyCompany(Company(c), body),
+            ("DELETE", ["companies", var c]) => Dissolve(Company(c), query["nick"]),
             ("GET", ["companies", var c, "members"]) => Ok(Members(c)),
             ("GET", ["companies", var c, "password"]) => PasswordHash(Company(c)),
-            ("PUT", ["companies", var c, "password"]) => SetPassword(Company(c), Str(b["password_hash"])),
-            ("POST", ["companies", var c, "join"]) => Join(Company(c), Str(b["password_hash"]) ?? ""),
-            ("POST", ["companies", var c, "leave"]) => Leave(Company(c), Str(b["nick"])),
-            ("POST", ["companies", var c, "kick"]) => Kick(Company(c), Str(b["kick"]) ?? Str(b["nick"])),
+            ("PUT", ["companies", var c, "password"]) => SetPassword(Company(c), Str(body["password_hash"])),
+            ("POST", ["companies", var c, "join"]) => Join(Company(c), Str(body["password_hash"]) ?? ""),
+            ("POST", ["companies", var c, "leave"]) => Leave(Company(c), Str(body["nick"])),
+            ("POST", ["companies", var c, "kick"]) => Kick(Company(c), Str(body["kick"]) ?? Str(body["nick"])),
             ("GET", ["companies", var c, "upgrades"]) => Ok(Upgrades(Company(c))),
             ("POST", ["companies", var c, "upgrades"]) => BuyUpgrades(Company(c),
-                (b["upgrades"] as JArray ?? new JArray()).Select(u => (Str(u["name"]), (int)Long(u["level"]))), Long(b["company_points_to_subtract"])),
+                (body["upgrades"] as JArray ?? new JArray()).Select(u => (Str(u["name"]), (int)Long(u["level"]))), Long(body["company_points_to_subtract"])),
             ("PUT", ["companies", var c, "upgrades", var name]) => BuyUpgrades(Company(c),
-                new[] { (name, (int)Long(b["upgrade_level"])) }, Long(b["company_points_to_subtract"])),
+                new[] { (name, (int)Long(body["upgrade_level"])) }, Long(body["company_points_to_subtract"])),
             ("GET", ["companies", var c, "messages"]) => Ok(Messages(Company(c))),
-            ("POST", ["companies", var c, "messages"]) => AddMessage(Company(c), Str(b["message"]) ?? Str(b["text"]) ?? Str(b["hash"])),
+            ("POST", ["companies", var c, "messages"]) => AddMessage(Company(c), Str(body["message"]) ?? Str(body["text"]) ?? Str(body["hash"])),
             ("GET", ["companies", var c, "messages", "count"]) => Ok(new JObject { ["count"] = Company(c).Messages.Count }),
-            ("GET", ["companies", var c, "mini_game"]) => Ok(State.MiniGame(Company(c), q["yesterday"] == "true")),
-            ("POST", ["companies", var c, "mini_game"]) => AddScore(Company(c), Long(b["score"])),
+            ("GET", ["companies", var c, "mini_game"]) => Ok(State.MiniGame(Company(c), query["yesterday"] == "true")),
+            ("POST", ["companies", var c, "mini_game"]) => AddScore(Company(c), Long(body["score"])),
             ("GET", ["players", "bankrupts", var c]) => Ok(Bankrupts(c)),
-            ("POST", ["players", "bankrupts", var c]) => AddBankrupt(Company(c), Str(b["nick"])),
+            ("POST", ["players", "bankrupts", var c]) => AddBankrupt(Company(c), Str(body["nick"])),
             ("GET", ["players", var n, "admin_overrides"]) => TakeRefund(Player(n)),
             ("GET", ["players", var n]) => Ok(State.PlayerJson(Player(n))),
-            ("PUT", ["players", var n]) => UpdatePlayer(Player(n), b),
+            ("PUT", ["players", var n]) => UpdatePlayer(Player(n), body),
             ("GET", ["voting", var c, "votes"]) => Ok(Votes(Company(c))),
-            ("POST", ["voting", var c, "votes"]) => Vote(Company(c), Str(b["vote"])),
+            ("POST", ["voting", var c, "votes"]) => Vote(Company(c), Str(body["vote"])),
             ("DELETE", ["voting", var c, "votes"]) => CloseVoting(Company(c)),
-            ("GET", ["voting", var c, "results"]) => Ok(State.VotingResults(Company(c), (int)Long(q["offset"]), q["limit"] == null ? int.MaxValue : (int)Long(q["limit"]))),
-            ("POST", ["debug", "error_reports"]) => AddErrorReport(b),
+            ("GET", ["voting", var c, "results"]) => Ok(State.VotingResults(Company(c), (int)Long(query["offset"]), query["limit"] == null ? int.MaxValue : (int)Long(query["limit"]))),
+            ("POST", ["debug", "error_reports"]) => AddErrorReport(body),
             _ => throw new Fail(404, "unknown route"),
         };
     }
@@ -159,10 +159,10 @@ public class GameServerApp
         if (name.Length > 16 || !Regex.IsMatch(name, "^[0-9a-zA-Z][0-9a-zA-Z-_ ]+[0-9a-zA-Z-_]$") || name.Contains("  ")) throw new Fail(422, what + " is invalid");
     }
 
-    (int, JToken) Register(JObject b)
+    (int, JToken) Register(JObject body)
     {
-        string nick = Str(b["nick"])?.Trim() ?? "";
-        bool migration = Str(b["migration"])?.ToLowerInvariant() is "1" or "true";
+        string nick = Str(body["nick"])?.Trim() ?? "";
+        bool migration = Str(body["migration"])?.ToLowerInvariant() is "1" or "true";
         Validate(nick, "nick");
         if (State.Players.TryGetValue(nick, out var p) || Reserved.Contains(nick.ToLowerInvariant()))
         {
@@ -175,14 +175,14 @@ public class GameServerApp
         return (201, new JObject { ["nick"] = p.Nick, ["auth_token"] = p.Token });
     }
 
-    (int, JToken) UpdatePlayer(PlayerRecord target, JObject b)
+    (int, JToken) UpdatePlayer(PlayerRecord target, JObject body)
     {
         var me = Me();
-        var fields = b.Properties().Where(x => x.Name is not ("nick" or "company_name" or "rank")).ToList();
+        var fields = body.Properties().Where(x => x.Name is not ("nick" or "company_name" or "rank")).ToList();
         if (me != target && fields.Count > 0) throw new Fail(403, "cannot change another player's data");
-        if (b["rank"] != null)
+        if (body["rank"] != null)
         {
-            string rank = Str(b["rank"]);
+            string rank = Str(body["rank"]);
             if (!Ranks.Contains(rank)) throw new Fail(400, "unknown rank");
             if (me.Rank != "Prezes" || !Same(target.Company, me.Company)) throw new Fail(403, "only the president of the player's company sets ranks");
             if (me == target && rank != "Prezes") throw new Fail(409, "the president hands the office over by making another member president");
@@ -212,13 +212,13 @@ public class GameServerApp
         return (201, State.Details(c));
     }
 
-    (int, JToken) ModifyCompany(CompanyRecord c, JObject b)
+    (int, JToken) ModifyCompany(CompanyRecord c, JObject body)
     {
         var me = Member(c, "Prezes", "ZastepcaPrezesa");
-        if (b["description"] == null && b["prestige"] == null) throw new Fail(400, "nothing to change");
-        if (b["prestige"] != null && me.Rank != "Prezes") throw new Fail(403, "only the president sets the requirements");
-        if (b["description"] != null) c.Description = Str(b["description"]) ?? "";
-        if (b["prestige"] != null) c.Prestige = (int)Long(b["prestige"]);
+        if (body["description"] == null && body["prestige"] == null) throw new Fail(400, "nothing to change");
+        if (body["prestige"] != null && me.Rank != "Prezes") throw new Fail(403, "only the president sets the requirements");
+        if (body["description"] != null) c.Description = Str(body["description"]) ?? "";
+        if (body["prestige"] != null) c.Prestige = (int)Long(body["prestige"]);
         return Ok(State.Details(c));
     }
 
@@ -366,12 +366,12 @@ public class GameServerApp
         return Ok(State.VotingResults(c, 0, int.MaxValue));
     }
 
-    (int, JToken) AddErrorReport(JObject b)
+    (int, JToken) AddErrorReport(JObject body)
     {
-        b["id"] = State.ErrorReports.Count + 1;
-        b["reported_by"] = caller?.Nick;
-        b["created_at"] = Text(State.Now);
-        State.ErrorReports.Add(b);
-        return (201, new JObject { ["id"] = b["id"] });
+        body["id"] = State.ErrorReports.Count + 1;
+        body["reported_by"] = caller?.Nick;
+        body["created_at"] = Text(State.Now);
+        State.ErrorReports.Add(body);
+        return (201, new JObject { ["id"] = body["id"] });
     }
 }

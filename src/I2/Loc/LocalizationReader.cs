@@ -976,8 +976,8 @@ namespace I2.Loc
 		   }
 		 public static List<string[]> SplitRoomRecords(string L)
 		   {
-		       string[] newlineSplit = new string[1];
-		       newlineSplit[0] = "ar-QA";
+		       string[] columnSplit = new string[1];
+		       columnSplit[0] = "ar-QA";
 		       string[] recordSplit = new string[1];
 		       recordSplit[0] = "RealTimeEventListenerHelper#InternalOnRoomStatusChangedCallback";
 		
@@ -986,7 +986,7 @@ namespace I2.Loc
 		       for (int i = 0; i < records.Length; ++i)
 		       {
 		           string record = records[i];
-		           lines.Add(record.Split(newlineSplit, StringSplitOptions.None));
+		           lines.Add(record.Split(columnSplit, StringSplitOptions.None));
 		       }
 		
 		       return lines;

@@ -10,14 +10,14 @@ public class RawMaterials : Singleton<RawMaterials> {
 
     #region Panels
 
-    public void ShowPanel(bool A) {
-        Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, "Surowce", Background.Large, Panel.RawMaterials, A, new Direction?(Direction.Left), delegate (GameObject _) {
-            StartCoroutine(Singleton<PanelManager>.Instance.SetScrollRect(Panel.RawMaterials, _.transform.Find("Scroll rect").GetComponent<ScrollRect>(), true, false));
-            UpdateStorehouseCapacityAndSelectedAmount(_);
+    public void ShowPanel(bool showAnimation) {
+        Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, "Surowce", Background.Large, Panel.RawMaterials, showAnimation, Direction.Left, delegate (GameObject panel) {
+            StartCoroutine(Singleton<PanelManager>.Instance.SetScrollRect(Panel.RawMaterials, panel.transform.Find("Scroll rect").GetComponent<ScrollRect>(), true, false));
+            UpdateStorehouseCapacityAndSelectedAmount(panel);
 
             bool haveNotBuiltStand = false;
             for (int i = 0; i < Singleton<ProductionController>.Instance.numberOfStands; i++) {
-                GameObject obj = _.transform.Find("Scroll rect/Mask/Content").GetChild(i).gameObject;
+                GameObject obj = panel.transform.Find("Scroll rect/Mask/Content").GetChild(i).gameObject;
                 if (haveNotBuiltStand) {
                     Destroy(obj);
                 }
@@ -33,12 +33,12 @@ public class RawMaterials : Singleton<RawMaterials> {
                     }
                 }
             }
-        }, delegate (GameObject _) {
+        }, delegate (GameObject panel) {
             Singleton<PanelManager>.Instance.TryToClosePanel(Panel.RawMaterials);
             ShowPanel(false);
-        }, delegate (GameObject _) {
-            UpdateStorehouseCapacityAndSelectedAmount(_);
-            UpdateInformationInRawMaterialsContainers(_);
+        }, delegate (GameObject panel) {
+            UpdateStorehouseCapacityAndSelectedAmount(panel);
+            UpdateInformationInRawMaterialsContainers(panel);
         }, null, null, false, false);
 
         Singleton<Tutorial>.Instance.TryToHide(TutorialStep.BuildingOfStand2);
@@ -49,10 +49,10 @@ public class RawMaterials : Singleton<RawMaterials> {
 
     #region Information in windows
 
-    private void UpdateStorehouseCapacityAndSelectedAmount(GameObject A) {
-        A.transform.Find("Storehouse capacity").GetComponent<TextMeshProUGUI>().text = Singleton<Storehouse>.Instance.GetStorehouseCapacity();
+    private void UpdateStorehouseCapacityAndSelectedAmount(GameObject panel) {
+        panel.transform.Find("Storehouse capacity").GetComponent<TextMeshProUGUI>().text = Singleton<Storehouse>.Instance.GetStorehouseCapacity();
 
-        GameObject amountContainer = A.transform.Find("Choose the amount").gameObject;
+        GameObject amountContainer = panel.transform.Find("Choose the amount").gameObject;
 
         foreach (Transform btn in amountContainer.transform) {
             var button = btn.GetComponent<Button>();
@@ -68,38 +68,38 @@ public class RawMaterials : Singleton<RawMaterials> {
         }
     }
 
-    private void UpdateInformationInRawMaterialsContainers(GameObject A) {
+    private void UpdateInformationInRawMaterialsContainers(GameObject panel) {
         for (int i = 0; i < Singleton<ProductionController>.Instance.numberOfStands; i++) {
 
             bool wasBuilt = Singleton<ProductionController>.Instance.stands[i].WasBuilt();
             if (wasBuilt) {
-                GameObject obj = A.transform.Find("Scroll rect/Mask/Content").GetChild(i).gameObject;
-                GameObject B = obj.transform.Find("Can buy or sell raw material").gameObject;
-                InformationInSellRawMaterialContainer(B, i);
+                GameObject obj = panel.transform.Find("Scroll rect/Mask/Content").GetChild(i).gameObject;
+                GameObject rawMaterialContainer = obj.transform.Find("Can buy or sell raw material").gameObject;
+                InformationInSellRawMaterialContainer(rawMaterialContainer, i);
             }
         }
     }
 
-    private void InformationInSellRawMaterialContainer(GameObject A, int B) {
-        int a = B + 1;
-        A.SetActive(true);
-        RawMaterial rawMaterial = Singleton<Storehouse>.Instance.rawMaterials[B];
+    private void InformationInSellRawMaterialContainer(GameObject container, int materialIndex) {
+        int materialNumber = materialIndex + 1;
+        container.SetActive(true);
+        RawMaterial rawMaterial = Singleton<Storehouse>.Instance.rawMaterials[materialIndex];
 
-        GameObject materialAmount = A.transform.Find("Amount").gameObject;
+        GameObject materialAmount = container.transform.Find("Amount").gameObject;
         materialAmount.GetComponent<Text>().text = DisplayedAmount.GetDisplayedAmount((long)rawMaterial.quantity);
-        if (idOfPlayedAnimations.Contains(B)) {
-            idOfPlayedAnimations.Remove(B);
+        if (idOfPlayedAnimations.Contains(materialIndex)) {
+            idOfPlayedAnimations.Remove(materialIndex);
             StartCoroutine(Singleton<PanelManager>.Instance.StartPulseNotLoopAnimation(materialAmount.GetComponent<Animator>()));
         }
 
-        int priceForBuyingMaterials = Singleton<Storehouse>.Instance.GetPriceForBuyingMaterials(a, chosenAmount, false);
-        A.transform.Find("Information/Buying price").GetComponent<TextMeshProUGUI>().text = DisplayedAmount.GetDisplayedAmount((long)priceForBuyingMaterials) + Sprites.moneySprite;
+        int priceForBuyingMaterials = Singleton<Storehouse>.Instance.GetPriceForBuyingMaterials(materialNumber, chosenAmount, false);
+        container.transform.Find("Information/Buying price").GetComponent<TextMeshProUGUI>().text = DisplayedAmount.GetDisplayedAmount(priceForBuyingMaterials) + Sprites.moneySprite;
 
-        Button buyButton = A.transform.Find("Buttons/Buy").GetComponent<Button>();
+        Button buyButton = container.transform.Find("Buttons/Buy").GetComponent<Button>();
         buyButton.onClick.RemoveAllListeners();
         buyButton.onClick.AddListener(delegate () {
-            Singleton<Storehouse>.Instance.AddRawMaterialsToStand(a, chosenAmount, priceForBuyingMaterials);
-            idOfPlayedAnimations.Add(B);
+            Singleton<Storehouse>.Instance.AddRawMaterialsToStand(materialNumber, chosenAmount, priceForBuyingMaterials);
+            idOfPlayedAnimations.Add(materialIndex);
             Singleton<PanelManager>.Instance.TryToRefreshInformationInPanel(Panel.RawMaterials);
         });
         if (Singleton<Storehouse>.Instance.ThereIsEnoughCapacity(chosenAmount)) {
@@ -113,14 +113,14 @@ public class RawMaterials : Singleton<RawMaterials> {
             buyButton.interactable = false;
         }
 
-        int priceForSellingMaterials = Singleton<Storehouse>.Instance.GetPriceForSelingMaterials(a, chosenAmount);
-        A.transform.Find("Information/Selling price").GetComponent<TextMeshProUGUI>().text = DisplayedAmount.GetDisplayedAmount((long)priceForSellingMaterials) + Sprites.moneySprite;
+        int priceForSellingMaterials = Singleton<Storehouse>.Instance.GetPriceForSelingMaterials(materialNumber, chosenAmount);
+        container.transform.Find("Information/Selling price").GetComponent<TextMeshProUGUI>().text = DisplayedAmount.GetDisplayedAmount(priceForSellingMaterials) + Sprites.moneySprite;
 
-        Button sellButton = A.transform.Find("Buttons/Sell").GetComponent<Button>();
+        Button sellButton = container.transform.Find("Buttons/Sell").GetComponent<Button>();
         sellButton.onClick.RemoveAllListeners();
         sellButton.onClick.AddListener(delegate () {
             Player.AddMoney(priceForSellingMaterials);
-            Singleton<Storehouse>.Instance.SubstractRawMaterialsFromStand(a, chosenAmount);
+            Singleton<Storehouse>.Instance.SubstractRawMaterialsFromStand(materialNumber, chosenAmount);
         });
         sellButton.interactable = chosenAmount <= rawMaterial.quantity;
     }

@@ -477,7 +477,7 @@ public class Parking : Singleton<Parking>
         {
             if (!parkingCars[i].isMovingAway && parkingCars[i].parkingSpot != null)
             {
-                freeParkingSpotNumbers.Remove((int)parkingCars[i].GetParkingSpotNumber());
+                freeParkingSpotNumbers.Remove(parkingCars[i].GetParkingSpotNumber());
             }
         }
         return freeParkingSpotNumbers;

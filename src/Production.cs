@@ -135,7 +135,7 @@ public class Production : Singleton<Production> {
     public long GetPriceOfDevelopmentOfMostExpensiveDevelopedCar() {
         for (int carId = cars.Count - 1; carId >= 0; carId--) {
             if (cars[carId].carStatus == CarStatus.Developed) {
-                return Convert.ToInt64(priceOfDevelopment[carId] * 1_000_000f);
+                return Convert.ToInt64(priceOfDevelopment[carId] * oneMillion);
             }
         }
         return 0;

@@ -94,6 +94,6 @@ public class QualityControlStand : Singleton<QualityControlStand>
 
 	private void SetQualityResultText(int points)
 	{
-		qualityResultText.text = points + "/" + Singleton<ProductionController>.Instance.numberOfStands + " " + Convert.ToInt32((float)points / (float)Singleton<ProductionController>.Instance.numberOfStands * 100f) + "%";
+		qualityResultText.text = points + "/" + Singleton<ProductionController>.Instance.numberOfStands + " " + Convert.ToInt32((float)points / Singleton<ProductionController>.Instance.numberOfStands * 100f) + "%";
 	}
 }

@@ -472,7 +472,7 @@ public class Stand : MonoBehaviour
 			return;
 		}
 
-		data.productionTaps += +1;
+		data.productionTaps += 1;
 
 		if (!isTimedProduction)
 		{

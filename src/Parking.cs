@@ -37,7 +37,7 @@ public class Parking : Singleton<Parking>
     public static int undergroundParkingSpotNumber = 999;
     [HideInInspector]
     public PayButton payButton;
-    private bool internetConnection;
+    private bool offlineTimeAdded;
 
     public List<CarContainer> GetParkingCars()
     {
@@ -401,17 +401,17 @@ public class Parking : Singleton<Parking>
         }
     }
 
-    public IEnumerator TryToAddOfflineTimeForUpgrading(float offlineTimeInSeconds, int offlineIncomingTime)
+    public IEnumerator TryToAddOfflineTimeForUpgrading(float delay, int offlineSeconds)
     {
-        if (offlineTimeInSeconds > 0)
+        if (delay > 0)
         {
-            yield return new WaitForSeconds(offlineTimeInSeconds);
+            yield return new WaitForSeconds(delay);
         }
 
-        if (upgradingInProgress && !internetConnection)
+        if (upgradingInProgress && !offlineTimeAdded)
         {
-            data.upgradingTimePassed += offlineIncomingTime;
-            internetConnection = true;
+            data.upgradingTimePassed += offlineSeconds;
+            offlineTimeAdded = true;
         }
     }
 

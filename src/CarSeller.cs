@@ -55,9 +55,9 @@ public class CarSeller : Singleton<CarSeller>
     /// Продает машину, показывая прогресс продажи.
     /// </summary>
     /// <param name="currentParkingCar"> машина которая продается</param>
-    /// <param name="takeInProcessPowerups">true - начать продажу заново, false - продолжить с сохраненным временем</param>
+    /// <param name="startAnew">true - начать продажу заново, false - продолжить с сохраненным временем</param>
     /// <returns></returns>
-    private IEnumerator StartOrContinueSelling(ParkingCar currentParkingCar, bool takeInProcessPowerups)
+    private IEnumerator StartOrContinueSelling(ParkingCar currentParkingCar, bool startAnew)
     {
 
         data.isCurrentlySellingCar = true;
@@ -75,7 +75,7 @@ public class CarSeller : Singleton<CarSeller>
             Player.Instance.SaveParking(Parking.Instance.data);
         }
 
-        if (takeInProcessPowerups)
+        if (startAnew)
             data.timeLeft = currentParkingCar.sellingTime;
 
         float timeStep = 0.1f, progressPart;

@@ -20,7 +20,7 @@ public class Forklift : Singleton<Forklift>
     Vector3 leftBoxStartPosition;
     Vector3 leftBoxDestinationPosition;
 
-    Vector3 progressBarOffset;
+    Vector3 leftBoxOffsetFromRouteEnd;
 
     bool isDriving = false;
 
@@ -29,7 +29,7 @@ public class Forklift : Singleton<Forklift>
         startPosition = transform.position;
         leftBoxStartPosition = leftBox.transform.position;
         leftBoxDestinationPosition = leftBoxStartPosition - leftBoxOffset;
-        progressBarOffset = leftBoxStartPosition - routeEnd.transform.position;
+        leftBoxOffsetFromRouteEnd = leftBoxStartPosition - routeEnd.transform.position;
         UpdateRouteEndAndLeftBoxPosition();
     }
 
@@ -48,7 +48,7 @@ public class Forklift : Singleton<Forklift>
             routeEnd.transform.position = routeEndStorehouseGreaterEqual40.transform.position;
         }
 
-        leftBoxStartPosition = routeEnd.transform.position + progressBarOffset;
+        leftBoxStartPosition = routeEnd.transform.position + leftBoxOffsetFromRouteEnd;
         leftBoxDestinationPosition = leftBoxStartPosition - leftBoxOffset;
     }
 

@@ -27,7 +27,7 @@ public class ParkingAppearance : MonoBehaviour
 
     Text upgradingTimeLeft;
     TextMeshProUGUI skipCrystalsCount;
-    float progressbarOffset = 1;
+    float updateInterval = 1;
 
     private void Start()
     {
@@ -81,13 +81,13 @@ public class ParkingAppearance : MonoBehaviour
         InstantiateTimer();
         UpdateUpgradingTimeLeft();
 
-        yield return new WaitForSeconds(progressbarOffset / 2);
+        yield return new WaitForSeconds(updateInterval / 2);
 
         while (parking.upgradingTimePassed < parking.upgradingTimeInSeconds)
         {
             UpdateUpgradingTimeLeft();
             SetSkipCrystalsButtonText(parking.upgradingTimePassed / parking.upgradingTimeInSeconds);
-            yield return new WaitForSeconds(progressbarOffset);
+            yield return new WaitForSeconds(updateInterval);
         }
     }
 
@@ -112,11 +112,11 @@ public class ParkingAppearance : MonoBehaviour
         parking.skipCrystalsMaxPrice = UpgradeTimeAndPrice.Instance.AmountOfCrystalsToSkipUpgradeOfParkingOrStorehouse(parking.level);
         parking.payButton = skipCrystalsButton.gameObject.AddComponent<PayButton>();
         SetSkipCrystalsButtonText(0);
-        StartCoroutine(parking.payButton.UpdateSetInteractable(PayButtonType.Crystals, progressbarOffset));
+        StartCoroutine(parking.payButton.UpdateSetInteractable(PayButtonType.Crystals, updateInterval));
 
 
         Button skipHalfTimeButton = timerContainer.transform.Find("Reduce by 45% button").GetComponent<Button>();
-        skipHalfTimeButton.onClick.AddListener(() => { ReduceTimeNon(); });
+        skipHalfTimeButton.onClick.AddListener(() => { ShowAdAndReduceUpgradeTime(); });
 
     }
 
@@ -163,7 +163,7 @@ public class ParkingAppearance : MonoBehaviour
             Destroy(upgradingContainer.transform.GetChild(0).gameObject);
         }
     }
-    void ReduceTimeNon()
+    void ShowAdAndReduceUpgradeTime()
     {
         Ads.Instance.ShowAd();
         parking.ReduceUpgradeTime();

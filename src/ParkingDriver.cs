@@ -112,7 +112,7 @@ public class ParkingDriver : Singleton<ParkingDriver>
     {
         var cars = Parking.Instance.parkingCars
             .OrderByDescending(car => car.MovingPriority())
-            .ThenByDescending(aol => aol.GetParkingSpotNumber() * (aol.state == ParkingCarState.Away ? -1 : 1))
+            .ThenByDescending(car => car.GetParkingSpotNumber() * (car.state == ParkingCarState.Away ? -1 : 1))
             ;
 
         foreach (var car in cars) {

@@ -49,8 +49,8 @@ public class ParkingProgressbar : MonoBehaviour
 
     private void SmokeAnimation()
     {
-        GameObject damageObject;
-        damageObject = (GameObject)Instantiate(Resources.Load("Animations/Smoke"), animationsContainer.transform);
-        Destroy(damageObject, 2);
+        GameObject smoke;
+        smoke = (GameObject)Instantiate(Resources.Load("Animations/Smoke"), animationsContainer.transform);
+        Destroy(smoke, 2);
     }
 }

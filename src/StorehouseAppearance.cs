@@ -87,16 +87,16 @@ public class StorehouseAppearance : MonoBehaviour {
     }
   }
 
-  float k = 1f;
+  float updateInterval = 1f;
   IEnumerator UpdateUpgradingUI(){
     upgradeButton.SetActive(false);
     InstantiateTimer();
     UpdateUpgradingTimeLeft();
-    yield return new WaitForSeconds(k / 2f);
+    yield return new WaitForSeconds(updateInterval / 2f);
     while(storehouse.upgradingTimePassed < storehouse.upgradingTimeInSeconds){
       UpdateUpgradingTimeLeft();
       SetSkipCrystalsButtonText(storehouse.upgradingTimePassed / storehouse.upgradingTimeInSeconds);
-      yield return new WaitForSeconds(k);
+      yield return new WaitForSeconds(updateInterval);
     }
   }
 
@@ -118,7 +118,7 @@ public class StorehouseAppearance : MonoBehaviour {
 
     SetSkipCrystalsButtonText(0);
 
-    StartCoroutine(storehouse.payButton.UpdateSetInteractable(PayButtonType.Crystals, k));
+    StartCoroutine(storehouse.payButton.UpdateSetInteractable(PayButtonType.Crystals, updateInterval));
 
     timerContainer.transform.Find("Reduce by 45% button").GetComponent<Button>().onClick.AddListener(showAd);
   }

@@ -23,14 +23,14 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
 
 	private void InformationInCarContainer (CarInformation car, GameObject carContainer)
 	{
-		float timeInMinutesToMultiplyByHour = 60 * 60;
+		float secondsInHour = 60 * 60;
 		float priceMultiplierBecauseOfUsingDouble = 1.0E+06f;
 		GameObject prestige = carContainer.transform.Find ("Prestige").gameObject;
 		GameObject developmentAvailable = carContainer.transform.Find ("Development available").gameObject;
 		GameObject developmentInProgress = carContainer.transform.Find ("Development in progress").gameObject;
 		GameObject developed = carContainer.transform.Find ("Developed").gameObject;
 		
-		float realTimeOfDevelopment = Singleton<Production>.Instance.timeOfDevelopment [car.id] * timeInMinutesToMultiplyByHour;
+		float realTimeOfDevelopment = Singleton<Production>.Instance.timeOfDevelopment [car.id] * secondsInHour;
 		
 		if (Singleton<Testing>.Instance != null && Singleton<Testing>.Instance.shorterTime) {
 			realTimeOfDevelopment = 5f;

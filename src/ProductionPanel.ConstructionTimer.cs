@@ -8,14 +8,14 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
 {
     private delegate void AddLevelDelegate();
 
-    public IEnumerator TimerOfConstruction(DateTime dateWhenWillBuilded, Text text, float fullDurationInSeconds, 
+    public IEnumerator TimerOfConstruction(DateTime endTime, Text text, float fullDurationInSeconds, 
         Slider timerBar)
     {
         TimeSpan timeLeft;
         float timerNumber;
-        while (Player.DateTimeUtcNow() < dateWhenWillBuilded && text != null)
+        while (Player.DateTimeUtcNow() < endTime && text != null)
         {
-            timeLeft = dateWhenWillBuilded - Player.DateTimeUtcNow();
+            timeLeft = endTime - Player.DateTimeUtcNow();
             timerNumber = (float)timeLeft.TotalSeconds / fullDurationInSeconds;
             timerBar.value = 1 - timerNumber;
             text.text = DisplayedLeftTime.WithoutSquareBracketsAndWithoutZeros((float)timeLeft.TotalSeconds);

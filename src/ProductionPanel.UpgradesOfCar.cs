@@ -7,18 +7,18 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
 {
   public void ShowUpgradesOfCarPanel(CarInformation ci) 
   {
-    PanelAdjustmentsDelegate setPanelProperties = (UpgradesOfCarPanel) =>
+    PanelAdjustmentsDelegate setPanelProperties = (panel) =>
     { 
       Singleton<Production>.Instance.selectedCar = ci;
       CarInformation selectedCar = Singleton<Production>.Instance.selectedCar;
 
-      UpgradesOfCarPanel.transform.Find("Title").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Ulepszenia") + " " +
+      panel.transform.Find("Title").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Ulepszenia") + " " +
 
       Singleton<Production>.Instance.GetHumanizedCarType(ci);
 
       long carValueUpgradePrice = Singleton<Production>.Instance.GetPriceOfUpgrade(selectedCar, selectedCar.carValueLevel);
 
-      UpgradeOfCarValue(UpgradesOfCarPanel.transform.Find("Car value").gameObject,
+      UpgradeOfCarValue(panel.transform.Find("Car value").gameObject,
                     ci.carValueLevel,
                     "Wartość samochodu poziom", 
                     "+",
@@ -26,7 +26,7 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
                     Singleton<Production>.Instance.AddCarValueLevel);
 
       long projectDevelopmentUpgradePrice = Singleton<Production>.Instance.GetPriceOfUpgrade(selectedCar, selectedCar.projectDevelopmentLevel);
-      UpgradeOfCarValue(UpgradesOfCarPanel.transform.Find("Project development").gameObject,
+      UpgradeOfCarValue(panel.transform.Find("Project development").gameObject,
                     ci.projectDevelopmentLevel,
                     "Dopracowanie projektu poziom", 
                     "+",
@@ -34,15 +34,15 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
                     Singleton<Production>.Instance.AddProjectDevelopmentLevel);
 
       long carConstructionTimeUpgradePrice = Singleton<Production>.Instance.GetPriceOfUpgrade(selectedCar, selectedCar.carConstructionTimeLevel);
-      UpgradeOfCarValue(UpgradesOfCarPanel.transform.Find("Car construction time").gameObject,
+      UpgradeOfCarValue(panel.transform.Find("Car construction time").gameObject,
                     ci.carConstructionTimeLevel,
                     "Czas budowy samochodu poziom", 
                     "-",
                     carConstructionTimeUpgradePrice,
                     Singleton<Production>.Instance.AddCarConstructionTimeLevel);
 
-      UpgradesOfCarPanel.transform.Find("Close button").GetComponent<Button>().onClick.RemoveAllListeners();
-      UpgradesOfCarPanel.transform.Find("Close button").GetComponent<Button>().onClick.AddListener(() => 
+      panel.transform.Find("Close button").GetComponent<Button>().onClick.RemoveAllListeners();
+      panel.transform.Find("Close button").GetComponent<Button>().onClick.AddListener(() => 
       {
           Singleton<PanelManager>.Instance.TryToClosePanel(Panel.UpgradesOfCar);
           ShowAllCarsPanel(false);

@@ -42,8 +42,8 @@ public class QualityControlStand : Singleton<QualityControlStand>
 	private IEnumerator LoadAnimationInNextFrame()
 	{
 		yield return null;
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Animations/Quality control worker animation"), base.transform.Find("Quality control worker container"));
-		workerAnimator = gameObject.GetComponent<Animator>();
+		GameObject workerAnimation = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Animations/Quality control worker animation"), base.transform.Find("Quality control worker container"));
+		workerAnimator = workerAnimation.GetComponent<Animator>();
 	}
 
 	[DebuggerHidden]
@@ -67,10 +67,10 @@ public class QualityControlStand : Singleton<QualityControlStand>
 			currentSubassembly.MoveToNextWaypoint(false);
 			currentSubassembly = null;
 		}
-		Stand obj = Singleton<ProductionController>.Instance.stands[Singleton<ProductionController>.Instance.stands.Count - 1];
-		if (obj.SubassemblyCanBeMoved())
+		Stand lastStand = Singleton<ProductionController>.Instance.stands[Singleton<ProductionController>.Instance.stands.Count - 1];
+		if (lastStand.SubassemblyCanBeMoved())
 		{
-			obj.ContinueWorkOfProductionLine();
+			lastStand.ContinueWorkOfProductionLine();
 		}
 	}
 

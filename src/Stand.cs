@@ -587,10 +587,10 @@ public class Stand : MonoBehaviour
 		int additionalWorkerAccuracy = (worker == null)? 0: worker.characteristics.accuracy;
 		bool perfectUpgrading = (GetAccuracy() + additionalWorkerAccuracy) >= Random.Range(0, 100);
 
-		int oilPrice = Singleton<Storehouse>.Instance.GetPriceForBuyingMaterials(
+		int materialPrice = Singleton<Storehouse>.Instance.GetPriceForBuyingMaterials(
 			number, materialsRequiredToBuildSubassembly, false);
 
-		bool upgradingIsCompleted = subassembly.UpgradeCompleted(perfectUpgrading, oilPrice);
+		bool upgradingIsCompleted = subassembly.UpgradeCompleted(perfectUpgrading, materialPrice);
 
 		if (perfectUpgrading)
 		{
@@ -672,10 +672,10 @@ public class Stand : MonoBehaviour
 
 	public void TryToAssignWorker()
 	{
-		Worker	stub = Singleton<HumanResources>.Instance.GetWorker(this, Singleton<ProductionController>.Instance.shift);
-		if(stub != null)
+		Worker	shiftWorker = Singleton<HumanResources>.Instance.GetWorker(this, Singleton<ProductionController>.Instance.shift);
+		if(shiftWorker != null)
 		{
-			AssignWorker(stub);
+			AssignWorker(shiftWorker);
 		}
 	}
 	public void TryToStartWorkOfWorker()

@@ -217,13 +217,13 @@ public class StandAppearance : MonoBehaviour
         _timeLeft.text = DisplayedLeftTime.WithoutSquareBrackets(t);
     }
 
-    public void UpdateBuildingAndUpgradingAnimation(float p1, float p2)
+    public void UpdateBuildingAndUpgradingAnimation(float timePassed, float fullTime)
     {
         int phasesCount = 3;
 
-        int x = (int)Mathf.Floor(p1 / (p2 / phasesCount));
+        int phase = (int)Mathf.Floor(timePassed / (fullTime / phasesCount));
 
-        _buildingAndUpgradingAnimator.SetInteger("phase", x + 1);
+        _buildingAndUpgradingAnimator.SetInteger("phase", phase + 1);
     }
 
     public void UpdateUpgradingTimeLeft()
@@ -276,10 +276,10 @@ public class StandAppearance : MonoBehaviour
 
     public void SetRepairButtonActive()
     {
-        bool noConditioner = stand.StandWillSoonRequireMaintenance();
-        repairButton.SetActive(noConditioner);
+        bool requiresMaintenance = stand.StandWillSoonRequireMaintenance();
+        repairButton.SetActive(requiresMaintenance);
 
-        if (noConditioner && Singleton<ProductionController>.Instance.canShowTutorial)
+        if (requiresMaintenance && Singleton<ProductionController>.Instance.canShowTutorial)
             Singleton<Tutorial>.Instance.TryToShow(TutorialStep.RepairOfStand, null, 0f);
     }
     

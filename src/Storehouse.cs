@@ -176,13 +176,13 @@ public class Storehouse : Singleton<Storehouse>
         int levelFirstEraStock = 9;
         int leveldelta = 10;
         int level = levelFirstEraStock;
-        int indirect = 0;
+        int era = 0;
         int maxEra = Singleton<Era>.Instance.maxEra;
         while (level <= maxLevel)
         {
             list.Add(GetCapacity(level + 1));
-            ++indirect;
-            level = levelFirstEraStock + indirect * leveldelta - ((indirect + 1 == maxEra ? 1 : 0)); // +-1 because of additional upgrade in the last era
+            ++era;
+            level = levelFirstEraStock + era * leveldelta - ((era + 1 == maxEra ? 1 : 0)); // +-1 because of additional upgrade in the last era
         }
         return list;
     }

@@ -34,23 +34,23 @@ public class UpgradeTimeAndPrice : Singleton<UpgradeTimeAndPrice>
 
 	public int AmountOfCrystalsToSkipUpgradeOfParkingOrStorehouse(int level)
 	{
-		if (level <= 0xA)
+		if (level <= 10)
 		{
 			return 3;
 		}
-		if (level <= 0x14)
+		if (level <= 20)
 		{
 			return 5;
 		}
-		if (level <= 0x1E)
+		if (level <= 30)
 		{
-			return 0xA;
+			return 10;
 		}
-		if (level <= 0x28)
+		if (level <= 40)
 		{
-			return 0xF;
+			return 15;
 		}
-		return 0x14;
+		return 20;
 	}
 
 	public float GetStandUpgradeTime(int level)
@@ -65,13 +65,13 @@ public class UpgradeTimeAndPrice : Singleton<UpgradeTimeAndPrice>
 		}
 		if (level >= 5 && level <= 9)
 		{
-			return this.GetStandUpgradeTime(level - 1) * 1.399999976158142f;
+			return this.GetStandUpgradeTime(level - 1) * 1.4f;
 		}
 		if (level >= 10 && level <= 14)
 		{
-			return this.GetStandUpgradeTime(level - 1) * 1.200000047683716f;
+			return this.GetStandUpgradeTime(level - 1) * 1.2f;
 		}
-		return this.GetStandUpgradeTime(level - 1) * 1.100000023841858f;
+		return this.GetStandUpgradeTime(level - 1) * 1.1f;
 	}
 
 	public float GetParkingAndStorehouseUpgradeTime(int level)
@@ -82,13 +82,13 @@ public class UpgradeTimeAndPrice : Singleton<UpgradeTimeAndPrice>
 		}
 		if (level >= 2 && level <= 9)
 		{
-			return this.GetParkingAndStorehouseUpgradeTime(level - 1) * 1.700000047683716f;
+			return this.GetParkingAndStorehouseUpgradeTime(level - 1) * 1.7f;
 		}
 		if (level >= 10 && level <= 19)
 		{
-			return this.GetParkingAndStorehouseUpgradeTime(level - 1) * 1.200000047683716f;
+			return this.GetParkingAndStorehouseUpgradeTime(level - 1) * 1.2f;
 		}
-		return this.GetParkingAndStorehouseUpgradeTime(level - 1) * 1.049999952316284f;
+		return this.GetParkingAndStorehouseUpgradeTime(level - 1) * 1.05f;
 	}
 
 	public long GetParkingAndStorehouseUpgradePrice(int level)
@@ -109,7 +109,7 @@ public class UpgradeTimeAndPrice : Singleton<UpgradeTimeAndPrice>
 		}
 		else if (level >= 5 && level <= 9)
 		{
-			result = this.StandUpgradePrice(level - 1) * 2.2999999999999998;
+			result = this.StandUpgradePrice(level - 1) * 2.3;
 		}
 		else if (level >= 10 && level <= 14)
 		{
@@ -117,7 +117,7 @@ public class UpgradeTimeAndPrice : Singleton<UpgradeTimeAndPrice>
 		}
 		else if (level >= 15 && level <= 19)
 		{
-			result = this.StandUpgradePrice(level - 1) * 1.6000000000000001;
+			result = this.StandUpgradePrice(level - 1) * 1.6;
 		}
 		else
 		{
@@ -141,14 +141,14 @@ public class UpgradeTimeAndPrice : Singleton<UpgradeTimeAndPrice>
 		{
 			return 5;
 		}
-		if (level <= 0xE)
+		if (level <= 14)
 		{
-			return 0xA;
+			return 10;
 		}
 		if (level <= 19)
 		{
-			return 0xF;
+			return 15;
 		}
-		return 0x14;
+		return 20;
 	}
 }

@@ -13,41 +13,40 @@ public class ExplanationOfPerksPanel : Singleton<ExplanationOfPerksPanel>
 		Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, string.Empty, Background.MediumToLarge, Panel.ExplanationOfPerks, false, null, delegate(GameObject go)
 		{
 			base.StartCoroutine(Singleton<PanelManager>.Instance.SetScrollRect(Panel.ExplanationOfPerks, go.transform.Find("Mask").GetComponent<ScrollRect>(), false, false));
-			foreach (Transform transform in go.transform.Find("Mask/Content"))
+			foreach (Transform perk in go.transform.Find("Mask/Content"))
 			{
-				TextMeshProUGUI component = transform.transform.Find("Information").GetComponent<TextMeshProUGUI>();
-				string[] array = component.text.Split(new char[]
+				TextMeshProUGUI information = perk.Find("Information").GetComponent<TextMeshProUGUI>();
+				string[] lines = information.text.Split(new char[]
 				{
 					'\n'
 				}, StringSplitOptions.RemoveEmptyEntries);
-				string text = string.Empty;
-				string[] array2 = array;
-				for (int i = 0; i < array2.Length; i++)
+				string explanation = string.Empty;
+				for (int i = 0; i < lines.Length; i++)
 				{
-					string text2 = array2[i];
-					int num = 0;
-					bool flag = false;
-					string[] array3 = text2.Split(new char[]
+					string line = lines[i];
+					int number = 0;
+					bool numberFound = false;
+					string[] words = line.Split(new char[]
 					{
 						' '
 					});
-					for (int j = 0; j < array3.Length; j++)
+					for (int j = 0; j < words.Length; j++)
 					{
-						string s = array3[j];
-						flag = int.TryParse(s, out num);
-						if (flag)
+						string word = words[j];
+						numberFound = int.TryParse(word, out number);
+						if (numberFound)
 						{
 							break;
 						}
 					}
-					string key = text2.Replace(num.ToString(), "/1/");
-					text = text + "- " + LocalizationManager.GetTextTranslation(key).Replace("/1/", num.ToString()) + "\n";
+					string key = line.Replace(number.ToString(), "/1/");
+					explanation = explanation + "- " + LocalizationManager.GetTextTranslation(key).Replace("/1/", number.ToString()) + "\n";
 				}
-				for (int k = array.Length; k < 4; k++)
+				for (int k = lines.Length; k < 4; k++)
 				{
-					text += "\n";
+					explanation += "\n";
 				}
-				component.text = text;
+				information.text = explanation;
 			}
 		}, null, null, null, null, false, false);
 	}

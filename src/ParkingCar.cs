@@ -179,17 +179,17 @@ public class ParkingCar : MonoBehaviour
 
 	public void UpdateSprite()
 	{
-		Sprite[] array = Resources.LoadAll<Sprite>("Sprites/Cars");
-		int num = typeId * 2;
-		num = ((rotateDirection != ParkingCarRotateDirection.Up) ? (num + 1) : (num + 0));
-		graphics.sprite = array[num];
+		Sprite[] sprites = Resources.LoadAll<Sprite>("Sprites/Cars");
+		int spriteIndex = typeId * 2;
+		spriteIndex = ((rotateDirection != ParkingCarRotateDirection.Up) ? (spriteIndex + 1) : spriteIndex);
+		graphics.sprite = sprites[spriteIndex];
 		graphics.flipX = (rotateDirection != ParkingCarRotateDirection.Right);
 	}
 
 	private void UpdateSortingOrder()
 	{
-		int num = (targetWaypoint != null) ? targetWaypoint.sortingIndex : parkingSpot.sortingIndex;
-		int sortingOrder = 10 + num;
+		int sortingIndex = (targetWaypoint != null) ? targetWaypoint.sortingIndex : parkingSpot.sortingIndex;
+		int sortingOrder = 10 + sortingIndex;
 		graphics.sortingOrder = sortingOrder;
 		data.sortingOrder = sortingOrder;
 	}

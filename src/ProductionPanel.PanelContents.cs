@@ -27,26 +27,26 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
     private void UpgradeOfCarValue(GameObject panel, int level, string upgradeText, string bonus, long upgradePriceCash, AddLevelDelegate addLevel)
     {
         panel.transform.Find("Information/Title").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation(upgradeText) + " " + (level + 1).ToString();
-        GameObject gameObject = panel.transform.Find("Current bonus/Percent").gameObject;
-        gameObject.GetComponent<Text>().text = ((level > 0) ? ((bonus + upgradeOfCarPercentForLevel * (float)level) + "%") : string.Empty);
+        GameObject bonusPercent = panel.transform.Find("Current bonus/Percent").gameObject;
+        bonusPercent.GetComponent<Text>().text = ((level > 0) ? ((bonus + upgradeOfCarPercentForLevel * level) + "%") : string.Empty);
         if (fluctuationAnimationsList.Contains(upgradeText))
         {
             fluctuationAnimationsList.Remove(upgradeText);
-            StartPulseNotLoopAnimation(gameObject.GetComponent<Animator>());
+            StartPulseNotLoopAnimation(bonusPercent.GetComponent<Animator>());
         }
-        Button component = panel.transform.Find("Upgrade").GetComponent<Button>();
-        TextMeshProUGUI component2 = component.transform.Find("Text").GetComponent<TextMeshProUGUI>();
+        Button upgradeButton = panel.transform.Find("Upgrade").GetComponent<Button>();
+        TextMeshProUGUI upgradeButtonText = upgradeButton.transform.Find("Text").GetComponent<TextMeshProUGUI>();
         if (level >= Singleton<Production>.Instance.maxUpgradeOfCarLevel)
         {
-            component2.text = LocalizationManager.GetTextTranslation("MAX");
-            component.interactable = false;
+            upgradeButtonText.text = LocalizationManager.GetTextTranslation("MAX");
+            upgradeButton.interactable = false;
             return;
         }
         
-        component2.text = DisplayedAmount.GetDisplayedAmount(upgradePriceCash) + Sprites.moneySprite;
+        upgradeButtonText.text = DisplayedAmount.GetDisplayedAmount(upgradePriceCash) + Sprites.moneySprite;
         
-        component.onClick.RemoveAllListeners();
-        component.onClick.AddListener(delegate
+        upgradeButton.onClick.RemoveAllListeners();
+        upgradeButton.onClick.AddListener(delegate
         {
             if (Player.HasEnoughMoney(Convert.ToUInt64(upgradePriceCash)))
             {
@@ -56,7 +56,7 @@ public partial class ProductionPanel : Singleton<ProductionPanel>
                 Singleton<PanelManager>.Instance.TryToRefreshPanel(Panel.UpgradesOfCar);
             }
         });
-        component.gameObject.AddComponent<PayButton>().SetTypeAndPrice(PayButtonType.Money, upgradePriceCash); 
+        upgradeButton.gameObject.AddComponent<PayButton>().SetTypeAndPrice(PayButtonType.Money, upgradePriceCash); 
     }
 
     private void ShowingPanelForMailbox(GameObject panelContainer)

@@ -192,14 +192,14 @@ public class Storehouse : Singleton<Storehouse>
         return IsThereEnoughMaterials(1);
     }
 
-    public bool IsThereEnoughMaterials(int playedLineId)
+    public bool IsThereEnoughMaterials(int standNumber)
     {
-        return rawMaterials[playedLineId - 1].quantity >= Singleton<ProductionController>.Instance.stands[playedLineId - 1].materialsRequiredToBuildSubassembly;
+        return rawMaterials[standNumber - 1].quantity >= Singleton<ProductionController>.Instance.stands[standNumber - 1].materialsRequiredToBuildSubassembly;
     }
 
-    public int GetMaterialsOnStand(int playedLineId)
+    public int GetMaterialsOnStand(int standNumber)
     {
-        return rawMaterials[playedLineId - 1].quantity;
+        return rawMaterials[standNumber - 1].quantity;
     }
 
     public long GetPriceOfMaterialsNeededToBuildCar(Dictionary<CarParams, int> resources)
@@ -237,16 +237,16 @@ public class Storehouse : Singleton<Storehouse>
         return quantity;
     }
 
-    public void SubstractRawMaterialsFromStand(int playedLineId, int quantity)
+    public void SubstractRawMaterialsFromStand(int standNumber, int quantity)
     {
-        rawMaterials[playedLineId - 1].Substract(quantity, true);
+        rawMaterials[standNumber - 1].Substract(quantity, true);
         Singleton<PanelManager>.Instance.TryToRefreshInformationInPanel(Panel.RawMaterials);
     }
 
-    public void AddRawMaterialsToStand(int playedLineId, int quantity, int price)
+    public void AddRawMaterialsToStand(int standNumber, int quantity, int price)
     {
         Player.SubtractMoney(price);
-        rawMaterials[playedLineId - 1].Add(quantity);
+        rawMaterials[standNumber - 1].Add(quantity);
     }
 
     public bool ThereIsEnoughCapacity(int quantity)
@@ -275,14 +275,14 @@ public class Storehouse : Singleton<Storehouse>
         Singleton<Achievements>.Instance.SetAmountForAchievement(data.level + 1, AchievementType.Storehouse);
     }
 
-    public int GetPriceForSelingMaterials(int playedLineId, int quantity)
+    public int GetPriceForSelingMaterials(int standNumber, int quantity)
     {
-        return rawMaterials[playedLineId - 1].PriceSell() * quantity;
+        return rawMaterials[standNumber - 1].PriceSell() * quantity;
     }
 
-    public int GetPriceForBuyingMaterials(int playedLineId, int quantity, bool includeDiscount = false)
+    public int GetPriceForBuyingMaterials(int standNumber, int quantity, bool includeDiscount = false)
     {
-        return rawMaterials[playedLineId - 1].GetPrice(includeDiscount) * quantity;
+        return rawMaterials[standNumber - 1].GetPrice(includeDiscount) * quantity;
     }
 
     private IEnumerator UpdateCanAddMaterials()

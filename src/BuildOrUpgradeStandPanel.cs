@@ -75,18 +75,18 @@ public class BuildOrUpgradeStandPanel : MonoBehaviour
         }
         else
         {
-            int num = (stand.worker == null) ? 0 : stand.worker.characteristics.accuracy;
+            int workerAccuracy = (stand.worker == null) ? 0 : stand.worker.characteristics.accuracy;
             int accuracy = stand.GetAccuracy();
-            int num2 = num + accuracy;
+            int accuracySum = workerAccuracy + accuracy;
             int num3 = 100;
             string arg = I2.Loc.LocalizationManager.GetTextTranslation("Pracownik");
             string arg2 = I2.Loc.LocalizationManager.GetTextTranslation("Stanowisko");
-            go.transform.Find("Chance for the perfect part/Explanation/Worker percent").GetComponent<TextMeshProUGUI>().text = arg + " " + num + "%";
+            go.transform.Find("Chance for the perfect part/Explanation/Worker percent").GetComponent<TextMeshProUGUI>().text = arg + " " + workerAccuracy + "%";
             go.transform.Find("Chance for the perfect part/Explanation/Stand percent").GetComponent<TextMeshProUGUI>().text = arg2 + " " + accuracy + "%";
-            go.transform.Find("Chance for the perfect part/Explanation/Sum").GetComponent<Text>().text = "= " + num2 + "%";
+            go.transform.Find("Chance for the perfect part/Explanation/Sum").GetComponent<Text>().text = "= " + accuracySum + "%";
             go.transform.Find("Chance for the perfect part/Progressbar stand").GetComponent<Slider>().value = (float)accuracy / (float)num3;
-            go.transform.Find("Chance for the perfect part/Progressbar stand and worker").GetComponent<Slider>().value = (float)num2 / (float)num3;
-            go.transform.Find("Chance for the perfect part/Handle").GetComponent<Slider>().value = (float)(num2 + stand.accuracyAddedAfterUpgrade) / (float)num3;
+            go.transform.Find("Chance for the perfect part/Progressbar stand and worker").GetComponent<Slider>().value = (float)accuracySum / num3;
+            go.transform.Find("Chance for the perfect part/Handle").GetComponent<Slider>().value = (float)(accuracySum + stand.accuracyAddedAfterUpgrade) / num3;
             go.transform.Find("Chance for the perfect part/Added percent").GetComponent<Text>().text = (flag ? string.Empty : ("+" + stand.accuracyAddedAfterUpgrade + "%"));
             go.transform.Find("Work station inspection/Progressbar").GetComponent<Slider>().value = (float)stand.durablityMin / (float)stand.durablityMinMaximumValue;
             go.transform.Find("Work station inspection/Progressbar/Fill Area/Fill/Span").GetComponent<Text>().text = stand.durablityMin.ToString();

@@ -17,7 +17,7 @@ public partial class ApiManager
 
 		internal bool _disposing;
 
-		internal int _PC;
+		internal int _state;
 
 		[DebuggerHidden]
 		public RequestTimeoutIterator()
@@ -46,20 +46,20 @@ public partial class ApiManager
 		public void Dispose()
 		{
 			_disposing = true;
-			_PC = -1;
+			_state = -1;
 		}
 
 		public bool MoveNext()
 		{
-			uint num = (uint)_PC;
-			_PC = -1;
-			switch (num)
+			uint step = (uint)_state;
+			_state = -1;
+			switch (step)
 			{
 			case 0u:
 				_current = new WaitForSeconds(loadingPanelTime);
 				if (!_disposing)
 				{
-					_PC = 1;
+					_state = 1;
 				}
 				return true;
 			case 1u:
@@ -70,7 +70,7 @@ public partial class ApiManager
 						Singleton<Loading>.Instance.ShowWaitingForServerResponsePanel(request.url);
 					}
 				}
-				_PC = -1;
+				_state = -1;
 				break;
 			}
 			return false;
@@ -105,7 +105,7 @@ public partial class ApiManager
 		}
 	}
 
-	private sealed partial class fs
+	private sealed partial class RequestTextCallbacks
 	{
 		internal UnityAction<string> onSuccess;
 
@@ -113,7 +113,7 @@ public partial class ApiManager
 
 		internal UnityAction onFailure;
 
-		public fs()
+		public RequestTextCallbacks()
 		{
 		}
 

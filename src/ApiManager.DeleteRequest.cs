@@ -25,7 +25,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 
 		webRequest.uploadHandler = uploadHandler;
 
-		if (Testing.isDelayForApiOn) yield return new WaitForSeconds(10f);
+		if (Testing.isDelayForApiOn) yield return new WaitForSeconds(Testing.apiDelay);
 		yield return webRequest.SendWebRequest();
 		HandleResult(webRequest, successAction, errorAction, finalAction);
 
@@ -40,7 +40,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 		if (shouldNotLookForCompany) StartCoroutine(CheckIfRequestTakesTooLong(webRequest));
 		webRequest.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 
-		if (Testing.isDelayForApiOn) yield return new WaitForSeconds(10f);
+		if (Testing.isDelayForApiOn) yield return new WaitForSeconds(Testing.apiDelay);
 		yield return webRequest.SendWebRequest();
 		HandleResult(webRequest, successAction, errorAction, finalAction);
 	}

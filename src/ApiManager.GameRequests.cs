@@ -133,7 +133,7 @@ public partial class ApiManager : Singleton<ApiManager> {
         if(showCriticalConnectionStatus)
             StartCoroutine(CheckIfRequestTakesTooLong(request));
         if(Testing.isDelayForApiOn)
-            yield return new WaitForSeconds(10f);
+            yield return new WaitForSeconds(Testing.apiDelay);
         yield return request.SendWebRequest();
         onResponse(request);
     }

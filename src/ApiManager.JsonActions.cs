@@ -18,7 +18,7 @@ public partial class ApiManager : Singleton<ApiManager> {
         uh.contentType = "application/json";
         r.uploadHandler = uh;
         if (Testing.isDelayForApiOn)
-            yield return new WaitForSeconds(10);
+            yield return new WaitForSeconds(Testing.apiDelay);
         yield return r.SendWebRequest();
         HandleResult(r, onGetResult, onRequestTooLong, onError);
     }
@@ -34,7 +34,7 @@ public partial class ApiManager : Singleton<ApiManager> {
         uh.contentType = "application/json";
         r.uploadHandler = uh;
         if (Testing.isDelayForApiOn)
-            yield return new WaitForSeconds(10);
+            yield return new WaitForSeconds(Testing.apiDelay);
         yield return r.SendWebRequest();
         HandleResult(r, onGetResult, onRequestTooLong, onError);
     }

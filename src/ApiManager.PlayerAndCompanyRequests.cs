@@ -48,7 +48,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 			uwr.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 		}
 		if (Testing.isDelayForApiOn) {
-			yield return new WaitForSeconds(10f);
+			yield return new WaitForSeconds(Testing.apiDelay);
 		}
 		yield return uwr.SendWebRequest();
 		HandleResult(uwr, onSucceed, onError, onServerErrorPresent);
@@ -60,7 +60,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 		StartCoroutine(CheckIfRequestTakesTooLong(uwr));
 		if (HasToken()) uwr.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 		if (Testing.isDelayForApiOn) {
-			yield return new WaitForSeconds(10f);
+			yield return new WaitForSeconds(Testing.apiDelay);
 		}
 		yield return uwr.SendWebRequest();
 		HandleResult(uwr, onSucceed, onError, onServerErrorPresent);
@@ -75,7 +75,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 		if (HasToken()) uwr.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 		UpdateRequest(uwr, true);
 		if (Testing.isDelayForApiOn) {
-			yield return new WaitForSeconds(10f);
+			yield return new WaitForSeconds(Testing.apiDelay);
 		}
 		yield return uwr.SendWebRequest();
 		HandleResult(uwr, onSucceed, onError, onUniqueConstraintError);
@@ -95,7 +95,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 			StartCoroutine(CheckIfRequestTakesTooLong(uwr));
 		}
 		if (Testing.isDelayForApiOn) {
-			yield return new WaitForSeconds(10f);
+			yield return new WaitForSeconds(Testing.apiDelay);
 		}
 		yield return uwr.SendWebRequest();
 		HandleResult(uwr, onSucceed, onError, onServerErrorPresent);

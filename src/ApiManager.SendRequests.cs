@@ -94,7 +94,7 @@ public partial class ApiManager : Singleton<ApiManager>
         // 10s test purposes
         if (Testing.isDelayForApiOn)
         {
-            yield return new WaitForSeconds(10f); //wont make any difference
+            yield return new WaitForSeconds(Testing.apiDelay); //wont make any difference
         }
 
         yield return www.SendWebRequest();
@@ -115,7 +115,7 @@ public partial class ApiManager : Singleton<ApiManager>
         // 10s test purposes
         if (Testing.isDelayForApiOn)
         {
-            yield return new WaitForSeconds(10f); //wont make any difference
+            yield return new WaitForSeconds(Testing.apiDelay); //wont make any difference
         }
 
         yield return www.SendWebRequest();
@@ -141,7 +141,7 @@ public partial class ApiManager : Singleton<ApiManager>
         // 10s test purposes
         if (Testing.isDelayForApiOn)
         {
-            yield return new WaitForSeconds(10f); //wont make any difference
+            yield return new WaitForSeconds(Testing.apiDelay); //wont make any difference
         }
 
         yield return www.SendWebRequest();

@@ -85,7 +85,7 @@ public partial class ApiManager : Singleton<ApiManager>
 		{
 			www.url = www.url.Replace(ApiUrls._BASE_API_URL, ApiUrls._STAGE_API_URL);
 		}
-		www.timeout = ((!shouldUseShortTimeout) ? 60 : 5);
+		www.timeout = ((!shouldUseShortTimeout) ? longTimeoutDuration : shortTimeoutDuration);
 	}
 
 	private void UpdateTimeoutIfPrestigeUrl(UnityWebRequest www, bool shouldUseShortTimeout = false)
@@ -485,7 +485,7 @@ public partial class ApiManager : Singleton<ApiManager>
 		}
 		if (Testing.isDelayForApiOn)
 		{
-			yield return new WaitForSeconds(10f);
+			yield return new WaitForSeconds(Testing.apiDelay);
 		}
 		yield return www.SendWebRequest();
 		if (www.isNetworkError && shouldCallOnFailOnInternetConnectionLost)

@@ -11,13 +11,13 @@ using UnityEngine.Events;
 
 public partial class ApiManager : Singleton<ApiManager> {
 	IEnumerator PerformPutRequest(string _dataToPut, string apiAddress,
-		bool shouldNotLookForCompany, UnityAction successAction = null,
+		bool checkIfTooLong, UnityAction successAction = null,
 		UnityAction errorAction = null, UnityAction finalAction = null) {
 		byte[] dataToPut = Encoding.UTF8.GetBytes(_dataToPut);
 
 		UnityWebRequest webRequest = UnityWebRequest.Put(apiAddress, _dataToPut);
 		UpdateRequest(webRequest, false);
-		if (shouldNotLookForCompany) StartCoroutine(CheckIfRequestTakesTooLong(webRequest));
+		if (checkIfTooLong) StartCoroutine(CheckIfRequestTakesTooLong(webRequest));
 		webRequest.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 
 		UploadHandler uploadHandler = new UploadHandlerRaw(dataToPut);
@@ -33,11 +33,11 @@ public partial class ApiManager : Singleton<ApiManager> {
 
 	#pragma warning disable 0618
 	public IEnumerator PerformDeleteRequest(string apiAddress,
-		bool shouldNotLookForCompany, UnityAction successAction = null,
+		bool checkIfTooLong, UnityAction successAction = null,
 		UnityAction errorAction = null, UnityAction finalAction = null) {
 		var webRequest = UnityWebRequest.Delete(apiAddress);
 		UpdateRequest(webRequest, false);
-		if (shouldNotLookForCompany) StartCoroutine(CheckIfRequestTakesTooLong(webRequest));
+		if (checkIfTooLong) StartCoroutine(CheckIfRequestTakesTooLong(webRequest));
 		webRequest.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 
 		if (Testing.isDelayForApiOn) yield return new WaitForSeconds(Testing.apiDelay);

@@ -103,9 +103,9 @@ public partial class ApiManager : Singleton<ApiManager> {
         StartCoroutine(get_votes_enumerator);
     }
 
-    public void Register(string companyId, bool migration, UnityAction<JObject> successAction, UnityAction noConnectionAction, UnityAction<string> serverErrorAction = null) {
+    public void Register(string nick, bool migration, UnityAction<JObject> successAction, UnityAction noConnectionAction, UnityAction<string> serverErrorAction = null) {
         JObject data = new JObject {
-                {"nick", companyId},
+                {"nick", nick},
                 {"migration", migration ? 1 : 0},
             };
 
@@ -116,8 +116,8 @@ public partial class ApiManager : Singleton<ApiManager> {
     [System.Diagnostics.DebuggerHidden]
     private IEnumerator Post(string url, string data, UnityAction successAction, UnityAction noConnectionAction, UnityAction<string> serverErrorAction, bool showCriticalConnectionStatus = true) {
         yield return new WaitUntil(() => HasToken() || url == ApiUrls.register);
-        yield return StartCoroutine(Post(url, data, @event => {
-            UnityWebRequest request = (UnityWebRequest)@event;
+        yield return StartCoroutine(Post(url, data, response => {
+            UnityWebRequest request = (UnityWebRequest)response;
             HandleResult(request, successAction, noConnectionAction, serverErrorAction);
         }, showCriticalConnectionStatus));
     }
@@ -209,8 +209,8 @@ public partial class ApiManager : Singleton<ApiManager> {
     public void SetCompanyDescription(string compName, string description, UnityAction successAction, UnityAction noConnectionAction, UnityAction serverErrorAction) {
         JObject data = new JObject { { "description", description } };
 
-        IEnumerator get_time_enumerator = Put(ApiUrls.GetOrModifyCompany(compName), data.ToString(Formatting.None), successAction, noConnectionAction, serverErrorAction, true);
-        StartCoroutine(get_time_enumerator);
+        IEnumerator set_company_description_enumerator = Put(ApiUrls.GetOrModifyCompany(compName), data.ToString(Formatting.None), successAction, noConnectionAction, serverErrorAction, true);
+        StartCoroutine(set_company_description_enumerator);
     }
 
     public void AddPlayerBankruptcy(UnityAction successAction, UnityAction noConnectionAction, UnityAction serverErrorAction) {
@@ -250,7 +250,7 @@ public partial class ApiManager : Singleton<ApiManager> {
     public void SetCompanyPasswordHash(string password, UnityAction successAction, UnityAction noConnectionAction, UnityAction serverErrorAction) {
         JObject data = new JObject { { "password_hash", password } };
 
-        IEnumerator get_time_enumerator = Put(ApiUrls.GetOrSetCompanyPasswordHash(Player.Instance.company), data.ToString(Formatting.None), successAction, noConnectionAction, serverErrorAction, true);
-        StartCoroutine(get_time_enumerator);
+        IEnumerator set_password_hash_enumerator = Put(ApiUrls.GetOrSetCompanyPasswordHash(Player.Instance.company), data.ToString(Formatting.None), successAction, noConnectionAction, serverErrorAction, true);
+        StartCoroutine(set_password_hash_enumerator);
     }
 }

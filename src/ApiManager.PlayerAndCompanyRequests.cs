@@ -18,7 +18,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 	}
 
 	public void GetVotingResults(UnityAction<JObject> onSucceed) {
-		IEnumerator coroutine = Get(ApiUrls.GetVotingResults(), onSucceed, null, null, doNotRetry: false, UseAuth: true);
+		IEnumerator coroutine = Get(ApiUrls.GetVotingResults(), onSucceed, null, null, checkIfTooLong: false, UseAuth: true);
 		StartCoroutine(coroutine);
 	}
 
@@ -38,10 +38,10 @@ public partial class ApiManager : Singleton<ApiManager> {
 		StartCoroutine(coroutine);
 	}
 
-	private IEnumerator Get(string url, UnityAction<JObject> onSucceed, UnityAction onError, UnityAction onServerErrorPresent, bool doNotRetry = true, bool UseAuth = false, bool isShortRequest = false) {
+	private IEnumerator Get(string url, UnityAction<JObject> onSucceed, UnityAction onError, UnityAction onServerErrorPresent, bool checkIfTooLong = true, bool UseAuth = false, bool isShortRequest = false) {
 		UnityWebRequest uwr = UnityWebRequest.Get(url);
 		UpdateRequest(uwr, isShortRequest);
-		if (doNotRetry) {
+		if (checkIfTooLong) {
 			StartCoroutine(CheckIfRequestTakesTooLong(uwr));
 		}
 		if (UseAuth && HasToken()) {
@@ -81,7 +81,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 		HandleResult(uwr, onSucceed, onError, onUniqueConstraintError);
 	}
 
-	private IEnumerator Post(string url, string JSONdata, UnityAction onSucceed, UnityAction onError, UnityAction onServerErrorPresent, bool UseAuth = true, bool doNotRetry = true) {
+	private IEnumerator Post(string url, string JSONdata, UnityAction onSucceed, UnityAction onError, UnityAction onServerErrorPresent, bool UseAuth = true, bool checkIfTooLong = true) {
 		UnityWebRequest uwr = new UnityWebRequest(url, UnityWebRequest.kHttpVerbPOST);
 		byte[] encodedActionBody = System.Text.Encoding.UTF8.GetBytes(JSONdata);
 		uwr.uploadHandler = new UploadHandlerRaw(encodedActionBody);
@@ -91,7 +91,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 			uwr.SetRequestHeader("Authorization", "Bearer " + XORCipher.Decrypt(authToken));
 		}
 		UpdateRequest(uwr, true);
-		if (doNotRetry) {
+		if (checkIfTooLong) {
 			StartCoroutine(CheckIfRequestTakesTooLong(uwr));
 		}
 		if (Testing.isDelayForApiOn) {
@@ -108,7 +108,7 @@ public partial class ApiManager : Singleton<ApiManager> {
 	}
 
 	public void GetMiniGameResults(bool beginOfRace, UnityAction<JObject> onSucceed, UnityAction onError, UnityAction onServerErrorPresent) {
-		IEnumerator coroutine = Get(ApiUrls.GetMiniGameResults(Singleton<Player>.Instance.company, beginOfRace), onSucceed, onError, onServerErrorPresent, doNotRetry: true, UseAuth: true);
+		IEnumerator coroutine = Get(ApiUrls.GetMiniGameResults(Singleton<Player>.Instance.company, beginOfRace), onSucceed, onError, onServerErrorPresent, checkIfTooLong: true, UseAuth: true);
 		StartCoroutine(coroutine);
 	}
 
@@ -142,8 +142,8 @@ public partial class ApiManager : Singleton<ApiManager> {
 		StartCoroutine(coroutine);
 	}
 
-	public void SavePlayersCompanyAndRank(string nick, string score, string rank, UnityAction onSucceed, UnityAction onError, UnityAction onServerErrorPresent) {
-		JObject JSONdata = new JObject(new JProperty("company_name", score), new JProperty("rank", rank));
+	public void SavePlayersCompanyAndRank(string nick, string companyName, string rank, UnityAction onSucceed, UnityAction onError, UnityAction onServerErrorPresent) {
+		JObject JSONdata = new JObject(new JProperty("company_name", companyName), new JProperty("rank", rank));
 		IEnumerator coroutine = Put(ApiUrls.GetOrSetPlayerData(nick), JSONdata.ToString(Newtonsoft.Json.Formatting.None), onSucceed, onError, onServerErrorPresent, true);
 		StartCoroutine(coroutine);
 	}
@@ -160,9 +160,9 @@ public partial class ApiManager : Singleton<ApiManager> {
 		StartCoroutine(coroutine);
 	}
 	
-	public void GetOrSetCompanyPasswordHashResult(string passwordHash, UnityAction<JObject> onSuccessLogin, UnityAction onUnauthorized, UnityAction onServerErrorPresent) {
+	public void GetOrSetCompanyPasswordHashResult(string companyName, UnityAction<JObject> onSuccessLogin, UnityAction onUnauthorized, UnityAction onServerErrorPresent) {
 		Dictionary<string, string> parameters = new Dictionary<string, string>();
-		IEnumerator coroutine = Get(GetUrlWithArguments(ApiUrls.GetOrSetCompanyPasswordHash(passwordHash), parameters), onSuccessLogin, onUnauthorized, onServerErrorPresent, true, true, true);
+		IEnumerator coroutine = Get(GetUrlWithArguments(ApiUrls.GetOrSetCompanyPasswordHash(companyName), parameters), onSuccessLogin, onUnauthorized, onServerErrorPresent, true, true, true);
 		StartCoroutine(coroutine);
 	}
 

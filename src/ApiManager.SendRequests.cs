@@ -56,21 +56,21 @@ public partial class ApiManager : Singleton<ApiManager>
     }
 
     public void SendPostRequest(string url,
-                                 JObject bodyJsonString,
+                                 JObject bodyJson,
                                 UnityAction<JObject> onSuccess,
                                 UnityAction onFail,
                                  UnityAction onFinished = null)
     {
-        StartCoroutine(PostRequest(url, bodyJsonString, false, onSuccess, onFail, onFinished));
+        StartCoroutine(PostRequest(url, bodyJson, false, onSuccess, onFail, onFinished));
     }
 
-    public void SendPostRequest(string url, JObject bodyJsonString,
+    public void SendPostRequest(string url, JObject bodyJson,
                                 bool needsToken,
                                 UnityAction<JObject> onSuccess,
                                 UnityAction onFail,
                                 UnityAction onFinished = null)
     {
-        StartCoroutine(PostRequest(url, bodyJsonString, needsToken, onSuccess, onFail, onFinished));
+        StartCoroutine(PostRequest(url, bodyJson, needsToken, onSuccess, onFail, onFinished));
     }
 
     public void SendGetRequestForArrays(string url,
@@ -125,9 +125,9 @@ public partial class ApiManager : Singleton<ApiManager>
 
     #endregion
 
-    IEnumerator PostRequest(string urlAdress, JObject bodyJsonString, bool needsToken, UnityAction<Newtonsoft.Json.Linq.JObject> onSuccess, UnityAction onFail, UnityAction onFinished)
+    IEnumerator PostRequest(string urlAdress, JObject bodyJson, bool needsToken, UnityAction<Newtonsoft.Json.Linq.JObject> onSuccess, UnityAction onFail, UnityAction onFinished)
     {
-        var body = bodyJsonString.ToString(Formatting.None, null); // convert JToken to string
+        var body = bodyJson.ToString(Formatting.None, null); // convert JToken to string
         var bodyRaw = Encoding.UTF8.GetBytes(body);
         UnityWebRequest www = UnityWebRequest.Post(urlAdress, body);
         UpdateRequest(www, needsToken);

@@ -38,9 +38,9 @@ public static class ApiUrls
         return BaseUrl + "/companies/" + company_name;
     }
 
-    public static string DissolveCompany(string company_name)
+    public static string DissolveCompany(string nick)
     {
-        return BaseUrl + "/companies/" + Singleton<Player>.Instance.company + "?nick=" + company_name;
+        return BaseUrl + "/companies/" + Singleton<Player>.Instance.company + "?nick=" + nick;
     }
 
     public static string GetOrSetCompanyPasswordHash(string company_name)

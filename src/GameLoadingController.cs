@@ -47,7 +47,7 @@ public class GameLoadingController : MonoBehaviour
 
     private void OnOldDataImportDone()
     {
-        Singleton<ApiManager>.Instance.Register(PlayerPrefs.GetString("Nick"), true,
+        Singleton<ApiManager>.Instance.Register(PlayerPrefs.GetString(ImportData.nick), true,
             delegate(JObject json)
             {
                 JObject newLogin = JObject.Parse(json.ToString());

@@ -32,7 +32,7 @@ public class ImportData {
             PlayerPrefs.GetString(nick),
             commitNow: false
         );
-        PlayerPrefs.SetString("Nick was saved", PlayerPrefs.GetString(nick));
+        PlayerPrefs.SetString(SaveGame.ON_NICK_WAS_SAVED, PlayerPrefs.GetString(nick));
 
         //
         // Country.

@@ -350,7 +350,7 @@ public class Player : Singleton<Player>
         StartCoroutine(UpdateDateTime(0.5f));
         SaveDateTime();
         SaveStartOrCollectedOfDaysAchievementDateTime();
-        PlayerPrefs.SetString("Nick was saved", this.nick);
+        PlayerPrefs.SetString(SaveGame.ON_NICK_WAS_SAVED, this.nick);
         Fabric.Crashlytics.Crashlytics.SetUserName(this.nick);
     }
 

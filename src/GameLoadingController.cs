@@ -26,16 +26,16 @@ public class GameLoadingController : MonoBehaviour
         string nick = SaveGame.GetString("nick", null);
         string authToken = SaveGame.GetString("authToken", null);
 
-        bool saveOverwritten = !string.IsNullOrEmpty(nick);
+        bool saveGameExists = !string.IsNullOrEmpty(nick);
         bool oldDataImportAvailable = ImportData.IsOldDataAvailable();
 
-        if (!saveOverwritten && !oldDataImportAvailable)
+        if (!saveGameExists && !oldDataImportAvailable)
         {
             SceneManager.LoadScene("Register");
             return;
         }
 
-        if (!saveOverwritten && oldDataImportAvailable)
+        if (!saveGameExists && oldDataImportAvailable)
         {
             // load data from old game version
             ImportData.LoadOldData(OnOldDataImportDone);
@@ -50,8 +50,8 @@ public class GameLoadingController : MonoBehaviour
         Singleton<ApiManager>.Instance.Register(PlayerPrefs.GetString(ImportData.nick), true,
             delegate(JObject json)
             {
-                JObject newLogin = JObject.Parse(json.ToString());
-                string authToken = (string) newLogin.SelectToken("auth_token");
+                JObject response = JObject.Parse(json.ToString());
+                string authToken = (string) response.SelectToken("auth_token");
 
                 if (!string.IsNullOrEmpty(authToken))
                     Singleton<ApiManager>.Instance.SetAuthToken(XORCipher.Encrypt(authToken));

@@ -600,8 +600,8 @@ public class ImportData {
 
         const string workerKey = "Pracownik";
         const string workerDataKey = "danePracownika";
-        string worker_id = PlayerPrefs.GetString(workerKey + " " + id + " " + workerDataKey);
-        string[] workerArray = worker_id.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        string workerData = PlayerPrefs.GetString(workerKey + " " + id + " " + workerDataKey);
+        string[] workerArray = workerData.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
         worker.name = workerArray[0].Replace(".", " ");
         worker.availableTraining = Convert.ToInt32(workerArray[1]);

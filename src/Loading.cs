@@ -39,9 +39,9 @@ public class Loading : Singleton<Loading>
 		rails.SetActive(true);
 	}
 
-	public void ShowWaitingForServerResponsePanel(string requestNumber)
+	public void ShowWaitingForServerResponsePanel(string url)
 	{
-		waitingForServerResponseUrl = requestNumber;
+		waitingForServerResponseUrl = url;
 
 		PanelManager.Instance.
 		ShowPanel (gameObject, string.Empty, Background.SmallMultiColor, Panel.WaitingForServerResponse, false, null, Show, null, null, null, null, false, true);
@@ -56,9 +56,9 @@ public class Loading : Singleton<Loading>
 		animatorJimmy.SetBool("Slow pulse", true);
 	}
 	
-	public void TryToHideWaitingForServerResponsePanel(string requestNumber)
+	public void TryToHideWaitingForServerResponsePanel(string url)
 	{
-		if(string.Equals(waitingForServerResponseUrl, requestNumber))
+		if(string.Equals(waitingForServerResponseUrl, url))
 		{
 			PanelManager.Instance.
 			TryToClosePanel(Panel.WaitingForServerResponse);

@@ -74,9 +74,9 @@ public class NoInternetConnection : Singleton<NoInternetConnection>
     {
         Singleton<ApiManager>.Instance.Register(Singleton<Player>.Instance.nick,
             passDataAboveFansThreshold,
-            (companyData) =>
+            (response) =>
             {
-                JToken container = JObject.Parse(companyData.ToString());
+                JToken container = JObject.Parse(response.ToString());
                 string playerAuthToken = (string)container.SelectToken("auth_token");
 
                 if (!string.IsNullOrEmpty(playerAuthToken))

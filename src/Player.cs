@@ -272,7 +272,7 @@ public class Player : Singleton<Player>
         }
     }
 
-    public void OnPrestigeAdded(ulong money, long crystals, long fans, float percentOfProductionTime)
+    public void OnPrestigeAdded(ulong money, long crystals, long fans, float newPercentOfIncreasePriceOfCars)
     {
         moneyWillBeReset = true;
         SetMoney(0L, false);
@@ -290,7 +290,7 @@ public class Player : Singleton<Player>
         PaymentAnimation.Instance.DoNotShowNextAnimation();
         AddFans(fans);
 
-        AddPercentOfIncreasePriceOfCars(percentOfProductionTime);
+        AddPercentOfIncreasePriceOfCars(newPercentOfIncreasePriceOfCars);
     }
 
     public static void SetPrestige(int amount)
@@ -334,7 +334,7 @@ public class Player : Singleton<Player>
         EventManager.AddListener<string, string>("registered", OnRegistered);
     }
 
-    private void OnRegistered(string nick, string password)
+    private void OnRegistered(string nick, string authToken)
     {
         if(string.IsNullOrEmpty(nick))
         {

@@ -65,7 +65,7 @@ public class SaveGameCloud : Singleton<SaveGameCloud>
 
 	public void Load()
 	{
-		string login = Singleton<Player>.Instance.company;
+		string company = Singleton<Player>.Instance.company;
 
 		string leaveCompanyValue = SaveGame.GetString("leaveCompany", null);
 		string takingOverCompanyValue = SaveGame.GetString("takingOverCompany", null);
@@ -74,17 +74,17 @@ public class SaveGameCloud : Singleton<SaveGameCloud>
 
 		SaveGameData saveData = Singleton<SaveGame>.Instance.GetSaveGameData(System.Convert.ToBase64String(data));
 
-		bool isServerReset = string.IsNullOrEmpty(login) && saveData.dictionary.ContainsKey("company") && !string.IsNullOrEmpty((string)saveData.dictionary["company"]);
+		bool isServerReset = string.IsNullOrEmpty(company) && saveData.dictionary.ContainsKey("company") && !string.IsNullOrEmpty((string)saveData.dictionary["company"]);
 		if(!isServerReset)
 		{
-			SaveData("company", login, saveData);
+			SaveData("company", company, saveData);
 			SaveData("leaveCompany", leaveCompanyValue, saveData);
 			SaveData("takingOverCompany", takingOverCompanyValue, saveData);
 		}
 
-		CompanyTasksData timeWhenPlayerCanTakePart = new CompanyTasksData();
-		timeWhenPlayerCanTakePart.timeWhenPlayerCanTakePart = DateTime.UtcNow.AddHours(1);
-		SaveData("companyTasks", JsonConvert.SerializeObject(timeWhenPlayerCanTakePart), saveData);
+		CompanyTasksData companyTasksData = new CompanyTasksData();
+		companyTasksData.timeWhenPlayerCanTakePart = DateTime.UtcNow.AddHours(1);
+		SaveData("companyTasks", JsonConvert.SerializeObject(companyTasksData), saveData);
 
 		SaveData("detectionOfCheating", detectionOfCheatingValue, saveData);
 		SaveData("settings", settingsValue, saveData);

@@ -27,7 +27,7 @@ public class LoginManager : Singleton<LoginManager> {
     bool slowResponseCheckerForegroundMode;
     
     void Awake() {
-        nickInputField.characterLimit = 16;
+        nickInputField.characterLimit = RegexConstantsAndFunction.MAX_LENGTH;
 
         nickInputField.onEndEdit.AddListener(delegate { errorText.text = String.Empty; });
         submitButton.onClick.AddListener(delegate {
@@ -94,7 +94,7 @@ public class LoginManager : Singleton<LoginManager> {
     }
 
     void ProcessBackendError(string error) {
-        if (error.Contains("already exists")) {
+        if (error.Contains(ApiManager.NICK_OR_COMPANY_EXISTS_ERROR)) {
             ShowNickAlreadyExistsError();
         } else {
             ShowUnknownNickError();
@@ -128,7 +128,7 @@ public class LoginManager : Singleton<LoginManager> {
     }
 
     bool PreValidateNick(string nick) {
-        if (nick.Length < 3) {
+        if (nick.Length < RegexConstantsAndFunction.MIN_LENGTH) {
             ShowNickIsTooShortError();
             return false;
         }

@@ -50,10 +50,10 @@ public class Testing : Singleton<Testing>
         {
             if (Parking.Instance.HasFreeParkingSpots())
             {
-                Subassembly falka = Subassemblies.Instance.subassemblyPrefab.GetComponent<Subassembly>();
-                falka.data = new SubassemblyData();
-                falka.data.carInformation = Production.Instance.currentlyManufacturedCar;
-                Parking.Instance.CreateParkingCar(falka);
+                Subassembly subassembly = Subassemblies.Instance.subassemblyPrefab.GetComponent<Subassembly>();
+                subassembly.data = new SubassemblyData();
+                subassembly.data.carInformation = Production.Instance.currentlyManufacturedCar;
+                Parking.Instance.CreateParkingCar(subassembly);
                 yield return new WaitForSeconds(1);
             }
         }
@@ -116,11 +116,11 @@ public class Testing : Singleton<Testing>
             for (int standNumber = 0; standNumber < ProductionController.Instance.numberOfStands; standNumber++)
             {
                 HumanResources.Instance.EmployWorker(
-                    HumanResources.data.notEmployedWorkers.First(elo => elo.workInformation.shift == shift && elo.workInformation.standName == ProductionController.Instance.stands.First(elot => elot.number == standNumber + 1).standName));
+                    HumanResources.data.notEmployedWorkers.First(worker => worker.workInformation.shift == shift && worker.workInformation.standName == ProductionController.Instance.stands.First(stand => stand.number == standNumber + 1).standName));
             }
 
             HumanResources.Instance.EmployWorker(
-                    HumanResources.data.notEmployedWorkers.First(elo => elo.workInformation.shift == shift && elo.workInformation.standName == "Konserwator"));
+                    HumanResources.data.notEmployedWorkers.First(worker => worker.workInformation.shift == shift && worker.workInformation.standName == "Konserwator"));
         }
     }
 

@@ -107,10 +107,10 @@ public class EventManager: Singleton<EventManager>
   // Helper function to check if given event exists and is of given type.
   private static bool EventOfRightTypeExist(string eventName, Type eventType)
   {
-    var variable = GetEvent(eventName);
-    if (variable == null) return false;
+    var foundEvent = GetEvent(eventName);
+    if (foundEvent == null) return false;
 
-    Type foundEventType = variable.GetType();
+    Type foundEventType = foundEvent.GetType();
     if (foundEventType != eventType)
     {
       // else throw exception

@@ -9,7 +9,7 @@ public class InternetConnectionChecker : Singleton<InternetConnectionChecker> {
 
     private float _timeCheck;
     private bool _result;
-    private bool _checking = true;
+    private bool _needsNewCheck = true;
     private bool _isChecking;
 
     private const float _WAIT_TIME = 5f;
@@ -28,12 +28,12 @@ public class InternetConnectionChecker : Singleton<InternetConnectionChecker> {
 
     // Checks anew even if a recent result is kept (e.g. after a request failed).
     public static void RecheckConnection(UnityAction<bool> callback) {
-        Instance._checking = true;
+        Instance._needsNewCheck = true;
         Instance._CheckConnection(callback);
     }
 
     private void _CheckConnection(UnityAction<bool> callback) {
-        if (_checking == false && Time.time - _timeCheck < _WAIT_TIME)
+        if (_needsNewCheck == false && Time.time - _timeCheck < _WAIT_TIME)
         {
             callback(_result);
             return;
@@ -84,7 +84,7 @@ public class InternetConnectionChecker : Singleton<InternetConnectionChecker> {
     private void CompleteWithResult(bool result) {
         _timeCheck = Time.time;
         _result = result;
-        _checking = false;
+        _needsNewCheck = false;
 
         for (int i = 0; i < _listeners.Count; i++) {
             _listeners[i].Invoke(result);

@@ -6,19 +6,11 @@ public class LeavingGame : MonoBehaviour
 {
     public void ShowPanel()
     {
-        PanelManager instance = Singleton<PanelManager>.Instance;
-        GameObject gameObject = base.gameObject;
-        string titleString = string.Empty;
-        Background background = Background.Dark;
-        Panel panel = Panel.LeavingGame;
-        bool showBackButton = true;
-        Direction? backButtonDirection = new Direction?(Direction.Right);
-        UnityAction<GameObject> onAwakeShow = delegate (GameObject panelObject)
+        Singleton<PanelManager>.Instance.ShowPanel(gameObject, string.Empty, Background.Dark, Panel.LeavingGame, true, Direction.Right, delegate (GameObject panelObject)
         {
-            panelObject.transform.Find("Yes").GetComponent<Button>().onClick.AddListener(new UnityAction(QuitGame));
-            panelObject.transform.Find("No").GetComponent<Button>().onClick.AddListener(new UnityAction(Close));
-        };
-        instance.ShowPanel(gameObject, titleString, background, panel, showBackButton, backButtonDirection, onAwakeShow, null, null, null, null, false, false);
+            panelObject.transform.Find("Yes").GetComponent<Button>().onClick.AddListener(QuitGame);
+            panelObject.transform.Find("No").GetComponent<Button>().onClick.AddListener(Close);
+        }, null, null, null, null, false, false);
     }
 
     private void Update()

@@ -566,7 +566,7 @@ public class Player : Singleton<Player>
 
         ApiManager.Instance.GetPlayersCompany(nick, (result) =>
         {
-            PlayerJSON playerJSON = JsonConvert.DeserializeObject<PlayerJSON>(result.ToString(Formatting.None, new JsonConverter[]{}));
+            PlayerJSON playerJSON = JsonConvert.DeserializeObject<PlayerJSON>(result.ToString(Formatting.None));
 
             company = playerJSON.company_name;
             SaveGame.SaveString("company", company);

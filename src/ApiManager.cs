@@ -374,17 +374,17 @@ public partial class ApiManager : Singleton<ApiManager>
 
 	private IEnumerator GetErrorIfServer(string url, UnityAction<JObject> onSuccess, UnityAction onNoInternet, UnityAction onFailed, bool shouldCallOnFailOnInternetConnectionLost = true, bool shouldCallOnFailOnServerError = false, bool shouldUseShortTimeout = false)
 	{
-		UnityWebRequest returnWww = UnityWebRequest.Get(url);
-		JObject tryCatchResult = null;
-		yield return StartCoroutine(AuthorizationIfServer(returnWww, onSuccess, onNoInternet, onFailed, delegate(UnityWebRequest www)
+		UnityWebRequest request = UnityWebRequest.Get(url);
+		JObject parsedResponse = null;
+		yield return StartCoroutine(AuthorizationIfServer(request, onSuccess, onNoInternet, onFailed, delegate(UnityWebRequest www)
 		{
 			UpdateRequest(www, shouldUseShortTimeout);
 			www.method = "GET";
 			www.SetRequestHeader("Accept", "application/json");
 		}, delegate(UnityWebRequest www)
 		{
-			tryCatchResult = TryParseData(www);
-			if (tryCatchResult == null)
+			parsedResponse = TryParseData(www);
+			if (parsedResponse == null)
 			{
 				HandleResult(www, delegate()
 				{
@@ -395,16 +395,16 @@ public partial class ApiManager : Singleton<ApiManager>
 				});
 			}
 		}, shouldCallOnFailOnInternetConnectionLost, shouldCallOnFailOnServerError, shouldUseShortTimeout));
-		if (tryCatchResult != null)
+		if (parsedResponse != null)
 		{
-			onSuccess?.Invoke(tryCatchResult);
+			onSuccess?.Invoke(parsedResponse);
 		}
 	}
 
 	private IEnumerator Delete(string url, UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
-		UnityWebRequest returnWww = UnityWebRequest.Get(url);
-		yield return StartCoroutine(Authorization(returnWww, onSuccess, onNoInternet, onFailed, delegate(UnityWebRequest www)
+		UnityWebRequest request = UnityWebRequest.Get(url);
+		yield return StartCoroutine(Authorization(request, onSuccess, onNoInternet, onFailed, delegate(UnityWebRequest www)
 		{
 			UpdateRequest(www);
 			www.method = "DELETE";
@@ -420,8 +420,8 @@ public partial class ApiManager : Singleton<ApiManager>
 
 	private IEnumerator DeleteRequest(string url, UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed)
 	{
-		UnityWebRequest returnWww = UnityWebRequest.Get(url);
-		yield return StartCoroutine(Authorization(returnWww, onSuccess, onNoInternet, onFailed, delegate(UnityWebRequest www)
+		UnityWebRequest request = UnityWebRequest.Get(url);
+		yield return StartCoroutine(Authorization(request, onSuccess, onNoInternet, onFailed, delegate(UnityWebRequest www)
 		{
 			UpdateRequest(www);
 			www.method = "DELETE";
@@ -437,8 +437,8 @@ public partial class ApiManager : Singleton<ApiManager>
 
 	private IEnumerator Put(string url, string jsonString, UnityAction onSuccess, UnityAction onNoInternet, UnityAction onFailed, bool shouldUseShortTimeout = true)
 	{
-		UnityWebRequest returnWww = UnityWebRequest.Put(url, jsonString);
-		yield return StartCoroutine(Authorization(returnWww, onSuccess, onNoInternet, onFailed, delegate(UnityWebRequest www)
+		UnityWebRequest request = UnityWebRequest.Put(url, jsonString);
+		yield return StartCoroutine(Authorization(request, onSuccess, onNoInternet, onFailed, delegate(UnityWebRequest www)
 		{
 			UpdateRequest(www, shouldUseShortTimeout);
 			www.method = "PUT";

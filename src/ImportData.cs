@@ -165,7 +165,7 @@ public class ImportData {
         // Load bonuses.
         //
 
-        Dictionary<string, string> oldBonuses_newBonuses = new Dictionary<string, string> {
+        Dictionary<string, string> newBonuses_oldBonuses = new Dictionary<string, string> {
             { "Siła kliknięć gracza - do prestiżu", "Siła tapnięć gracza" },
             { "Siła kliknięć gracza - permanentnie", "Siła tapnięć gracza permanentna" },
             { "Zwiększenie jakości stanowisk - do prestiżu", "Ulepszenie stanowisk" },
@@ -182,7 +182,7 @@ public class ImportData {
             { "Zmniejsz czas budowy - permanentnie", "Zmniejsz czas budowy permanentnie" },
         };
 
-        foreach (var bonus in oldBonuses_newBonuses) {
+        foreach (var bonus in newBonuses_oldBonuses) {
             if (PlayerPrefs.HasKey(bonus.Value)) {
                 bonusesData.bonusesWithLevels.Add(bonus.Key, PlayerPrefs.GetInt(bonus.Value));
             }

@@ -24,7 +24,7 @@ public class LoginManager : Singleton<LoginManager> {
     public GameObject loadingFromCloud;
 
     bool isErrorTextVisible;
-    bool slowResponseCheckerForegroundMode;
+    bool serverResponded;
     
     void Awake() {
         nickInputField.characterLimit = RegexConstantsAndFunction.MAX_LENGTH;
@@ -103,7 +103,7 @@ public class LoginManager : Singleton<LoginManager> {
 
     IEnumerator CheckIfRequestTakesTooLong() {
         yield return new WaitForSeconds(5.0f);
-        if (!slowResponseCheckerForegroundMode) {
+        if (!serverResponded) {
             waitingForServerResponse.SetActive(true);
             waitingForServerResponse.GetComponent<Animator>().SetBool("Slow pulse", true);
         }
@@ -142,7 +142,7 @@ public class LoginManager : Singleton<LoginManager> {
     void InitiateRegistration(string nickName) {
         nickInputField.interactable = false;
         submitButton.interactable = false;
-        slowResponseCheckerForegroundMode = false;
+        serverResponded = false;
         StartCoroutine(CheckIfRequestTakesTooLong());
         ApiManager.Instance.Register(nickName, false, (JObject json) => {
             var parsed = JObject.Parse(json.ToString());
@@ -156,18 +156,18 @@ public class LoginManager : Singleton<LoginManager> {
                 nickInputField.interactable = true;
                 submitButton.interactable = true;
             }
-            slowResponseCheckerForegroundMode = true;
+            serverResponded = true;
             waitingForServerResponse.SetActive(false);
 
         }, () => {
             ShowCheckYourInternetConnectionError();
-            slowResponseCheckerForegroundMode = true;
+            serverResponded = true;
             waitingForServerResponse.SetActive(false);
             nickInputField.interactable = true;
             submitButton.interactable = true;
         }, (string error) => {
             ShowConnectionError(error);
-            slowResponseCheckerForegroundMode = true;
+            serverResponded = true;
             waitingForServerResponse.SetActive(false);
             nickInputField.interactable = true;
             submitButton.interactable = true;

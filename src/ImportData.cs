@@ -32,7 +32,7 @@ public class ImportData {
             PlayerPrefs.GetString(nick),
             commitNow: false
         );
-        PlayerPrefs.SetString("Nick was saved", PlayerPrefs.GetString(nick));
+        PlayerPrefs.SetString(SaveGame.ON_NICK_WAS_SAVED, PlayerPrefs.GetString(nick));
 
         //
         // Country.
@@ -165,7 +165,7 @@ public class ImportData {
         // Load bonuses.
         //
 
-        Dictionary<string, string> oldBonuses_newBonuses = new Dictionary<string, string> {
+        Dictionary<string, string> newBonuses_oldBonuses = new Dictionary<string, string> {
             { "Siła kliknięć gracza - do prestiżu", "Siła tapnięć gracza" },
             { "Siła kliknięć gracza - permanentnie", "Siła tapnięć gracza permanentna" },
             { "Zwiększenie jakości stanowisk - do prestiżu", "Ulepszenie stanowisk" },
@@ -182,7 +182,7 @@ public class ImportData {
             { "Zmniejsz czas budowy - permanentnie", "Zmniejsz czas budowy permanentnie" },
         };
 
-        foreach (var bonus in oldBonuses_newBonuses) {
+        foreach (var bonus in newBonuses_oldBonuses) {
             if (PlayerPrefs.HasKey(bonus.Value)) {
                 bonusesData.bonusesWithLevels.Add(bonus.Key, PlayerPrefs.GetInt(bonus.Value));
             }
@@ -600,8 +600,8 @@ public class ImportData {
 
         const string workerKey = "Pracownik";
         const string workerDataKey = "danePracownika";
-        string worker_id = PlayerPrefs.GetString(workerKey + " " + id + " " + workerDataKey);
-        string[] workerArray = worker_id.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        string workerData = PlayerPrefs.GetString(workerKey + " " + id + " " + workerDataKey);
+        string[] workerArray = workerData.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
         worker.name = workerArray[0].Replace(".", " ");
         worker.availableTraining = Convert.ToInt32(workerArray[1]);

@@ -24,10 +24,10 @@ public class LoginManager : Singleton<LoginManager> {
     public GameObject loadingFromCloud;
 
     bool isErrorTextVisible;
-    bool slowResponseCheckerForegroundMode;
+    bool serverResponded;
     
     void Awake() {
-        nickInputField.characterLimit = 16;
+        nickInputField.characterLimit = RegexConstantsAndFunction.MAX_LENGTH;
 
         nickInputField.onEndEdit.AddListener(delegate { errorText.text = String.Empty; });
         submitButton.onClick.AddListener(delegate {
@@ -94,7 +94,7 @@ public class LoginManager : Singleton<LoginManager> {
     }
 
     void ProcessBackendError(string error) {
-        if (error.Contains("already exists")) {
+        if (error.Contains(ApiManager.NICK_OR_COMPANY_EXISTS_ERROR)) {
             ShowNickAlreadyExistsError();
         } else {
             ShowUnknownNickError();
@@ -103,7 +103,7 @@ public class LoginManager : Singleton<LoginManager> {
 
     IEnumerator CheckIfRequestTakesTooLong() {
         yield return new WaitForSeconds(5.0f);
-        if (!slowResponseCheckerForegroundMode) {
+        if (!serverResponded) {
             waitingForServerResponse.SetActive(true);
             waitingForServerResponse.GetComponent<Animator>().SetBool("Slow pulse", true);
         }
@@ -128,7 +128,7 @@ public class LoginManager : Singleton<LoginManager> {
     }
 
     bool PreValidateNick(string nick) {
-        if (nick.Length < 3) {
+        if (nick.Length < RegexConstantsAndFunction.MIN_LENGTH) {
             ShowNickIsTooShortError();
             return false;
         }
@@ -142,7 +142,7 @@ public class LoginManager : Singleton<LoginManager> {
     void InitiateRegistration(string nickName) {
         nickInputField.interactable = false;
         submitButton.interactable = false;
-        slowResponseCheckerForegroundMode = false;
+        serverResponded = false;
         StartCoroutine(CheckIfRequestTakesTooLong());
         ApiManager.Instance.Register(nickName, false, (JObject json) => {
             var parsed = JObject.Parse(json.ToString());
@@ -156,18 +156,18 @@ public class LoginManager : Singleton<LoginManager> {
                 nickInputField.interactable = true;
                 submitButton.interactable = true;
             }
-            slowResponseCheckerForegroundMode = true;
+            serverResponded = true;
             waitingForServerResponse.SetActive(false);
 
         }, () => {
             ShowCheckYourInternetConnectionError();
-            slowResponseCheckerForegroundMode = true;
+            serverResponded = true;
             waitingForServerResponse.SetActive(false);
             nickInputField.interactable = true;
             submitButton.interactable = true;
         }, (string error) => {
             ShowConnectionError(error);
-            slowResponseCheckerForegroundMode = true;
+            serverResponded = true;
             waitingForServerResponse.SetActive(false);
             nickInputField.interactable = true;
             submitButton.interactable = true;

@@ -272,7 +272,7 @@ public class Player : Singleton<Player>
         }
     }
 
-    public void OnPrestigeAdded(ulong money, long crystals, long fans, float percentOfProductionTime)
+    public void OnPrestigeAdded(ulong money, long crystals, long fans, float newPercentOfIncreasePriceOfCars)
     {
         moneyWillBeReset = true;
         SetMoney(0L, false);
@@ -290,7 +290,7 @@ public class Player : Singleton<Player>
         PaymentAnimation.Instance.DoNotShowNextAnimation();
         AddFans(fans);
 
-        AddPercentOfIncreasePriceOfCars(percentOfProductionTime);
+        AddPercentOfIncreasePriceOfCars(newPercentOfIncreasePriceOfCars);
     }
 
     public static void SetPrestige(int amount)
@@ -334,7 +334,7 @@ public class Player : Singleton<Player>
         EventManager.AddListener<string, string>("registered", OnRegistered);
     }
 
-    private void OnRegistered(string nick, string password)
+    private void OnRegistered(string nick, string authToken)
     {
         if(string.IsNullOrEmpty(nick))
         {
@@ -350,7 +350,7 @@ public class Player : Singleton<Player>
         StartCoroutine(UpdateDateTime(0.5f));
         SaveDateTime();
         SaveStartOrCollectedOfDaysAchievementDateTime();
-        PlayerPrefs.SetString("Nick was saved", this.nick);
+        PlayerPrefs.SetString(SaveGame.ON_NICK_WAS_SAVED, this.nick);
         Fabric.Crashlytics.Crashlytics.SetUserName(this.nick);
     }
 
@@ -566,7 +566,7 @@ public class Player : Singleton<Player>
 
         ApiManager.Instance.GetPlayersCompany(nick, (result) =>
         {
-            PlayerJSON playerJSON = JsonConvert.DeserializeObject<PlayerJSON>(result.ToString(Formatting.None, new JsonConverter[]{}));
+            PlayerJSON playerJSON = JsonConvert.DeserializeObject<PlayerJSON>(result.ToString(Formatting.None));
 
             company = playerJSON.company_name;
             SaveGame.SaveString("company", company);

@@ -11,11 +11,11 @@ public class LeaveCompany : Singleton<LeaveCompany> {
   const float showUITimeStep = 1f;
   const float showUITimeWhenMoreThanMinute = 60f;
 
-  bool isPlayerCompanyOwner;
+  bool playerCanLeave;
 
   void Start() {
     leaveCompanyData = Singleton<Player>.Instance.leaveCompanyData;
-    companyButton = Singleton<Menu>.Instance.leftMenuButtons.FirstOrDefault(A => A.name == "Company button").GetComponent<Button>();
+    companyButton = Singleton<Menu>.Instance.leftMenuButtons.FirstOrDefault(button => button.name == "Company button").GetComponent<Button>();
 
     if (!CanJoinCompany()) OnCantJoinCompany();
   }
@@ -24,14 +24,14 @@ public class LeaveCompany : Singleton<LeaveCompany> {
 
   void OnCantJoinCompany() {
     companyButton.interactable = false;
-    Coroutine A = StartCoroutine(UpdateTimeWhenPlayerCanJoinCompanyUI());
-    StartCoroutine(StopUICouroutine((float)(leaveCompanyData.timeWhenPlayerCanJoinCompany - System.DateTime.UtcNow).TotalSeconds, A));
+    Coroutine updateUICoroutine = StartCoroutine(UpdateTimeWhenPlayerCanJoinCompanyUI());
+    StartCoroutine(StopUICoroutine((float)(leaveCompanyData.timeWhenPlayerCanJoinCompany - System.DateTime.UtcNow).TotalSeconds, updateUICoroutine));
   }
 
-  IEnumerator StopUICouroutine(float A, Coroutine B) {
-    yield return new WaitForSeconds(A);
+  IEnumerator StopUICoroutine(float delay, Coroutine updateUICoroutine) {
+    yield return new WaitForSeconds(delay);
     companyButton.interactable = true;
-    StopCoroutine(B);
+    StopCoroutine(updateUICoroutine);
     Singleton<Company>.Instance.numberOfUnseenMessagesTextOrTimeWhenCantJoinCompany.text = string.Empty;
   }
 
@@ -43,17 +43,17 @@ public class LeaveCompany : Singleton<LeaveCompany> {
   }
 
   public void ShowPanel() {
-    isPlayerCompanyOwner = Singleton<Company>.Instance.player.rank != "Prezes";
+    playerCanLeave = Singleton<Company>.Instance.player.rank != "Prezes";
 
     Singleton<PanelManager>.Instance.ShowPanel
     (
       gameObject,
       string.Empty,
       Background.MediumOrange,
-      isPlayerCompanyOwner ? Panel.LeaveCompany : Panel.CantLeaveCompany,
+      playerCanLeave ? Panel.LeaveCompany : Panel.CantLeaveCompany,
       false,
       null,
-      AddListenersForGameSyncedEvents,
+      AddListenersToButtons,
       null,
       null,
       null,
@@ -63,14 +63,14 @@ public class LeaveCompany : Singleton<LeaveCompany> {
     );
   }
 
-  void AddListenersForGameSyncedEvents(GameObject A) {
-    if (isPlayerCompanyOwner) A.transform.Find("Leave").GetComponent<Button>().onClick.AddListener(LeavingCompany);
-    else A.transform.Find("Close").GetComponent<Button>().onClick.AddListener(() => Singleton<PanelManager>.Instance.TryToClosePanel(Panel.CantLeaveCompany));
+  void AddListenersToButtons(GameObject panel) {
+    if (playerCanLeave) panel.transform.Find("Leave").GetComponent<Button>().onClick.AddListener(LeavingCompany);
+    else panel.transform.Find("Close").GetComponent<Button>().onClick.AddListener(() => Singleton<PanelManager>.Instance.TryToClosePanel(Panel.CantLeaveCompany));
   }
 
   void LeavingCompany() {
     Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(gameObject);
-    Singleton<PanelManager>.Instance.TryToClosePanel(isPlayerCompanyOwner ? Panel.LeaveCompany : Panel.CantLeaveCompany);
+    Singleton<PanelManager>.Instance.TryToClosePanel(playerCanLeave ? Panel.LeaveCompany : Panel.CantLeaveCompany);
     Singleton<ApiManager>.Instance.LeaveCompany(OnCompanyWasDissolvedOrLeftCompany, () => { Singleton<PanelManager>.Instance.TryToClosePanel(Panel.CompanyOptions); Singleton<NoInternetConnection>.Instance.OnNoInternetConnection(); }, () => Singleton<ProblemWithServer>.Instance.TryToShowPanel());
   }
 

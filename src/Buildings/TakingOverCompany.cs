@@ -57,18 +57,18 @@ namespace Buildings
             Singleton<PanelManager>.Instance.TryToClosePanel(Panel.Voting);
             Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(gameObject);
 
-            UnityEngine.Events.UnityAction closedNoInternetConnectionPanel = delegate
+            UnityEngine.Events.UnityAction onVoted = delegate
             {
                 Singleton<PanelManager>.Instance.TryToClosePanel(Panel.Hidden);
             };
 
-            UnityEngine.Events.UnityAction closedProblemWithServerPanel = delegate
+            UnityEngine.Events.UnityAction onNoInternetConnection = delegate
             {
                 Singleton<PanelManager>.Instance.TryToClosePanel(Panel.CompanyMembers);
                 Singleton<NoInternetConnection>.Instance.OnNoInternetConnection();
             };
 
-            Singleton<ApiManager>.Instance.AddVote(playerSelectedInDropdown, closedNoInternetConnectionPanel, closedProblemWithServerPanel,
+            Singleton<ApiManager>.Instance.AddVote(playerSelectedInDropdown, onVoted, onNoInternetConnection,
                 delegate
                 {
                     Singleton<ProblemWithServer>.Instance.TryToShowPanel();

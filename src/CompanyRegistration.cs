@@ -16,7 +16,7 @@ public class CompanyRegistration : Singleton<CompanyRegistration>
         PanelManager.Instance.ShowPanel(gameObject, "Uwaga!", Background.MediumOrange, Panel.CompanyRegistration, false,
             null, delegate (GameObject panel)
             {
-                InsformationInPanel(panel);
+                InformationInPanel(panel);
             }, null, null, null, null, false, false);
     }
 
@@ -25,7 +25,7 @@ public class CompanyRegistration : Singleton<CompanyRegistration>
         errorText.text = error;
         errorText.color = Color.red;
     }
-    void InsformationInPanel(GameObject panel)
+    void InformationInPanel(GameObject panel)
     {
         errorText = panel.transform.Find("Enter the company name").GetComponent<TextMeshProUGUI>();
 
@@ -55,7 +55,7 @@ public class CompanyRegistration : Singleton<CompanyRegistration>
         createButton.interactable = false;
         inputFieldCompanyName.interactable = false;
 
-        ApiManager.Instance.RegisterCompany(inputFieldCompanyName.text, DoActionAfterRegisteringTheCompany, DoActionAfterCompanyNameIsTaken, delegate (string error)
+        ApiManager.Instance.RegisterCompany(inputFieldCompanyName.text, DoActionAfterRegisteringTheCompany, DoActionAfterNoInternetConnection, delegate (string error)
         {
             createButton.interactable = true;
             inputFieldCompanyName.interactable = true;
@@ -84,7 +84,7 @@ public class CompanyRegistration : Singleton<CompanyRegistration>
             Company.Instance.ShowPanel();
         });
     }
-    static void DoActionAfterCompanyNameIsTaken()
+    static void DoActionAfterNoInternetConnection()
     {
         PanelManager.Instance.TryToClosePanel(Panel.CompanyRegistration);
         PanelManager.Instance.TryToClosePanel(Panel.ListOfCompanies);

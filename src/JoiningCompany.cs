@@ -32,9 +32,9 @@ public class JoiningCompany : Singleton<JoiningCompany>
         }, null, null, null, null, false, false);
     }
 
-    public void Join(string employeeNick, UnityEngine.Events.UnityAction onWrongPassword = null)
+    public void Join(string passwordHash, UnityEngine.Events.UnityAction onWrongPassword = null)
     {
-        Singleton<Company>.Instance.OnJoinedCompany(this.companyInformation.details.company_name, employeeNick, this.companyInformation.details.members_count == 0, onWrongPassword);
+        Singleton<Company>.Instance.OnJoinedCompany(this.companyInformation.details.company_name, passwordHash, this.companyInformation.details.members_count == 0, onWrongPassword);
         Singleton<PanelManager>.Instance.TryToClosePanel(Panel.JoiningCompany);
         Singleton<PanelManager>.Instance.TryToClosePanel(Panel.ListOfCompanies);
     }

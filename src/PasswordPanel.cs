@@ -27,9 +27,9 @@ public class PasswordPanel : Singleton<PasswordPanel>
 
 	private void OnJoinClicked()
 	{
-		string a = Singleton<Company>.Instance.GenerateSHA512Hash(passwordInput.text);
+		string passwordHash = Singleton<Company>.Instance.GenerateSHA512Hash(passwordInput.text);
 		Singleton<PanelManager>.Instance.TryToClosePanel(Panel.PasswordPanel);
-		Singleton<JoiningCompany>.Instance.Join(a, delegate
+		Singleton<JoiningCompany>.Instance.Join(passwordHash, delegate
 		{
 			ShowPanel();
 			informationText.text = LocalizationManager.GetTextTranslation("Podano nieprawidłowe hasło.");

@@ -20,21 +20,21 @@ public class CompanyPasswordChange : Singleton<CompanyPasswordChange>
 
 	private void OnEndEditOfNewPassword(string value)
 	{
-		bool flag = newPasswordInputField.text == repeatPasswordInputField.text;
-		bool flag2 = oldPasswordInputField.text.Length > 0 && newPasswordInputField.text.Length > 0 && repeatPasswordInputField.text.Length > 0;
-		bool flag3 = Singleton<Company>.Instance.GenerateSHA512Hash(oldPasswordInputField.text) == oldPasswordHash;
-		errorMessageLabel.SetActive(flag2 && (!flag || !flag3));
-		saveButton.interactable = flag2 && flag3 && flag;
+		bool passwordsMatch = newPasswordInputField.text == repeatPasswordInputField.text;
+		bool allFieldsFilled = oldPasswordInputField.text.Length > 0 && newPasswordInputField.text.Length > 0 && repeatPasswordInputField.text.Length > 0;
+		bool oldPasswordIsCorrect = Singleton<Company>.Instance.GenerateSHA512Hash(oldPasswordInputField.text) == oldPasswordHash;
+		errorMessageLabel.SetActive(allFieldsFilled && (!passwordsMatch || !oldPasswordIsCorrect));
+		saveButton.interactable = allFieldsFilled && oldPasswordIsCorrect && passwordsMatch;
 	}
 
 	public void ShowPanel()
 	{
 		Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, string.Empty, Background.CharacterCreation, Panel.CompanyPasswordChange, false, null, delegate(GameObject obj)
 		{
-			GameObject gameObject = obj.transform.Find("Password container").gameObject;
-			oldPasswordInputField = gameObject.transform.Find("Old password InputField").GetComponent<TMP_InputField>();
-			newPasswordInputField = gameObject.transform.Find("New password InputField").GetComponent<TMP_InputField>();
-			repeatPasswordInputField = gameObject.transform.Find("Confirm new password InputField").GetComponent<TMP_InputField>();
+			GameObject passwordContainer = obj.transform.Find("Password container").gameObject;
+			oldPasswordInputField = passwordContainer.transform.Find("Old password InputField").GetComponent<TMP_InputField>();
+			newPasswordInputField = passwordContainer.transform.Find("New password InputField").GetComponent<TMP_InputField>();
+			repeatPasswordInputField = passwordContainer.transform.Find("Confirm new password InputField").GetComponent<TMP_InputField>();
 			oldPasswordInputField.onEndEdit.AddListener(OnEndEditOfNewPassword);
 			newPasswordInputField.onEndEdit.AddListener(OnEndEditOfNewPassword);
 			repeatPasswordInputField.onEndEdit.AddListener(OnEndEditOfNewPassword);
@@ -52,7 +52,7 @@ public class CompanyPasswordChange : Singleton<CompanyPasswordChange>
 	{
 		Singleton<PanelManager>.Instance.TryToClosePanel(Panel.CompanyPasswordChange);
 		string newHash = Singleton<Company>.Instance.GenerateSHA512Hash(newPasswordInputField.text);
-		Singleton<ApiManager>.Instance.SetCompanyPasswordHash(Singleton<Company>.Instance.GenerateSHA512Hash(newPasswordInputField.text), delegate
+		Singleton<ApiManager>.Instance.SetCompanyPasswordHash(newHash, delegate
 		{
 			oldPasswordHash = newHash;
 		}, HandleNoInternetConnection, HandleServerError);

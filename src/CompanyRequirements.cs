@@ -106,10 +106,10 @@ public class CompanyRequirements : Singleton<CompanyRequirements>
                 HavePasswordsBeenEnteredCorrectly() && passwordToggle.isOn;
         bool disablePasswordHash = Singleton<Company>.Instance.companyDetails.password_protected &&
                 !passwordToggle.isOn;
-        bool somethingChanged = savePasswordHash || disablePasswordHash;
+        bool passwordChanged = savePasswordHash || disablePasswordHash;
         UnityAction onSaved = () => Singleton<PanelManager>.Instance.TryToClosePanel(Panel.Hidden);
 
-        if (prestigeChanged || somethingChanged)
+        if (prestigeChanged || passwordChanged)
         {
             Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(gameObject);
             Singleton<PanelManager>.Instance.TryToClosePanel(Panel.CompanyRequirements);
@@ -121,7 +121,7 @@ public class CompanyRequirements : Singleton<CompanyRequirements>
                     () =>
                     {
                         Singleton<Company>.Instance.companyDetails.prestige = newPrestige;
-                        if (somethingChanged)
+                        if (passwordChanged)
                         {
                             AddOrRemovePassword(onSaved, savePasswordHash);
                         }
@@ -132,7 +132,7 @@ public class CompanyRequirements : Singleton<CompanyRequirements>
                     }, OnNoInternetConnection, OnServerError
             );
         }
-        else if (somethingChanged)
+        else if (passwordChanged)
         {
             AddOrRemovePassword(onSaved, savePasswordHash);
         }
@@ -149,13 +149,13 @@ public class CompanyRequirements : Singleton<CompanyRequirements>
     private void OnEndEditOfPassword(string text)
     {
         bool isEqual = password.text == confirmPassword.text;
-        bool emptyPasswords = password.text.Length > 0 && confirmPassword.text.Length > 0;
+        bool passwordsEntered = password.text.Length > 0 && confirmPassword.text.Length > 0;
         if (!passwordToggle.isOn && HavePasswordsBeenEnteredCorrectly())
         {
             passwordToggle.isOn = true;
         }
 
-        error.SetActive(emptyPasswords && !isEqual);
+        error.SetActive(passwordsEntered && !isEqual);
         save.SetActive(!error.activeInHierarchy);
     }
 

@@ -86,7 +86,7 @@ public class CompanyTasks : Singleton<CompanyTasks>
         }
         else if (!taskSolvedToday)
         {
-            InformationInTabWhenCanTakePart(stateText, takePartButton, takePartButtonText);
+            InformationInTabWhenWaitingToTakePart(stateText, takePartButton, takePartButtonText);
         }
         else
         {
@@ -115,7 +115,7 @@ public class CompanyTasks : Singleton<CompanyTasks>
         StartCoroutine(Singleton<PanelManager>.Instance.SetScrollRect(Panel.CompanyTasks, resultsContainer, true, true));
     }
 
-    private void InformationInTabWhenCanTakePart(TextMeshProUGUI stateText, Button takePartButton, TextMeshProUGUI crystalsCostTextBox)
+    private void InformationInTabWhenWaitingToTakePart(TextMeshProUGUI stateText, Button takePartButton, TextMeshProUGUI crystalsCostTextBox)
     {
         stateText.text = LocalizationManager.GetTextTranslation("Zadanie dzienne:");
         StartCoroutine(UpdateWaitingTimeUI(stateText));
@@ -153,14 +153,14 @@ public class CompanyTasks : Singleton<CompanyTasks>
         }
     }
 
-    public void OnTaskEnded(int earnedPoints, UnityAction coundWithoutTaskWhatAlwaysHappensFirst, UnityAction onStartCustom, UnityAction onErrorCustom)
+    public void OnTaskEnded(int earnedPoints, UnityAction onFinished, UnityAction onNoInternetConnection, UnityAction onServerError)
     {
-        UnityAction countWithTaskWhatRunsAfterTheFirstThing = delegate
+        UnityAction startWaitingTime = delegate
         {
             companyTasksData.timeWhenPlayerCanTakePart = Player.DateTimeUtcNow().AddHours(waitingTimeInHours);
             Singleton<Player>.Instance.SaveCompanyTasks(companyTasksData);
         };
-        coundWithoutTaskWhatAlwaysHappensFirst += countWithTaskWhatRunsAfterTheFirstThing;
+        onFinished += startWaitingTime;
 
         Singleton<ApiManager>.Instance.GetCompanyDetails(Singleton<Player>.Instance.company, delegate (JObject responseJObject)
         {
@@ -172,14 +172,14 @@ public class CompanyTasks : Singleton<CompanyTasks>
                     allPointsInYesterdaysTask = miniGameResults.scores.Sum(miniGameResult => miniGameResult.score);
                     if (!WasTaskSolvedToday())
                     {
-                        Singleton<ApiManager>.Instance.SetMiniGameResult(earnedPoints, delegate { coundWithoutTaskWhatAlwaysHappensFirst(); }, delegate { onStartCustom(); }, delegate { onErrorCustom(); });
+                        Singleton<ApiManager>.Instance.SetMiniGameResult(earnedPoints, delegate { onFinished(); }, delegate { onNoInternetConnection(); }, delegate { onServerError(); });
                     }
                     else
                     {
-                        coundWithoutTaskWhatAlwaysHappensFirst();
+                        onFinished();
                     }
-                }, delegate { onStartCustom(); }, delegate { onErrorCustom(); });
-        }, delegate { onStartCustom(); }, delegate { onErrorCustom(); });
+                }, delegate { onNoInternetConnection(); }, delegate { onServerError(); });
+        }, delegate { onNoInternetConnection(); }, delegate { onServerError(); });
     }
 
     bool WasTaskSolvedToday()
@@ -216,16 +216,16 @@ public class CompanyTasks : Singleton<CompanyTasks>
             });
     }
 
-    private void InstantiateResults(MiniGameResults miniGameResults, GameObject wzorzecRezultatu)
+    private void InstantiateResults(MiniGameResults miniGameResults, GameObject resultTemplate)
     {
-        Transform parent = wzorzecRezultatu.transform.parent;
+        Transform parent = resultTemplate.transform.parent;
         int ordinalNumber = 0;
 
         foreach (MiniGameResult miniGameResult in miniGameResults.scores.OrderByDescending(miniGameResult => miniGameResult.score))
         {
             bool isPlayer = miniGameResult.nick == Singleton<Player>.Instance.nick;
 
-            GameObject playersResult = Instantiate(wzorzecRezultatu, parent);
+            GameObject playersResult = Instantiate(resultTemplate, parent);
 
             playersResult.transform.Find("Background").gameObject.SetActive(isPlayer);
 
@@ -244,7 +244,7 @@ public class CompanyTasks : Singleton<CompanyTasks>
             }
         }
 
-        Destroy(wzorzecRezultatu);
+        Destroy(resultTemplate);
     }
 
     int GetPointsRequired()

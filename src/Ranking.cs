@@ -58,14 +58,14 @@ public class Ranking : Singleton<Ranking>
 
 	private void SetPlayersPositionInScrollRect()
 	{
-		int num = 8;
-		int num2 = ((firstOrSelectedTab == RankingType.Company) ? companiesRanking.ladder.Count : playersRanking.ladder.Count);
-		int num3 = num2 / 2;
-		int num4 = ((firstOrSelectedTab == RankingType.Company) ? companiesRanking.current_company.rank : playersRanking.current_player.rank);
-		float num5 = (num3 == 0) ? 0f : ((float)Mathf.Abs(num3 - num4) / (float)num3);
-		if (num4 <= num2)
+		int offset = 8;
+		int count = ((firstOrSelectedTab == RankingType.Company) ? companiesRanking.ladder.Count : playersRanking.ladder.Count);
+		int middle = count / 2;
+		int playersRank = ((firstOrSelectedTab == RankingType.Company) ? companiesRanking.current_company.rank : playersRanking.current_player.rank);
+		float distanceFromMiddle = (middle == 0) ? 0f : ((float)Mathf.Abs(middle - playersRank) / middle);
+		if (playersRank <= count)
 		{
-			scrollRectFinalValue = 1f - ((float)num4 - (float)((num4 < num3) ? 1 : (-1)) * ((float)(num / 2) * num5)) / (float)num2;
+			scrollRectFinalValue = 1f - (playersRank - ((playersRank < middle) ? 1 : (-1)) * (offset / 2 * distanceFromMiddle)) / count;
 		}
 	}
 
@@ -106,49 +106,49 @@ public class Ranking : Singleton<Ranking>
 
 	private void InstantiateCompanyRanking(GameObject resultContainerPrefab)
 	{
-		int num = 0;
-		foreach (CompanyResultJSON item in companiesRanking.ladder)
+		int place = 0;
+		foreach (CompanyResultJSON result in companiesRanking.ladder)
 		{
-			bool flag = item.company_name == Singleton<Player>.Instance.company;
-			GameObject gameObject = Object.Instantiate(resultContainerPrefab, resultContainerPrefab.transform.parent);
-			gameObject.transform.Find("Background").gameObject.SetActive(flag);
-			Text text = gameObject.transform.Find("Place").gameObject.GetComponent<Text>();
-			text.text = ++num + ".";
-			Text text2 = gameObject.transform.Find("Nick or company name").gameObject.GetComponent<Text>();
-			text2.text = item.company_name;
-			gameObject.transform.Find("Country").gameObject.SetActive(value: false);
-			Text text3 = gameObject.transform.Find("Members").GetComponent<Text>();
-			text3.enabled = true;
-			text3.text = item.non_cheater_members_count.ToString();
-			Text text4 = gameObject.transform.Find("Money or fans").gameObject.GetComponent<Text>();
-			text4.text = DisplayedAmount.GetDisplayedAmount(item.fans_sum);
-			if (flag)
+			bool isPlayersCompany = result.company_name == Singleton<Player>.Instance.company;
+			GameObject row = Object.Instantiate(resultContainerPrefab, resultContainerPrefab.transform.parent);
+			row.transform.Find("Background").gameObject.SetActive(isPlayersCompany);
+			Text placeText = row.transform.Find("Place").gameObject.GetComponent<Text>();
+			placeText.text = ++place + ".";
+			Text nameText = row.transform.Find("Nick or company name").gameObject.GetComponent<Text>();
+			nameText.text = result.company_name;
+			row.transform.Find("Country").gameObject.SetActive(value: false);
+			Text membersText = row.transform.Find("Members").GetComponent<Text>();
+			membersText.enabled = true;
+			membersText.text = result.non_cheater_members_count.ToString();
+			Text fansText = row.transform.Find("Money or fans").gameObject.GetComponent<Text>();
+			fansText.text = DisplayedAmount.GetDisplayedAmount(result.fans_sum);
+			if (isPlayersCompany)
 			{
-				Singleton<AppearanceOfText>.Instance.Color(new System.Collections.Generic.List<Text> { text, text2, text3, text4 });
+				Singleton<AppearanceOfText>.Instance.Color(new System.Collections.Generic.List<Text> { placeText, nameText, membersText, fansText });
 			}
 		}
 	}
 
 	private void InstantiateMoneyOrFansRanking(GameObject resultContainerPrefab)
 	{
-		int num = 0;
-		foreach (PlayerResultJSON item in playersRanking.ladder)
+		int place = 0;
+		foreach (PlayerResultJSON result in playersRanking.ladder)
 		{
-			bool flag = item.nick == Singleton<Player>.Instance.nick;
-			GameObject gameObject = Object.Instantiate(resultContainerPrefab, resultContainerPrefab.transform.parent);
-			gameObject.transform.Find("Background").gameObject.SetActive(flag);
-			Text text = gameObject.transform.Find("Place").gameObject.GetComponent<Text>();
-			text.text = ++num + ".";
-			Text text2 = gameObject.transform.Find("Nick or company name").gameObject.GetComponent<Text>();
-			text2.text = item.nick;
-			Image image = gameObject.transform.Find("Country").gameObject.GetComponent<Image>();
-			image.sprite = Singleton<Flags>.Instance.GetCountryFlag(item.country_code);
+			bool isPlayer = result.nick == Singleton<Player>.Instance.nick;
+			GameObject row = Object.Instantiate(resultContainerPrefab, resultContainerPrefab.transform.parent);
+			row.transform.Find("Background").gameObject.SetActive(isPlayer);
+			Text placeText = row.transform.Find("Place").gameObject.GetComponent<Text>();
+			placeText.text = ++place + ".";
+			Text nickText = row.transform.Find("Nick or company name").gameObject.GetComponent<Text>();
+			nickText.text = result.nick;
+			Image image = row.transform.Find("Country").gameObject.GetComponent<Image>();
+			image.sprite = Singleton<Flags>.Instance.GetCountryFlag(result.country_code);
 			image.enabled = image.sprite != null;
-			Text text3 = gameObject.transform.Find("Money or fans").gameObject.GetComponent<Text>();
-			text3.text = DisplayedAmount.GetDisplayedAmount((firstOrSelectedTab != 0) ? item.fans : item.money_earned);
-			if (flag)
+			Text amountText = row.transform.Find("Money or fans").gameObject.GetComponent<Text>();
+			amountText.text = DisplayedAmount.GetDisplayedAmount((firstOrSelectedTab != RankingType.Money) ? result.fans : result.money_earned);
+			if (isPlayer)
 			{
-				Singleton<AppearanceOfText>.Instance.Color(new System.Collections.Generic.List<Text> { text, text2, text3 });
+				Singleton<AppearanceOfText>.Instance.Color(new System.Collections.Generic.List<Text> { placeText, nickText, amountText });
 			}
 		}
 	}
@@ -159,17 +159,17 @@ public class Ranking : Singleton<Ranking>
 		try
 		{
 			scrollRectFinalValue = 1f;
-			bool flag = firstOrSelectedTab == RankingType.Company;
+			bool isCompanyRanking = firstOrSelectedTab == RankingType.Company;
 			if (ShouldHidePlayersResultContainer())
 			{
 				HidePlayersResultContainer(panel, gameObject);
 				return;
 			}
 			SetPlayersPositionInScrollRect();
-			gameObject.transform.Find("Place").GetComponent<Text>().text = ((!flag) ? playersRanking.current_player.rank.ToString() : companiesRanking.current_company.rank.ToString()) + ".";
-			gameObject.transform.Find("Nick or company name").GetComponent<Text>().text = (flag ? companiesRanking.current_company.company_name : playersRanking.current_player.nick).ToString();
+			gameObject.transform.Find("Place").GetComponent<Text>().text = ((!isCompanyRanking) ? playersRanking.current_player.rank.ToString() : companiesRanking.current_company.rank.ToString()) + ".";
+			gameObject.transform.Find("Nick or company name").GetComponent<Text>().text = (isCompanyRanking ? companiesRanking.current_company.company_name : playersRanking.current_player.nick).ToString();
 			Image image = gameObject.transform.Find("Country").gameObject.GetComponent<Image>();
-			if (flag)
+			if (isCompanyRanking)
 			{
 				gameObject.transform.Find("Country").gameObject.SetActive(value: false);
 				Text text = gameObject.transform.Find("Members").GetComponent<Text>();
@@ -181,7 +181,7 @@ public class Ranking : Singleton<Ranking>
 				image.sprite = Singleton<Flags>.Instance.GetCountryFlag(playersRanking.current_player.country_code);
 				image.enabled = image.sprite != null;
 			}
-			gameObject.transform.Find("Money or fans").GetComponent<Text>().text = DisplayedAmount.GetDisplayedAmount(flag ? companiesRanking.current_company.fans_sum : ((firstOrSelectedTab != 0) ? System.Convert.ToUInt64(Singleton<Player>.Instance.fans) : Singleton<Player>.Instance.earnedMoney));
+			gameObject.transform.Find("Money or fans").GetComponent<Text>().text = DisplayedAmount.GetDisplayedAmount(isCompanyRanking ? companiesRanking.current_company.fans_sum : ((firstOrSelectedTab != RankingType.Money) ? System.Convert.ToUInt64(Singleton<Player>.Instance.fans) : Singleton<Player>.Instance.earnedMoney));
 		}
 		catch
 		{

@@ -27,12 +27,12 @@ public class FansBattle : Singleton<FansBattle> {
 
     private void OnResultsReceived(JArray array) {
         results = Newtonsoft.Json.JsonConvert.DeserializeObject<List<FansBattleJSON>>(array.ToString());
-        Singleton<PanelManager>.Instance.ShowPanel(gameObject, "Pojedynek fanów", Background.Large, Panel.FansBattle, true, (Direction?)Direction.Right, (GameObject panel) => InformationInPanel(panel), null, null, null, null, false, false);
+        Singleton<PanelManager>.Instance.ShowPanel(gameObject, "Pojedynek fanów", Background.Large, Panel.FansBattle, true, Direction.Right, (GameObject panel) => InformationInPanel(panel), null, null, null, null, false, false);
         Singleton<Sounds>.Instance.PlaySound(SoundName.FansBattleResults);
     }
 
     private void InformationInPanel(GameObject panel) {
-        GameObject template = ((Component)panel.transform.Find("Results container/Scroll rect/Mask/Content/Result container")).gameObject;
+        GameObject template = panel.transform.Find("Results container/Scroll rect/Mask/Content/Result container").gameObject;
         int place = 0;
         foreach (FansBattleJSON result in results) {
             if (!Singleton<ChoosingCountry>.Instance.WasCountryNameSaved(result.country_code ?? string.Empty)) {
@@ -40,15 +40,15 @@ public class FansBattle : Singleton<FansBattle> {
             }
             bool isPlayersCountry = result.country_code == Singleton<Player>.Instance.countryCode;
             GameObject row = Object.Instantiate<GameObject>(template, template.transform.parent);
-            ((Component)row.transform.Find("Background")).gameObject.SetActive(isPlayersCountry);
-            Text placeText = ((Component)row.transform.Find("Place")).gameObject.GetComponent<Text>();
+            row.transform.Find("Background").gameObject.SetActive(isPlayersCountry);
+            Text placeText = row.transform.Find("Place").gameObject.GetComponent<Text>();
             placeText.text = $"{++place}.";
-            Text countryText = ((Component)row.transform.Find("Country")).gameObject.GetComponent<Text>();
+            Text countryText = row.transform.Find("Country").gameObject.GetComponent<Text>();
             countryText.text = Singleton<ChoosingCountry>.Instance.GetCountryName(result.country_code);
-            Image flag = ((Component)row.transform.Find("Flag")).gameObject.GetComponent<Image>();
+            Image flag = row.transform.Find("Flag").gameObject.GetComponent<Image>();
             flag.sprite = Singleton<Flags>.Instance.GetCountryFlag(result.country_code);
-            ((Behaviour)flag).enabled = flag.sprite != null;
-            Text fansText = ((Component)row.transform.Find("Fans")).gameObject.GetComponent<Text>();
+            flag.enabled = flag.sprite != null;
+            Text fansText = row.transform.Find("Fans").gameObject.GetComponent<Text>();
             fansText.text = DisplayedAmount.GetDisplayedAmount(result.total_fans);
             if (isPlayersCountry) {
                 Singleton<AppearanceOfText>.Instance.Color(new List<Text> {
@@ -59,7 +59,7 @@ public class FansBattle : Singleton<FansBattle> {
             }
         }
 
-        Object.Destroy((Object)template);
+        Object.Destroy(template);
         SetPlayersPositionInScrollRect(panel);
     }
 
@@ -72,9 +72,9 @@ public class FansBattle : Singleton<FansBattle> {
         List<FansBattleJSON> shownResults = results.Where(result => Singleton<ChoosingCountry>.Instance.WasCountryNameSaved(result.country_code ?? string.Empty)).ToList();
         int count = shownResults.Count;
         int middle = count / 2;
-        int playersIndex = shownResults.IndexOf(shownResults.First((System.Func<FansBattleJSON, bool>) IsPlayersCountry));
+        int playersIndex = shownResults.IndexOf(shownResults.First(IsPlayersCountry));
         float distanceFromMiddle = middle == 0 ? 0f : (float)System.Math.Abs(middle - playersIndex) / middle;
         float position = 1f - (playersIndex - (playersIndex < middle ? 1 : -1) * (offset / 2 * distanceFromMiddle)) / count;
-        StartCoroutine(Singleton<PanelManager>.Instance.SetScrollRect(((Component)panel.transform.Find("Results container/Scroll rect")).GetComponent<ScrollRect>(), position));
+        StartCoroutine(Singleton<PanelManager>.Instance.SetScrollRect(panel.transform.Find("Results container/Scroll rect").GetComponent<ScrollRect>(), position));
     }
 }

@@ -31,7 +31,7 @@ public class LeavingCompanyPanel : Singleton<LeavingCompanyPanel>
 
 		public void SetUp(GameObject panel)
 		{
-			((TMP_Text)panel.transform.Find("Information").GetComponent<TextMeshProUGUI>()).text = ((this.Information != LeavingCompanyInformation.CompanyWasDissolved) ? LocalizationManager.GetTextTranslation("Zostałeś wyrzucony ze spółki.") : LocalizationManager.GetTextTranslation("Spółka /1/ została rozwiązana.").Replace("/1/", this.CompanyName));
+			panel.transform.Find("Information").GetComponent<TextMeshProUGUI>().text = ((this.Information != LeavingCompanyInformation.CompanyWasDissolved) ? LocalizationManager.GetTextTranslation("Zostałeś wyrzucony ze spółki.") : LocalizationManager.GetTextTranslation("Spółka /1/ została rozwiązana.").Replace("/1/", this.CompanyName));
 			Button.ButtonClickedEvent onClick = panel.transform.Find("Close").GetComponent<Button>().onClick;
 			if (LeavingCompanyPanel.PanelSetup.closeAction == null)
 			{

@@ -49,7 +49,7 @@ public class PlayersRank : Singleton<PlayersRank>
 				OnPlayerWasSelected(player.options[player.value].text);
 			});
 			currentRank = playerAndRankPanel.transform.Find("Current rank").GetComponent<TextMeshProUGUI>();
-			((TMP_Text)currentRank).text = string.Empty;
+			currentRank.text = string.Empty;
 			Dropdown rank = playerAndRankPanel.transform.Find("Rank").GetComponent<Dropdown>();
 			rank.options.Add(new Dropdown.OptionData(LocalizationManager.GetTextTranslation("Prezes").ToUpper()));
 			rank.options.Add(new Dropdown.OptionData(LocalizationManager.GetTextTranslation("Prawa ręka").ToUpper()));
@@ -79,10 +79,10 @@ public class PlayersRank : Singleton<PlayersRank>
 		isPlayerWasSelected = true;
 		if (isRankWasSelected)
 		{
-			((Selectable)saveButton).interactable = true;
+			saveButton.interactable = true;
 		}
 		playerNick = optionText;
-		((TMP_Text)currentRank).text = LocalizationManager.GetTextTranslation("Aktualna ranga:") + " " + LocalizationManager.GetTextTranslation(Enumerable.First(Singleton<CompanyMembers>.Instance.companyMembers.company_members, (Member f) => f.nick == optionText).GetRank());
+		currentRank.text = LocalizationManager.GetTextTranslation("Aktualna ranga:") + " " + LocalizationManager.GetTextTranslation(Enumerable.First(Singleton<CompanyMembers>.Instance.companyMembers.company_members, (Member f) => f.nick == optionText).GetRank());
 	}
 
 	private void OnRankWasSelected(string optionText)
@@ -90,29 +90,25 @@ public class PlayersRank : Singleton<PlayersRank>
 		isRankWasSelected = true;
 		if (isPlayerWasSelected)
 		{
-			((Selectable)saveButton).interactable = true;
+			saveButton.interactable = true;
 		}
-		((TMP_Text)information).text = "<size=30><b>" + LocalizationManager.GetTextTranslation("Dostępne opcje:") + "</b></size>\n<align=\"left\"> ";
+		information.text = "<size=30><b>" + LocalizationManager.GetTextTranslation("Dostępne opcje:") + "</b></size>\n<align=\"left\"> ";
 		if (optionText == LocalizationManager.GetTextTranslation("Prezes").ToUpper())
 		{
 			memberRank = MemberRank.Prezes;
-			TextMeshProUGUI obj = information;
-			((TMP_Text)obj).text = ((TMP_Text)obj).text + " " + LocalizationManager.GetTextTranslation("- rozwiąż spółkę  - rozdaj punkty ulepszeń - ustaw opis - ustaw rangę gracza - ustaw wymagania - wyrzuć gracza");
+			information.text += " " + LocalizationManager.GetTextTranslation("- rozwiąż spółkę  - rozdaj punkty ulepszeń - ustaw opis - ustaw rangę gracza - ustaw wymagania - wyrzuć gracza");
 		}
 		else if (optionText == LocalizationManager.GetTextTranslation("Prawa ręka").ToUpper())
 		{
 			memberRank = MemberRank.ZastepcaPrezesa;
-			TextMeshProUGUI obj2 = information;
-			((TMP_Text)obj2).text = ((TMP_Text)obj2).text + LocalizationManager.GetTextTranslation("- rozdaj punkty ulepszeń - ustaw opis - wyrzuć gracza(z rangą ZWYKŁA)");
+			information.text += LocalizationManager.GetTextTranslation("- rozdaj punkty ulepszeń - ustaw opis - wyrzuć gracza(z rangą ZWYKŁA)");
 		}
 		else
 		{
 			memberRank = MemberRank.Zwykla;
-			TextMeshProUGUI obj3 = information;
-			((TMP_Text)obj3).text = ((TMP_Text)obj3).text + LocalizationManager.GetTextTranslation("- brak");
+			information.text += LocalizationManager.GetTextTranslation("- brak");
 		}
-		TextMeshProUGUI obj4 = information;
-		((TMP_Text)obj4).text = ((TMP_Text)obj4).text + "</align>";
+		information.text += "</align>";
 	}
 
 	private void TryToSaveRank()

@@ -40,9 +40,8 @@ public class CompanyUpgrades : Singleton<CompanyUpgrades>
         Upgrades savedUpgrades = JsonUtility.FromJson<Upgrades>(json);
         foreach (Upgrade savedUpgrade in savedUpgrades.company_upgrades)
         {
-            Upgrade current = savedUpgrade;
-            if (upgrades.Any(u => u.title == current.name))
-                upgrades.First(u => u.title == current.name).level = Convert.ToInt32(current.level);
+            if (upgrades.Any(u => u.title == savedUpgrade.name))
+                upgrades.First(u => u.title == savedUpgrade.name).level = Convert.ToInt32(savedUpgrade.level);
         }
         OnSetCompanyUpgradesLevels();
     }
@@ -71,7 +70,7 @@ public class CompanyUpgrades : Singleton<CompanyUpgrades>
     public void AddLevel(CompanyUpgrade upgrade)
     {
         int price = upgrade.GetPrice();
-        Singleton<Company>.Instance.companyDetails.points -= upgrade.GetPrice();
+        Singleton<Company>.Instance.companyDetails.points -= price;
         upgrade.level++;
         Singleton<PanelManager>.Instance.TryToRefreshInformationInPanel(Panel.CompanyUpgrades);
         Singleton<ApiManager>.Instance.SaveCompanyUpgrade(upgrade.level, upgrade.title, price,

@@ -31,10 +31,8 @@ public class DissolveCompany : Singleton<DissolveCompany>
     {
         PanelManager.Instance.ShowOnlyBackgroundForPanel(gameObject);
         PanelManager.Instance.TryToClosePanel(Panel.DissolveCompanyConfirmation);
-        ApiManager instance = ApiManager.Instance;
-        UnityEngine.Events.UnityAction success = OnCompanyDissolved;
         
-		instance.DissolveCommpany(success, delegate()
+        ApiManager.Instance.DissolveCommpany(OnCompanyDissolved, delegate()
         {
             PanelManager.Instance.TryToClosePanel(Panel.CompanyOptions);
             NoInternetConnection.Instance.OnNoInternetConnection();

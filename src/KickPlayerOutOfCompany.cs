@@ -37,9 +37,7 @@ public class KickPlayerOutOfCompany : Singleton<KickPlayerOutOfCompany>
             });
         };
 
-        var hideCurrentPanel = false;
-
-        PanelManager.Instance.ShowPanel(gameObject, string.Empty, Background.MediumOrange, Panel.KickPlayerOutOfCompany, hideCurrentPanel, null, options);
+        PanelManager.Instance.ShowPanel(gameObject, string.Empty, Background.MediumOrange, Panel.KickPlayerOutOfCompany, false, null, options);
     }
 
     void KickingPlayerOutOfCompany()

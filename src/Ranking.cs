@@ -194,8 +194,7 @@ public class Ranking : Singleton<Ranking>
 	{
 		playersResultContainer.gameObject.SetActive(value: false);
 		GameObject gameObject = panel.transform.Find("Results container/Scroll rect").gameObject;
-		float num = 40f;
-		gameObject.GetComponent<RectTransform>().offsetMin -= new Vector2(0f, num);
+		gameObject.GetComponent<RectTransform>().offsetMin -= new Vector2(0f, 40f);
 		gameObject.transform.Find("Mask").GetComponent<RectTransform>().offsetMin = new Vector2(0f, 0f);
 	}
 

@@ -23,7 +23,7 @@ public class ListOfCompanies : Singleton<ListOfCompanies>
 
     public void ShowPanel (bool addInformation, UnityEngine.Events.UnityAction onSuccessAnyway = null)
     {
-        bool showBackground = !addInformation;
+        bool showAnimation = !addInformation;
 
         if (!addInformation)
         {
@@ -39,7 +39,7 @@ public class ListOfCompanies : Singleton<ListOfCompanies>
                     Singleton<PanelManager>.Instance.TryToClosePanel(Panel.ListOfCompanies);
                 }
 
-                Singleton<PanelManager>.Instance.ShowPanel(gameObject, "Spółka", Background.Large, Panel.ListOfCompanies, showBackground, Direction.Left,
+                Singleton<PanelManager>.Instance.ShowPanel(gameObject, "Spółka", Background.Large, Panel.ListOfCompanies, showAnimation, Direction.Left,
                 (go) =>
                 {
                     StartCoroutine(Singleton<PanelManager>.Instance.SetScrollRect(Panel.ListOfCompanies, go.transform.Find("Scroll rect").GetComponent<ScrollRect>(), true, true));

@@ -24,9 +24,9 @@ public class CompanyMembers : Singleton<CompanyMembers>
         if (ignoreLoading == false)
             Singleton<PanelManager>.Instance.ShowEmptyTab(Panel.CompanyMembers);
 
-        Singleton<ApiManager>.Instance.GetCompanyMembers(_jObj =>
+        Singleton<ApiManager>.Instance.GetCompanyMembers(response =>
         {
-            companyMembers = JsonUtility.FromJson<Members>(_jObj.ToString());
+            companyMembers = JsonUtility.FromJson<Members>(response.ToString());
 
             if (companyMembers.company_members.Length == 0 || !companyMembers.company_members.Any(member => member.nick == Singleton<Player>.Instance.nick))
             {
@@ -43,7 +43,7 @@ public class CompanyMembers : Singleton<CompanyMembers>
             Singleton<PanelManager>.Instance.TryToClosePanel(Panel.CompanyMembers);
 
             Singleton<PanelManager>.Instance.ShowPanel(gameObject, "Spółka", Background.Multicolor, Panel.CompanyMembers, ignoreLoading, Direction.Left, InformationInPanel,
-                _gameObj =>
+                tab =>
                 {
                     Singleton<Company>.Instance.tabIsLoadingInformation = true;
                     Singleton<PanelManager>.Instance.TryToClosePanel(Panel.CompanyMembers);

@@ -80,9 +80,9 @@ public class ListOfCompanies : Singleton<ListOfCompanies>
     {
         companyInformation.Clear();
 
-        foreach (JObject _value in array)
+        foreach (JObject companyJson in array)
         {
-            companyInformation.Add(new CompanyInformation(JsonConvert.DeserializeObject<CompanyDetails>(_value.ToString())));
+            companyInformation.Add(new CompanyInformation(JsonConvert.DeserializeObject<CompanyDetails>(companyJson.ToString())));
         }
 
         GameObject container = panel.transform.Find("Scroll rect/Mask/Content").gameObject;

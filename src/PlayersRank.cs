@@ -18,9 +18,9 @@ public class PlayersRank : Singleton<PlayersRank>
 
 	private TextMeshProUGUI information;
 
-	private bool isPlayerWasSelected;
+	private bool playerWasSelected;
 
-	private bool isRankWasSelected;
+	private bool rankWasSelected;
 
 	private string playerNick;
 
@@ -31,8 +31,8 @@ public class PlayersRank : Singleton<PlayersRank>
 		Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, string.Empty, Background.MediumOrange, Panel.PlayersRank, false, null, delegate(GameObject panel)
 		{
 			Transform transform = panel.transform;
-			isPlayerWasSelected = false;
-			isRankWasSelected = false;
+			playerWasSelected = false;
+			rankWasSelected = false;
 			playerAndRankPanel = transform.Find("Select player and rank").gameObject;
 			question = transform.Find("Select new president question").gameObject;
 			Dropdown player = playerAndRankPanel.transform.Find("Player").GetComponent<Dropdown>();
@@ -76,8 +76,8 @@ public class PlayersRank : Singleton<PlayersRank>
 
 	private void OnPlayerWasSelected(string optionText)
 	{
-		isPlayerWasSelected = true;
-		if (isRankWasSelected)
+		playerWasSelected = true;
+		if (rankWasSelected)
 		{
 			saveButton.interactable = true;
 		}
@@ -87,8 +87,8 @@ public class PlayersRank : Singleton<PlayersRank>
 
 	private void OnRankWasSelected(string optionText)
 	{
-		isRankWasSelected = true;
-		if (isPlayerWasSelected)
+		rankWasSelected = true;
+		if (playerWasSelected)
 		{
 			saveButton.interactable = true;
 		}

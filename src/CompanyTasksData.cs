@@ -1,12 +1,12 @@
 using System;
 
 /// <summary>
-/// Company of tasks information.
+/// The player's company tasks information.
 /// </summary>
 public class CompanyTasksData
 {
     /// <summary>
-    /// Time when player can take part in the company.
+    /// Time when player can take part in the company task.
     /// </summary>
     public DateTime timeWhenPlayerCanTakePart;
 }

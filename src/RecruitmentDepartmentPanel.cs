@@ -33,13 +33,7 @@ public class RecruitmentDepartmentPanel : Singleton<RecruitmentDepartmentPanel>
 
 	public void ShowPanel(List<Worker> oldWorkers)
 	{
-		PanelManager panelManager = Singleton<PanelManager>.Instance;
-		string headerText = "Dział zatrudnienia";
-		int backgroundVarNumber = 1;
-		int footerContent = 7;
-		bool showHeaderBackground = false;
-		Direction? swapAnimationDirection = null;
-		UnityAction<GameObject> action2 = delegate(GameObject panel)
+		UnityAction<GameObject> initializePanel = delegate(GameObject panel)
 		{
 			panel.transform.Find("Title").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation(((Singleton<HumanResources>.Instance.selectedStandName != "Konserwator") ? "Stanowisko - " : string.Empty) + Singleton<HumanResources>.Instance.selectedStandName);
 			replaceWorkersAnimation = panel.GetComponent<Animator>();
@@ -48,12 +42,12 @@ public class RecruitmentDepartmentPanel : Singleton<RecruitmentDepartmentPanel>
 				Singleton<Ads>.Instance.ShowAd();
 				Singleton<HumanResources>.Instance.ReplaceWorkersAdvertisement();
 			});
-			Button button2 = panel.transform.Find("Replace workers currency").GetComponent<Button>();
-			button2.onClick.AddListener(delegate
+			Button replaceWorkersCrystalsButton = panel.transform.Find("Replace workers currency").GetComponent<Button>();
+			replaceWorkersCrystalsButton.onClick.AddListener(delegate
 			{
 				Singleton<HumanResources>.Instance.ReplaceWorkersCrystals();
 			});
-			PayButton payButton = button2.gameObject.AddComponent<PayButton>();
+			PayButton payButton = replaceWorkersCrystalsButton.gameObject.AddComponent<PayButton>();
 			payButton.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.replaceWorkersPriceInCrystals + " " + Sprites.crystalsSprite;
 			payButton.SetTypeAndPrice(PayButtonType.Crystals, Singleton<HumanResources>.Instance.replaceWorkersPriceInCrystals);
 			TextMeshProUGUI timerText = panel.transform.Find("Employee list will be refreshed in").GetComponent<TextMeshProUGUI>();
@@ -66,8 +60,7 @@ public class RecruitmentDepartmentPanel : Singleton<RecruitmentDepartmentPanel>
 			WorkerInformationInPanel(Singleton<HumanResources>.Instance.GetWorkersForStandAndShift(), panel);
 			StartCoroutine(PlayReplaceWorkersAnimation());
 		};
-		UnityAction onHideArg = null;
-		panelManager.ShowPanel(base.gameObject, headerText, (Background)backgroundVarNumber, (Panel)footerContent, showHeaderBackground, swapAnimationDirection, action2, onWorkersReplaced, null, onHideArg, delegate
+		Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, "Dział zatrudnienia", Background.Large, Panel.RecruitmentDepartment, false, null, initializePanel, onWorkersReplaced, null, null, delegate
 		{
 			Singleton<Tutorial>.Instance.TryToHide(TutorialStep.SelectingWorker);
 			Singleton<AllWorkersPanel>.Instance.ShowPanel(false);
@@ -85,11 +78,11 @@ public class RecruitmentDepartmentPanel : Singleton<RecruitmentDepartmentPanel>
 				continue;
 			}
 			item.transform.Find("Image/Worker image").GetComponent<Image>().sprite = Singleton<HumanResources>.Instance.GetWorkerSprite(workers[index]);
-			GameObject gameObject = item.transform.Find("Information").gameObject;
-			gameObject.transform.Find("Worker name").GetComponent<Text>().text = workers[index].name;
-			gameObject.transform.Find("Available training").GetComponent<Text>().text = Singleton<HumanResources>.Instance.GetTrainingInformation(workers[index]);
-			gameObject.transform.Find("Perk").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.GetPerkInformation(workers[index]);
-			gameObject.transform.Find("Wages").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.GetWagesInformation(workers[index], true);
+			GameObject information = item.transform.Find("Information").gameObject;
+			information.transform.Find("Worker name").GetComponent<Text>().text = workers[index].name;
+			information.transform.Find("Available training").GetComponent<Text>().text = Singleton<HumanResources>.Instance.GetTrainingInformation(workers[index]);
+			information.transform.Find("Perk").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.GetPerkInformation(workers[index]);
+			information.transform.Find("Wages").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.GetWagesInformation(workers[index], true);
 			Button button = item.transform.Find("Employ").gameObject.GetComponent<Button>();
 			button.onClick.RemoveAllListeners();
 			button.onClick.AddListener(delegate

@@ -54,29 +54,29 @@ public class AllWorkersPanel : Singleton<AllWorkersPanel>
 	{
 		employedWorkerContainer.transform.Find("Image/Worker image").GetComponent<Image>().sprite = Singleton<HumanResources>.Instance.GetWorkerSprite(worker);
 		FlashAnimation(worker, employedWorkerContainer);
-		GameObject gameObject = employedWorkerContainer.transform.Find("Information").gameObject;
-		gameObject.transform.Find("Worker name").GetComponent<Text>().text = worker.name;
-		gameObject.transform.Find("Available training").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.GetTrainingInformation(worker);
-		gameObject.transform.Find("Perk").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.GetPerkInformation(worker);
-		gameObject.transform.Find("Wages").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.GetWagesInformation(worker, true);
-		GameObject gameObject2 = employedWorkerContainer.transform.Find("Buttons").gameObject;
-		gameObject2.transform.Find("Dismiss").GetComponent<Button>().onClick.AddListener(delegate
+		GameObject information = employedWorkerContainer.transform.Find("Information").gameObject;
+		information.transform.Find("Worker name").GetComponent<Text>().text = worker.name;
+		information.transform.Find("Available training").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.GetTrainingInformation(worker);
+		information.transform.Find("Perk").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.GetPerkInformation(worker);
+		information.transform.Find("Wages").GetComponent<TextMeshProUGUI>().text = Singleton<HumanResources>.Instance.GetWagesInformation(worker, true);
+		GameObject buttons = employedWorkerContainer.transform.Find("Buttons").gameObject;
+		buttons.transform.Find("Dismiss").GetComponent<Button>().onClick.AddListener(delegate
 		{
 			Singleton<DismissPanel>.Instance.ShowPanel(worker);
 		});
-		gameObject2.transform.Find("Transfer").GetComponent<Button>().onClick.AddListener(delegate
+		buttons.transform.Find("Transfer").GetComponent<Button>().onClick.AddListener(delegate
 		{
 			Singleton<TransferPanel>.Instance.ShowPanel(worker);
 		});
-		Button component = gameObject2.transform.Find("Training").GetComponent<Button>();
+		Button trainingButton = buttons.transform.Find("Training").GetComponent<Button>();
 		if (worker.IsMaintenancePerson())
 		{
-			Object.Destroy(component.gameObject);
+			Object.Destroy(trainingButton.gameObject);
 			Object.Destroy(employedWorkerContainer.transform.Find("Energy").gameObject);
 		}
 		else
 		{
-			component.onClick.AddListener(delegate
+			trainingButton.onClick.AddListener(delegate
 			{
 				Singleton<TrainingPanel>.Instance.ShowPanel(worker);
 			});
@@ -93,9 +93,9 @@ public class AllWorkersPanel : Singleton<AllWorkersPanel>
 		}
 	}
 
-	private bool WasClosed(GameObject ifClosedPanel)
+	private bool WasClosed(GameObject panel)
 	{
-		return ifClosedPanel == null;
+		return panel == null;
 	}
 
 	public void ToggleShiftButtons()
@@ -106,36 +106,36 @@ public class AllWorkersPanel : Singleton<AllWorkersPanel>
 		}
 	}
 
-	private void InformationPanel(GameObject employmentPanel)
+	private void InformationPanel(GameObject allWorkersPanel)
 	{
-		foreach (Transform standContainer in employmentPanel.transform.Find("Mask/Content"))
+		foreach (Transform standContainer in allWorkersPanel.transform.Find("Mask/Content"))
 		{
-			int thisStand = standContainer.GetSiblingIndex();
-			bool isRepairButton = thisStand >= Singleton<ProductionController>.Instance.numberOfStands;
-			string standName = isRepairButton ? "Konserwator" : Singleton<ProductionController>.Instance.stands[thisStand].standName;
-			standContainer.Find("Title").GetComponent<TextMeshProUGUI>().text = isRepairButton ? LocalizationManager.GetTextTranslation("Konserwator") : LocalizationManager.GetTextTranslation("Stanowisko - " + standName);
+			int standIndex = standContainer.GetSiblingIndex();
+			bool isMaintenancePerson = standIndex >= Singleton<ProductionController>.Instance.numberOfStands;
+			string standName = isMaintenancePerson ? "Konserwator" : Singleton<ProductionController>.Instance.stands[standIndex].standName;
+			standContainer.Find("Title").GetComponent<TextMeshProUGUI>().text = isMaintenancePerson ? LocalizationManager.GetTextTranslation("Konserwator") : LocalizationManager.GetTextTranslation("Stanowisko - " + standName);
 			Worker worker = Singleton<HumanResources>.Instance.WorkerWasEmployedOnStand(standName);
 			if (worker != null)
 			{
 				standContainer.Find("No worker").gameObject.SetActive(value: false);
-				GameObject gameObject = standContainer.Find("Worker employed").gameObject;
-				gameObject.SetActive(value: true);
-				InformationInEmployedWorkerContainer(worker, gameObject);
+				GameObject workerEmployed = standContainer.Find("Worker employed").gameObject;
+				workerEmployed.SetActive(value: true);
+				InformationInEmployedWorkerContainer(worker, workerEmployed);
 				continue;
 			}
-			Button component = standContainer.Find("No worker/Employ").GetComponent<Button>();
-			component.onClick.AddListener(delegate
+			Button employButton = standContainer.Find("No worker/Employ").GetComponent<Button>();
+			employButton.onClick.AddListener(delegate
 			{
 				Singleton<Tutorial>.Instance.TryToHide(TutorialStep.HumanResources);
 				Singleton<HumanResources>.Instance.RecruitmentDepartment(standName);
 			});
-			if (isRepairButton)
+			if (isMaintenancePerson)
 			{
-				component.interactable = Singleton<ProductionController>.Instance.stands[thisStand - 1].WasBuilt();
+				employButton.interactable = Singleton<ProductionController>.Instance.stands[standIndex - 1].WasBuilt();
 			}
 			else
 			{
-				component.interactable = Singleton<ProductionController>.Instance.stands[thisStand].WasBuilt();
+				employButton.interactable = Singleton<ProductionController>.Instance.stands[standIndex].WasBuilt();
 			}
 		}
 	}

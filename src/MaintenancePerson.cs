@@ -14,15 +14,15 @@ public class MaintenancePerson : Singleton<MaintenancePerson> {
     private bool _enabled;
     private bool _walking;
     private bool _walkingInOffice;
-    private bool goingToAssembly;
+    private bool repairing;
     private int pathIndex;
     private string source;
     private string destination;
     private const string WalkTrigger = "walk";
     private const string WorkTrigger = "work";
     private const string OfficeName = "Office";
-    private string xSource;
-    private string xDestination;
+    private string verticalDirection;
+    private string horizontalDirection;
     private List<Vector3> _pathPoints;
 
     private void Start() {
@@ -34,7 +34,7 @@ public class MaintenancePerson : Singleton<MaintenancePerson> {
     /// Moves to the given stand unless walking or repairing.
     /// </summary>
     public void TryToMoveToStand(Stand stand) {
-        if (_enabled && !_walking && !goingToAssembly) {
+        if (_enabled && !_walking && !repairing) {
             _walkingInOffice = false;
             MoveToStand(stand.number);
         }
@@ -76,7 +76,7 @@ public class MaintenancePerson : Singleton<MaintenancePerson> {
     }
 
     private IEnumerator RepairStand(Stand stand) {
-        goingToAssembly = true;
+        repairing = true;
 
         while (_enabled && stand.StandWillSoonRequireMaintenance()) {
             if (OfflineIncomeManager.Instance.isSpeedUpOn()) {
@@ -142,7 +142,7 @@ public class MaintenancePerson : Singleton<MaintenancePerson> {
     private void Show() {
         if (!_enabled) {
             _enabled = true;
-            goingToAssembly = false;
+            repairing = false;
             source = OfficeName;
 
             GameObject person = (GameObject) Instantiate(Resources.Load("Animations/Maintenance person animation"), transform);
@@ -175,7 +175,7 @@ public class MaintenancePerson : Singleton<MaintenancePerson> {
         ClearSelectedPath();
 
         foreach (var pathContainer in pathContainers) {
-            if (pathContainer.name.Contains(source.ToString()) && pathContainer.name.Contains(destination.ToString())) {
+            if (pathContainer.name.Contains(source) && pathContainer.name.Contains(destination)) {
                 foreach (Transform t in pathContainer.transform) {
                     _pathPoints.Add(t.transform.position);
                 }
@@ -201,7 +201,7 @@ public class MaintenancePerson : Singleton<MaintenancePerson> {
     }
 
     private void RepairCompleted() {
-        goingToAssembly = false;
+        repairing = false;
         CheckWhetherOtherStandShouldBeRepaired();
     }
 
@@ -231,15 +231,15 @@ public class MaintenancePerson : Singleton<MaintenancePerson> {
         if (!_enabled) {
             return;
         }
-        _animator.SetBool("walk " + xSource + " " + xDestination, false);
+        _animator.SetBool("walk " + verticalDirection + " " + horizontalDirection, false);
 
         if (pathIndex < _pathPoints.Count) {
             iTween.MoveTo(gameObject, iTween.Hash("position", _pathPoints[pathIndex], "speed", walkSpeed * OfflineIncomeManager.timeScale, "easetype", iTween.EaseType.linear, "oncomplete", "Walk"));
 
-            xSource = gameObject.transform.position.y < _pathPoints[pathIndex].y ? "back" : "front";
-            xDestination = gameObject.transform.position.x > _pathPoints[pathIndex].x ? "left" : "right";
+            verticalDirection = gameObject.transform.position.y < _pathPoints[pathIndex].y ? "back" : "front";
+            horizontalDirection = gameObject.transform.position.x > _pathPoints[pathIndex].x ? "left" : "right";
 
-            _animator.SetBool("walk " + xSource + " " + xDestination, true);
+            _animator.SetBool("walk " + verticalDirection + " " + horizontalDirection, true);
 
             pathIndex++;
         } else {

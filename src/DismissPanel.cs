@@ -30,7 +30,7 @@ public class DismissPanel : Singleton<DismissPanel>
     public void ShowPanel(Worker worker)
     {
         this.worker = worker;
-        Singleton<PanelManager>.Instance.ShowPanel(gameObject, string.Empty, Background.Small, Panel.Dismiss, false, default(Direction?), delegate (GameObject g)
+        Singleton<PanelManager>.Instance.ShowPanel(gameObject, string.Empty, Background.Small, Panel.Dismiss, false, null, delegate (GameObject g)
         {
             int cost = this.worker.Wages() * 3;
             Button button = g.transform.Find("Pay/Button").GetComponent<Button>();

@@ -17,10 +17,10 @@ public class TransferPanel : Singleton<TransferPanel>
 		Singleton<PanelManager>.Instance.ShowPanel(gameObject, string.Empty, Background.Small, Panel.Transfer, false, null, delegate(GameObject newPanel)
 		{
 			newPanel.transform.Find("Name").GetComponent<Text>().text = workerToTransfer.name;
-			for (int shiftModifier = 0; shiftModifier <= Singleton<ProductionController>.Instance.numberOfShifts; shiftModifier++)
+			for (int shift = 0; shift <= Singleton<ProductionController>.Instance.numberOfShifts; shift++)
 			{
-				string pathToTransferButton = "Shift/" + shiftModifier;
-				if(shiftModifier != workerToTransfer.workInformation.shift)
+				string pathToTransferButton = "Shift/" + shift;
+				if(shift != workerToTransfer.workInformation.shift)
 				{
 					Button transferButton = newPanel.transform.Find(pathToTransferButton + "/Transfer").GetComponent<Button>();
 					transferButton.onClick.AddListener(() =>

@@ -12,23 +12,23 @@ public class TopBarPaymentAnimation : Singleton<TopBarPaymentAnimation>
 
     public float speed = 0.5f;
 
-    Vector2 A, B;
-    Vector2 AB;
+    Vector2 moneyPosition, crystalsPosition;
+    Vector2 fansPosition;
 
     void Start()
     {
         float yPosition = 565.0f / 2.0f;
-        A = new Vector3(-474.5f, yPosition);
-        B = new Vector3(-331.5f, yPosition);
-        AB = new Vector3(-133f, yPosition);
+        moneyPosition = new Vector3(-474.5f, yPosition);
+        crystalsPosition = new Vector3(-331.5f, yPosition);
+        fansPosition = new Vector3(-133f, yPosition);
 
         float moneyScale = 229.0f / 2.0f;
         float crystalScale = 150.0f / 2.0f;
         float fanScale = 76.5f / 2.0f;
 
-        A += new Vector2(moneyScale * (1.0f - Singleton<TransformWorldPositionToRectTransformPosition>.Instance.aspectDiffrence), 0.0f);
-        B += new Vector2(crystalScale * (1.0f - Singleton<TransformWorldPositionToRectTransformPosition>.Instance.aspectDiffrence), 0.0f);
-        AB += new Vector2(fanScale * (1.0f - Singleton<TransformWorldPositionToRectTransformPosition>.Instance.aspectDiffrence), 0.0f);
+        moneyPosition += new Vector2(moneyScale * (1.0f - Singleton<TransformWorldPositionToRectTransformPosition>.Instance.aspectDiffrence), 0.0f);
+        crystalsPosition += new Vector2(crystalScale * (1.0f - Singleton<TransformWorldPositionToRectTransformPosition>.Instance.aspectDiffrence), 0.0f);
+        fansPosition += new Vector2(fanScale * (1.0f - Singleton<TransformWorldPositionToRectTransformPosition>.Instance.aspectDiffrence), 0.0f);
     }
 
     public void TopBarOnTop()
@@ -61,11 +61,11 @@ public class TopBarPaymentAnimation : Singleton<TopBarPaymentAnimation>
                 var animationSprite = ((GameObject)Instantiate(Resources.Load("Sprites/" + type.ToString() + " sprite"), transform)).GetComponent<RectTransform>();
                 animationSprite.anchoredPosition = Singleton<TransformWorldPositionToRectTransformPosition>.Instance.GetRectTransformPosition(imageInstance.transform.position);
 
-                Vector2 targetPos = A;
+                Vector2 targetPos = moneyPosition;
                 if (type == AnimationSprite.Crystals)
-                    targetPos = B;
+                    targetPos = crystalsPosition;
                 else if (type == AnimationSprite.Fans)
-                    targetPos = AB;
+                    targetPos = fansPosition;
 
                 StartCoroutine(Move(animationSprite, targetPos));
 

@@ -8,7 +8,6 @@ public class Bankruptcy : Singleton<Bankruptcy>
 {
     private BankruptcyData data;
 
-    // bool IsThereEnoughMoneyToBuyRawMaterialOnFirstStand()
     private bool IsThereEnoughMoneyToBuyRawMaterialOnFirstStand() {
         return !Singleton<Player>.Instance.hasNegativeAmountOfMoney && !(Singleton<Player>.Instance.money < System.Convert.ToUInt64(Singleton<Storehouse>.Instance.rawMaterials.Values.ToList()[0].GetPrice()));
     }
@@ -17,12 +16,10 @@ public class Bankruptcy : Singleton<Bankruptcy>
         return Singleton<Subassemblies>.Instance.data.subassemblies.Count > 0;
     }
 
-    // bool PlayerCanEarnMoney()
     private bool PlayerCanEarnMoney() {
         return IsThereAnyRawMaterial() || IsThereAnySubassembly() || IsThereAnyParkingCar();
     }
 
-    // IEnumerator NewGame()
     public IEnumerator NewGame() {
         Singleton<PanelManager>.Instance.TryToClosePanel(Panel.Settings);
         Singleton<PanelManager>.Instance.TryToClosePanel(Panel.Bankruptcy);
@@ -36,10 +33,9 @@ public class Bankruptcy : Singleton<Bankruptcy>
 
     private void TryToAddBankruptMessages() {
         if (Singleton<Company>.Instance.PlayerIsInCompany())
-            Singleton<ApiManager>.Instance.GetPlayersBankruptcy(GetPlayerBankruptcyInDataSetSucceed, null, null);
+            Singleton<ApiManager>.Instance.GetPlayersBankruptcy(OnPlayersBankruptcyReceived, null, null);
     }
 
-    // void OnMoneyAmountChanged()
     public void OnMoneyAmountChanged() {
         if (!data.panelWasShown &&
         !IsThereEnoughMoneyToBuyRawMaterialOnFirstStand() &&
@@ -52,7 +48,6 @@ public class Bankruptcy : Singleton<Bankruptcy>
         }
     }
 
-    // bool IsThereAnyParkingCar()
     private bool IsThereAnyParkingCar() {
         return Singleton<Parking>.Instance.parkingCars.Count > 0;
     }
@@ -66,12 +61,11 @@ public class Bankruptcy : Singleton<Bankruptcy>
         TryToAddBankruptMessages();
     }
 
-    // bool IsThereAnyRawMaterial()
     private bool IsThereAnyRawMaterial() {
-        return Singleton<Storehouse>.Instance.rawMaterials.Values.ToList().Any(A => A.quantity > 0);
+        return Singleton<Storehouse>.Instance.rawMaterials.Values.ToList().Any(rawMaterial => rawMaterial.quantity > 0);
     }
 
-    private void GetPlayerBankruptcyInDataSetSucceed(Newtonsoft.Json.Linq.JObject response) {
+    private void OnPlayersBankruptcyReceived(Newtonsoft.Json.Linq.JObject response) {
         BankruptcyContainer c = Newtonsoft.Json.JsonConvert.DeserializeObject<BankruptcyContainer>(response.ToString(Newtonsoft.Json.Formatting.None));
         bool shouldSave = false;
         foreach (BankruptPlayer bankrupter in c.bankrupt_players) {

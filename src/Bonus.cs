@@ -80,7 +80,7 @@ public class Bonus
 
 	private int GetPrice(float howManyTimesPriceIncreasesWithEachLevel)
 	{
-		return Convert.ToInt32((double)price * Math.Pow(howManyTimesPriceIncreasesWithEachLevel, level));
+		return Convert.ToInt32(price * Math.Pow(howManyTimesPriceIncreasesWithEachLevel, level));
 	}
 
 	public bool MaxLevel()

@@ -25,7 +25,7 @@ public class Bonuses : Singleton<Bonuses>
 	{
 		get { return bonusesData.timeWhenBonusToEarningsWillFinish; }
 	}
-	double earningsUntilHitIsCollected = 1000;
+	double shorterTimeDivisor = 1000;
 
 	void Start ()
     {
@@ -118,10 +118,10 @@ public class Bonuses : Singleton<Bonuses>
     }
 	public long GetIncome(int hours)
 	{
-		var mostPopularCar = Singleton<Production>.Instance.GetMostExpensiveCars(1)[0];
+		var mostExpensiveCar = Singleton<Production>.Instance.GetMostExpensiveCars(1)[0];
 		float secondsInHour = 3600;
-		long hits = Convert.ToInt64(hours * secondsInHour / mostPopularCar.GetCarConstructionTime());
-		return mostPopularCar.MinPrice() * hits * (BonusToEarningsIsOn() ? 2 : 1);
+		long hits = Convert.ToInt64(hours * secondsInHour / mostExpensiveCar.GetCarConstructionTime());
+		return mostExpensiveCar.MinPrice() * hits * (BonusToEarningsIsOn() ? bonusToEarningsMultiplier : 1);
 	}
 
 	private void AddBonusToEarningsTime(double hours)
@@ -140,7 +140,7 @@ public class Bonuses : Singleton<Bonuses>
 	private double GetBonusDuration(double hours)
 	{
 		if (Singleton<Testing>.Instance != null && Singleton<Testing>.Instance.shorterTime)
-			hours /= earningsUntilHitIsCollected;
+			hours /= shorterTimeDivisor;
 
 		return hours;
 	}

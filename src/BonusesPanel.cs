@@ -11,7 +11,7 @@ public class BonusesPanel : Singleton<BonusesPanel>
 {
 	public void Show(bool hasResolution)
 	{
-		Singleton<PanelManager>.Instance.ShowPanel(gameObject, "Bonusy", Background.Stand, Panel.Bonuses, true, Direction.Right, (UnityAction<GameObject>)InformationInPanel, null, (UnityAction<GameObject>)UpdateInformationInBonusesContainers, null, (UnityAction)delegate { Singleton<Tutorial>.Instance.TryToHide(TutorialStep.Bonuses); }, false, false);
+		Singleton<PanelManager>.Instance.ShowPanel(gameObject, "Bonusy", Background.Stand, Panel.Bonuses, true, Direction.Right, InformationInPanel, null, UpdateInformationInBonusesContainers, null, delegate { Singleton<Tutorial>.Instance.TryToHide(TutorialStep.Bonuses); }, false, false);
 		StartCoroutine(Singleton<Tutorial>.Instance.TryToShowWithDelay(TutorialStep.Bonuses));
 	}
 

@@ -20,41 +20,41 @@ public class RefundFromApi : MonoBehaviour {
 
 		void OnRefundReceived(JObject json){
 
-			RefundJSON refId = JsonUtility.FromJson<RefundJSON> (json.ToString());
-			ApplyRefund (refId);
+			RefundJSON refund = JsonUtility.FromJson<RefundJSON> (json.ToString());
+			ApplyRefund (refund);
 		}
 
-	void ApplyRefund(RefundJSON refundj){
+	void ApplyRefund(RefundJSON refund){
 
-		if (!string.IsNullOrEmpty (refundj.company_name)) {
-			Player.Instance.company = refundj.company_name;
-			SaveGame.SaveString ("company", refundj.company_name, false);
+		if (!string.IsNullOrEmpty (refund.company_name)) {
+			Player.Instance.company = refund.company_name;
+			SaveGame.SaveString ("company", refund.company_name, false);
 		}
 
 		PaymentAnimation.Instance.DoNotShowNextAnimation ();
-		Player.AddMoney (refundj.money);
+		Player.AddMoney (refund.money);
 
 		PaymentAnimation.Instance.DoNotShowNextAnimation ();
-		Player.AddCrystals (refundj.crystals);
+		Player.AddCrystals (refund.crystals);
 
 		PaymentAnimation.Instance.DoNotShowNextAnimation ();
-		Player.AddFans (refundj.fans);
+		Player.AddFans (refund.fans);
 
-		if (Player.Instance.prestige < refundj.prestige_level) {
-			Player.SetPrestige (refundj.prestige_level);
+		if (Player.Instance.prestige < refund.prestige_level) {
+			Player.SetPrestige (refund.prestige_level);
 		}
-		for (int i = 0; i < refundj.highest_car_researched; i++) {
+		for (int i = 0; i < refund.highest_car_researched; i++) {
 			StartCoroutine( Production.Instance.EndDevelopment (i,0f));
 		}
 
-		ApplyRefundForBuildings (refundj);
+		ApplyRefundForBuildings (refund);
 
 	}
 
-	void ApplyRefundForBuildings(RefundJSON refundj){
+	void ApplyRefundForBuildings(RefundJSON refund){
 
 			// Check if building was upgraded
-			if (refundj.highest_building_lvl >= 1) {
+			if (refund.highest_building_lvl >= 1) {
 
 				StartCoroutine (Sounds.Instance.DisableSoundsForATime (2));
 
@@ -62,20 +62,20 @@ public class RefundFromApi : MonoBehaviour {
 					if (stand.state == StandState.Available || stand.state == StandState.Hidden ) {
 						stand.BuildingCompleted ();
 					}
-					while (stand.level < refundj.highest_building_lvl && !stand.IsAtMaxLevel ()) {					
+					while (stand.level < refund.highest_building_lvl && !stand.IsAtMaxLevel ()) {					
 						stand.UpgradingCompleted ();
 					}
 				}
 
 				Parking.Instance.appearance.updateAppearance = false;
-				while (Parking.Instance.level < refundj.highest_building_lvl && !Parking.Instance.IsAtMaxLevel ()) {
+				while (Parking.Instance.level < refund.highest_building_lvl && !Parking.Instance.IsAtMaxLevel ()) {
 					Parking.Instance.UpgradingCompleted ();
 				}
 
 				Parking.Instance.appearance.updateAppearance = true;
 				Parking.Instance.appearance.UpdateAppearance ();	
 
-				while (Storehouse.Instance.level < refundj.highest_building_lvl && !Storehouse.Instance.IsAtMaxLevel ()) {
+				while (Storehouse.Instance.level < refund.highest_building_lvl && !Storehouse.Instance.IsAtMaxLevel ()) {
 					Storehouse.Instance.UpgradingCompleted ();
 				}
 

@@ -5,13 +5,13 @@ public class BankruptcyPanel : Singleton<BankruptcyPanel>
 {
 	public void Show()
 	{
-		Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, "Upadłość", Background.Large, Panel.Bankruptcy, true, Direction.Left, delegate(GameObject i)
+		Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, "Upadłość", Background.Large, Panel.Bankruptcy, true, Direction.Left, delegate(GameObject panel)
 		{
-			i.transform.Find("New game").GetComponent<Button>().onClick.AddListener(delegate
+			panel.transform.Find("New game").GetComponent<Button>().onClick.AddListener(delegate
 			{
 				base.StartCoroutine(Singleton<Bankruptcy>.Instance.NewGame());
 			});
-			i.transform.Find("Close").GetComponent<Button>().onClick.AddListener(delegate
+			panel.transform.Find("Close").GetComponent<Button>().onClick.AddListener(delegate
 			{
 				Singleton<PanelManager>.Instance.TryToClosePanel(Panel.Bankruptcy);
 			});

@@ -46,10 +46,10 @@ public class Prestige : MonoBehaviour
         panel.transform.Find("Progress").GetComponent<Slider>().value = (float) Singleton<Player>.Instance.earnedMoneyCurrentPrestige / (float) moneyRequired;
         panel.transform.Find("Progress/Text").GetComponent<UnityEngine.UI.Text>().text = DisplayedAmount.GetDisplayedAmount(Singleton<Player>.Instance.earnedMoneyCurrentPrestige) + " / " + DisplayedAmount.GetDisplayedAmount(moneyRequired);
 
-        var toSell = panel.transform.Find("Browse the offer").GetComponent<Button>();
-        toSell.gameObject.SetActive(CanSellFactory());
-        toSell.onClick.RemoveAllListeners();
-        toSell.onClick.AddListener(StateInputButtonClicked);
+        var browseOfferButton = panel.transform.Find("Browse the offer").GetComponent<Button>();
+        browseOfferButton.gameObject.SetActive(CanSellFactory());
+        browseOfferButton.onClick.RemoveAllListeners();
+        browseOfferButton.onClick.AddListener(BrowseOfferButtonClicked);
     }
 
     public void ShowStatePanel(bool show)
@@ -67,7 +67,7 @@ public class Prestige : MonoBehaviour
             null, null, null, false, false);
     }
 
-    private void StateInputButtonClicked()
+    private void BrowseOfferButtonClicked()
     {
         Singleton<PanelManager>.Instance.TryToClosePanel(Panel.PrestigeState);
         ShowOfferPanel(true);

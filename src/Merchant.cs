@@ -6,11 +6,11 @@ using UnityEngine.UI;
 
 public class Merchant : Singleton<Merchant>
 {
-    private int parking_cars_to_gain_token = 8;
+    private int parking_cars_required = 8;
     private double display_animation_every_hours = 8;
-    private double display_animation_every_minutes_if_parking_cars_are_0 = 30;
+    private double postpone_minutes_if_too_few_parking_cars = 30;
 
-	private GameObject Animation;
+	private GameObject merchantAnimation;
 
 	const float CHECK_EVERY_SECONDS = 60f;
 	public MerchantData data;
@@ -63,19 +63,19 @@ public class Merchant : Singleton<Merchant>
 
 	bool IsEnoughParkingCars()
 	{
-		return Singleton<Parking>.Instance.data.parkingCars.Count >= parking_cars_to_gain_token;
+		return Singleton<Parking>.Instance.data.parkingCars.Count >= parking_cars_required;
 	}
 
 	public bool AnimationIsVisible()
     {
-		return Animation != null;
+		return merchantAnimation != null;
     }
 
 	private void ShowAnimation()
 	{
-		Animation = (GameObject)Instantiate(Resources.Load("Animations/Mechant animation"), transform);
+		merchantAnimation = (GameObject)Instantiate(Resources.Load("Animations/Mechant animation"), transform);
 
-		foreach (Transform child in Animation.transform)
+		foreach (Transform child in merchantAnimation.transform)
 		{
 			child.gameObject.GetComponent<Button>().onClick.AddListener(ShowPanel);
 		}
@@ -88,7 +88,7 @@ public class Merchant : Singleton<Merchant>
 		if (IsEnoughParkingCars() == false)
 		{
 			DestroyAnimation();
-			SetNextDateTimeOfAppearance(nextDateTimeOfAppearance.AddMinutes(display_animation_every_minutes_if_parking_cars_are_0));
+			SetNextDateTimeOfAppearance(nextDateTimeOfAppearance.AddMinutes(postpone_minutes_if_too_few_parking_cars));
 		}
 	}
 
@@ -102,8 +102,8 @@ public class Merchant : Singleton<Merchant>
 
 	private void DestroyAnimation()
     {
-		Destroy(Animation);
-		Animation = null;
+		Destroy(merchantAnimation);
+		merchantAnimation = null;
 	}
 
 	public void MoveAnimationToTheRight()

@@ -47,9 +47,9 @@ public class TopBarPaymentAnimation : Singleton<TopBarPaymentAnimation>
 
     public void Show(Vector3 position, AnimationSprite type)
     {
-        GameObject targetPos = new GameObject();
-        targetPos.transform.position = position;
-        StartCoroutine(Show(targetPos, type, true, true));
+        GameObject startObject = new GameObject();
+        startObject.transform.position = position;
+        StartCoroutine(Show(startObject, type, true, true));
     }
 
     public IEnumerator Show(GameObject imageInstance, AnimationSprite type, bool destroyTargetObject, bool moveToInstance)

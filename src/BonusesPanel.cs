@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using TMPro;
 using I2.Loc;
@@ -11,7 +10,7 @@ public class BonusesPanel : Singleton<BonusesPanel>
 {
 	public void Show(bool hasResolution)
 	{
-		Singleton<PanelManager>.Instance.ShowPanel(gameObject, "Bonusy", Background.Stand, Panel.Bonuses, true, Direction.Right, (UnityAction<GameObject>)InformationInPanel, null, (UnityAction<GameObject>)UpdateInformationInBonusesContainers, null, (UnityAction)delegate { Singleton<Tutorial>.Instance.TryToHide(TutorialStep.Bonuses); }, false, false);
+		Singleton<PanelManager>.Instance.ShowPanel(gameObject, "Bonusy", Background.Stand, Panel.Bonuses, true, Direction.Right, InformationInPanel, null, UpdateInformationInBonusesContainers, null, delegate { Singleton<Tutorial>.Instance.TryToHide(TutorialStep.Bonuses); }, false, false);
 		StartCoroutine(Singleton<Tutorial>.Instance.TryToShowWithDelay(TutorialStep.Bonuses));
 	}
 

@@ -13,7 +13,7 @@ public class Sounds : Singleton<Sounds>
 
 	private AudioSource source;
 
-	private AudioSource source2;
+	private AudioSource soundSource;
 
 	private AudioClip music;
 
@@ -21,11 +21,11 @@ public class Sounds : Singleton<Sounds>
 
 	private const string MUSIC_FILENAME = "Music.mp3";
 
-	private string sounds;
+	private string soundsFolderUrl;
 
 	private const float VOLUME = 0.25f;
 
-	private static bool musicIsPaused;
+	private static bool musicIsPlaying;
 
 	private void Start()
 	{
@@ -52,10 +52,10 @@ public class Sounds : Singleton<Sounds>
 
 		else
 		{
-			this.sounds = "file://" + Application.streamingAssetsPath.Replace("//", "/") + "//Sounds//";
+			this.soundsFolderUrl = "file://" + Application.streamingAssetsPath.Replace("//", "/") + "//Sounds//";
 			this.source = base.gameObject.AddComponent<AudioSource>();
-			this.source2 = base.gameObject.AddComponent<AudioSource>();
-			this.source2.volume = 0.25f;
+			this.soundSource = base.gameObject.AddComponent<AudioSource>();
+			this.soundSource.volume = 0.25f;
 			base.StartCoroutine(LoadMusic());
 			foreach (SoundName soundName in Enum.GetValues(typeof(SoundName)))
 			{
@@ -90,7 +90,7 @@ public class Sounds : Singleton<Sounds>
 
 	private IEnumerator LoadSound(SoundName soundName)
 	{
-		WWW www = new WWW(this.sounds + soundName.ToString() + ".mp3");
+		WWW www = new WWW(this.soundsFolderUrl + soundName.ToString() + ".mp3");
 		yield return www;
 		this.soundsLoaded.Add(soundName, www.GetAudioClip(false, false, AudioType.MPEG));
 	}
@@ -105,7 +105,7 @@ public class Sounds : Singleton<Sounds>
 
 	private IEnumerator LoadMusic()
 	{
-		WWW www = new WWW(this.sounds + MUSIC_FILENAME);
+		WWW www = new WWW(this.soundsFolderUrl + MUSIC_FILENAME);
 		yield return www;
 		this.music = www.GetAudioClip(false, false, AudioType.MPEG);
 		OnMusicLoaded(0);
@@ -113,7 +113,7 @@ public class Sounds : Singleton<Sounds>
 
 	public void PlayMusic()
 	{
-		if (musicIsPaused)
+		if (musicIsPlaying)
 		{
 			return;
 		}
@@ -132,7 +132,7 @@ public class Sounds : Singleton<Sounds>
 		{
 			this.source.UnPause();
 		}
-		musicIsPaused = true;
+		musicIsPlaying = true;
 	}
 
 
@@ -148,7 +148,7 @@ public class Sounds : Singleton<Sounds>
 			//Code for iOS as before
 			else if (this.soundsLoaded.ContainsKey(soundName))
 			{
-				this.source2.PlayOneShot(this.soundsLoaded[soundName]);
+				this.soundSource.PlayOneShot(this.soundsLoaded[soundName]);
 			}
 		}
 	}
@@ -164,7 +164,7 @@ public class Sounds : Singleton<Sounds>
 		{
 			this.source.Pause();
 		}
-		musicIsPaused = false;
+		musicIsPlaying = false;
 	}
 
 	public void StopSounds()
@@ -175,7 +175,7 @@ public class Sounds : Singleton<Sounds>
 		}
 		else
 		{
-			this.source2.Stop();
+			this.soundSource.Stop();
 		}
 	}
 }

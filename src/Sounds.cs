@@ -36,7 +36,7 @@ public class Sounds : Singleton<Sounds>
 		if (Application.platform == RuntimePlatform.Android)
 		{
 			//Load music file as such
-			this.musicId = ANAMusic.load("Sounds/Music.mp3", false, true, this.OnMusicLoaded);
+			this.musicId = ANAMusic.load(MUSIC_FOLDER + MUSIC_FILENAME, false, true, this.OnMusicLoaded);
 			//Setup if you need a specific number of audio streams playing at once. All sounds loaded with "load()" after this are also stored in your pool below
 			AndroidNativeAudio.makePool(Enum.GetValues(typeof(SoundName)).Length);
 			//Loop through all sounds and load as an android sound
@@ -55,7 +55,7 @@ public class Sounds : Singleton<Sounds>
 			this.soundsFolderUrl = "file://" + Application.streamingAssetsPath.Replace("//", "/") + "//Sounds//";
 			this.source = base.gameObject.AddComponent<AudioSource>();
 			this.soundSource = base.gameObject.AddComponent<AudioSource>();
-			this.soundSource.volume = 0.25f;
+			this.soundSource.volume = VOLUME;
 			base.StartCoroutine(LoadMusic());
 			foreach (SoundName soundName in Enum.GetValues(typeof(SoundName)))
 			{
@@ -143,7 +143,7 @@ public class Sounds : Singleton<Sounds>
 			if (Application.platform == RuntimePlatform.Android)
 			{
 				//Play sound using sound name loaded 
-				AndroidNativeAudio.play(this.soundsLoadedAndroid[soundName], 0.25f, 0.25f, 1, 0, 1f);
+				AndroidNativeAudio.play(this.soundsLoadedAndroid[soundName], VOLUME, VOLUME, 1, 0, 1f);
 			}
 			//Code for iOS as before
 			else if (this.soundsLoaded.ContainsKey(soundName))

@@ -23,7 +23,7 @@ public class ButtonSound :MonoBehaviour
 			eventID = EventTriggerType.PointerClick,
 			callback = new EventTrigger.TriggerEvent()
 		};
-		entry.callback.AddListener((data) => { OnClick((BaseEventData)data); });
+		entry.callback.AddListener((data) => { OnClick(data); });
 		trigger.triggers.Add(entry);
 	}
 

@@ -50,7 +50,7 @@ public sealed class CameraFit : MonoBehaviour
     {
         try
         {
-            if ((UnityEngine.Object)this.GetComponent<Camera>() && this.GetComponent<Camera>().orthographic)
+            if (this.GetComponent<Camera>() && this.GetComponent<Camera>().orthographic)
             {
                 this.ComputeResolution();
             }

@@ -7,7 +7,7 @@ public class ShowHideGameObject : Singleton<ShowHideGameObject>
 {
     public void ShowGameObject(UnityEngine.GameObject target)
     {
-        UnityEngine.Object.Destroy((UnityEngine.Object)target.GetComponent<UnityEngine.CanvasGroup>());
+        UnityEngine.Object.Destroy(target.GetComponent<UnityEngine.CanvasGroup>());
     }
 
     public void HideGameObject(UnityEngine.GameObject target)

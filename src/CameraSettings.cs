@@ -4,8 +4,8 @@ public class CameraSettings : Singleton<CameraSettings>
 {
     public static bool canScroll;
 
-    private float originCameraSizer;
-    private float originCameraSizerAndPosition;
+    private float screenAspect;
+    private float originCameraSize;
     private Vector3 lastMousePosition;
 
     private float minZoomDistance = 0.5f;
@@ -32,13 +32,13 @@ public class CameraSettings : Singleton<CameraSettings>
     }
     private void TryToMoveCamera()
     {
-        if (originCameraSizer > maxScreenAspect)
+        if (screenAspect > maxScreenAspect)
         {
-            float speedOfHorizitonal = -1.5445f;
+            float maxHorizontalShift = -1.5445f;
 
-            float k = (originCameraSizer - maxScreenAspect) / (newMaxScreenAspect - maxScreenAspect);
+            float k = (screenAspect - maxScreenAspect) / (newMaxScreenAspect - maxScreenAspect);
 
-            gameCamera.transform.parent.position += new Vector3(speedOfHorizitonal * k, 0, 0);
+            gameCamera.transform.parent.position += new Vector3(maxHorizontalShift * k, 0, 0);
         }
     }
     private void StopCamera()
@@ -62,7 +62,7 @@ public class CameraSettings : Singleton<CameraSettings>
         }
         if (gameCamera.transform.localPosition.y < 0)
         {
-            float min = (originCameraSizerAndPosition - gameCamera.orthographicSize) * -1 - verticalMargin;
+            float min = (originCameraSize - gameCamera.orthographicSize) * -1 - verticalMargin;
             if (gameCamera.transform.localPosition.y < min)
             {
                 ReturnCamera(gameCamera.transform.localPosition.x, min);
@@ -70,7 +70,7 @@ public class CameraSettings : Singleton<CameraSettings>
         }
         if (gameCamera.transform.localPosition.y > 0)
         {
-            float max = originCameraSizerAndPosition - gameCamera.orthographicSize + verticalMargin;
+            float max = originCameraSize - gameCamera.orthographicSize + verticalMargin;
             if (gameCamera.transform.localPosition.y > max)
             {
                 ReturnCamera(gameCamera.transform.localPosition.x, max);
@@ -93,10 +93,10 @@ public class CameraSettings : Singleton<CameraSettings>
         float maxZoomMaxX = 5.6f;
         float maxZoomMinX = 0.675f;
 
-        originCameraSizer = (float)Screen.width / (float)Screen.height;
-        float Dif = maxScreenAspect - minScreenAspect;
-        float zDif = originCameraSizer - minScreenAspect;
-        float zProgress = 1 - zDif / Dif;
+        screenAspect = (float)Screen.width / (float)Screen.height;
+        float aspectRange = maxScreenAspect - minScreenAspect;
+        float aspectAboveMin = screenAspect - minScreenAspect;
+        float zProgress = 1 - aspectAboveMin / aspectRange;
 
         float MaxX = zeroZoomMaxX + zProgress * (maxZoomMaxX - zeroZoomMaxX);
         float MinX = zeroZoomMinX - zProgress * (zeroZoomMinX - maxZoomMinX);
@@ -118,7 +118,7 @@ public class CameraSettings : Singleton<CameraSettings>
     }
     private void Start()
     {
-        originCameraSizerAndPosition = gameCamera.orthographicSize;
+        originCameraSize = gameCamera.orthographicSize;
         originCameraZ = gameCamera.transform.localPosition.z;
         canScroll = true;
 
@@ -162,7 +162,7 @@ public class CameraSettings : Singleton<CameraSettings>
 
     private void ScrollScreen()
     {
-        if (canScroll && gameCamera.orthographicSize != originCameraSizerAndPosition)
+        if (canScroll && gameCamera.orthographicSize != originCameraSize)
         {
             //PC
             if (Application.platform == RuntimePlatform.WindowsEditor)
@@ -194,24 +194,24 @@ public class CameraSettings : Singleton<CameraSettings>
                 if (touch.phase == TouchPhase.Moved)//手指移動
                 {
                     //Up and down movement
-                    float dis = (new Vector3(0, touch.position.y, 0) - new Vector3(0, lastMousePosition.y, 0)).magnitude;//move distance
-                    if (dis > minDragDistance)
+                    float verticalDistance = (new Vector3(0, touch.position.y, 0) - new Vector3(0, lastMousePosition.y, 0)).magnitude;//move distance
+                    if (verticalDistance > minDragDistance)
                     {
                         float ud = Mathf.Sign(touch.position.y - lastMousePosition.y); //moving direction (1 up, -1 down)
                         if (ud != 0)
                         {
-                            gameCamera.transform.localPosition += new Vector3(0, dis * minMoveDistance, 0) * (ud > 0 ? -1 :
+                            gameCamera.transform.localPosition += new Vector3(0, verticalDistance * minMoveDistance, 0) * (ud > 0 ? -1 :
                                 1); // move
                         }
                     }
                     //Left and right movement
-                    float ff = (new Vector3(touch.position.x, 0, 0) - new Vector3(lastMousePosition.x, 0, 0)).magnitude;//move distance
-                    if (ff > minDragDistance)
+                    float horizontalDistance = (new Vector3(touch.position.x, 0, 0) - new Vector3(lastMousePosition.x, 0, 0)).magnitude;//move distance
+                    if (horizontalDistance > minDragDistance)
                     {
                         float lr = Mathf.Sign(touch.position.x - lastMousePosition.x);//moving direction (1 right, -1 left)
                         if (lr != 0)
                         {
-                            gameCamera.transform.localPosition += new Vector3(ff * minMoveDistance, 0, 0) * (lr > 0 ? -1
+                            gameCamera.transform.localPosition += new Vector3(horizontalDistance * minMoveDistance, 0, 0) * (lr > 0 ? -1
                                 : 1); //移動
                         }
                     }

@@ -18,23 +18,23 @@ void Start()
     {        
         float currentAspectRatio = (float)Screen.width / (float)Screen.height;
 
-        float maxX = -6.7f;
-        float minY = -8.9f;
-        float maxY = minY - maxX;
+        float worldMinXAtMinAspect = -6.7f;
+        float worldMinXAtMaxAspect = -8.9f;
+        float worldMinXChange = worldMinXAtMaxAspect - worldMinXAtMinAspect;
 
-        var aspectDff = CameraSettings.maxScreenAspect - CameraSettings.minScreenAspect;
-        aspectDiffrence = (currentAspectRatio - CameraSettings.minScreenAspect) / aspectDff;
+        var aspectRange = CameraSettings.maxScreenAspect - CameraSettings.minScreenAspect;
+        aspectDiffrence = (currentAspectRatio - CameraSettings.minScreenAspect) / aspectRange;
 
-        worldMinX = maxX + aspectDiffrence * maxY;
+        worldMinX = worldMinXAtMinAspect + aspectDiffrence * worldMinXChange;
         worldWidth = Mathf.Abs(worldMinX) * 2f;
 
         worldMinY = -5f;
         worldHeight = Mathf.Abs(worldMinY) * 2f;
 
-        float minX2 = -332f;
-        float maxX2 = -465f;
-        float minY2 = maxX2 - minX2;
-        rectMinX = minX2 + aspectDiffrence * minY2;
+        float rectMinXAtMinAspect = -332f;
+        float rectMinXAtMaxAspect = -465f;
+        float rectMinXChange = rectMinXAtMaxAspect - rectMinXAtMinAspect;
+        rectMinX = rectMinXAtMinAspect + aspectDiffrence * rectMinXChange;
         rectWidth = Mathf.Abs(rectMinX) * 2f;
 
         rectMinY = -281f;

@@ -61,13 +61,13 @@ public class Menu : Singleton<Menu>
         if (s != null)
         {
             flag.GetComponent<Image>().sprite = s;
-            var sz = s.bounds.size.x;
-            var sy = s.bounds.size.y;
-            var y1 = 2f;
-            var y = y1 - sz / sy;
-            var x = 9.3f;
+            var flagWidth = s.bounds.size.x;
+            var flagHeight = s.bounds.size.y;
+            var widestFlagAspect = 2f;
+            var aspectShortOfWidest = widestFlagAspect - flagWidth / flagHeight;
+            var shiftPerAspectUnit = 9.3f;
             RectTransform r = flag.GetComponent<RectTransform>();
-            r.localPosition = r.localPosition - new Vector3(y * x, 0, 0);
+            r.localPosition = r.localPosition - new Vector3(aspectShortOfWidest * shiftPerAspectUnit, 0, 0);
             flag.SetActive(true);
         }
         else

@@ -10,9 +10,9 @@ public class SettingsPanel : Singleton<SettingsPanel>
 
     private Button cloudSaveGameButton = null;
     private Button cloudLoadGameButton = null;
-    private Button FIleManagementButton = null;
+    private Button reportProblemButton = null;
 
-    private GameObject informationBackground;
+    private GameObject informationCloseButton;
 
     private TextMeshProUGUI informationPanelMessage;
 
@@ -56,8 +56,8 @@ public class SettingsPanel : Singleton<SettingsPanel>
 
         panel.transform.Find("New game").GetComponent<Button>().onClick.AddListener(ShowNewGamePanel);
         
-        FIleManagementButton = panel.transform.Find("Report problem").GetComponent<Button>();
-        FIleManagementButton.onClick.AddListener(ShowReportProblemPanel);
+        reportProblemButton = panel.transform.Find("Report problem").GetComponent<Button>();
+        reportProblemButton.onClick.AddListener(ShowReportProblemPanel);
 
         cloudLoadGameButton = panel.transform.Find("Load").GetComponent<Button>();
         cloudSaveGameButton = panel.transform.Find("Save").GetComponent<Button>();
@@ -120,8 +120,8 @@ public class SettingsPanel : Singleton<SettingsPanel>
             informationPanelMessage = panel.transform.Find("Information").GetComponent<TextMeshProUGUI>();
             informationPanelMessage.text = LocalizationManager.GetTextTranslation(message);
 
-            informationBackground = Singleton<PanelManager>.Instance.GetCloseButton(Panel.SaveGameCloudInformation).gameObject;
-            informationBackground.SetActive(false);
+            informationCloseButton = Singleton<PanelManager>.Instance.GetCloseButton(Panel.SaveGameCloudInformation).gameObject;
+            informationCloseButton.SetActive(false);
         }
     }
 
@@ -135,7 +135,7 @@ public class SettingsPanel : Singleton<SettingsPanel>
 
     private void ShowCloseButtonInInformationBackground()
     {
-        informationBackground.SetActive(true);
+        informationCloseButton.SetActive(true);
     }
     public void OnLoadError()
     {
@@ -159,7 +159,7 @@ public class SettingsPanel : Singleton<SettingsPanel>
     {
         cloudSaveGameButton.interactable = false;
         cloudLoadGameButton.interactable = false;
-        FIleManagementButton.interactable = false;
+        reportProblemButton.interactable = false;
     }
 
     private static void ExitGame()

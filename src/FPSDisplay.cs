@@ -5,14 +5,14 @@ public class FPSDisplay : MonoBehaviour
     float deltaTime = 0.0f;
     public GameObject fpsPlaceholder;
     string text;
-    UnityEngine.UI.Text thiusText;
+    UnityEngine.UI.Text fpsText;
     float fps;
     bool showAverage = false;
     long samples = 0;
     double average = 0;
     void Start()
     {
-        thiusText = fpsPlaceholder.GetComponent<UnityEngine.UI.Text>();
+        fpsText = fpsPlaceholder.GetComponent<UnityEngine.UI.Text>();
     }
 
     void Update()
@@ -31,7 +31,7 @@ public class FPSDisplay : MonoBehaviour
 			else
 			text = string.Format ("{0:0.0} fps", fps);
 		   
-            thiusText.text = text;
+            fpsText.text = text;
         }
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 public class Flags : Singleton<Flags>
 {
 	List<Sprite[]> spritesList = new List<Sprite[]>();
-	int stage = 3;
+	int flagSheetCount = 3;
 	// Start is called before the first frame update
 	void Start()
 	{
@@ -16,7 +16,7 @@ public class Flags : Singleton<Flags>
 	IEnumerator LoadSpritesInNextFrame()
 	{
 		yield return 0;
-		for (int i = 1; i <= stage; i++)
+		for (int i = 1; i <= flagSheetCount; i++)
 		{
 			var sprites = Resources.LoadAll<Sprite>("Sprites/Flags " + i);
 			spritesList.Add(sprites);

@@ -14,15 +14,15 @@ public class PanelAnimation : Singleton<PanelAnimation>
         var panelBRect = panelB.GetComponent<RectTransform>();
 
         bool isLeftOrRight = direction == Direction.Left || direction == Direction.Right;
-        float multipleItem = distance;
+        float travelDistance = distance;
 
-        if (!isLeftOrRight) multipleItem /= 2;
+        if (!isLeftOrRight) travelDistance /= 2;
 
-        if (isLeftOrRight) panelARect.anchoredPosition = panelBRect.anchoredPosition = new Vector2((direction == Direction.Left ? -1 : 1) * multipleItem, panelBRect.anchoredPosition.y);
-        else panelARect.anchoredPosition = panelBRect.anchoredPosition = new Vector2(panelBRect.anchoredPosition.x, -multipleItem);
+        if (isLeftOrRight) panelARect.anchoredPosition = panelBRect.anchoredPosition = new Vector2((direction == Direction.Left ? -1 : 1) * travelDistance, panelBRect.anchoredPosition.y);
+        else panelARect.anchoredPosition = panelBRect.anchoredPosition = new Vector2(panelBRect.anchoredPosition.x, -travelDistance);
 
         Vector2 beginPoint = panelBRect.anchoredPosition;
-        Vector2 endPoint = panelBRect.anchoredPosition + ((isLeftOrRight) ? new Vector2((direction == Direction.Left ? 1 : -1) * multipleItem, 0) : new Vector2(0, multipleItem));
+        Vector2 endPoint = panelBRect.anchoredPosition + ((isLeftOrRight) ? new Vector2((direction == Direction.Left ? 1 : -1) * travelDistance, 0) : new Vector2(0, travelDistance));
 
         float timeIndex = 0;
 

@@ -33,8 +33,8 @@ public class ReportProblem : Singleton<ReportProblem>
     private void SendReport()
     {
         Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(base.gameObject);
-        string task = descriptionInputField.text + " " + emailInputField.text + " " + SystemInfo.operatingSystem + " " + SystemInfo.deviceModel + " Version: " + Application.version;
-        Singleton<ApiManager>.Instance.AddErrorReport(task, SaveGame.GetSaveGameData(), () => Singleton<ReportProblemResultPanel>.Instance.ShowPanel(true), delegate
+        string report = descriptionInputField.text + " " + emailInputField.text + " " + SystemInfo.operatingSystem + " " + SystemInfo.deviceModel + " Version: " + Application.version;
+        Singleton<ApiManager>.Instance.AddErrorReport(report, SaveGame.GetSaveGameData(), () => Singleton<ReportProblemResultPanel>.Instance.ShowPanel(true), delegate
         {
             Singleton<PanelManager>.Instance.TryToClosePanel(Panel.ReportProblem);
             Singleton<NoInternetConnection>.Instance.OnNoInternetConnection();

@@ -24,9 +24,9 @@ public class ChoosingCountry : Singleton<ChoosingCountry>
 
     private Country[] countries;
 
-    private bool indexWasntChanged;
+    private bool wasCountryChosen;
 
-    private int currentlyChoosenCountry;
+    private int chosenCountryIndex;
 
     private UnityAction onCountryWasSaved;
 
@@ -78,7 +78,7 @@ public class ChoosingCountry : Singleton<ChoosingCountry>
     public void ShowPanel(UnityAction onCountryWasSaved)
     {
         this.onCountryWasSaved = onCountryWasSaved;
-        indexWasntChanged = false;
+        wasCountryChosen = false;
         Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(base.gameObject);
         Singleton<ApiManager>.Instance.GetCountries(delegate (Newtonsoft.Json.Linq.JArray countriesAsJson)
         {
@@ -116,16 +116,16 @@ public class ChoosingCountry : Singleton<ChoosingCountry>
 
     private void ReorderAndSaveCountries()
     {
-        List<Country> list = new List<Country>();
+        List<Country> popularCountries = new List<Country>();
         foreach (string sortedCountriesName in sortedCountriesNames)
         {
-            list.Add(this.countries.First((Country country) => country.country_name == sortedCountriesName));
+            popularCountries.Add(this.countries.First((Country country) => country.country_name == sortedCountriesName));
         }
-        list = (from country in list
+        popularCountries = (from country in popularCountries
                 orderby country.country_name
                 select country).ToList();
-        List<Country> list2 = new List<Country>();
-        list2.AddRange(list);
+        List<Country> orderedCountries = new List<Country>();
+        orderedCountries.AddRange(popularCountries);
         for (int num = this.countries.Length - 1; num >= 0; num--)
         {
             this.countries[num].country_name = this.countries[num].country_name.Replace("Republic of ", string.Empty);
@@ -134,17 +134,17 @@ public class ChoosingCountry : Singleton<ChoosingCountry>
                                  orderby country.country_name
                                  select country)
         {
-            list2.Add(item);
+            orderedCountries.Add(item);
         }
-        RemoveIncorrectCountryNames(list2);
+        RemoveIncorrectCountryNames(orderedCountries);
         Country[] array = this.countries;
         if (array.Any((Country country) => country.country_name == "Other"))
         {
-            Country otherCountry = list2.First((Country country) => country.country_name == "Other");
-            list2.Remove(otherCountry);
-            list2.Insert(sortedCountriesNames.Count, otherCountry);
+            Country otherCountry = orderedCountries.First((Country country) => country.country_name == "Other");
+            orderedCountries.Remove(otherCountry);
+            orderedCountries.Insert(sortedCountriesNames.Count, otherCountry);
         }
-        this.countries = list2.ToArray();
+        this.countries = orderedCountries.ToArray();
         Country[] array2 = this.countries;
         foreach (Country country2 in array2)
         {
@@ -207,10 +207,10 @@ public class ChoosingCountry : Singleton<ChoosingCountry>
 
     private void OnCountryWasSelected(int index)
     {
-        currentlyChoosenCountry = index;
-        if (!indexWasntChanged)
+        chosenCountryIndex = index;
+        if (!wasCountryChosen)
         {
-            indexWasntChanged = true;
+            wasCountryChosen = true;
             float x = 100f;
             labelRect.anchoredPosition += new Vector2(x, 0f);
             turnImage.color = new Color(1f, 1f, 1f, 1f);
@@ -223,7 +223,7 @@ public class ChoosingCountry : Singleton<ChoosingCountry>
     {
         Singleton<PanelManager>.Instance.TryToClosePanel(Panel.ChoosingCountry);
         Singleton<PanelManager>.Instance.ShowOnlyBackgroundForPanel(base.gameObject);
-        string countryCode = countries[currentlyChoosenCountry].country_code;
+        string countryCode = countries[chosenCountryIndex].country_code;
         Singleton<ApiManager>.Instance.SavePlayersCountryCode(countryCode, delegate
         {
             Singleton<Player>.Instance.countryCode = countryCode;

@@ -137,16 +137,14 @@ public class ChoosingCountry : Singleton<ChoosingCountry>
             orderedCountries.Add(item);
         }
         RemoveIncorrectCountryNames(orderedCountries);
-        Country[] array = this.countries;
-        if (array.Any((Country country) => country.country_name == "Other"))
+        if (this.countries.Any((Country country) => country.country_name == "Other"))
         {
             Country otherCountry = orderedCountries.First((Country country) => country.country_name == "Other");
             orderedCountries.Remove(otherCountry);
             orderedCountries.Insert(sortedCountriesNames.Count, otherCountry);
         }
         this.countries = orderedCountries.ToArray();
-        Country[] array2 = this.countries;
-        foreach (Country country2 in array2)
+        foreach (Country country2 in this.countries)
         {
             if (!countriesNamesData.names.ContainsKey(country2.country_code))
             {
@@ -193,8 +191,7 @@ public class ChoosingCountry : Singleton<ChoosingCountry>
     private void AddCountriesToDropdown()
     {
         countriesDropdown.options.Clear();
-        Country[] array = countries;
-        foreach (Country country in array)
+        foreach (Country country in countries)
         {
             countriesDropdown.options.Add(new Dropdown.OptionData(country.country_name, Singleton<Flags>.Instance.GetCountryFlag(country.country_code)));
         }

@@ -12,12 +12,12 @@ public class Achievements : Singleton<Achievements>
 		return data.achievements.Sum(a => a.amount);
 	}
 
-	public void AddOrSetAmountForAchievement(long amount, AchievementType type, bool hideMessage)
+	public void AddOrSetAmountForAchievement(long amount, AchievementType type, bool add)
 	{
 		Achievement achievement = data.achievements.FirstOrDefault(a => a.type == type);
-		long num = achievement.amount; long num2 = achievement.level; bool rewardCanBeCollected = achievement.rewardCanBeCollected;
-		achievement.AddOrSetAmount(amount, hideMessage);
-		AchievementsPanel.Instance.OnAddOrSetAmountForAchievement(num, num2, achievement, rewardCanBeCollected);
+		long previousAmount = achievement.amount; long previousLevel = achievement.level; bool rewardCouldBeCollected = achievement.rewardCanBeCollected;
+		achievement.AddOrSetAmount(amount, add);
+		AchievementsPanel.Instance.OnAddOrSetAmountForAchievement(previousAmount, previousLevel, achievement, rewardCouldBeCollected);
 		Save();
 	}
 

@@ -32,11 +32,11 @@ public class AchievementsPanel : Singleton<AchievementsPanel>
         Sounds.Instance.PlaySound(SoundName.CongratulationsAndAchievement);
     }
     
-    public void OnAddOrSetAmountForAchievement(long previousAmount, long newAmount, Achievement achievement, bool setAmount)
+    public void OnAddOrSetAmountForAchievement(long previousAmount, long previousLevel, Achievement achievement, bool rewardCouldBeCollected)
     {
         if (PanelManager.Instance.IsPanelVisible(Panel.Achievements))
         {
-            if (this.ShouldRefreshAchievementContainer(previousAmount, newAmount, achievement))
+            if (this.ShouldRefreshAchievementContainer(previousAmount, previousLevel, achievement))
             {
                 this.RefreshAchievementContainer(achievement);
             }
@@ -45,7 +45,7 @@ public class AchievementsPanel : Singleton<AchievementsPanel>
                 Destroy(achievement.container);
             }
         }
-        else if (!setAmount)
+        else if (!rewardCouldBeCollected)
         {
             if (achievement.rewardCanBeCollected)
             {
@@ -116,9 +116,9 @@ public class AchievementsPanel : Singleton<AchievementsPanel>
         container.transform.Find("Progress/Fill Area/Description").GetComponent<Text>().text = achievement.GetDescriptionOfProgress();
     }
 
-    private bool ShouldRefreshAchievementContainer(long previousAmount, long newAmount, Achievement achievement)
+    private bool ShouldRefreshAchievementContainer(long previousAmount, long previousLevel, Achievement achievement)
     {
-        return !achievement.NoMoreLevels() && (previousAmount != achievement.amount || newAmount != achievement.level);
+        return !achievement.NoMoreLevels() && (previousAmount != achievement.amount || previousLevel != achievement.level);
     }
     private bool ShouldDestroyAchievementContainer(Achievement achievement)
     {

@@ -11,7 +11,7 @@ public class AchievementsPanel : Singleton<AchievementsPanel>
 
     public Animator menuPulseAnimator;
     string pulse = "Pulse";
-    GameObject go;
+    GameObject unlockedAnimation;
 
     void PlayPulseAnimation()
     {
@@ -27,7 +27,7 @@ public class AchievementsPanel : Singleton<AchievementsPanel>
         if (!AchievementUnlockedAnimation.isPlaying)
         {
             AchievementUnlockedAnimation.isPlaying = true;
-            go = (GameObject)Instantiate(Resources.Load("Panels/Achievements/Achievement unlocked animation"), achievementUnlockedAnimationContainer.transform);
+            unlockedAnimation = (GameObject)Instantiate(Resources.Load("Panels/Achievements/Achievement unlocked animation"), achievementUnlockedAnimationContainer.transform);
         }
         Sounds.Instance.PlaySound(SoundName.CongratulationsAndAchievement);
     }
@@ -59,9 +59,9 @@ public class AchievementsPanel : Singleton<AchievementsPanel>
     {
         PanelManager.Instance.ShowPanel(gameObject, "Osiągnięcia", Background.Metal, Panel.Achievements, playSound, Direction.Right, (go) => this.InformationInPanel(go), null, null, null, () => TopBarPaymentAnimation.Instance.PanelsOnTop());
         StartOrStopMenuPulseAnimation(false);
-        if (this.go != null)
+        if (this.unlockedAnimation != null)
         {
-            Destroy(this.go);
+            Destroy(this.unlockedAnimation);
         }
         TopBarPaymentAnimation.Instance.TopBarOnTop();
     }
@@ -79,9 +79,9 @@ public class AchievementsPanel : Singleton<AchievementsPanel>
             {
                 continue;
             }
-            GameObject go2 = Instantiate(prefab, prefab.transform.parent);
-            go2.transform.Find("Image").GetComponent<Image>().sprite = sprites[achievementId - 1];
-            achievement.container = go2;
+            GameObject container = Instantiate(prefab, prefab.transform.parent);
+            container.transform.Find("Image").GetComponent<Image>().sprite = sprites[achievementId - 1];
+            achievement.container = container;
             InformationInAchievementContainer(achievement);
         }
         Destroy(prefab);

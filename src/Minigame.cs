@@ -24,7 +24,7 @@ public class Minigame : Singleton<Minigame>
     private const float MultiplierValue = 0.75f;
     private const float ImagesRotationSpeedMultiplier = 1.1f;
     private const int PointsForSearchedImage = 3;
-    private int NotSearchedImagesWereClicked;
+    private int Points;
     private const float TotalCountdownTime = 30f;
     private float LeftCountdownTime;
     private const float LastSecondsOfCountdown = 5f;
@@ -33,7 +33,7 @@ public class Minigame : Singleton<Minigame>
     private float DivisionConstantForMultiplier = 5f;
     private Sprite SoughtImage;
     private int SpritesIndex;
-    private bool ButtonsWereClicked;
+    private bool NewImagesWereSelected;
     private int MultiplierLimit = 3;
     private int PreviousMultiplier = 1;
     private const string PulseAnimatorParameter = "Pulse";
@@ -46,8 +46,8 @@ public class Minigame : Singleton<Minigame>
 
     private void OnSoughtImageWasCliked()
     {
-        ButtonsWereClicked = false;
-        NotSearchedImagesWereClicked += PointsForSearchedImage * GetMultiplier();
+        NewImagesWereSelected = false;
+        Points += PointsForSearchedImage * GetMultiplier();
         CurrentMultiplier += MultiplierValue;
         if (CurrentMultiplier > MultiplierLimit)
         {
@@ -103,7 +103,7 @@ public class Minigame : Singleton<Minigame>
 
         ShowResultPanel();
 
-        Singleton<CompanyTasks>.Instance.OnTaskEnded(NotSearchedImagesWereClicked, () => { }, () =>
+        Singleton<CompanyTasks>.Instance.OnTaskEnded(Points, () => { }, () =>
         {
             OnNoInternetConnectionAndOnServerError();
             Singleton<NoInternetConnection>.Instance.OnNoInternetConnection();
@@ -121,7 +121,7 @@ public class Minigame : Singleton<Minigame>
         TimeLeftText.text = LeftCountdownTime >= 0f ? (Convert.ToInt32(Math.Truncate(LeftCountdownTime)) + 1).ToString() + "s" : "0s";
         MultiplierText.text = LocalizationManager.GetTextTranslation("Mnożnik") + " " + GetMultiplier().ToString() + "x";
         MultiplierSlider.value = CurrentMultiplier - (float)Math.Truncate(CurrentMultiplier);
-        PointsText.text = LocalizationManager.GetTextTranslation("Punkty") + ":\n" + NotSearchedImagesWereClicked.ToString();
+        PointsText.text = LocalizationManager.GetTextTranslation("Punkty") + ":\n" + Points.ToString();
     }
 
     private void ShowResultPanel()
@@ -165,12 +165,12 @@ public class Minigame : Singleton<Minigame>
                 Singleton<Achievements>.Instance.AddAmountToAchievement(1, AchievementType.CompanyTask);
 
                 CurrentMultiplier = 1f;
-                NotSearchedImagesWereClicked = 0;
+                Points = 0;
                 InformationInPanel(panel);
                 LeftCountdownTime = TotalCountdownTime;
                 StartCoroutine(UpdateMinigame());
                 OnLastSecondsOfCountdown = false;
-                ButtonsWereClicked = false;
+                NewImagesWereSelected = false;
                 TryToSelectNewImages();
             }, null, null, null, OnCloseMinigamePanel, false, true);
     }
@@ -211,7 +211,7 @@ public class Minigame : Singleton<Minigame>
     
     private void InformationInResultPanel(GameObject panel)
     {
-        panel.transform.Find("Information").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Koniec czasu.\nTwój wynik to:") + " " + NotSearchedImagesWereClicked.ToString();
+        panel.transform.Find("Information").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Koniec czasu.\nTwój wynik to:") + " " + Points.ToString();
         panel.transform.Find("Close").GetComponent<Button>().onClick.AddListener(() =>
         {
             Singleton<PanelManager>.Instance.TryToClosePanel(Panel.MinigameResult);
@@ -228,9 +228,9 @@ public class Minigame : Singleton<Minigame>
 
     private void TryToSelectNewImages()
     {
-        if (!ButtonsWereClicked)
+        if (!NewImagesWereSelected)
         {
-            ButtonsWereClicked = true;
+            NewImagesWereSelected = true;
             if (RandomAvailableSpritesIndexes.Count == 0)
             {
                 System.Random random = new System.Random();

@@ -245,11 +245,9 @@ public class Minigame : Singleton<Minigame>
             bool soughtIsFirst = UnityEngine.Random.Range(0, 2) == 1;
             for (int i = 0; i < Images.Count; i++)
             {
-                int newIndex = i;
                 bool neededImage = randomlySelectedIndex == i;
-                bool needSwap = soughtIsFirst;
-                Images[newIndex].sprite = neededImage ? needSwap ? randomSoughtSprite : randomSprite : needSwap ? randomSprite : randomSoughtSprite;
-                Button button = Images[newIndex].GetComponent<Button>();
+                Images[i].sprite = neededImage ? soughtIsFirst ? randomSoughtSprite : randomSprite : soughtIsFirst ? randomSprite : randomSoughtSprite;
+                Button button = Images[i].GetComponent<Button>();
                 button.interactable = true;
                 button.onClick.RemoveAllListeners();
                 button.onClick.AddListener(() =>

@@ -37,15 +37,11 @@ public class AchievementUnlockedAnimation : MonoBehaviour
 
 	private void InstantiateCup()
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(cupPrefab, base.transform);
-		float num = 600f;
-		AddXPosition(gameObject, UnityEngine.Random.Range(0f, num));
-		gameObject.transform.SetSiblingIndex(0);
-		Rigidbody2D component = gameObject.GetComponent<Rigidbody2D>();
-		float num2 = 0.25f;
-		float num3 = 0.5f;
-		float num4 = 15000f;
-		component.AddForceAtPosition(new Vector2(UnityEngine.Random.Range(0f - num2, num2), 1f) * num4, new Vector2(0f, UnityEngine.Random.Range(0f - num3, num3)), ForceMode2D.Force);
+		GameObject cup = UnityEngine.Object.Instantiate(cupPrefab, base.transform);
+		AddXPosition(cup, UnityEngine.Random.Range(0f, 600f));
+		cup.transform.SetSiblingIndex(0);
+		Rigidbody2D body = cup.GetComponent<Rigidbody2D>();
+		body.AddForceAtPosition(new Vector2(UnityEngine.Random.Range(-0.25f, 0.25f), 1f) * 15000f, new Vector2(0f, UnityEngine.Random.Range(-0.5f, 0.5f)), ForceMode2D.Force);
 	}
 
 	private void Start()
@@ -54,8 +50,7 @@ public class AchievementUnlockedAnimation : MonoBehaviour
 		background = gameObject.GetComponent<RectTransform>();
 		gameObject.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(CloseAnimation));
 		cupPrefab = base.transform.Find("Cup").gameObject;
-		float num = 113f;
-		iTween.ValueTo(base.gameObject, iTween.Hash("from", 0f, "to", num, "time", 0.75f, "onupdate", "UpdateBackgroundPosition", "oncomplete", "CupsAnimation"));
+		iTween.ValueTo(base.gameObject, iTween.Hash("from", 0f, "to", 113f, "time", 0.75f, "onupdate", "UpdateBackgroundPosition", "oncomplete", "CupsAnimation"));
 		StartCoroutine(Stop(5f));
 	}
 

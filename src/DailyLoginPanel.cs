@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class DailyLoginPanel : Singleton<DailyLoginPanel> {
 
 	public Animator menuPulseAnimator;
-	private TextMeshProUGUI timeToNextRewardWhenVideoAdCollectableText;
+	private TextMeshProUGUI timeToNextRewardText;
 	private Animator collectButtonAnimator;
 	private float timeBetweenTextRefresh = 1f;
 	private string pulse = "Pulse";
@@ -65,7 +65,7 @@ public class DailyLoginPanel : Singleton<DailyLoginPanel> {
             rewards[i].UpdateAppearance();
 		}
 
-		timeToNextRewardWhenVideoAdCollectableText = panel.transform.Find ("Time to collection").GetComponent<TextMeshProUGUI> ();
+		timeToNextRewardText = panel.transform.Find ("Time to collection").GetComponent<TextMeshProUGUI> ();
 
 		Button collectButton = panel.transform.Find ("Collect").GetComponent <Button> ();
 		bool isRewardCollectable = Singleton<DailyLogin>.Instance.CanRewardBeCollected ();
@@ -79,8 +79,8 @@ public class DailyLoginPanel : Singleton<DailyLoginPanel> {
 	}
 
 	private IEnumerator UpdateAppearance () {
-		while (timeToNextRewardWhenVideoAdCollectableText != null) {
-			timeToNextRewardWhenVideoAdCollectableText.text = LocalizationManager.GetTextTranslation ("Czas do odbioru:") + " " +
+		while (timeToNextRewardText != null) {
+			timeToNextRewardText.text = LocalizationManager.GetTextTranslation ("Czas do odbioru:") + " " +
 				DisplayedLeftTime.WithoutSquareBracketsAndWithoutZeros ((float)(Singleton<DailyLogin>.Instance.nearestTimeWhenPlayerCanCollectReward - Player.DateTimeUtcNow ()).TotalSeconds);
 			
 			yield return new WaitForSeconds (timeBetweenTextRefresh);

@@ -11,7 +11,7 @@ public class DailyLogin : Singleton<DailyLogin>
 
     private DailyLoginData playerDailyLoginData;
 
-    private double deltaTime;
+    private double daysBetweenRewards;
 
     private int numberOfRewards = 6;
 
@@ -63,7 +63,7 @@ public class DailyLogin : Singleton<DailyLogin>
 
         if (FinalRewardWasCollected())
         {
-            AddNewDataToRewardsTable(startInPast: false, startAfterThan: rewards.Last().nearestTimeWhenPlayerCanCollectReward.AddDays(1));
+            AddNewDataToRewardsTable(startInPast: false, showAllTicksUntil: rewards.Last().nearestTimeWhenPlayerCanCollectReward.AddDays(1));
         }
 
         UpdateDataInRewardsTable();
@@ -92,19 +92,19 @@ public class DailyLogin : Singleton<DailyLogin>
 
     }
 
-    public void AddNewDataToRewardsTable(bool startInPast, System.DateTime startAfterThan = new System.DateTime())
+    public void AddNewDataToRewardsTable(bool startInPast, System.DateTime showAllTicksUntil = new System.DateTime())
     {
-        deltaTime = 1;
+        daysBetweenRewards = 1;
 
         if (Singleton<Testing>.Instance != null && Singleton<Testing>.Instance.dailyLoginShorterTime)
         {
-            deltaTime = 0.00025; // 21,6 seconds
+            daysBetweenRewards = 0.00025; // 21,6 seconds
         }
 
         playerDailyLoginData = new DailyLoginData
         {
             rewards = new DailyLoginReward[numberOfRewards],
-            timeWhenToShowAllTicks = startAfterThan
+            timeWhenToShowAllTicks = showAllTicksUntil
         };
 
         for (int i = 0; i < numberOfRewards; ++i)
@@ -117,13 +117,13 @@ public class DailyLogin : Singleton<DailyLogin>
 
                 if (startInPast)
                 {
-                    rewards[i].nearestTimeWhenPlayerCanCollectReward = rewards[i].nearestTimeWhenPlayerCanCollectReward.AddDays(-deltaTime);
+                    rewards[i].nearestTimeWhenPlayerCanCollectReward = rewards[i].nearestTimeWhenPlayerCanCollectReward.AddDays(-daysBetweenRewards);
                 }
             }
 
             else
             {
-                rewards[i].nearestTimeWhenPlayerCanCollectReward = rewards[i - 1].nearestTimeWhenPlayerCanCollectReward.AddDays(deltaTime);
+                rewards[i].nearestTimeWhenPlayerCanCollectReward = rewards[i - 1].nearestTimeWhenPlayerCanCollectReward.AddDays(daysBetweenRewards);
             }
         }
 

@@ -146,7 +146,7 @@ public class DailyLogin : Singleton<DailyLogin>
     {
         DailyLoginReward dailyLoginRewardWithLowestTime = rewards[0];
 
-        if (!rewards.Any(p => p.WillCanCollect()))
+        if (!rewards.Any(p => p.CanCollectLater()))
         {
             if (rewards.Any(p => p.state == RewardState.CanCollect))
             {
@@ -156,7 +156,7 @@ public class DailyLogin : Singleton<DailyLogin>
 
         else
         {
-            dailyLoginRewardWithLowestTime = rewards.First(p => p.WillCanCollect());
+            dailyLoginRewardWithLowestTime = rewards.First(p => p.CanCollectLater());
         }
 
         nearestTimeWhenPlayerCanCollectReward =

@@ -22,7 +22,7 @@ public class DailyLoginReward
         return state != RewardState.Collected && Player.DateTimeUtcNow() >= nearestTimeWhenPlayerCanCollectReward;
     }
 
-    public bool WillCanCollect()
+    public bool CanCollectLater()
     {
         return state != RewardState.Collected && Player.DateTimeUtcNow() < nearestTimeWhenPlayerCanCollectReward;
     }

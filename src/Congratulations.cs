@@ -12,7 +12,7 @@ public class Congratulations : Singleton<Congratulations>
 		{
 			Transform infoTransform = panel.transform.Find("Information");
 			TMPro.TextMeshProUGUI infoText = infoTransform.GetComponent<TMPro.TextMeshProUGUI>();
-			infoText.text = (type == default(CongratulationsType) ? I2.Loc.LocalizationManager.GetTextTranslation("Wybudowałeś całą linię produkcyjną!") : I2.Loc.LocalizationManager.GetTextTranslation("Gratuluje, właśnie założyłeś spółkę!"));
+			infoText.text = (type == CongratulationsType.AllStandsBuilt ? I2.Loc.LocalizationManager.GetTextTranslation("Wybudowałeś całą linię produkcyjną!") : I2.Loc.LocalizationManager.GetTextTranslation("Gratuluje, właśnie założyłeś spółkę!"));
 			Button okbutton = panel.transform.Find("OK button").GetComponent<Button>();
 
 			okbutton.onClick.AddListener(() => { PanelManager.Instance.TryToClosePanel(Panel.Congratulations); });

@@ -24,10 +24,10 @@ public class Achievement
 	[JsonIgnore]
 	public GameObject container;
 
-	public Achievement(AchievementType type, string name, List<long> amountsRequired, List<int> rewards, bool subtractAmountOnCollectingReward = true, long amount = 0)
+	public Achievement(AchievementType type, string target, List<long> amountsRequired, List<int> rewards, bool subtractAmountOnCollectingReward = true, long amount = 0)
 	{
 		this.type = type;
-		target = name;
+		this.target = target;
 		this.amountsRequired = amountsRequired;
 		this.rewards = rewards;
 		this.subtractAmountOnCollectingReward = subtractAmountOnCollectingReward;

@@ -54,7 +54,7 @@ public class Achievement
 
 	public float GetProgress()
 	{
-		return (float)amount / (float)amountsRequired[level];
+		return (float)amount / amountsRequired[level];
 	}
 
 	public void AddOrSetAmount(long amount, bool add)

@@ -109,8 +109,8 @@ public class Tutorial : Singleton<Tutorial> {
     private TutorialMessageData m_CurrentlyShownTutorialStep;
 
     private List<GameObject> m_TutorialObjects = new List<GameObject>();
-    private readonly Color m_DesactivedColor = new Color(0.8f, 0.8f, 0.8f);
-    private readonly Color m_ActivedColor = new Color(1, 1, 1);
+    private readonly Color m_DisabledColor = new Color(0.8f, 0.8f, 0.8f);
+    private readonly Color m_EnabledColor = new Color(1, 1, 1);
 
     #endregion
 
@@ -190,13 +190,13 @@ public class Tutorial : Singleton<Tutorial> {
     public void DisableButton(Button button, bool image) {
         if (!TutorialData.skip) {
             button.interactable = false;
-            if (image) button.GetComponent<Image>().color = m_DesactivedColor;
+            if (image) button.GetComponent<Image>().color = m_DisabledColor;
         }
     }
 
     public void EnableButton(Button button, bool image) {
         button.interactable = true;
-        if (image) button.GetComponent<Image>().color = m_ActivedColor;
+        if (image) button.GetComponent<Image>().color = m_EnabledColor;
     }
 
     public void UpdateButtons(bool enabled) {
@@ -208,7 +208,7 @@ public class Tutorial : Singleton<Tutorial> {
         }
 
         foreach (Image image in disabledButtonImages) {
-            image.color = (enabled == true) ? m_ActivedColor : m_DesactivedColor;
+            image.color = (enabled == true) ? m_EnabledColor : m_DisabledColor;
         }
     }
 

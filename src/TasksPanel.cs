@@ -72,8 +72,8 @@ public class TasksPanel : Singleton<TasksPanel>
 
 	private void InstantiateWaitingForNewTaskPanel(GameObject panel)
 	{
-		TextMeshProUGUI timeToAvaliable = panel.transform.Find("Left time").GetComponent<TextMeshProUGUI>();
-		StartCoroutine(UpdateTimeWhenNewTaskWillBeAvailable(timeToAvaliable));
+		TextMeshProUGUI leftTimeText = panel.transform.Find("Left time").GetComponent<TextMeshProUGUI>();
+		StartCoroutine(UpdateTimeWhenNewTaskWillBeAvailable(leftTimeText));
 		Button skipButton = panel.transform.Find("Skip").GetComponent<Button>();
 		skipButton.onClick.AddListener(delegate
 		{
@@ -102,9 +102,9 @@ public class TasksPanel : Singleton<TasksPanel>
 	{
 		if(_totalSeconds > 0)
 			yield return new WaitForSeconds(_totalSeconds);
-		bool showNewTaskIfWeWere = _totalSeconds > 0;
+		bool showGameNotification = _totalSeconds > 0;
 		if(state == TasksState.WaitingForNewTask)
-			Singleton<Tasks>.Instance.NewTasksAreAvailable(showNewTaskIfWeWere);
+			Singleton<Tasks>.Instance.NewTasksAreAvailable(showGameNotification);
 	}
 
 	IEnumerator UpdateTimeWhenNewTaskWillBeAvailable(TextMeshProUGUI _text)

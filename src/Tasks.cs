@@ -217,8 +217,8 @@ public class Tasks : Singleton<Tasks>
         else
             data.tasksToSelectFrom = new List<Task>();
 
-        int tasksSelectFromExpensiveCars = 2;
-        List<CarInformation> mostExpensiveCars = Singleton<Production>.Instance.GetMostExpensiveCars(tasksSelectFromExpensiveCars);
+        int numberOfMostExpensiveCars = 2;
+        List<CarInformation> mostExpensiveCars = Singleton<Production>.Instance.GetMostExpensiveCars(numberOfMostExpensiveCars);
 
         for (int i = 0; i < numberOfTasksToSelectFrom; i++)
         {

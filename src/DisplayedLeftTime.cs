@@ -3,17 +3,17 @@ using UnityEngine;
 
 public class DisplayedLeftTime : MonoBehaviour
 {
-    static string Hours(TimeSpan A) {
-        return (A.Days * 24 + A.Hours).ToString().PadLeft(2, '0');
+    static string Hours(TimeSpan time) {
+        return (time.Days * 24 + time.Hours).ToString().PadLeft(2, '0');
     }
-    static string Seconds(TimeSpan A)
+    static string Seconds(TimeSpan time)
     {
-        return A.Seconds.ToString().PadLeft(2, '0');
+        return time.Seconds.ToString().PadLeft(2, '0');
     }
 
-    static string Minutes(TimeSpan A)
+    static string Minutes(TimeSpan time)
     {
-        return A.Minutes.ToString().PadLeft(2, '0');
+        return time.Minutes.ToString().PadLeft(2, '0');
     }
 
     public static string WithoutSquareBrackets(float seconds)

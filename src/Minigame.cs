@@ -44,7 +44,7 @@ public class Minigame : Singleton<Minigame>
         return AllAvailableSprites[index * 2 + (searchedSprite ? 1 : 0)];
     }
 
-    private void OnSoughtImageWasCliked()
+    private void OnSoughtImageWasClicked()
     {
         NewImagesWereSelected = false;
         Points += PointsForSearchedImage * GetMultiplier();
@@ -60,7 +60,7 @@ public class Minigame : Singleton<Minigame>
         Singleton<Sounds>.Instance.PlaySound(SoundName.ButtonPressed);
     }
 
-    private void OnNotSoughtImageWasCliked()
+    private void OnNotSoughtImageWasClicked()
     {
         CurrentMultiplier = 0f;
         Singleton<Sounds>.Instance.PlaySound(SoundName.CompanyTaskError);
@@ -254,11 +254,11 @@ public class Minigame : Singleton<Minigame>
                 {
                     if (neededImage)
                     {
-                        OnSoughtImageWasCliked();
+                        OnSoughtImageWasClicked();
                     }
                     else
                     {
-                        OnNotSoughtImageWasCliked();
+                        OnNotSoughtImageWasClicked();
                         button.interactable = false;
                         Images[button.transform.GetSiblingIndex()].color = InvisibleImageColor;
                     }

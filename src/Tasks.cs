@@ -239,13 +239,13 @@ public class Tasks : Singleton<Tasks>
 
         // Calculates time
 
-        float priceForBuildingInSeconds = randomCarFromMostExpensive.GetCarConstructionTime() * multiplier * 1.5f;
+        float timeForBuildingInSeconds = randomCarFromMostExpensive.GetCarConstructionTime() * multiplier * 1.5f;
 
         if (Singleton<Testing>.Instance != null)
         {
             if (Singleton<Testing>.Instance.shorterTime)
             {
-                priceForBuildingInSeconds /= 125;
+                timeForBuildingInSeconds /= 125;
             }
         }
 
@@ -266,6 +266,6 @@ public class Tasks : Singleton<Tasks>
         if (UnityEngine.Random.Range(0f, 1f) <= 0.05f)
             crystalReward = UnityEngine.Random.Range(5, 10);
 
-        tasksToSelectFrom.Add(new Task(carId, carName, multiplier, priceForBuildingInSeconds, moneyReward, fansReward, crystalReward));
+        tasksToSelectFrom.Add(new Task(carId, carName, multiplier, timeForBuildingInSeconds, moneyReward, fansReward, crystalReward));
     }
 }

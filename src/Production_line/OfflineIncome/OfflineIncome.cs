@@ -68,16 +68,16 @@ namespace Production_line.OfflineIncome
         public bool multiplySeconds = true;
         
         private ProductionConfiguration _productionConfiguration;
-        private int _unusableData;
-        private int _timeFreezeOfflineSpeedUp;
+        private int _offlineSeconds;
+        private int _speedUpSeconds;
 
         private DateTime _lastTimestamp;
         private int _offlineIncomeSecondUnit = 1;
         private readonly System.Random _random = new System.Random();
 
         private ulong _incomeProduced;
-        private TimeSpan _timeOfflineToDecreaseSpeedUpTime;
-        private TimeSpan _timeSpeedUpTimeDecrease;
+        private TimeSpan _offlineTimeRemaining;
+        private TimeSpan _speedUpTimeRemaining;
         private DateTime _currentWorkingTimestamp;
         private const int WorkersPerShift = 5;
         
@@ -99,15 +99,15 @@ namespace Production_line.OfflineIncome
         /// Potrzebne do obliczania oflajnowego dochodu.
         /// </summary>
         /// <param name="productionConfiguration">Ustawienia produkcji</param>
-        /// <param name="elementsToCalculate">Ilość sekund do obliczenia. W grze sekundy są razy 4.</param>
-        /// <param name="lastTimesamp">Ostatni znacznik czasu. Jeżeli nie ustawiony, to będzie aktualny czas.</param> 
+        /// <param name="secondsToCalculate">Ilość sekund do obliczenia. W grze sekundy są razy 4.</param>
+        /// <param name="lastTimestamp">Ostatni znacznik czasu. Jeżeli nie ustawiony, to będzie aktualny czas.</param> 
         /// <param name="speedUpTime">Pozostały czas uruchomienia przyśpieszenia.</param>
-        public void SetConfiguration(ProductionConfiguration productionConfiguration, int elementsToCalculate, DateTime? lastTimesamp = null, int speedUpTime = 0)
+        public void SetConfiguration(ProductionConfiguration productionConfiguration, int secondsToCalculate, DateTime? lastTimestamp = null, int speedUpTime = 0)
         {
             _productionConfiguration = productionConfiguration;
-            _unusableData = multiplySeconds ? GetSecondsInGame(elementsToCalculate) : elementsToCalculate;
-            _timeFreezeOfflineSpeedUp = speedUpTime;
-            _lastTimestamp = lastTimesamp.HasValue ? lastTimesamp.Value : DateTime.Now;
+            _offlineSeconds = multiplySeconds ? GetSecondsInGame(secondsToCalculate) : secondsToCalculate;
+            _speedUpSeconds = speedUpTime;
+            _lastTimestamp = lastTimestamp.HasValue ? lastTimestamp.Value : DateTime.Now;
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace Production_line.OfflineIncome
         /// <param name="takeIntoConsiderationNumberOfCalculations">Czy uwzględnić zmiany pracowników przy liczeniu ich zarobków za offline time.</param>
         public void CalculateIncomeForOfflineTime(bool takeIntoConsiderationNumberOfCalculations = true)
         {
-                _offlineIncomeSecondUnit = Mathf.Max(1, Convert.ToInt32(new TimeSpan(0, 0, _unusableData).TotalHours / 2));
+                _offlineIncomeSecondUnit = Mathf.Max(1, Convert.ToInt32(new TimeSpan(0, 0, _offlineSeconds).TotalHours / 2));
 
                 workerExpenses = takeIntoConsiderationNumberOfCalculations
                                  ? Convert.ToUInt64(CalculateWorkerExpenses())
@@ -141,7 +141,7 @@ namespace Production_line.OfflineIncome
         /// <returns>Zwraca zarobki.</returns>
         public ulong IncomeForOfflineTime(bool takeIntoConsiderationNumberOfCalculations = true)
         {
-            _offlineIncomeSecondUnit = Mathf.Max(1, Convert.ToInt32(new TimeSpan(0, 0, _unusableData).TotalHours / 2));
+            _offlineIncomeSecondUnit = Mathf.Max(1, Convert.ToInt32(new TimeSpan(0, 0, _offlineSeconds).TotalHours / 2));
 
             workerExpenses = takeIntoConsiderationNumberOfCalculations
                              ? Convert.ToUInt64(CalculateWorkerExpenses())
@@ -163,17 +163,16 @@ namespace Production_line.OfflineIncome
         /// <returns>Rozbicie zmian podczas trwania incomeOffline.</returns>
         public IDictionary<WorkerShift, TimeSpan> GetShiftsSpanningTimeOffline()
         {
-            var countOffline = new TimeSpan(0, 0, _unusableData);
             var t = _lastTimestamp;
-            var timeFreeze = countOffline;
+            var timeRemaining = new TimeSpan(0, 0, _offlineSeconds);
 
             int morningShift = 0;
             int afternoonShift = 0;
             int nightShift = 0;
-            while (timeFreeze > TimeSpan.Zero)
+            while (timeRemaining > TimeSpan.Zero)
             {
                 t -= TimeSpan.FromSeconds(_offlineIncomeSecondUnit);
-                timeFreeze -= TimeSpan.FromSeconds(_offlineIncomeSecondUnit);
+                timeRemaining -= TimeSpan.FromSeconds(_offlineIncomeSecondUnit);
                 WorkerShift shift = GetShiftCoveringDateTime(t);
                 
                 switch (shift)
@@ -280,7 +279,7 @@ namespace Production_line.OfflineIncome
         {
             StartOfProduceAndSellCars();
 
-            while (_timeOfflineToDecreaseSpeedUpTime > TimeSpan.Zero)
+            while (_offlineTimeRemaining > TimeSpan.Zero)
             {
                 if (_productionConfiguration.Storehouse.HasEnoughResourcesForCar(_productionConfiguration.ProducedCar.Type) == false &&
                     _productionConfiguration.Parking.IsEmpty())
@@ -304,7 +303,7 @@ namespace Production_line.OfflineIncome
 
             try
             {
-                while (_timeOfflineToDecreaseSpeedUpTime > TimeSpan.Zero)
+                while (_offlineTimeRemaining > TimeSpan.Zero)
                 {
                     if (_productionConfiguration.Storehouse.HasEnoughResourcesForCar(_productionConfiguration.ProducedCar.Type) == false &&
                         _productionConfiguration.Parking.IsEmpty())
@@ -391,7 +390,7 @@ namespace Production_line.OfflineIncome
                 long income = _productionConfiguration.Parking.SellCar();
                 decimal additionalEarningBonus = _productionConfiguration.PowerUpManager.GetTotalEarningBonus();
                 return (ulong) ((decimal) income * (1 + additionalEarningBonus) *
-                                (decimal) (_timeSpeedUpTimeDecrease > TimeSpan.Zero ? Bonuses.Instance.bonusToEarningsMultiplier : 1));
+                                (decimal) (_speedUpTimeRemaining > TimeSpan.Zero ? Bonuses.Instance.bonusToEarningsMultiplier : 1));
             }
 
             return 0;
@@ -400,9 +399,9 @@ namespace Production_line.OfflineIncome
         private void StartOfProduceAndSellCars()
         {
             _incomeProduced = 0;
-            _offlineTime = new TimeSpan(0, 0, _unusableData);
-            _timeOfflineToDecreaseSpeedUpTime = _offlineTime;
-            _timeSpeedUpTimeDecrease = new TimeSpan(0, 0, _timeFreezeOfflineSpeedUp);
+            _offlineTime = new TimeSpan(0, 0, _offlineSeconds);
+            _offlineTimeRemaining = _offlineTime;
+            _speedUpTimeRemaining = new TimeSpan(0, 0, _speedUpSeconds);
             _timeFreeze = _productionConfiguration.GetLongestUpgradeTime();
             _currentWorkingTimestamp = _lastTimestamp;
         }
@@ -411,8 +410,8 @@ namespace Production_line.OfflineIncome
         {
             var shift = GetShiftCoveringDateTime(_currentWorkingTimestamp);
 
-            _timeOfflineToDecreaseSpeedUpTime -= TimeSpan.FromSeconds(_offlineIncomeSecondUnit);
-            _timeSpeedUpTimeDecrease -= TimeSpan.FromSeconds(_offlineIncomeSecondUnit);
+            _offlineTimeRemaining -= TimeSpan.FromSeconds(_offlineIncomeSecondUnit);
+            _speedUpTimeRemaining -= TimeSpan.FromSeconds(_offlineIncomeSecondUnit);
             _currentWorkingTimestamp -= TimeSpan.FromSeconds(_offlineIncomeSecondUnit);
 
             if (_productionConfiguration.ShouldSellCars)
@@ -446,7 +445,7 @@ namespace Production_line.OfflineIncome
         private int CalculateWorkerExpenses()
         {
             IDictionary<WorkerShift, TimeSpan> shifts = GetShiftsSpanningTimeOffline();
-            return _productionConfiguration._workerExpenses(shifts, _unusableData);
+            return _productionConfiguration._workerExpenses(shifts, _offlineSeconds);
         }
 
         private ulong CalculateWorkerExpensesDoNotTakeIntoConsiderationShifts()
@@ -457,7 +456,7 @@ namespace Production_line.OfflineIncome
             foreach (var worker in _productionConfiguration.Workers)
             {
                 float dailySalary = worker.GetSalary() / 7f;
-                workerCost += Convert.ToUInt64(dailySalary * ((_unusableData + speedUpTimeInSeconds) / secondsInDay));
+                workerCost += Convert.ToUInt64(dailySalary * ((_offlineSeconds + speedUpTimeInSeconds) / secondsInDay));
             }
 
             HumanResources.Instance.AddPaidWages(workerCost);

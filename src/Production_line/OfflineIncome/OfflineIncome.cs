@@ -445,7 +445,7 @@ namespace Production_line.OfflineIncome
         private int CalculateWorkerExpenses()
         {
             IDictionary<WorkerShift, TimeSpan> shifts = GetShiftsSpanningTimeOffline();
-            return _productionConfiguration._workerExpenses(shifts, _offlineSeconds);
+            return _productionConfiguration.WorkerExpensesFunction(shifts, _offlineSeconds);
         }
 
         private ulong CalculateWorkerExpensesDoNotTakeIntoConsiderationShifts()

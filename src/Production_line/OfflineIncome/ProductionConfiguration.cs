@@ -10,7 +10,7 @@ namespace Production_line.OfflineIncome
 	public sealed class ProductionConfiguration
 	{
 		private List<AssemblyWorker> _workers;
-		public WorkerExpenses _workerExpenses;
+		public WorkerExpenses WorkerExpensesFunction;
 		private Parking _parking;
 		
 		/// This is the variable that specifies what the currently produced car is going to be, it's only purpose is to satisfy the
@@ -46,7 +46,7 @@ namespace Production_line.OfflineIncome
 
 		public void SetWorkerExpensesFunction(WorkerExpenses workerExpensesFunc)
 		{
-			_workerExpenses = workerExpensesFunc;
+			WorkerExpensesFunction = workerExpensesFunc;
 		}
 		public Parking Parking
 		{
@@ -98,7 +98,7 @@ namespace Production_line.OfflineIncome
 		)
 		{
 			Workers = workers;
-			_workerExpenses = workerExpenses ?? new WorkerExpenses(DefaultWorkerExpenses);
+			WorkerExpensesFunction = workerExpenses ?? new WorkerExpenses(DefaultWorkerExpenses);
 			Parking = parking ?? new Parking(10);
 			ProducedCar = producedCar ?? GetDefaultCar();
 			Storehouse = storehouse ?? new OfflineStorehouse();
@@ -145,10 +145,10 @@ namespace Production_line.OfflineIncome
 		public static List<AssemblyWorker> GenerateCheapestWorkersForAllShifts()
 		{
 			var workers = new List<AssemblyWorker>();
-			var miorningShiftWorkers = GenerateCheapestWorkersForSingleShift(WorkerShift.Morning);
+			var morningShiftWorkers = GenerateCheapestWorkersForSingleShift(WorkerShift.Morning);
 			var afternoonShiftWorkers = GenerateCheapestWorkersForSingleShift(WorkerShift.Afternoon);
 			var nightShiftWorkers = GenerateCheapestWorkersForSingleShift(WorkerShift.Night);
-			workers.AddRange(miorningShiftWorkers);
+			workers.AddRange(morningShiftWorkers);
 			workers.AddRange(afternoonShiftWorkers);
 			workers.AddRange(nightShiftWorkers);
 			return workers;
@@ -295,9 +295,9 @@ namespace Production_line.OfflineIncome
 
 			int numberOfPartsPerCar = 3;
 
-			decimal numberOfFullCarProdcutionTimesNeeded = (numberOfPartsPerCar - relativeImprovementFromWorkerSpeed) * carPartProductionTimeInSeconds;
+			decimal carProductionTimeInSeconds = (numberOfPartsPerCar - relativeImprovementFromWorkerSpeed) * carPartProductionTimeInSeconds;
 			
-			return (float)(numberOfFullCarProdcutionTimesNeeded * fastCarProductionBonus);
+			return (float)(carProductionTimeInSeconds * fastCarProductionBonus);
 		}
 
 	}

@@ -6,9 +6,9 @@ namespace Production_line.OfflineIncome
 
         public decimal GetResourcesCostBonus() => resourcesCostBonus;
 
-        public CheaperResourcesPowerUp(decimal cost, int secondsRemaining = 0) : base(secondsRemaining)
+        public CheaperResourcesPowerUp(decimal bonus, int secondsRemaining = 0) : base(secondsRemaining)
         {
-            resourcesCostBonus = cost;
+            resourcesCostBonus = bonus;
         }
     }
 }

@@ -9,9 +9,9 @@ namespace Production_line.OfflineIncome
             return earningBonus;
         }
 
-        public EarningPowerUp(decimal earnings, int secondsRemaining = 0) : base(secondsRemaining)
+        public EarningPowerUp(decimal bonus, int secondsRemaining = 0) : base(secondsRemaining)
         {
-            earningBonus = earnings;
+            earningBonus = bonus;
         }
     }
 }

@@ -9,9 +9,9 @@ namespace Production_line.OfflineIncome
             return carProductionBonus;
         }
 
-        public FasterCarProductionPowerUp(decimal level, int secondsRemaining = 0) : base(secondsRemaining)
+        public FasterCarProductionPowerUp(decimal bonus, int secondsRemaining = 0) : base(secondsRemaining)
         {
-            carProductionBonus = level;
+            carProductionBonus = bonus;
         }
     }
 }

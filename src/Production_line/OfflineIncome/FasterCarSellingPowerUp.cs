@@ -9,9 +9,9 @@ namespace Production_line.OfflineIncome
             return carSellingBonus;
         }
 
-        public FasterCarSellingPowerUp(decimal carSellingLevel, int secondsRemaining = 0) : base(secondsRemaining)
+        public FasterCarSellingPowerUp(decimal bonus, int secondsRemaining = 0) : base(secondsRemaining)
         {
-            carSellingBonus = carSellingLevel;
+            carSellingBonus = bonus;
         }
     }
 }

@@ -48,27 +48,27 @@ namespace Production_line.OfflineIncome
 
         public decimal GetTotalEarningBonus()
         {
-            return m_powerUps.Where(A => A is IEarningPowerUp).Sum(A => ((IEarningPowerUp) A).GetEarningBonus());
+            return m_powerUps.Where(powerUp => powerUp is IEarningPowerUp).Sum(powerUp => ((IEarningPowerUp) powerUp).GetEarningBonus());
         }
 
         public decimal GetTotalStandQualityBonus()
         {
-            return m_powerUps.Where(A => A is IStandQualityPowerUp).Sum(A => ((IStandQualityPowerUp) A).GetStandQualityBonus());
+            return m_powerUps.Where(powerUp => powerUp is IStandQualityPowerUp).Sum(powerUp => ((IStandQualityPowerUp) powerUp).GetStandQualityBonus());
         }
 
         public decimal GetTotalCheaperResourcesBonus()
         {
-            return m_powerUps.Where(A => A is ICheaperResourcesPowerUp).Sum(A => ((ICheaperResourcesPowerUp) A).GetResourcesCostBonus());
+            return m_powerUps.Where(powerUp => powerUp is ICheaperResourcesPowerUp).Sum(powerUp => ((ICheaperResourcesPowerUp) powerUp).GetResourcesCostBonus());
         }
 
         public decimal GetTotalFasterCarSellingBonus()
         {
-            return m_powerUps.Where(A => A is IFasterCarSellingPowerUp).Sum(A => ((IFasterCarSellingPowerUp) A).GetCarSellingBonus());
+            return m_powerUps.Where(powerUp => powerUp is IFasterCarSellingPowerUp).Sum(powerUp => ((IFasterCarSellingPowerUp) powerUp).GetCarSellingBonus());
         }
 
         public decimal GetTotalFasterCarProductionBonus()
         {
-            return m_powerUps.Where(A => A is IFasterCarProductionPowerUp).Sum(A => ((IFasterCarProductionPowerUp) A).GetCarProductionBonus());
+            return m_powerUps.Where(powerUp => powerUp is IFasterCarProductionPowerUp).Sum(powerUp => ((IFasterCarProductionPowerUp) powerUp).GetCarProductionBonus());
         }
 
         public IEnumerable<IPowerUp> GetPowerUps() => m_powerUps;

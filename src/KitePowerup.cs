@@ -30,14 +30,13 @@ public class KitePowerup : DefaultPowerup
 
 	protected override void OnActivateBonus()
 	{
-		KitePowerupType kitePowerupType = this.kitePowerupType;
 		if (kitePowerupType != KitePowerupType.MoreFans)
 		{
 			Singleton<PowerupBonuses>.Instance.ActivateKiteBonus(this);
 		}
 		else
 		{
-			int amount = Random.Range(5, 25);
+			int amount = Random.Range(kAddFansMin, kAddFansMax);
 			Player.AddFans(amount);
 			PrepareNext();
 		}

@@ -12,9 +12,9 @@ public class RoePowerup : DefaultPowerup
 
 	public float bonusFactor;
 
-	private const float A = 0.1f;
+	private const float MinShareOfCarsSold = 0.1f;
 
-	private const float B = 0.3f;
+	private const float MaxShareOfCarsSold = 0.3f;
 
 	public static bool fasterCarsSellingPowerupIsOn;
 
@@ -32,7 +32,7 @@ public class RoePowerup : DefaultPowerup
 	{
 		if (roePowerupType == RoePowerupType.InstantSellCars)
 		{
-			Singleton<CarSeller>.Instance.SellCars(Random.Range(0.1f, 0.3f));
+			Singleton<CarSeller>.Instance.SellCars(Random.Range(MinShareOfCarsSold, MaxShareOfCarsSold));
 			PrepareNext();
 		}
 		else

@@ -129,10 +129,10 @@ public class PowerupBonuses : Singleton<PowerupBonuses>
     {
         kiteBonusIsActive = true;
         kitePanel.SetActive(true);
-        float timeNow2 = Time.time + kiteBonusTimeLeft + offlineTime;
+        float endTime = Time.time + kiteBonusTimeLeft + offlineTime;
         while (kiteBonusTimeLeft > 0)
         {
-            kiteBonusTimeLeft = timeNow2 - Time.time - offlineTime;
+            kiteBonusTimeLeft = endTime - Time.time - offlineTime;
             UpdateBonusesPanelKite();
             AttemptToSavePowerupsState();
             yield return new WaitForSeconds(0.2f);
@@ -162,10 +162,10 @@ public class PowerupBonuses : Singleton<PowerupBonuses>
     {
         roeBonusIsActive = true;
         roePanel.SetActive(true);
-        float timeNow2 = Time.time + roeBonusTimeLeft + offlineTime;
+        float endTime = Time.time + roeBonusTimeLeft + offlineTime;
         while (roeBonusTimeLeft > 0)
         {
-            roeBonusTimeLeft = timeNow2 - Time.time - offlineTime;
+            roeBonusTimeLeft = endTime - Time.time - offlineTime;
             UpdateBonusesPanelRoe();
             AttemptToSavePowerupsState();
             yield return new WaitForSeconds(0.2f);

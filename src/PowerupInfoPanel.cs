@@ -7,21 +7,21 @@ public class PowerupInfoPanel : MonoBehaviour
 
     public Image currentIcon;
     public TMPro.TextMeshProUGUI bonus;
-    private bool closing;
+    private bool isShown;
 
     public void Close()
     {
-        closing = false;
+        isShown = false;
     }
 
     public void Show(RoePowerup powerup)
     {
-        if (this.closing)
+        if (this.isShown)
         {
             return;
         }
 
-        this.closing = true;
+        this.isShown = true;
 
         this.currentIcon.sprite = powerup.icon;
         this.bonus.text = LocalizationManager.GetTextTranslation(powerup.bonusDescription);
@@ -30,12 +30,12 @@ public class PowerupInfoPanel : MonoBehaviour
 
     public void Show(KitePowerup powerup)
     {
-        if (this.closing)
+        if (this.isShown)
         {
             return;
         }
 
-        this.closing = true;
+        this.isShown = true;
 
         this.currentIcon.sprite = powerup.icon;
         this.bonus.text = LocalizationManager.GetTextTranslation(powerup.bonusDescription);

@@ -3,32 +3,32 @@ using UnityEngine;
 
 public class PlanePowerup : DefaultPowerup
 {
-    private void RotateVertically(float fromY, float toY, bool fromRightSide = false)
+    private void RotateVertically(float fromX, float toX, bool fromTopSide = false)
     {
-        bool isAscending = toY >= fromY;
-        float fromDegree = -8;
-        float toDegree = 7;
+        bool isAscending = toX >= fromX;
+        float minY = -8;
+        float maxY = 7;
 
         float degreeSign = isAscending ? -46 : 46;
-        float heightSign = isAscending ? ( fromRightSide ? -1 : 1 ) : ( fromRightSide ? 1 : -1 );
+        float heightSign = isAscending ? ( fromTopSide ? -1 : 1 ) : ( fromTopSide ? 1 : -1 );
         
         Vector3 angle = transform.eulerAngles;
-        angle.z = (float) (degreeSign + heightSign * System.Math.Atan2(System.Math.Abs(toDegree - fromDegree), System.Math.Abs(toY - fromY)) * 180 / System.Math.PI);
+        angle.z = (float) (degreeSign + heightSign * System.Math.Atan2(System.Math.Abs(maxY - minY), System.Math.Abs(toX - fromX)) * 180 / System.Math.PI);
 
         transform.rotation = Quaternion.Euler(angle);
     }
 
-    private void RotateHorizontally(float fromX, float toX, bool fromTopSide = false)
+    private void RotateHorizontally(float fromY, float toY, bool fromRightSide = false)
     {
-        bool isAscending = toX >= fromX;
-        float fromDegree = -11;
-        float toDegree = 11;
+        bool isAscending = toY >= fromY;
+        float minX = -11;
+        float maxX = 11;
 
-        float degreeSign = fromTopSide ? 40 : -40;
-        float heightSign = isAscending ? ( fromTopSide ? -1 : 1 ) : ( fromTopSide ? 1 : -1 );
+        float degreeSign = fromRightSide ? 40 : -40;
+        float heightSign = isAscending ? ( fromRightSide ? -1 : 1 ) : ( fromRightSide ? 1 : -1 );
         
         Vector3 angle = transform.eulerAngles;
-        angle.z = (float) (degreeSign + heightSign * System.Math.Atan2(System.Math.Abs(toX - fromX), System.Math.Abs(toDegree - fromDegree)) * 180 / System.Math.PI);
+        angle.z = (float) (degreeSign + heightSign * System.Math.Atan2(System.Math.Abs(toY - fromY), System.Math.Abs(maxX - minX)) * 180 / System.Math.PI);
 
         transform.rotation = Quaternion.Euler(angle);
     }

@@ -67,9 +67,9 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
                 income -= Convert.ToUInt64(this.cachedSummarySubassembliesCost);
 
         }
-        catch (Exception e1)
+        catch (Exception e)
         { 
-            Crashlytics.RecordCustomException(e1.Message, string.Empty, e1.StackTrace);
+            Crashlytics.RecordCustomException(e.Message, string.Empty, e.StackTrace);
         }
 
         Singleton<OfflineIncomePanel>.Instance.SetIncomeAndWorkerWages(income + this.earnedMoney, workerWages);
@@ -102,9 +102,9 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
                         i -= 1;
                     }
                 }
-                catch (Exception e3)
+                catch (Exception e)
                 {
-                    Crashlytics.RecordCustomException(e3.Message, string.Empty, e3.StackTrace);
+                    Crashlytics.RecordCustomException(e.Message, string.Empty, e.StackTrace);
                 }
             }
 
@@ -311,7 +311,6 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
             }
 
             // Wyliczenie kosztów produkcji
-            Production_line.OfflineIncome.ProductionConfiguration.WorkerExpenses workerExpenses = workersExpenses;
             Production_line.OfflineIncome.Parking parking = new Production_line.OfflineIncome.Parking(Singleton<Parking>.Instance.parkingSpotsNumber);
 
             // Ustawienie samochodów w parkingu
@@ -355,18 +354,18 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
 
             //Subassemblies
             this.cachedSummarySubassembliesCost = 0;
-            List<SubassemblyData> subassemblyIDs = new List<SubassemblyData>();
+            List<SubassemblyData> subassemblies = new List<SubassemblyData>();
 
             foreach (SubassemblyData subassemblyData in Singleton<Subassemblies>.Instance.data.subassemblies)
             {
-                subassemblyIDs.Add(subassemblyData);
+                subassemblies.Add(subassemblyData);
                 this.cachedSummarySubassembliesCost += subassemblyData.GetPrice() / 2;
             }
 
-            subassemblyIDs.Reverse();
+            subassemblies.Reverse();
             Assets.Scripts.Production_line.OfflineIncome.Car car = new Assets.Scripts.Production_line.OfflineIncome.Car(Singleton<Production>.Instance.currentlyManufacturedCar.carType, 0);
 
-            this.configuration = new Production_line.OfflineIncome.ProductionConfiguration(workers, workerExpenses, parking, car, offlineStorehouse, standOfflineList, true, true, powerUpManager, subassemblyIDs);
+            this.configuration = new Production_line.OfflineIncome.ProductionConfiguration(workers, workersExpenses, parking, car, offlineStorehouse, standOfflineList, true, true, powerUpManager, subassemblies);
 
             Singleton<Production_line.OfflineIncome.OfflineIncome>.Instance.SetConfiguration(this.configuration, this.cachedTimeToCheckOfflineIncome, null, this.cachedBonusToEarningsTime);
 

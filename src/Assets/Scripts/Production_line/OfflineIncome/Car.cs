@@ -12,7 +12,7 @@ namespace Assets.Scripts.Production_line.OfflineIncome
         public readonly CarType Type;
         public readonly int SecondsToSell;
         public readonly int SecondsToProducePerStand;
-        private const int RandomCarTypesCount = 5;
+        private const int MaxIdealParts = 5;
 
         private int _numOfIdealParts;
         private readonly bool _isOldCar;
@@ -262,9 +262,9 @@ namespace Assets.Scripts.Production_line.OfflineIncome
 
             var bronzeValue = totalResourceCost * 2;
             var goldValue = totalResourceCost * 4;
-            var randomValue = (goldValue - bronzeValue) * _numOfIdealParts / RandomCarTypesCount;
+            var idealPartsValue = (goldValue - bronzeValue) * _numOfIdealParts / MaxIdealParts;
 
-            var resultValue = bronzeValue + randomValue;
+            var resultValue = bronzeValue + idealPartsValue;
             return resultValue;
         }
 

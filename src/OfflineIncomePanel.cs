@@ -12,7 +12,7 @@ public class OfflineIncomePanel : Singleton<OfflineIncomePanel>
     private GameObject timeContainer;
     private Button takeButton;
     private Button extraTakeButton;
-    private List<Button> doNotInteractableButtons = new List<Button>();
+    private List<Button> closeButtons = new List<Button>();
     private const string EarningsFromSalesContainer = "Earnings from sales container";
     private const string EmployeeRemunerationContainer = "Employee remuneration container";
     private const string InTotalContainer = "In total container";
@@ -48,7 +48,7 @@ public class OfflineIncomePanel : Singleton<OfflineIncomePanel>
 
         Button closeButton = Singleton<PanelManager>.Instance.GetCloseButton(Panel.OfflineIncome);
         closeButton.gameObject.SetActive(false); // the player has to get the reward
-        doNotInteractableButtons.Add(closeButton);
+        closeButtons.Add(closeButton);
     }
 
     private void OnShowPanel(GameObject panel)
@@ -106,7 +106,7 @@ public class OfflineIncomePanel : Singleton<OfflineIncomePanel>
             }
         );
 
-        doNotInteractableButtons.Add(closeButton);
+        closeButtons.Add(closeButton);
     }
 
     private void Take(bool isDouble)
@@ -288,19 +288,19 @@ public class OfflineIncomePanel : Singleton<OfflineIncomePanel>
     IEnumerator AnimateDigit(TextMeshProUGUI digit, float animationTime, bool isTimeDigit)
     {
         string initialDigit = digit.text;
-        int foolsTheEye;
+        int tries;
 
         // Animation is working until its time is up and, for amounts, until the digits to display are known
         while(!skipReverseCountDown && (animationTime > 0 || !isTimeDigit && letterAndDigitsOfAmounts.Count == 0))
         {
             string current = digit.text;
-            foolsTheEye = 0;
+            tries = 0;
 
             do
             {
                 digit.text = UnityEngine.Random.Range(0, 10).ToString();
-                foolsTheEye++;
-            } while (current == digit.text && foolsTheEye <= 5);
+                tries++;
+            } while (current == digit.text && tries <= 5);
 
             animationTime -= animationSpeedMultiplier;
 
@@ -358,7 +358,7 @@ public class OfflineIncomePanel : Singleton<OfflineIncomePanel>
         takeButton.gameObject.SetActive(false);
         extraTakeButton.gameObject.SetActive(false);
 
-        foreach (var button in doNotInteractableButtons)
+        foreach (var button in closeButtons)
         {
             button.gameObject.SetActive(true);
         }

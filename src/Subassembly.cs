@@ -58,9 +58,7 @@ public class Subassembly : MonoBehaviour
 
     private bool NextStandHasMaterials()
     {
-        var value = Singleton<ProductionController>.Instance.stands[upgradeLevel];
-        bool result = value.state != StandState.NoMaterials;
-        return result;
+        return Singleton<ProductionController>.Instance.stands[upgradeLevel].state != StandState.NoMaterials;
     }
 
     bool RestOfStandsIsEmpty()
@@ -83,8 +81,7 @@ public class Subassembly : MonoBehaviour
             return false;
         }
 
-        var value = Singleton<ProductionController>.Instance.stands[upgradeLevel];
-        StandState state = value.state;
+        StandState state = Singleton<ProductionController>.Instance.stands[upgradeLevel].state;
 
         return state == StandState.Ready;
     }

@@ -68,17 +68,17 @@ namespace Production_line.OfflineIncome
 
 		public bool HasEnoughResourcesForCar(CarType type)
 		{
-			var useState = Singleton<OfflineIncome>.Instance.HowManyTimesMaterialsWereSubtractedForLastSubassembly();
+			var timesMaterialsSubtracted = Singleton<OfflineIncome>.Instance.HowManyTimesMaterialsWereSubtractedForLastSubassembly();
 			var firstResourceNeed = GetResourceForCar(type, CarParams.FirstResource);
 			var secondResourceNeed = GetResourceForCar(type, CarParams.SecondResource);
 			var thirdResourceNeed = GetResourceForCar(type, CarParams.ThirdResource);
 			var fourthResourceNeed = GetResourceForCar(type, CarParams.FourthResource);
 			var fifthResourceNeed = GetResourceForCar(type, CarParams.FifthResource);
-			return (FirstResourceCount >= firstResourceNeed || useState > 0) &&
-			       (SecondResourceCount >= secondResourceNeed || useState > 1) &&
-			       (ThirdResourceCount >= thirdResourceNeed || useState > 2) &&
-			       (FourthResourceCount >= fourthResourceNeed || useState > 3) &&
-			       (FifthResourceCount >= fifthResourceNeed || useState > 4);
+			return (FirstResourceCount >= firstResourceNeed || timesMaterialsSubtracted > 0) &&
+			       (SecondResourceCount >= secondResourceNeed || timesMaterialsSubtracted > 1) &&
+			       (ThirdResourceCount >= thirdResourceNeed || timesMaterialsSubtracted > 2) &&
+			       (FourthResourceCount >= fourthResourceNeed || timesMaterialsSubtracted > 3) &&
+			       (FifthResourceCount >= fifthResourceNeed || timesMaterialsSubtracted > 4);
 		}
 
 		public void AddResourcesForCar(CarType type)
@@ -92,30 +92,30 @@ namespace Production_line.OfflineIncome
 
 		public void RemoveResourcesForCar(CarType type)
 		{
-			var useState = Singleton<OfflineIncome>.Instance.HowManyTimesMaterialsWereSubtractedForLastSubassembly();
+			var timesMaterialsSubtracted = Singleton<OfflineIncome>.Instance.HowManyTimesMaterialsWereSubtractedForLastSubassembly();
 			if (!HasEnoughResourcesForCar(type))
 				return;
-			if (useState < 1)
+			if (timesMaterialsSubtracted < 1)
 			{
 				FirstResourceCount -= GetResourceForCar(type, CarParams.FirstResource);
 			}
 
-			if (useState < 2)
+			if (timesMaterialsSubtracted < 2)
 			{
 				SecondResourceCount -= GetResourceForCar(type, CarParams.SecondResource);
 			}
 
-			if (useState < 3)
+			if (timesMaterialsSubtracted < 3)
 			{
 				ThirdResourceCount -= GetResourceForCar(type, CarParams.ThirdResource);
 			}
 
-			if (useState < 4)
+			if (timesMaterialsSubtracted < 4)
 			{
 				FourthResourceCount -= GetResourceForCar(type, CarParams.FourthResource);
 			}
 
-			if (useState < 5)
+			if (timesMaterialsSubtracted < 5)
 			{
 				FifthResourceCount -= GetResourceForCar(type, CarParams.FifthResource);
 			}

@@ -113,12 +113,12 @@ namespace Production_line.OfflineIncome
         /// <summary>
         /// Oblicza ile samochodów oraz pieniędzy powstanie w czasie offline. Może trwać to długo.
         /// </summary>
-        /// <param name="takeIntoConsiderationNumberOfCalculations">Czy uwzględnić zmiany pracowników przy liczeniu ich zarobków za offline time.</param>
-        public void CalculateIncomeForOfflineTime(bool takeIntoConsiderationNumberOfCalculations = true)
+        /// <param name="takeIntoConsiderationShifts">Czy uwzględnić zmiany pracowników przy liczeniu ich zarobków za offline time.</param>
+        public void CalculateIncomeForOfflineTime(bool takeIntoConsiderationShifts = true)
         {
                 _offlineIncomeSecondUnit = Mathf.Max(1, Convert.ToInt32(new TimeSpan(0, 0, _offlineSeconds).TotalHours / 2));
 
-                workerExpenses = takeIntoConsiderationNumberOfCalculations
+                workerExpenses = takeIntoConsiderationShifts
                                  ? Convert.ToUInt64(CalculateWorkerExpenses())
                                  : CalculateWorkerExpensesDoNotTakeIntoConsiderationShifts();
 
@@ -137,13 +137,13 @@ namespace Production_line.OfflineIncome
         /// Oblicza ile samochodów oraz pieniędzy powstanie w czasie offline.
         /// Musi zostać wywołane po <seealso cref="SetConfiguration"/>.
         /// </summary>
-        /// <param name="takeIntoConsiderationNumberOfCalculations">Czy uwzględnić zmiany pracowników przy liczeniu ich zarobków za offline time.</param>
+        /// <param name="takeIntoConsiderationShifts">Czy uwzględnić zmiany pracowników przy liczeniu ich zarobków za offline time.</param>
         /// <returns>Zwraca zarobki.</returns>
-        public ulong IncomeForOfflineTime(bool takeIntoConsiderationNumberOfCalculations = true)
+        public ulong IncomeForOfflineTime(bool takeIntoConsiderationShifts = true)
         {
             _offlineIncomeSecondUnit = Mathf.Max(1, Convert.ToInt32(new TimeSpan(0, 0, _offlineSeconds).TotalHours / 2));
 
-            workerExpenses = takeIntoConsiderationNumberOfCalculations
+            workerExpenses = takeIntoConsiderationShifts
                              ? Convert.ToUInt64(CalculateWorkerExpenses())
                              : CalculateWorkerExpensesDoNotTakeIntoConsiderationShifts();
 

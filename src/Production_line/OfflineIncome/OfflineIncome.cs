@@ -27,7 +27,7 @@ namespace Production_line.OfflineIncome
                 AssemblyWorker worker = GetWorkerForStand(stand.Id, shift);
                 var standQualityBonus = new decimal(0);
                 if (worker != null)
-                    standQualityBonus = (decimal) worker.QualityStat;
+                    standQualityBonus = worker.QualityStat;
 
                 chanceForIdealPart += standQualityBonus / 100;
                 chanceForIdealPart += additionalStandQualityBonus;
@@ -389,7 +389,7 @@ namespace Production_line.OfflineIncome
                 _elapsedTimeSinceLastSale -= timeToSale;
                 long income = _productionConfiguration.Parking.SellCar();
                 decimal additionalEarningBonus = _productionConfiguration.PowerUpManager.GetTotalEarningBonus();
-                return (ulong) ((decimal) income * (1 + additionalEarningBonus) *
+                return (ulong) (income * (1 + additionalEarningBonus) *
                                 (decimal) (_speedUpTimeRemaining > TimeSpan.Zero ? Bonuses.Instance.bonusToEarningsMultiplier : 1));
             }
 

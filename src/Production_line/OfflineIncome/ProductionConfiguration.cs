@@ -218,7 +218,7 @@ namespace Production_line.OfflineIncome
 			
 			int averageSpeedStat = totalSpeedStat / workersWithChosenShift.Count();
 			
-			decimal result = (decimal)averageSpeedStat / 10.0m;
+			decimal result = averageSpeedStat / 10.0m;
             
 			return result; 
 		}

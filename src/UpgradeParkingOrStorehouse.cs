@@ -46,44 +46,44 @@ public class UpgradeParkingOrStorehouse : MonoBehaviour
     {
         if (buildingType == UpgradeBuildingType.Parking)
         {
-            bool flag = Singleton<Parking>.Instance.level >= Singleton<Parking>.Instance.maxLevel - 1;
-            panelObject.transform.Find("Frame/Stand").GetComponent<Image>().sprite = Resources.LoadAll<Sprite>("Sprites/Parking/Thumbnails of parkings")[Singleton<Parking>.Instance.appearance.GetParkingAppearanceLevel(Singleton<Parking>.Instance.level + 2) - 2 - (flag ? 1 : 0)];
+            bool isParkingAtMaxLevel = Singleton<Parking>.Instance.level >= Singleton<Parking>.Instance.maxLevel - 1;
+            panelObject.transform.Find("Frame/Stand").GetComponent<Image>().sprite = Resources.LoadAll<Sprite>("Sprites/Parking/Thumbnails of parkings")[Singleton<Parking>.Instance.appearance.GetParkingAppearanceLevel(Singleton<Parking>.Instance.level + 2) - 2 - (isParkingAtMaxLevel ? 1 : 0)];
             panelObject.transform.Find("Content of description").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Są tu parkowane wszystkie wyprodukowane pojazdy, które zjechały z twojej linii produkcyjnej.");
-            int num = (!flag) ? GetMaxCapacityInProgressbar(lowerBound: false) : Singleton<Parking>.Instance.parkingSpotsNumber;
-            int num2 = (!flag) ? GetMaxCapacityInProgressbar(lowerBound: true) : 0;
-            int num3 = Singleton<Parking>.Instance.parkingSpotsNumber - num2;
-            int num4 = num - num2;
-            panelObject.transform.Find("Progressbar").GetComponent<Slider>().value = (float)num3 / (float)num4;
-            Slider slider = panelObject.transform.Find("Handle").GetComponent<Slider>();
-            if (!flag)
+            int progressbarMaxSpots = (!isParkingAtMaxLevel) ? GetMaxCapacityInProgressbar(lowerBound: false) : Singleton<Parking>.Instance.parkingSpotsNumber;
+            int progressbarMinSpots = (!isParkingAtMaxLevel) ? GetMaxCapacityInProgressbar(lowerBound: true) : 0;
+            int spotsAboveMin = Singleton<Parking>.Instance.parkingSpotsNumber - progressbarMinSpots;
+            int progressbarSpotsRange = progressbarMaxSpots - progressbarMinSpots;
+            panelObject.transform.Find("Progressbar").GetComponent<Slider>().value = (float)spotsAboveMin / progressbarSpotsRange;
+            Slider parkingHandle = panelObject.transform.Find("Handle").GetComponent<Slider>();
+            if (!isParkingAtMaxLevel)
             {
-                slider.value = (float)(num3 + Singleton<Parking>.Instance.spotsAddedAfterEachUpgrade) / (float)num4;
+                parkingHandle.value = (float)(spotsAboveMin + Singleton<Parking>.Instance.spotsAddedAfterEachUpgrade) / progressbarSpotsRange;
             }
             else
             {
-                slider.gameObject.SetActive(false);
+                parkingHandle.gameObject.SetActive(false);
             }
             panelObject.transform.Find("Progressbar/Fill Area/Fill/Current parking capacity").GetComponent<Text>().text = Singleton<Parking>.Instance.parkingSpotsNumber.ToString();
-            panelObject.transform.Find("Added parking capacity").GetComponent<Text>().text = ((!flag) ? ("+" + Singleton<Parking>.Instance.spotsAddedAfterEachUpgrade.ToString()) : string.Empty);
-            TextMeshProUGUI textMeshProUGUI = panelObject.transform.Find("Upgrade time").GetComponent<TextMeshProUGUI>();
-            textMeshProUGUI.text = ((!flag) ? (LocalizationManager.GetTextTranslation("Czas modernizacji") + " ") : string.Empty)
+            panelObject.transform.Find("Added parking capacity").GetComponent<Text>().text = ((!isParkingAtMaxLevel) ? ("+" + Singleton<Parking>.Instance.spotsAddedAfterEachUpgrade.ToString()) : string.Empty);
+            TextMeshProUGUI parkingUpgradeTimeText = panelObject.transform.Find("Upgrade time").GetComponent<TextMeshProUGUI>();
+            parkingUpgradeTimeText.text = ((!isParkingAtMaxLevel) ? (LocalizationManager.GetTextTranslation("Czas modernizacji") + " ") : string.Empty)
                 + LocalizationManager.GetTextTranslation("poziom") + " "
                 + (Singleton<Parking>.Instance.level + 1).ToString()
-                + ((!flag) ? (": " + DisplayedLeftTime.WithSquareBrackets(Singleton<UpgradeTimeAndPrice>.Instance.GetParkingAndStorehouseUpgradeTime(Singleton<Parking>.Instance.level + 1))) : string.Empty);
+                + ((!isParkingAtMaxLevel) ? (": " + DisplayedLeftTime.WithSquareBrackets(Singleton<UpgradeTimeAndPrice>.Instance.GetParkingAndStorehouseUpgradeTime(Singleton<Parking>.Instance.level + 1))) : string.Empty);
             Singleton<Parking>.Instance.upgradingPrice = Singleton<UpgradeTimeAndPrice>.Instance.GetParkingAndStorehouseUpgradePrice(Singleton<Parking>.Instance.level + 1);
-            TextMeshProUGUI textMeshProUGUI2 = panelObject.transform.Find("Upgrade button/Pay").GetComponent<TextMeshProUGUI>();
-            string text;
-            if (!flag)
+            TextMeshProUGUI parkingPayText = panelObject.transform.Find("Upgrade button/Pay").GetComponent<TextMeshProUGUI>();
+            string parkingPayCaption;
+            if (!isParkingAtMaxLevel)
             {
-                text = LocalizationManager.GetTextTranslation("Ulepsz") + " " + DisplayedAmount.GetDisplayedAmount(Singleton<Parking>.Instance.upgradingPrice) + " " + Sprites.moneySprite;
+                parkingPayCaption = LocalizationManager.GetTextTranslation("Ulepsz") + " " + DisplayedAmount.GetDisplayedAmount(Singleton<Parking>.Instance.upgradingPrice) + " " + Sprites.moneySprite;
             }
             else
             {
-                text = LocalizationManager.GetTermTranslation("MAX", true, 0, true, false, null, null);
+                parkingPayCaption = LocalizationManager.GetTermTranslation("MAX", true, 0, true, false, null, null);
             }
-            textMeshProUGUI2.text = text;
+            parkingPayText.text = parkingPayCaption;
             Button button = panelObject.transform.Find("Upgrade button").GetComponent<Button>();
-            if (!flag)
+            if (!isParkingAtMaxLevel)
             {
                 button.onClick.AddListener(() =>
                 {
@@ -98,45 +98,45 @@ public class UpgradeParkingOrStorehouse : MonoBehaviour
             }
             return;
         }
-        bool flag2 = Singleton<Storehouse>.Instance.level >= Singleton<Storehouse>.Instance.maxLevel - 1;
-        panelObject.transform.Find("Frame/Stand").GetComponent<Image>().sprite = Singleton<Storehouse>.Instance.appearance.GetStorehouseSprite(Singleton<Storehouse>.Instance.level + 1 - (flag2 ? 1 : 0));
+        bool isStorehouseAtMaxLevel = Singleton<Storehouse>.Instance.level >= Singleton<Storehouse>.Instance.maxLevel - 1;
+        panelObject.transform.Find("Frame/Stand").GetComponent<Image>().sprite = Singleton<Storehouse>.Instance.appearance.GetStorehouseSprite(Singleton<Storehouse>.Instance.level + 1 - (isStorehouseAtMaxLevel ? 1 : 0));
         panelObject.transform.Find("Content of description").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Składowane są tu wszystkie surowce, które będą potrzebne do produkcji podzespołów pojazdu.");
-        int num6 = (!flag2) ? GetMaxCapacityInProgressbar(lowerBound: false) : Singleton<Storehouse>.Instance.capacity;
-        int num7 = (!flag2) ? GetMaxCapacityInProgressbar(lowerBound: true) : 0;
-        int num8 = Singleton<Storehouse>.Instance.capacity - num7;
-        int num9 = num6 - num7;
-        panelObject.transform.Find("Progressbar").GetComponent<Slider>().value = (float)num8 / (float)num9;
-        int num5 = Singleton<Storehouse>.Instance.GetAddedCapacity(Singleton<Storehouse>.Instance.level);
-        Slider slider2 = panelObject.transform.Find("Handle").GetComponent<Slider>();
-        if (!flag2)
+        int progressbarMaxCapacity = (!isStorehouseAtMaxLevel) ? GetMaxCapacityInProgressbar(lowerBound: false) : Singleton<Storehouse>.Instance.capacity;
+        int progressbarMinCapacity = (!isStorehouseAtMaxLevel) ? GetMaxCapacityInProgressbar(lowerBound: true) : 0;
+        int capacityAboveMin = Singleton<Storehouse>.Instance.capacity - progressbarMinCapacity;
+        int progressbarCapacityRange = progressbarMaxCapacity - progressbarMinCapacity;
+        panelObject.transform.Find("Progressbar").GetComponent<Slider>().value = (float)capacityAboveMin / progressbarCapacityRange;
+        int addedCapacity = Singleton<Storehouse>.Instance.GetAddedCapacity(Singleton<Storehouse>.Instance.level);
+        Slider storehouseHandle = panelObject.transform.Find("Handle").GetComponent<Slider>();
+        if (!isStorehouseAtMaxLevel)
         {
-            slider2.value = (float)(num8 + num5) / (float)num9;
+            storehouseHandle.value = (float)(capacityAboveMin + addedCapacity) / progressbarCapacityRange;
         }
         else
         {
-            slider2.gameObject.SetActive(false);
+            storehouseHandle.gameObject.SetActive(false);
         }
         panelObject.transform.Find("Progressbar/Fill Area/Fill/Current storehouse capacity").GetComponent<Text>().text = Singleton<Storehouse>.Instance.GetCapacity().ToString();
-        panelObject.transform.Find("Added storehouse capacity").GetComponent<Text>().text = (flag2 ? string.Empty : ("+" + num5.ToString()));
-        TextMeshProUGUI textMeshProUGUI3 = panelObject.transform.Find("Upgrade time").GetComponent<TextMeshProUGUI>();
-        textMeshProUGUI3.text = ((!flag2) ? (LocalizationManager.GetTextTranslation("Czas modernizacji") + " ") : string.Empty)
+        panelObject.transform.Find("Added storehouse capacity").GetComponent<Text>().text = (isStorehouseAtMaxLevel ? string.Empty : ("+" + addedCapacity.ToString()));
+        TextMeshProUGUI storehouseUpgradeTimeText = panelObject.transform.Find("Upgrade time").GetComponent<TextMeshProUGUI>();
+        storehouseUpgradeTimeText.text = ((!isStorehouseAtMaxLevel) ? (LocalizationManager.GetTextTranslation("Czas modernizacji") + " ") : string.Empty)
             + LocalizationManager.GetTextTranslation("poziom") + " "
             + (Singleton<Storehouse>.Instance.level + 1).ToString()
-            + ((!flag2) ? (": " + DisplayedLeftTime.WithSquareBrackets(Singleton<UpgradeTimeAndPrice>.Instance.GetParkingAndStorehouseUpgradeTime(Singleton<Storehouse>.Instance.level + 1))) : string.Empty);
+            + ((!isStorehouseAtMaxLevel) ? (": " + DisplayedLeftTime.WithSquareBrackets(Singleton<UpgradeTimeAndPrice>.Instance.GetParkingAndStorehouseUpgradeTime(Singleton<Storehouse>.Instance.level + 1))) : string.Empty);
         Singleton<Storehouse>.Instance.upgradingPrice = Singleton<UpgradeTimeAndPrice>.Instance.GetParkingAndStorehouseUpgradePrice(Singleton<Storehouse>.Instance.level + 1);
-        TextMeshProUGUI textMeshProUGUI4 = panelObject.transform.Find("Upgrade button/Pay").GetComponent<TextMeshProUGUI>();
-        string text2;
-        if (!flag2)
+        TextMeshProUGUI storehousePayText = panelObject.transform.Find("Upgrade button/Pay").GetComponent<TextMeshProUGUI>();
+        string storehousePayCaption;
+        if (!isStorehouseAtMaxLevel)
         {
-            text2 = LocalizationManager.GetTextTranslation("Ulepsz") + " " + DisplayedAmount.GetDisplayedAmount(Singleton<Storehouse>.Instance.upgradingPrice) + " " + Sprites.moneySprite;
+            storehousePayCaption = LocalizationManager.GetTextTranslation("Ulepsz") + " " + DisplayedAmount.GetDisplayedAmount(Singleton<Storehouse>.Instance.upgradingPrice) + " " + Sprites.moneySprite;
         }
         else
         {
-            text2 = LocalizationManager.GetTextTranslation("MAX");
+            storehousePayCaption = LocalizationManager.GetTextTranslation("MAX");
         }
-        textMeshProUGUI4.text = text2;
+        storehousePayText.text = storehousePayCaption;
         Button button2 = panelObject.transform.Find("Upgrade button").GetComponent<Button>();
-        if (!flag2)
+        if (!isStorehouseAtMaxLevel)
         {
             button2.onClick.AddListener(() =>
             {

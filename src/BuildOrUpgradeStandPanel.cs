@@ -51,17 +51,17 @@ public class BuildOrUpgradeStandPanel : MonoBehaviour
 
     private void InformationInPanel(Stand stand, GameObject go)
     {
-        bool flag = stand.level >= stand.maxLevel - 1;
+        bool isMaxLevel = stand.level >= stand.maxLevel - 1;
         int index = (standPanel == StandPanel.Build) ? 0 : (stand.level + 1);
-        go.transform.Find("Frame/Stand").GetComponent<Image>().sprite = Resources.LoadAll<Sprite>("Sprites/Stands/stand " + stand.number)[index - (flag ? 1u : 0u)];
+        go.transform.Find("Frame/Stand").GetComponent<Image>().sprite = Resources.LoadAll<Sprite>("Sprites/Stands/stand " + stand.number)[index - (isMaxLevel ? 1 : 0)];
         go.transform.Find("Content of description").GetComponent<TextMeshProUGUI>().text = I2.Loc.LocalizationManager.GetTextTranslation(stand.description);
         if (standPanel == StandPanel.Build)
         {
             go.transform.Find("Construction time").GetComponent<TextMeshProUGUI>().text = I2.Loc.LocalizationManager.GetTextTranslation("Czas budowy") + " " + DisplayedLeftTime.WithSquareBrackets(stand.finalBuildingTimeInSeconds);
             int buildingPrice = stand.buildingPrice;
             go.transform.Find("Construct button/Pay").GetComponent<TextMeshProUGUI>().text = I2.Loc.LocalizationManager.GetTextTranslation("Wybuduj") + " " + DisplayedAmount.GetDisplayedAmount(buildingPrice) + " " + Sprites.moneySprite;
-            Button component = go.transform.Find("Construct button").GetComponent<Button>();
-            component.onClick.AddListener(delegate
+            Button constructButton = go.transform.Find("Construct button").GetComponent<Button>();
+            constructButton.onClick.AddListener(delegate
             {
                 Singleton<PanelManager>.Instance.TryToClosePanel(Panel.BuildStand);
                 stand.StartBuilding();
@@ -70,7 +70,7 @@ public class BuildOrUpgradeStandPanel : MonoBehaviour
                     Singleton<Tutorial>.Instance.TryToHide(TutorialStep.BuildButton);
                 }
             });
-            stand.payButton = component.gameObject.AddComponent<PayButton>();
+            stand.payButton = constructButton.gameObject.AddComponent<PayButton>();
             stand.payButton.SetTypeAndPrice(PayButtonType.Money, buildingPrice);
         }
         else
@@ -78,45 +78,45 @@ public class BuildOrUpgradeStandPanel : MonoBehaviour
             int workerAccuracy = (stand.worker == null) ? 0 : stand.worker.characteristics.accuracy;
             int accuracy = stand.GetAccuracy();
             int accuracySum = workerAccuracy + accuracy;
-            int num3 = 100;
-            string arg = I2.Loc.LocalizationManager.GetTextTranslation("Pracownik");
-            string arg2 = I2.Loc.LocalizationManager.GetTextTranslation("Stanowisko");
-            go.transform.Find("Chance for the perfect part/Explanation/Worker percent").GetComponent<TextMeshProUGUI>().text = arg + " " + workerAccuracy + "%";
-            go.transform.Find("Chance for the perfect part/Explanation/Stand percent").GetComponent<TextMeshProUGUI>().text = arg2 + " " + accuracy + "%";
+            int maxPercent = 100;
+            string workerLabel = I2.Loc.LocalizationManager.GetTextTranslation("Pracownik");
+            string standLabel = I2.Loc.LocalizationManager.GetTextTranslation("Stanowisko");
+            go.transform.Find("Chance for the perfect part/Explanation/Worker percent").GetComponent<TextMeshProUGUI>().text = workerLabel + " " + workerAccuracy + "%";
+            go.transform.Find("Chance for the perfect part/Explanation/Stand percent").GetComponent<TextMeshProUGUI>().text = standLabel + " " + accuracy + "%";
             go.transform.Find("Chance for the perfect part/Explanation/Sum").GetComponent<Text>().text = "= " + accuracySum + "%";
-            go.transform.Find("Chance for the perfect part/Progressbar stand").GetComponent<Slider>().value = (float)accuracy / (float)num3;
-            go.transform.Find("Chance for the perfect part/Progressbar stand and worker").GetComponent<Slider>().value = (float)accuracySum / num3;
-            go.transform.Find("Chance for the perfect part/Handle").GetComponent<Slider>().value = (float)(accuracySum + stand.accuracyAddedAfterUpgrade) / num3;
-            go.transform.Find("Chance for the perfect part/Added percent").GetComponent<Text>().text = (flag ? string.Empty : ("+" + stand.accuracyAddedAfterUpgrade + "%"));
+            go.transform.Find("Chance for the perfect part/Progressbar stand").GetComponent<Slider>().value = (float)accuracy / maxPercent;
+            go.transform.Find("Chance for the perfect part/Progressbar stand and worker").GetComponent<Slider>().value = (float)accuracySum / maxPercent;
+            go.transform.Find("Chance for the perfect part/Handle").GetComponent<Slider>().value = (float)(accuracySum + stand.accuracyAddedAfterUpgrade) / maxPercent;
+            go.transform.Find("Chance for the perfect part/Added percent").GetComponent<Text>().text = (isMaxLevel ? string.Empty : ("+" + stand.accuracyAddedAfterUpgrade + "%"));
             go.transform.Find("Work station inspection/Progressbar").GetComponent<Slider>().value = (float)stand.durablityMin / (float)stand.durablityMinMaximumValue;
             go.transform.Find("Work station inspection/Progressbar/Fill Area/Fill/Span").GetComponent<Text>().text = stand.durablityMin.ToString();
-            Slider component2 = go.transform.Find("Work station inspection/Handle").GetComponent<Slider>();
-            if (!flag)
+            Slider inspectionHandle = go.transform.Find("Work station inspection/Handle").GetComponent<Slider>();
+            if (!isMaxLevel)
             {
-                component2.value = (float)(stand.durablityMin + stand.durabilityMinAddedAfterUpgrade) / (float)stand.durablityMinMaximumValue;
+                inspectionHandle.value = (float)(stand.durablityMin + stand.durabilityMinAddedAfterUpgrade) / stand.durablityMinMaximumValue;
             }
             else
             {
-                component2.gameObject.SetActive(value: false);
+                inspectionHandle.gameObject.SetActive(value: false);
             }
-            go.transform.Find("Work station inspection/Added span").GetComponent<Text>().text = (flag ? string.Empty : ("+" + stand.durabilityMinAddedAfterUpgrade));
-            go.transform.Find("Upgrade time").GetComponent<TextMeshProUGUI>().text = ((flag ? string.Empty : (I2.Loc.LocalizationManager.GetTextTranslation("Czas modernizacji") + " ")) + I2.Loc.LocalizationManager.GetTextTranslation("poziom") + " " + (stand.level + 1) + (flag ? string.Empty : (": " + DisplayedLeftTime.WithSquareBrackets(Singleton<UpgradeTimeAndPrice>.Instance.GetStandUpgradeTime(stand.level + 1)))));
-            long num4 = stand.upgradingPrice = Singleton<UpgradeTimeAndPrice>.Instance.GetStandUpgradePrice(stand.level + 1);
-            go.transform.Find("Upgrade button/Pay").GetComponent<TextMeshProUGUI>().text = (flag ? I2.Loc.LocalizationManager.GetTextTranslation("MAX") : (I2.Loc.LocalizationManager.GetTextTranslation("Ulepsz") + " " + DisplayedAmount.GetDisplayedAmount(num4) + " " + Sprites.moneySprite));
-            Button component3 = go.transform.Find("Upgrade button").GetComponent<Button>();
-            if (!flag)
+            go.transform.Find("Work station inspection/Added span").GetComponent<Text>().text = (isMaxLevel ? string.Empty : ("+" + stand.durabilityMinAddedAfterUpgrade));
+            go.transform.Find("Upgrade time").GetComponent<TextMeshProUGUI>().text = ((isMaxLevel ? string.Empty : (I2.Loc.LocalizationManager.GetTextTranslation("Czas modernizacji") + " ")) + I2.Loc.LocalizationManager.GetTextTranslation("poziom") + " " + (stand.level + 1) + (isMaxLevel ? string.Empty : (": " + DisplayedLeftTime.WithSquareBrackets(Singleton<UpgradeTimeAndPrice>.Instance.GetStandUpgradeTime(stand.level + 1)))));
+            long upgradingPrice = stand.upgradingPrice = Singleton<UpgradeTimeAndPrice>.Instance.GetStandUpgradePrice(stand.level + 1);
+            go.transform.Find("Upgrade button/Pay").GetComponent<TextMeshProUGUI>().text = (isMaxLevel ? I2.Loc.LocalizationManager.GetTextTranslation("MAX") : (I2.Loc.LocalizationManager.GetTextTranslation("Ulepsz") + " " + DisplayedAmount.GetDisplayedAmount(upgradingPrice) + " " + Sprites.moneySprite));
+            Button upgradeButton = go.transform.Find("Upgrade button").GetComponent<Button>();
+            if (!isMaxLevel)
             {
-                component3.onClick.AddListener(delegate
+                upgradeButton.onClick.AddListener(delegate
                 {
                     Singleton<PanelManager>.Instance.TryToClosePanel(Panel.UpgradeStand);
                     stand.StartUpgrading();
                 });
-                stand.payButton = component3.gameObject.AddComponent<PayButton>();
-                stand.payButton.SetTypeAndPrice(PayButtonType.Money, num4);
+                stand.payButton = upgradeButton.gameObject.AddComponent<PayButton>();
+                stand.payButton.SetTypeAndPrice(PayButtonType.Money, upgradingPrice);
             }
             else
             {
-                component3.interactable = false;
+                upgradeButton.interactable = false;
             }
         }
     }

@@ -630,9 +630,7 @@ public class Stand : MonoBehaviour
 
 	public void SetMaterialsRequiredToBuildSubassembly()
 	{
-		int id = number;
-
-		int standId = id - 1;
+		int standId = number - 1;
 		CarInformation previousStandCar = null;
 		while (standId > 0)
 		{
@@ -648,19 +646,19 @@ public class Stand : MonoBehaviour
 			previousStandCar = Singleton<Production>.Instance.currentlyManufacturedCar;
 		}
 
-		if (id == 1)
+		if (number == 1)
 		{
 			materialsRequiredToBuildSubassembly = previousStandCar.features[CarParams.FirstResource];
 		}
-		else if (id == 2)
+		else if (number == 2)
 		{
 			materialsRequiredToBuildSubassembly = previousStandCar.features[CarParams.SecondResource];
 		}
-		else if (id == 3)
+		else if (number == 3)
 		{
 			materialsRequiredToBuildSubassembly = previousStandCar.features[CarParams.ThirdResource];
 		}
-		else if (id == 4)
+		else if (number == 4)
 		{
 			materialsRequiredToBuildSubassembly = previousStandCar.features[CarParams.FourthResource];
 		}

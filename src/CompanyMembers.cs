@@ -74,11 +74,11 @@ public class CompanyMembers : Singleton<CompanyMembers>
 
         Singleton<Company>.Instance.player = companyMembers.company_members.FirstOrDefault(member => member.nick == Singleton<Player>.Instance.nick);
 
-        int num = 0;
+        int place = 0;
         foreach (var companyMember in companyMembers.company_members.OrderBy(member => member.GetRankIndex()).ThenBy(member => member.nick))
         {
-            num++;
-            InstantiateMemberContainer(companyMember, num, memberContainer);
+            place++;
+            InstantiateMemberContainer(companyMember, place, memberContainer);
 
             if (data.members.Contains(companyMember.nick) == false)
                 data.members.Add(companyMember.nick);
@@ -100,7 +100,7 @@ public class CompanyMembers : Singleton<CompanyMembers>
         TryToSetCompanyDescription(gameObj);
     }
 
-    void InstantiateMemberContainer(Member companyMember, int num, GameObject memberContainerTemplate)
+    void InstantiateMemberContainer(Member companyMember, int place, GameObject memberContainerTemplate)
     {
         bool ourPlayer = companyMember.nick == Singleton<Player>.Instance.nick;
 
@@ -108,7 +108,7 @@ public class CompanyMembers : Singleton<CompanyMembers>
         memberContainer.transform.Find("Background").gameObject.SetActive(ourPlayer);
 
         Text ordinalNumber = memberContainer.transform.Find("Ordinal number").gameObject.GetComponent<Text>();
-        ordinalNumber.text = num.ToString();
+        ordinalNumber.text = place.ToString();
 
         Text nick = memberContainer.transform.Find("Nick").gameObject.GetComponent<Text>();
         nick.text = companyMember.nick;

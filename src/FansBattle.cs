@@ -25,8 +25,8 @@ public class FansBattle : Singleton<FansBattle> {
         }
     }
 
-    private void OnResultsReceived(JArray array) {
-        results = Newtonsoft.Json.JsonConvert.DeserializeObject<List<FansBattleJSON>>(array.ToString());
+    private void OnResultsReceived(JArray resultsJson) {
+        results = Newtonsoft.Json.JsonConvert.DeserializeObject<List<FansBattleJSON>>(resultsJson.ToString());
         Singleton<PanelManager>.Instance.ShowPanel(gameObject, "Pojedynek fanów", Background.Large, Panel.FansBattle, true, Direction.Right, (GameObject panel) => InformationInPanel(panel), null, null, null, null, false, false);
         Singleton<Sounds>.Instance.PlaySound(SoundName.FansBattleResults);
     }

@@ -14,8 +14,8 @@ public class JoiningCompany : Singleton<JoiningCompany>
         panel.transform.Find("Description").GetComponent<Text>().text = this.companyInformation.details.description;
         panel.transform.Find("Members").GetComponent<TextMeshProUGUI>().text = LocalizationManager.GetTextTranslation("Członkowie") + ": " + this.companyInformation.GetMembersInformation();
         panel.transform.Find("Fans").GetComponent<TextMeshProUGUI>().text = Sprites.fansSprite + " " + DisplayedAmount.GetDisplayedAmount(this.companyInformation.details.fans_count);
-        Button component = panel.transform.Find("Join").GetComponent<Button>();
-        component.onClick.AddListener(new UnityEngine.Events.UnityAction(this.Join));
+        Button joinButton = panel.transform.Find("Join").GetComponent<Button>();
+        joinButton.onClick.AddListener(new UnityEngine.Events.UnityAction(this.Join));
     }
 
     public void ShowPanel(CompanyInformation companyInformation)

@@ -76,11 +76,11 @@ public class ListOfCompanies : Singleton<ListOfCompanies>
 
     #region Private methods
 
-    private void InformationInPanel(GameObject panel, JArray array)
+    private void InformationInPanel(GameObject panel, JArray companiesJson)
     {
         companyInformation.Clear();
 
-        foreach (JObject companyJson in array)
+        foreach (JObject companyJson in companiesJson)
         {
             companyInformation.Add(new CompanyInformation(JsonConvert.DeserializeObject<CompanyDetails>(companyJson.ToString())));
         }

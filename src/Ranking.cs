@@ -209,29 +209,29 @@ public class Ranking : Singleton<Ranking>
 
 	private void UpdateTabs(GameObject panel)
 	{
-		GameObject gameObject = panel.transform.Find("Tabs container").gameObject;
-		Button button = gameObject.transform.Find("Money tab").GetComponent<Button>();
-		Button button2 = gameObject.transform.Find("Fans tab").GetComponent<Button>();
-		Button button3 = gameObject.transform.Find("Company tab").GetComponent<Button>();
-		enabledTab = button.GetComponent<Image>().sprite;
-		disabledTab = button2.GetComponent<Image>().sprite;
+		GameObject tabsContainer = panel.transform.Find("Tabs container").gameObject;
+		Button moneyTab = tabsContainer.transform.Find("Money tab").GetComponent<Button>();
+		Button fansTab = tabsContainer.transform.Find("Fans tab").GetComponent<Button>();
+		Button companyTab = tabsContainer.transform.Find("Company tab").GetComponent<Button>();
+		enabledTab = moneyTab.GetComponent<Image>().sprite;
+		disabledTab = fansTab.GetComponent<Image>().sprite;
 		if (firstOrSelectedTab == RankingType.Money)
 		{
-			UpdateTab(button, interactable: false, RankingType.Money);
-			UpdateTab(button2, interactable: true, RankingType.Fans);
-			UpdateTab(button3, interactable: true, RankingType.Company);
+			UpdateTab(moneyTab, interactable: false, RankingType.Money);
+			UpdateTab(fansTab, interactable: true, RankingType.Fans);
+			UpdateTab(companyTab, interactable: true, RankingType.Company);
 		}
 		else if (firstOrSelectedTab == RankingType.Fans)
 		{
-			UpdateTab(button, interactable: true, RankingType.Money);
-			UpdateTab(button2, interactable: false, RankingType.Fans);
-			UpdateTab(button3, interactable: true, RankingType.Company);
+			UpdateTab(moneyTab, interactable: true, RankingType.Money);
+			UpdateTab(fansTab, interactable: false, RankingType.Fans);
+			UpdateTab(companyTab, interactable: true, RankingType.Company);
 		}
 		else
 		{
-			UpdateTab(button, interactable: true, RankingType.Money);
-			UpdateTab(button2, interactable: true, RankingType.Fans);
-			UpdateTab(button3, interactable: false, RankingType.Company);
+			UpdateTab(moneyTab, interactable: true, RankingType.Money);
+			UpdateTab(fansTab, interactable: true, RankingType.Fans);
+			UpdateTab(companyTab, interactable: false, RankingType.Company);
 		}
 	}
 

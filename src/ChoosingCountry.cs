@@ -84,9 +84,9 @@ public class ChoosingCountry : Singleton<ChoosingCountry>
         {
             Countries countries = JsonUtility.FromJson<Countries>("{\"arrayOfCountries\":" + countriesAsJson.ToString() + "}");
             this.countries = countries.arrayOfCountries;
-            Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, "", Background.LargeRectangular, Panel.ChoosingCountry, true, Direction.Right, delegate (GameObject gameObject)
+            Singleton<PanelManager>.Instance.ShowPanel(base.gameObject, "", Background.LargeRectangular, Panel.ChoosingCountry, true, Direction.Right, delegate (GameObject panel)
             {
-                InformationInPanel(gameObject);
+                InformationInPanel(panel);
             });
         }, delegate
         {
@@ -126,9 +126,9 @@ public class ChoosingCountry : Singleton<ChoosingCountry>
                 select country).ToList();
         List<Country> orderedCountries = new List<Country>();
         orderedCountries.AddRange(popularCountries);
-        for (int num = this.countries.Length - 1; num >= 0; num--)
+        for (int i = this.countries.Length - 1; i >= 0; i--)
         {
-            this.countries[num].country_name = this.countries[num].country_name.Replace("Republic of ", string.Empty);
+            this.countries[i].country_name = this.countries[i].country_name.Replace("Republic of ", string.Empty);
         }
         foreach (Country item in from country in this.countries.ToList()
                                  orderby country.country_name
@@ -144,11 +144,11 @@ public class ChoosingCountry : Singleton<ChoosingCountry>
             orderedCountries.Insert(sortedCountriesNames.Count, otherCountry);
         }
         this.countries = orderedCountries.ToArray();
-        foreach (Country country2 in this.countries)
+        foreach (Country country in this.countries)
         {
-            if (!countriesNamesData.names.ContainsKey(country2.country_code))
+            if (!countriesNamesData.names.ContainsKey(country.country_code))
             {
-                countriesNamesData.names.Add(country2.country_code, country2.country_name);
+                countriesNamesData.names.Add(country.country_code, country.country_name);
             }
         }
         Singleton<Player>.Instance.SaveCountry(countriesNamesData);

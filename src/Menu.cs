@@ -66,8 +66,8 @@ public class Menu : Singleton<Menu>
             var widestFlagAspect = 2f;
             var aspectShortOfWidest = widestFlagAspect - flagWidth / flagHeight;
             var shiftPerAspectUnit = 9.3f;
-            RectTransform r = flag.GetComponent<RectTransform>();
-            r.localPosition = r.localPosition - new Vector3(aspectShortOfWidest * shiftPerAspectUnit, 0, 0);
+            RectTransform flagRect = flag.GetComponent<RectTransform>();
+            flagRect.localPosition = flagRect.localPosition - new Vector3(aspectShortOfWidest * shiftPerAspectUnit, 0, 0);
             flag.SetActive(true);
         }
         else

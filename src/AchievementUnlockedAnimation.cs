@@ -46,9 +46,9 @@ public class AchievementUnlockedAnimation : MonoBehaviour
 
 	private void Start()
 	{
-		GameObject gameObject = base.transform.Find("Background").gameObject;
-		background = gameObject.GetComponent<RectTransform>();
-		gameObject.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(CloseAnimation));
+		GameObject backgroundObject = base.transform.Find("Background").gameObject;
+		background = backgroundObject.GetComponent<RectTransform>();
+		backgroundObject.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(CloseAnimation));
 		cupPrefab = base.transform.Find("Cup").gameObject;
 		iTween.ValueTo(base.gameObject, iTween.Hash("from", 0f, "to", 113f, "time", 0.75f, "onupdate", "UpdateBackgroundPosition", "oncomplete", "CupsAnimation"));
 		StartCoroutine(Stop(5f));
@@ -61,9 +61,9 @@ public class AchievementUnlockedAnimation : MonoBehaviour
 
 	private void AddXPosition(GameObject cup, float x)
 	{
-		RectTransform component = cup.GetComponent<RectTransform>();
-		component.offsetMin = new Vector2(x, 0f);
-		component.offsetMax = new Vector2(x, 0f);
+		RectTransform cupRect = cup.GetComponent<RectTransform>();
+		cupRect.offsetMin = new Vector2(x, 0f);
+		cupRect.offsetMax = new Vector2(x, 0f);
 	}
 
 	[System.Diagnostics.DebuggerHidden]

@@ -21,8 +21,8 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
     private const float _TimeInSecondsToSimulateOnStand = 3.3614018f;
     private const int _TimeInMinutesTreshholdToCalculateOfflineIncome = 1;
     private const int _WhenToFireTheOfflineIncomePanel = 1000;
-    private const float _WhenToApplySpeedUpValuesForTraining = 743.7f;
-    private const float _WhenToApplySpeedUpValuesForBuildingAndUpgradingStand = 2.5F;
+    private const float _OfflineSecondsPlayedInSpeedUp = 743.7f;
+    private const float _SpeedUpDurationInSeconds = 2.5F;
     private const int _IntervalBetweenPauseWhenAppWasCloseAndOfflineIncome = 30;
 
     private ulong earnedMoney;
@@ -139,7 +139,7 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
 
     private void AddOfflineTimeInSpeedUpForBuildings()
     {
-        if (this.cachedTimeToCheckOfflineIncome >= _WhenToApplySpeedUpValuesForTraining)
+        if (this.cachedTimeToCheckOfflineIncome >= _OfflineSecondsPlayedInSpeedUp)
             return;
 
         foreach (Stand stand in Singleton<ProductionController>.Instance.stands)
@@ -149,7 +149,7 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
             if (buildingTimeLeft < this.cachedTimeToCheckOfflineIncome)
             {
                 int buildTime = Convert.ToInt32(buildingTimeLeft);
-                StartCoroutine(stand.TryToAddOfflineTimeForBuilding(buildingTimeLeft / _WhenToApplySpeedUpValuesForTraining * _WhenToApplySpeedUpValuesForBuildingAndUpgradingStand, (buildTime + 1)));
+                StartCoroutine(stand.TryToAddOfflineTimeForBuilding(buildingTimeLeft / _OfflineSecondsPlayedInSpeedUp * _SpeedUpDurationInSeconds, (buildTime + 1)));
             }
 
             float upgradingTimeLeft = stand.UpgradingTimeLeft();
@@ -157,7 +157,7 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
             if (upgradingTimeLeft < this.cachedTimeToCheckOfflineIncome)
             {
                 int upgradeTime = Convert.ToInt32(upgradingTimeLeft);
-                StartCoroutine(stand.TryToAddOfflineTimeForUpgrading(upgradingTimeLeft / _WhenToApplySpeedUpValuesForTraining * _WhenToApplySpeedUpValuesForBuildingAndUpgradingStand, (upgradeTime + 1)));
+                StartCoroutine(stand.TryToAddOfflineTimeForUpgrading(upgradingTimeLeft / _OfflineSecondsPlayedInSpeedUp * _SpeedUpDurationInSeconds, (upgradeTime + 1)));
             }
         }
         
@@ -167,7 +167,7 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
         {
             int upgradeTime = Convert.ToInt32(storehouseUpgradingTIme);
 
-            StartCoroutine(Singleton<Storehouse>.Instance.TryToAddOfflineTimeForUpgrading(storehouseUpgradingTIme / _WhenToApplySpeedUpValuesForTraining * _WhenToApplySpeedUpValuesForBuildingAndUpgradingStand, (upgradeTime + 1)));
+            StartCoroutine(Singleton<Storehouse>.Instance.TryToAddOfflineTimeForUpgrading(storehouseUpgradingTIme / _OfflineSecondsPlayedInSpeedUp * _SpeedUpDurationInSeconds, (upgradeTime + 1)));
         }
 
         float parkingUpgradingTime = Singleton<Parking>.Instance.UpgradingTimeLeft();
@@ -175,13 +175,13 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
         if (parkingUpgradingTime < this.cachedTimeToCheckOfflineIncome)
         {
             int upgradeTime = Convert.ToInt32(parkingUpgradingTime);
-            StartCoroutine(Singleton<Parking>.Instance.TryToAddOfflineTimeForUpgrading(parkingUpgradingTime / _WhenToApplySpeedUpValuesForTraining * _WhenToApplySpeedUpValuesForBuildingAndUpgradingStand, (upgradeTime + 1)));
+            StartCoroutine(Singleton<Parking>.Instance.TryToAddOfflineTimeForUpgrading(parkingUpgradingTime / _OfflineSecondsPlayedInSpeedUp * _SpeedUpDurationInSeconds, (upgradeTime + 1)));
         }
     }
 
     private IEnumerator CalculateOfflineIncome()
     {
-        yield return new WaitForSeconds(_WhenToApplySpeedUpValuesForBuildingAndUpgradingStand);
+        yield return new WaitForSeconds(_SpeedUpDurationInSeconds);
 
         foreach (GameObject go in this.hiddenGameObjects)
         {
@@ -196,7 +196,7 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
         Worker worker = stand.worker;
         stand.NoWorker();
 
-        yield return new WaitForSeconds(Mathf.Max((float)endTraining / (_WhenToFireTheOfflineIncomePanel / _TimeInSecondsToSimulateOnStand), _WhenToApplySpeedUpValuesForBuildingAndUpgradingStand));
+        yield return new WaitForSeconds(Mathf.Max((float)endTraining / (_WhenToFireTheOfflineIncomePanel / _TimeInSecondsToSimulateOnStand), _SpeedUpDurationInSeconds));
 
         stand.worker = worker;
         stand.TryToStartWorkOfWorker();
@@ -258,17 +258,17 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
     private IEnumerator SpeedUp()
     {
         ulong moneyBeforeSpeedUp = Singleton<Player>.Instance.earnedMoney;
-        float timeToAdd = _WhenToApplySpeedUpValuesForBuildingAndUpgradingStand;
+        float timeToAdd = _SpeedUpDurationInSeconds;
 
-        if (this.cachedTimeToCheckOfflineIncome < _WhenToApplySpeedUpValuesForTraining)
+        if (this.cachedTimeToCheckOfflineIncome < _OfflineSecondsPlayedInSpeedUp)
         {
-            timeToAdd = _WhenToApplySpeedUpValuesForBuildingAndUpgradingStand * (this.cachedTimeToCheckOfflineIncome / _WhenToApplySpeedUpValuesForTraining);
+            timeToAdd = _SpeedUpDurationInSeconds * (this.cachedTimeToCheckOfflineIncome / _OfflineSecondsPlayedInSpeedUp);
             this.cachedOfflineTime = this.cachedTimeToCheckOfflineIncome;
             this.cachedTimeToCheckOfflineIncome = 0;
         }
         else
         {
-            this.cachedOfflineTime = (Convert.ToInt32(_WhenToApplySpeedUpValuesForTraining));
+            this.cachedOfflineTime = (Convert.ToInt32(_OfflineSecondsPlayedInSpeedUp));
         }
 
         foreach (Stand stand in Singleton<ProductionController>.Instance.stands)
@@ -369,7 +369,7 @@ public class OfflineIncomeManager : Singleton<OfflineIncomeManager>
 
             Singleton<Production_line.OfflineIncome.OfflineIncome>.Instance.SetConfiguration(this.configuration, this.cachedTimeToCheckOfflineIncome, null, this.cachedBonusToEarningsTime);
 
-            Singleton<Production_line.OfflineIncome.OfflineIncome>.Instance.speedUpTimeInSeconds = Convert.ToInt32(OfflineIncomeManager._WhenToApplySpeedUpValuesForTraining);
+            Singleton<Production_line.OfflineIncome.OfflineIncome>.Instance.speedUpTimeInSeconds = Convert.ToInt32(OfflineIncomeManager._OfflineSecondsPlayedInSpeedUp);
             Singleton<Production_line.OfflineIncome.OfflineIncome>.Instance.multiplySeconds = false;
             Singleton<Production_line.OfflineIncome.OfflineIncome>.Instance.takeIntoConsiderationNumberOfUnitsProduced = true;
             Singleton<Production_line.OfflineIncome.OfflineIncome>.Instance.CalculateIncomeForOfflineTime(false);
